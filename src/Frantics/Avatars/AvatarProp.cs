@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Frantics.Avatars {
+    /// <summary>
+    /// Marker component with no members.
+    /// </summary>
+    public class AvatarProp : MonoBehaviour {
+    }
+}

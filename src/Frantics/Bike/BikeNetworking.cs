@@ -1,0 +1,45 @@
+using Frantics.Core;
+using GalvoNor.Net;
+using UnityEngine.Networking;
+
+namespace Frantics.Bike
+{
+	/// <summary>
+	/// Event fired on receiving a BikeStateUpdateMessage.
+	/// </summary>
+	public class BikeStateUpdateMessageEvent : NetworkEvent<BikeClientState> { }
+
+	/// <summary>
+	/// Event fired on receiving a GyroAxisMessage.
+	/// </summary>
+	public class BikeGyroAxisMessageEvent : NetworkEvent<GyroAxisMessage> { }
+
+	/// <summary>
+	/// Event fired on receiving a ButtonDownMessage.
+	/// </summary>
+	public class BikeButtonDownMessageEvent : NetworkEvent<ButtonDownMessage> { }
+
+	/// <summary>
+	/// Event fired on receiving a ButtonUpMessage.
+	/// </summary>
+	public class BikeButtonUpMessageEvent : NetworkEvent<ButtonUpMessage> { }
+
+	public class BikeNetworking : LevelNetworking
+	{
+		protected override void RegisterMessages()
+		{
+			base.RegisterMessages();
+
+			//Register reliable message
+			NetworkSender.Instance.RegisterMessage<BikeClientState, BikeStateUpdateMessageEvent>(LevelId, true);
+
+			//Register unreliable message
+			NetworkSender.Instance.RegisterMessage<GyroAxisMessage, BikeGyroAxisMessageEvent>(LevelId, false);
+			// Button-down is sent unreliably while button-up is reliable, so the client's reliable
+			// send of presses uses a channel that differs from this registration.
+			NetworkSender.Instance.RegisterMessage<ButtonDownMessage, BikeButtonDownMessageEvent>(LevelId, false);
+
+			NetworkSender.Instance.RegisterMessage<ButtonUpMessage, BikeButtonUpMessageEvent>(LevelId, true);
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using Frantics.PlayerComponents;
+using UnityEngine;
+using AudioList = global::AudioList;
+using AudioHelper = global::AudioHelper;
+using Frantics.Core;
+
+
+namespace Frantics.Boosts
+{
+    /// <summary>
+    /// Flap jetpack boost item for the final round.
+    /// </summary>
+    public class FinalFlapJetpackBoostItem : BoostItem
+    {
+        public override BoostType ItemType
+        {
+            get
+            {
+                return BoostType.Flap_Jetpack_FinalGame;
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Frantics.PlayerComponents;
+using UnityEngine;
+using AudioList = global::AudioList;
+using AudioHelper = global::AudioHelper;
+using Frantics.Core;
+
+
+namespace Frantics.Boosts
+{
+    /// <summary>
+    /// Ice freeze ray boost item for the final round.
+    /// </summary>
+    public class FinalIceBoostItem : BoostItem
+    {
+        public override BoostType ItemType
+        {
+            get
+            {
+                return BoostType.Ice_FreezeRay_FinalGame;
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Frantics.PlayerComponents;
+using UnityEngine;
+using AudioList = global::AudioList;
+using AudioHelper = global::AudioHelper;
+using Frantics.Core;
+
+namespace Frantics.Boosts
+{
+    /// <summary>
+    /// Lock place-bomb boost item for the final round.
+    /// </summary>
+    public class FinalLockBombBoostItem : BoostItem
+    {
+        public override BoostType ItemType
+        {
+            get
+            {
+                return BoostType.Lock_PlaceBomb_FinalGame;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using GalvoNor;
+
+namespace Frantics.Core
+{
+	public class TutorialPhoneStartLoopEvent : KNBaseEvent
+	{
+	}
+}

@@ -1,0 +1,20 @@
+using LansaRex;
+using Frantics.UI;
+using Frantics.UIClient;
+using Frantics.UIServer;
+using Frantics.Core;
+using AudioList = global::AudioList;
+
+namespace Frantics.End
+{ 
+    /// <summary>
+    /// Server UI for the end scene, with no behaviour beyond the base class.
+    /// </summary>
+    public class EndServerUI : UIServerGameSpecific
+    {
+        public EndServerUI()
+        {
+        }
+        
+    }
+}

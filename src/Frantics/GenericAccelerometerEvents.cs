@@ -1,0 +1,10 @@
+namespace Frantics
+{
+    public class GenericAccelerometerEvents
+    {
+        public class AccelDataUpdated : GalvoNor.KNBaseEvent
+        {
+            public GenericAccelerometerAxis accelAxis;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Frantics
+{
+    public class GenericGyroEvents
+    {
+        public class GyroDataUpdated : GalvoNor.KNBaseEvent
+        {
+            public GyroAxisMessage gyroAxis;
+        }
+    }
+}

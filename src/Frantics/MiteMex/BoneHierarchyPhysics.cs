@@ -1,0 +1,31 @@
+using UnityEngine;
+using GalvoNor;
+
+namespace Frantics.MiteMex
+{
+    /// <summary>
+    /// Pushes this body opposite to the parent's movement each frame, so it lags behind when the
+    /// parent moves. On the first frame the last position is the origin, which can give a large
+    /// force.
+    /// </summary>
+    public class BoneHierarchyPhysics : BaseGameObject
+    {
+        Transform m_Parent;
+        [SerializeField]
+        float m_ForceMultiplier = 100;
+        Vector3 m_ParentPosLastFrame = Vector3.zero;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            m_Parent = cachedTransform.parent;
+        }
+
+        private void Update()
+        {
+            // E.g. the parent moves +0.1 on x and the multiplier is 100: the force is -10 on x.
+            cachedRigidbody.AddForce((m_ParentPosLastFrame - m_Parent.position) * m_ForceMultiplier);
+            m_ParentPosLastFrame = m_Parent.position;
+        }
+    }
+}

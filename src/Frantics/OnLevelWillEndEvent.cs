@@ -1,0 +1,10 @@
+using GalvoNor;
+using UnityEngine;
+
+namespace Frantics
+{
+	public class OnLevelWillEndEvent : KNBaseEvent
+	{
+		
+	}
+}

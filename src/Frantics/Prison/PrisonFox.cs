@@ -1,0 +1,40 @@
+using GalvoNor;
+using UnityEngine;
+
+namespace Frantics.Prison
+{
+    /// <summary>
+    /// Plays fox animator triggers in response to global events; the trigger names must match the
+    /// Animator controller's parameters.
+    /// </summary>
+    [RequireComponent(typeof(Animator))]
+    public class PrisonFox : BaseGameObject
+    {
+        private Animator m_Animator;
+
+        public class TriggerAnticipation : KNBaseEvent { }
+        public class TriggerCut : KNBaseEvent { }
+
+        protected override void Awake()
+        {
+            base.Awake();
+
+            m_Animator = GetComponent<Animator>();
+
+            // Listeners are added in Awake and never removed here, so each instance keeps
+            // receiving these events while it lives.
+            KNEvents.Instance.AddListener<TriggerAnticipation>(OnTriggerAnticipation);
+            KNEvents.Instance.AddListener<TriggerCut>(OnTriggerCut);
+        }
+
+        void OnTriggerAnticipation(TriggerAnticipation e)
+        {
+            m_Animator.SetTrigger("Anticipation");
+        }
+
+        void OnTriggerCut(TriggerCut e)
+        {
+            m_Animator.SetTrigger("Cut");
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+/// <summary>
+/// Callback signature that receives the Selectable that was selected.
+/// </summary>
+public delegate void SelectableSelected(Selectable sel);
