@@ -1,5 +1,4 @@
 using Frantics.Core;
-using Frantics.FranticsSettings;
 using Frantics.PELLERIXGameAnalytics;
 using System.Collections;
 using UnityEngine;
@@ -47,7 +46,7 @@ public class ClientAITestRunner : BaseGameObject
 
         // This runner exists only in automated client test runs; otherwise it removes itself
         // immediately.
-        if (!FlowConfig.AutomatedClientTest)
+        if (!FranticsSettings.FlowConfig.AutomatedClientTest)
         {
             Destroy(gameObject);
         }
@@ -59,7 +58,7 @@ public class ClientAITestRunner : BaseGameObject
 
         // Awake's Destroy takes effect only at the end of the frame, so Start can still run and
         // must exit here too.
-        if (!FlowConfig.AutomatedClientTest)
+        if (!FranticsSettings.FlowConfig.AutomatedClientTest)
         {
             return;
         }
@@ -74,7 +73,7 @@ public class ClientAITestRunner : BaseGameObject
         // Fetch names from selectable minigames
         if (m_FetchNamesFromSelectableMinigames)
         {
-            LevelsToTest = FlowConfig.SelectableMinigames.ToArray();
+            LevelsToTest = FranticsSettings.FlowConfig.SelectableMinigames.ToArray();
         }
 
         // Tests start once the first scene finishes loading after the mock client begins; the

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Frantics.Core;
 using GalvoNor;
 using BaseModularCameraController = LansaRex.CameraSystem.BaseModularCameraController;
-using CameraController = LansaRex.CameraSystem.CameraController;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -4,9 +4,7 @@ public static class NetworkTypeHandler
     {
         get
         {
-            // IsClient is fixed at true, so IsServer is always false whatever SetServer or
-            // SetClient store.
-            return true;
+            return b_IsClient;
         }
     }
     public static bool IsServer

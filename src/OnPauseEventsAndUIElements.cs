@@ -1,4 +1,3 @@
-using Frantics.Events;
 using GalvoNor;
 using UnityEngine;
 

@@ -1,11 +1,8 @@
 using DG.Tweening;
 using Frantics;
 using Frantics.Core;
-using Frantics.Events;
-using Frantics.Events.Messages;
 using Frantics.Sabotages;
 using GalvoNor;
-using GalvoNor.Core;
 using LansaRex.BelmeLix;
 using System.Collections;
 using System.Collections.Generic;

@@ -10,6 +10,8 @@ public class SpawnInLine : SpawnManager
 
 	[SerializeField]
 	private bool m_UseDynamicLenght;
+	[SerializeField]
+	private Vector2 m_LineLengthRange, m_ItemsRange;
 
 	[SerializeField]
 	private bool b_SetOffsetDirectly;

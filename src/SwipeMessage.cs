@@ -6,6 +6,8 @@ using UnityEngine;
 /// </summary>
 public class SwipeMessage : LevelMessage
 {
+	public Vector2 Swipe;
+
 	public SwipeMessage()
 	{
 		Swipe = Vector2.zero;

@@ -1,4 +1,3 @@
-using Frantics.Platform;
 using UnityEngine;
 
 /// <summary>

@@ -5,7 +5,6 @@ using Frantics;
 using Frantics.Wrapper;
 using Frantics.Core;
 using Frantics.Avatars;
-using GalvoNor.Extensions;
 
 public class UIPlayerAvatarWidget_Client : BaseGameObject
 {

@@ -5,7 +5,6 @@ using Frantics.Avatars;
 
 namespace Frantics
 {
-    using Attacher;
 
     public class AvatarItemAttacher : BaseGameObject
     {

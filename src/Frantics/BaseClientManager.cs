@@ -3,22 +3,15 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Networking;
 
 using Frantics.Core;
 using Frantics.UI;
 using Frantics.UIClient;
-using Frantics.UIClient.UIClientGeneric;
-using Frantics.UIClient._EditorAutoAssign;
 using GalvoNor;
-using NaughtyAttributes;
 
 using Frantics;
-using Frantics.__Settings__;
-using Frantics.Core.BCMSC;
 using UnityDBG;
-using Debug = UnityDBG.TDebug;
 using Random = UnityEngine.Random;
 
 namespace Frantics

@@ -1,5 +1,5 @@
 using UnityEngine;
-using D;
+using static D;
 
 using GalvoNor;
 

@@ -43,6 +43,9 @@ namespace Frantics
 
             [SerializeField]
             private float m_MoveWithoutStressChance = 0.2f;
+            [SerializeField]
+            private Vector2 m_EvaluateDuration;
+            private List<Vector2> m_AvailableDirs;
 
             private AISwipeMovement m_SwipeMovement;
 
@@ -147,7 +150,7 @@ namespace Frantics
 
                 // Assignment in the condition: stores the grounded state and starts the jump delay
                 // on landing.
-                if (m_IsNowGrounded = SceneContext.GridManager.IsOnGroundOrPlayer(Player.PlayerID))
+                if (m_IsNowGrounded = JogSceneContext.GridManager.IsOnGroundOrPlayer(Player.PlayerID))
                 {
                     if (!m_IsLastGrounded)
                     {
@@ -164,7 +167,7 @@ namespace Frantics
                 if (HasButtonOnDirection(origin, Vector2.right * 1.5f))
                 {
                     bool isOccupied = true;
-                    if (!SceneContext.GridManager.IsPlayerAround(Player.PlayerID, 1, 0))
+                    if (!JogSceneContext.GridManager.IsPlayerAround(Player.PlayerID, 1, 0))
                     {
                         isOccupied = false;
                         for (int i = 0; i < 4; ++i)
@@ -180,7 +183,7 @@ namespace Frantics
                 if (HasButtonOnDirection(origin, Vector2.right * 3.0f))
                 {
                     bool isOccupied = true;
-                    if (!SceneContext.GridManager.IsPlayerAround(Player.PlayerID, 2, 0))
+                    if (!JogSceneContext.GridManager.IsPlayerAround(Player.PlayerID, 2, 0))
                     {
                         isOccupied = false;
                         for (int i = 0; i < 4; ++i)
@@ -195,7 +198,7 @@ namespace Frantics
                 if (HasButtonOnDirection(origin, Vector2.left * 1.5f))
                 {
                     bool isOccupied = true;
-                    if (!SceneContext.GridManager.IsPlayerAround(Player.PlayerID, -1, 0))
+                    if (!JogSceneContext.GridManager.IsPlayerAround(Player.PlayerID, -1, 0))
                     {
                         isOccupied = false;
                         for (int i = 0; i < 4; ++i)
@@ -210,7 +213,7 @@ namespace Frantics
                 if (HasButtonOnDirection(origin, Vector2.left * 3.0f))
                 {
                     bool isOccupied = true;
-                    if (!SceneContext.GridManager.IsPlayerAround(Player.PlayerID, -2, 0))
+                    if (!JogSceneContext.GridManager.IsPlayerAround(Player.PlayerID, -2, 0))
                     {
                         isOccupied = false;
                         for (int i = 0; i < 4; ++i)
@@ -227,7 +230,7 @@ namespace Frantics
                     bool isOccupied = true;
                     // The check is inverted compared with the others: a player at the cell below
                     // favors sideways moves, and an empty cell adds down.
-                    if (SceneContext.GridManager.IsPlayerAround(Player.PlayerID, 0, -1))
+                    if (JogSceneContext.GridManager.IsPlayerAround(Player.PlayerID, 0, -1))
                     {
                         isOccupied = false;
                         for (int i = 0; i < 4; ++i)
@@ -304,10 +307,10 @@ namespace Frantics
             {
                 // A direction counts as allowed only if its swipe flag is set in the client state;
                 // a zero offset is always allowed.
-                if ( (offset.x > 0 && (Player.BaseClientState.SwipeEnabledDirections & EJogSwipeDirection.RIGHT) == 0)
-                    || (offset.x < 0 && (Player.BaseClientState.SwipeEnabledDirections & EJogSwipeDirection.LEFT) == 0)
-                    || (offset.y > 0 && (Player.BaseClientState.SwipeEnabledDirections & EJogSwipeDirection.UP) == 0)
-                    || (offset.y < 0 && (Player.BaseClientState.SwipeEnabledDirections & EJogSwipeDirection.DOWN) == 0)
+                if ( (offset.x > 0 && (Player.BaseClientState.SwipeEnabledDirections & Common.GenericSwipeInput.SwipeDirections.Right) == 0)
+                    || (offset.x < 0 && (Player.BaseClientState.SwipeEnabledDirections & Common.GenericSwipeInput.SwipeDirections.Left) == 0)
+                    || (offset.y > 0 && (Player.BaseClientState.SwipeEnabledDirections & Common.GenericSwipeInput.SwipeDirections.Up) == 0)
+                    || (offset.y < 0 && (Player.BaseClientState.SwipeEnabledDirections & Common.GenericSwipeInput.SwipeDirections.Down) == 0)
                     )
                 {
                     return false;

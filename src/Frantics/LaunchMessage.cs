@@ -9,6 +9,7 @@ namespace Frantics
 	/// </summary>
 	public class LaunchMessage : LevelMessage 
 	{
+	    public Vector2 NormalisedSwipe;
 	    public bool Launch;
 		
 		public LaunchMessage()

@@ -8,7 +8,6 @@ using System.Collections;
 using TMPro;
 using System.Collections.Generic;
 using System.Linq;
-using D;
 
 namespace Frantics 
 {

@@ -13,7 +13,7 @@ namespace Frantics
 	public class SelMinigameButton : SelMenuButton
 	{
 
-		MiniGame m_Minigame = null;
+		MiniGame m_Minigame;
 		public MiniGame Minigame
 		{
 			get

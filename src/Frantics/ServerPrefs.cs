@@ -1,6 +1,5 @@
 using Frantics.Boosts;
 using GalvoNor;
-using Missions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +24,10 @@ namespace Frantics
         /// The whole object is stored as one JSON string under this PlayerPrefs key.
         /// </summary>
         private const string KEY_NAME = "ServerPrefs";
+
+        public const int TUTORIAL_MODE_NEVER = (int)GameSelection.TutorialMode.Off;
+        public const int TUTORIAL_MODE_ALWAYS = (int)GameSelection.TutorialMode.On;
+        public const int TUTORIAL_MODE_ONLY_FIRST_PACK = (int)GameSelection.TutorialMode.Auto;
 
         public int GameStartedCount;
         /// <summary>

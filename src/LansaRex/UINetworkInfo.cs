@@ -2,7 +2,6 @@ using Frantics.Core;
 using GalvoNor;
 using TMPro;
 using UnityEngine;
-using D = global::D; 
 
 namespace LansaRex
 {

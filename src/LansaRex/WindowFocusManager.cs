@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GalvoNor;
-using D;
+using static D;
 
 namespace LansaRex
 {

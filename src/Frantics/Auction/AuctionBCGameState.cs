@@ -126,7 +126,7 @@ namespace Frantics.Auction
         protected override void ZoomedOnFox() {
             base.ZoomedOnFox();
             // Crowns are removed from every avatar once the camera has zoomed on the host.
-            AuctionSceneContext.PlayerManager.ForEach(p => {
+            AuctionSceneContext.PlayerManager.ForEach<PlayerComponents.ServerPlayer>(p => {
                 p.AvatarView.RemoveAllCrowns();
             });
         }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Frantics.Boosts;
 using Frantics.Core;
-using Frantics.Core.GameRules;
+using static Frantics.Core.GameRules;
 using Frantics.PlayerComponents;
 using Frantics.TheFox;
 using Frantics.UI;
@@ -15,7 +15,6 @@ using GalvoNor;
 using GalvoNor.Audio;
 using LansaRex;
 using LansaRex.Trophies;
-using SceneAddditiveManagerNS;
 using UnityEngine;
 
 namespace Frantics.Auction
@@ -206,7 +205,7 @@ namespace Frantics.Auction
 			{
 				// ROUND mode picks rules by the round reached. Otherwise they are picked by the
 				// game time that passed in the minigame.
-				m_AuctionItemsRules = m_LastMinigameContext.GameRules.AuctionMode == AuctionItemsRules.AuctionMode.ROUND
+				m_AuctionItemsRules = m_LastMinigameContext.GameRules.AuctionMode == GameRules.EAuctionMode.ROUND
 					? m_LastMinigameContext.GameRules.GetRulesForRoundAuction(m_LastMinigameContext.Config.Mode, LastRound)
 						: m_LastMinigameContext.GameRules.GetRulesForTimedAuction(m_LastMinigameContext.Config.Mode, LastTime);
 				
@@ -361,7 +360,7 @@ namespace Frantics.Auction
 
 			SceneContext.ServerUI.AnimateChangeWidgetsMode(AvatarWidgetMode.HIDDEN);
 
-			m_PlayerManager.ChangeAllPlayerState((int)AuctionPlayer.EPlayerState.WAKE_UP);
+			m_PlayerManager.ChangeAllPlayerState(AuctionPlayer.EPlayerState.WAKE_UP);
 			SceneContext.GenericServersideClientStateManager.UpdateAllClientStatesUI( UIClientStates.LOOK_AT_TV );
 			
 			if(!ServerPrefs.Instance.FastPlay)
@@ -393,7 +392,7 @@ namespace Frantics.Auction
                                                                                            hintText = ingameAuction ? "AUCTION_HOWTOWIN_DESC" : "AUCTION_CROWN_HOWTOWIN_DESC", 
 														   hintPosition = HintSetup.HintPosition.CENTER}} );
 				yield return new WaitForSeconds(0.3f);
-				var hintSound = AudioHelper.PlayAudio(ingameAuction ? AudioList.Sounds.BLANK_4 : AudioList.Sounds.BLANK_3);
+				var hintSound = AudioHelper.PlayAudio(ingameAuction ? AudioList.Sounds.AUCTION_INS_HOWTOWIN : AudioList.Sounds.AUCTION_INS_CROWN_HOWTOWIN);
 				// If no clip is returned, the hint stays up for 1 s.
 				yield return new WaitForSeconds(hintSound != null ? hintSound.ClipLength : 1.0f);
 				HideHint();
@@ -564,7 +563,7 @@ namespace Frantics.Auction
 					// Winners are flung in stand order, 0.4 s apart: the third winner launches
 					// after 0.8 s. m_CrashPositions exists only for the first four stands.
 					float delay = boostIndex * 0.4f;
-					m_PlayerManager.CatapultPlayer(m_BoostsWinners[i], m_CrashPositions[i], delay);
+					((AuctionPlayerManager)m_PlayerManager).CatapultPlayer(m_BoostsWinners[i], m_CrashPositions[i], delay);
 					boostIndex++;
 				}
 			}

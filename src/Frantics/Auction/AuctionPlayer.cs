@@ -93,7 +93,7 @@ namespace Frantics.Auction
                 AvatarWidget.AnimalMode = AnimalDisplayMode.Hidden;
                 AvatarWidget.ShowPhoto = true;
                 AvatarWidget.Mode = onlyShowPhoto
-                    ? DisplayMode.Hidden
+                    ? DisplayMode.None
                     : AuctionSceneContext.SpecificPlayerManager.GetAvatarWidgetDisplayMode();
                 AvatarWidget.IsWaitingForReady = !onlyShowPhoto && isWaitingForReady;
                 AvatarWidget.WidgetScale = SceneContext.ServerUI.WidgetSetup.WidgetScale;

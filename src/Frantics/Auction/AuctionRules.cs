@@ -8,6 +8,7 @@ namespace Frantics.Auction
     public class AuctionRules : GameRules
     {
         public bool DBG_AddCoins;
+        public Vector2 FoxVOAboutItemsDelay;
 
         public AuctionRules()
         {

@@ -7,11 +7,6 @@ using Object = UnityEngine.Object;
 
 namespace Frantics.Auction
 {
-    public interface IAuctionSceneContextInjector
-    {
-        AuctionSceneContext AuctionSceneContext { get; set; }
-    }
-
     public static class IAuctionSceneContextInjectorExtensions
     {
         /// <summary>

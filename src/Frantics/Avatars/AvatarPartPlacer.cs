@@ -23,6 +23,7 @@ namespace Frantics.Avatars
         Vector3 m_RightForOffset = Vector3.zero;
         Vector3 m_UpForOffset = Vector3.zero;
         public float InsideOffset = 0.1f; // How far below the surface the object should be positioned.
+        public Vector2 Offset;
         
         /// <summary>
         /// Fixed order value reported through ITransformCustomizable.

@@ -57,7 +57,8 @@ namespace Frantics.Avatars
             HeadBag = 3,
             Hat = 4,
             LongHotCar = 5,
-            Final_Chair = 6
+            Final_Chair = 6,
+            FaceMask = 7
         }
 
         private List<AnimalSection> m_HiddenAnimalSections = new List<AnimalSection>();

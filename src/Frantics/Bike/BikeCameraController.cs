@@ -62,12 +62,12 @@ namespace Frantics.Bike
 			// Cuts to the start module first, then blends to the end module over duration, giving
 			// a sweep along the tutorial line.
 			LoadModule(m_TutorialLineStartCamera);
-			LoadModule(m_TutorialLineEndCamera, transitionDuration: duration);
+			LoadModule(m_TutorialLineEndCamera, interpolationDuration: duration);
 		}
 		
 		public void SetTutorialDriveCamera(float duration)
 		{
-			LoadModule(m_TutorialDriveCamera, transitionDuration: duration);
+			LoadModule(m_TutorialDriveCamera, interpolationDuration: duration);
 			BikeSceneContext.CameraEffectsController.FocusOnTarget(TutorialFocusPoint.transform);
 		}
         

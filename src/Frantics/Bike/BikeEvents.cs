@@ -1,5 +1,4 @@
 using GalvoNor;
-using GalvoNor.Net;
 
 namespace Frantics.Bike
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Frantics.Core;
 using Frantics.TheFox;
-using NetworkPlayer = GalvoNor.Net.NetworkPlayer;
 using UnityEngine;
 using GalvoNor;
 

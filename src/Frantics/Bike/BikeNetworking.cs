@@ -1,5 +1,4 @@
 using Frantics.Core;
-using GalvoNor.Net;
 using UnityEngine.Networking;
 
 namespace Frantics.Bike

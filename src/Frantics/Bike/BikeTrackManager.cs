@@ -240,7 +240,7 @@ namespace Frantics.Bike
                 player.CirclesCompleted = 0;
             }
 
-            BikeSceneContext.SpecificCameraController.SetObjectTracked(TrackIndicator);
+            BikeSceneContext.SpecificCameraController.SetObjectTracked(TrackIndicator, true);
 		}
 
         public void DisableFastTracks()

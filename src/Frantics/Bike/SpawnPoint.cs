@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathCreation;
 using System;
 
 namespace Frantics.Bike

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GalvoNor;
-using PathCreation;
 
 using Random = UnityEngine.Random;
 

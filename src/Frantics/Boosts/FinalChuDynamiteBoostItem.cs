@@ -2,8 +2,6 @@ using LansaRex;
 using GalvoNor;
 using Frantics.PlayerComponents;
 using UnityEngine;
-using AudioList = global::AudioList;
-using AudioHelper = global::AudioHelper;
 using Frantics.Core;
 
 

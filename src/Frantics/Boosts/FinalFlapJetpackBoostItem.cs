@@ -1,7 +1,5 @@
 using Frantics.PlayerComponents;
 using UnityEngine;
-using AudioList = global::AudioList;
-using AudioHelper = global::AudioHelper;
 using Frantics.Core;
 
 

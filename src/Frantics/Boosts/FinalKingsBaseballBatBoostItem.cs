@@ -1,7 +1,5 @@
 using Frantics.PlayerComponents;
 using UnityEngine;
-using AudioList = global::AudioList;
-using AudioHelper = global::AudioHelper;
 using Frantics.Core;
 
 
@@ -25,6 +23,8 @@ namespace Frantics.Boosts
 
         [SerializeField]
         private Collider m_ChildClubCollider;
+        [SerializeField]
+        private Vector2 m_HitTimeRange;
 
         protected bool b_Active;
 

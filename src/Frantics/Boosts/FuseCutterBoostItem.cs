@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 using Frantics.PlayerComponents;
 using Frantics.Core;
-using Frantics.Events;
-using Frantics.Crossgame;
 
 namespace Frantics.Boosts
 {

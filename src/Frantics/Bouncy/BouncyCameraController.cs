@@ -1,5 +1,5 @@
 using System.Linq;
-using Frantics.Core.SceneLoader;
+using static Frantics.Core.SceneLoader;
 using Frantics.TheFox;
 using GalvoNor;
 using LansaRex.CameraSystem;

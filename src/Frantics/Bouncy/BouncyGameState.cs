@@ -10,6 +10,7 @@ using Frantics.Particles;
 using Frantics.PlayerComponents;
 using Frantics.UIClient;
 using LansaRex.Trophies;
+using GalvoNor;
 
 namespace Frantics.Bouncy
 {

@@ -116,7 +116,7 @@ namespace Frantics.Bouncy {
                 D.GameLog("ShouldShowDynamiteTutorial - tutmode: " + ServerPrefs.Instance.TutorialMode + ", ShownDynamiteTutorial: " + ServerPrefs.Instance.ShownDynamiteTutorial);
             // && binds tighter than ||, so LearnerMode always qualifies and the saved flag only
             // gates MixMode.
-            return ServerPrefs.Instance.TutorialMode == FriendzyTutorial.LearnerMode || ServerPrefs.Instance.TutorialMode == FriendzyTutorial.MixMode && !ServerPrefs.Instance.ShownDynamiteTutorial;
+            return ServerPrefs.Instance.TutorialMode == ServerPrefs.TUTORIAL_MODE_ALWAYS || ServerPrefs.Instance.TutorialMode == ServerPrefs.TUTORIAL_MODE_ONLY_FIRST_PACK && !ServerPrefs.Instance.ShownDynamiteTutorial;
             }
         }
 
@@ -226,8 +226,8 @@ namespace Frantics.Bouncy {
             Players.ForEach(p => {
                 p.HideAllSabotageIcons();
             });
-            this.ForEach(p => p.AvatarView.HandOrganizer.SetHandTargets(null, null));
-            this.ForEach(p => p.AvatarView.Animator.SetTrigger("Win"));
+            this.ForEach<ServerPlayer>(p => p.AvatarView.HandOrganizer.SetHandTargets(null, null));
+            this.ForEach<ServerPlayer>(p => p.AvatarView.Animator.SetTrigger("Win"));
         }
     }
 

@@ -1,4 +1,3 @@
-using Frantics.BuildableGames.Common;
 using GalvoNor;
 using LansaRex.CameraSystem;
 using System.Collections;

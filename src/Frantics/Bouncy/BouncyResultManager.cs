@@ -1,6 +1,5 @@
 using Frantics.Core;
 using GalvoNor;
-using GalvoNor.Auth;
 using UnityEngine;
 
 namespace Frantics.Bouncy

@@ -2,7 +2,6 @@ using GalvoNor;
 using Frantics.Core;
 using Frantics.UI;
 using UnityEngine;
-using GalvoNor.Auth;
 
 namespace Frantics.Bouncy {
     // Provides convenient access to various modules and components of a Bouncy game

@@ -25,6 +25,9 @@ namespace Frantics.Chair
 
         [SerializeField]
         private UnityEngine.UI.Image m_MinimapImg;
+        [SerializeField]
+        private System.Collections.Generic.List<Vector2> m_BullsEyePoints;
+        private Vector2 m_CurrentBullsEyePoint = Vector2.one / 2;
 
         private ChairClientUI.ChairLevelData m_CurrentLevel;
         public ChairSceneContext ChairSceneContext { get; set; }

@@ -1,5 +1,4 @@
 using Frantics.Core;
-using Frantics.Core.Tutorial;
 using Frantics.UI;
 using Frantics.UIClient;
 using GalvoNor;

@@ -6,9 +6,6 @@ using UnityEngine.SceneManagement;
 using LansaRex.CameraSystem;
 
 using Frantics;
-using LansaRex.Audio;
-using LansaRex.InputSystem;
-using Frantics.Chair.HologramSystem;
 
 
 namespace Frantics.Chair {

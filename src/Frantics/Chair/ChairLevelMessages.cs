@@ -12,6 +12,8 @@ namespace Frantics.Chair
     public class MinimapClickMessageEvent : NetworkEvent<MinimapClickMessage> { }
     public class MinimapClickMessage : LevelMessage
     {
+	    public Vector2 ClickPosition;
+
 	    /// <summary>
 	    /// Only ClickPosition is written, and Deserialize must read the same fields in the same
 	    /// order.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using Ultimate3DChair;
 using GalvoNor;
 using Frantics.PlayerComponents;
 using Frantics.UI;

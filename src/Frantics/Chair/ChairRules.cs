@@ -67,6 +67,7 @@ namespace Frantics.Chair
         public float AI_JumpDistanceStart = 4.5f;
         [Tooltip("Minimum angle range AI needs to face in order to try and jump closer")]
         public float AI_JumpAngle = 0.5f;
+        public Vector2 AI_JumpDistanceEndRange, AI_ForceRangeOffset, AI_ForceRange;
 
         [Header("Trampolines")]
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Frantics.UI;
 using GalvoNor;
-using Frantics.InGameMonitoring;
 using Frantics.UIClient;
 using Frantics.Core;
 

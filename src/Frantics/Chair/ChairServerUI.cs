@@ -1,8 +1,6 @@
 using GalvoNor;
 using Frantics.UI;
 using Frantics.UIServer;
-using Frantics.InGameMonitoring;
-using Ultimate3DChair;
 
 namespace Frantics.Chair
 {

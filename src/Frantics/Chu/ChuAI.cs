@@ -13,6 +13,8 @@ namespace Frantics.Chu
 
 		[SerializeField, Header("Deploy Strategy")]
 		private DeployStrategy m_DeployStrategy;
+		[SerializeField]
+		private Vector2 m_TimeToNextPositionRange;
 
 		public enum DeployStrategy : byte
 		{

@@ -172,7 +172,7 @@ namespace Frantics.Chu
 			if (m_ClientState.ActionButtonInteractable && !m_ButtonWidget.HasShownGlow)
 			{
 				Vibration.Vibrate(500);
-				m_ButtonWidget.ShowGlow();
+				m_ButtonWidget.ShowGlow(true);
 			}
 		}
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using AudioList = global::AudioList;
-using AudioHelper = global::AudioHelper;
 
 namespace Frantics.Chu
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System;
 using GalvoNor;
-using AudioList;
+using static AudioList;
 using UnityEngine;
 using System.Collections;
 
@@ -290,7 +290,7 @@ namespace Frantics.Chu
             base.OnPlayersCreated();
             for (int i = 0; i < Players.Count; i++)
             {
-                Players[i].SetMovementFrameTransform(this.ChuSceneContext.PlayerMovementFrame.transform);
+                ((ChuPlayer)Players[i]).SetMovementFrameTransform(this.ChuSceneContext.PlayerMovementFrame.transform);
             }
             this.ChuSceneContext.SpecificServerUI.PlayersCreated();
         }
@@ -316,7 +316,7 @@ namespace Frantics.Chu
             for (int i = 0; i < Players.Count; i++)
             {
                 Players[i].Reset();
-                Players[i].ResetAnimationsBetweenRounds();
+                ((ChuPlayer)Players[i]).ResetAnimationsBetweenRounds();
             }
         }
         #endregion
@@ -505,7 +505,7 @@ namespace Frantics.Chu
             // player lands.
             if (m_LandedPlayersCount == Players.Count)
             {
-                StartCoroutine(ChuSceneContext.GameState.AllPlayersLanded());
+                StartCoroutine(ChuSceneContext.SpecificGameState.AllPlayersLanded());
             }
         }
         void CheckForFastFrame()
@@ -513,7 +513,7 @@ namespace Frantics.Chu
             if (m_ActivePlayerCount == 0)
             {
                 ChuSceneContext.PlayerMovementFrame.SetFastSpeed();
-                ChuSceneContext.CameraController.SetEndCamera(1);
+                ((ChuCameraController)ChuSceneContext.CameraController).SetEndCamera(1);
             }
         }
         protected override void OnEndGyroCalibration()

@@ -56,6 +56,7 @@ namespace Frantics.Chu
         public float PlayerFriction = 1.0f;
         public bool InvertYAxisControls = false;
         public float PushToCenterOnLandingForce = 4.5f;
+        public Vector2 RotaryOffset;
 
         // Camera
         [Header("Camera")]

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Frantics.Core;
-using Frantics.Items;
 using UnityEngine;
 
 namespace Frantics.Chu

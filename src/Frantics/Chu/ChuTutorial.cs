@@ -98,8 +98,8 @@ namespace Frantics.Chu
 				D.GameLog("ShouldShowDynamiteTutorial - tutmode: " + ServerPrefs.Instance.TutorialMode + ", ShownDynamiteTutorial: " + ServerPrefs.Instance.ShownDynamiteTutorial);
 				// WALKTHROUGH always shows it; SINGLE shows it only while the persisted flag is
 				// still false.
-				return ( ServerPrefs.Instance.TutorialMode == (int)TutorialMode.WALKTHROUGH ||
-				         ( ServerPrefs.Instance.TutorialMode == (int)TutorialMode.SINGLE && ServerPrefs.Instance.ShownDynamiteTutorial == false ) );
+				return ( ServerPrefs.Instance.TutorialMode == ServerPrefs.TUTORIAL_MODE_ALWAYS ||
+				         ( ServerPrefs.Instance.TutorialMode == ServerPrefs.TUTORIAL_MODE_ONLY_FIRST_PACK && ServerPrefs.Instance.ShownDynamiteTutorial == false ) );
 			}
 		}
 

@@ -15,6 +15,7 @@ namespace Frantics.Common
     {
         public class SwipeFinished : KNBaseEvent
         {
+            public Vector2 Swipe;
         }
 
         /// <summary>

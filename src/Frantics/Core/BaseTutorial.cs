@@ -7,9 +7,7 @@ namespace Frantics.Core
     using Frantics.UI;
     using Frantics.UIClient;
     using Frantics.UIServer;
-    using PlatypusLib.Wrappers;
     using Frantics.Common;
-    using Frantics.Audio;
     using Frantics.PELLERIXGameAnalytics;
 
     /// <summary>
@@ -211,7 +209,7 @@ namespace Frantics.Core
 
                         // Only during the end-round ceremony do dead players get switched to the
                         // sabotage timer screen.
-                        if (!p.IsAlive && SceneContext.GameState.CurrentState.GetStateRawValue() == (int)GameStateBase.EGenericGameStates.END_ROUND_CEREMONY)
+                        if (!p.IsAlive && SceneContext.GameState.CurrentState.GetStateRawValue() == (int)GameStateBase.EGenericGameStates.ROUND_RESULT)
                         {
                             p.BaseClientState.UIState = UIClientStates.SABOTAGE_TIMER;
                         }

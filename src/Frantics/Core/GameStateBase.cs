@@ -15,7 +15,6 @@ using LansaRex.Build;
 using UnityEngine;
 
 using Frantics.Core;
-using GameRules;
 using Event = GalvoNor.KNBaseEvent;
 
 using AudioClipHandle = GalvoNor.Audio.AudioClipHandle;
@@ -723,8 +722,8 @@ namespace Frantics.Core
                 yield break;
 
             AudioList.Sounds sfx = ScoringManager.Instance.GetRoundWiners(SceneContext.GameState.CurrentRound).Count > 0 ? 
-                AudioList.Sounds.CrowdSFXWin : 
-                AudioList.Sounds.CrowdSFXLose; 
+                AudioList.Sounds.GEN_CROWDCHEER : 
+                AudioList.Sounds.GEN_CROWDBOO; 
 
             m_CelebrationSound = AudioClipHandle.ReleaseHandle(m_CelebrationSound);
             m_CelebrationSound = AudioHelper.PlayAudio(sfx);

@@ -1,11 +1,4 @@
 using GalvoNor;
-using Frantics.Bike.Movement;
-using Frantics.Bike.Player;
-using Frantics.Core.GameModes.Playspaces.HumanResourceMayhem;
-using Frantics.Core.GameModes.SinglePlayer;
-using Frantics.Core.GameModes.Speedsters;
-using Frantics.Core.GameModes.TeamVessel;
-using I2.Loc;
 using UnityEngine;
 
 namespace Frantics.Core

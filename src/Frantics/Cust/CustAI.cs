@@ -2,7 +2,6 @@ using Frantics.Avatars;
 using GalvoNor;
 using GalvoNor.AI;
 using Frantics.Core;
-using Frantics.Utilities;
 using UnityEngine;
 using System.Collections;
 

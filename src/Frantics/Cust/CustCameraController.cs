@@ -1,7 +1,6 @@
 using Frantics.Core;
 using GalvoNor;
 using LansaRex.CameraSystem;
-using Prime31;
 using UnityEngine;
 
 namespace Frantics.Cust

@@ -1,7 +1,5 @@
 using Frantics.UIClient;
 using UnityEngine.Networking;
-using NN = Frantics.SNetworking.TypedNetworking<Frantics.UIClient.UIClientStates>;
-using BitF = Frantics.SNetworking.TypedNetworking<Frantics.UIClient.UIClientStates>.BitF;
 
 namespace Frantics.Cust
 {

@@ -5,8 +5,6 @@ using Frantics.UI;
 using Frantics.UIClient;
 using LansaRex.Localisation;
 using UnityEngine;
-using NN = Frantics.SNetworking.TypedNetworking<Frantics.UIClient.UIClientStates>;
-using BitF = Frantics.SNetworking.TypedNetworking<Frantics.UIClient.UIClientStates>.BitF;
 
 namespace Frantics.Cust
 {

@@ -1,5 +1,4 @@
 using Frantics.Core;
-using Frantics.Games;
 using Frantics.UIClient;
 using UnityEngine;
 using UnityEngine.Events;

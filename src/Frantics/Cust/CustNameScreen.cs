@@ -1,5 +1,4 @@
 using System.Linq;
-using Frantics.Animals;
 using Frantics.Core;
 using Frantics.UIClient;
 using UnityEngine;

@@ -1,13 +1,10 @@
 using LansaRex;
 using DG.Tweening;
-using ExitGames.Client.Photon;
 using Frantics.Cust;
 using Frantics.Trappy;
 using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using GameLogic;
-using PhotonWrapper.Client;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;

@@ -1,8 +1,6 @@
 using Frantics.Cust;
 using Frantics.UIClient;
-using LansaRex.Cinematics;
 using UnityEngine;
-using UnityEngine.Timeline;
 
 namespace Frantics.Cust
 {

@@ -1,11 +1,7 @@
-using ExitGames.Client.Photon;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 using DG.Tweening;
-using Frantics.Robot;
 
 namespace Frantics.End
 {

@@ -2,10 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using System.Linq;
 using Frantics.Core;
-using AudioList = global::AudioList;
-using ParticleList = global::ParticleList;
-using ParticleHelper = global::ParticleHelper;
-using AudioHelper = global::AudioHelper;
 
 namespace Frantics.End
 { 

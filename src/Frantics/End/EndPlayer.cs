@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Frantics.UIClient;
 
-using AudioList = global::AudioList;
-using AudioHelper = global::AudioHelper;
 
 namespace Frantics.End
 { 

@@ -2,10 +2,9 @@ using UnityEngine;
 using Frantics.PlayerComponents;
 using Frantics.UIClient;
 using Frantics.Core;
-using AudioList = global::AudioList;
-using AudioHelper = global::AudioHelper;
 using LansaRex;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Frantics.End
 {

@@ -10,6 +10,7 @@ namespace Frantics.End
     public class EndRules : GameRules
     {
         static EndRules m_CurrentRules;
+        public Vector2 WinSoundRandomDelay;
 
         public EndRules()
         {

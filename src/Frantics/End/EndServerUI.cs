@@ -3,7 +3,6 @@ using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;
 using Frantics.Core;
-using AudioList = global::AudioList;
 
 namespace Frantics.End
 { 

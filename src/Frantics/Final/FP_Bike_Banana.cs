@@ -66,7 +66,7 @@ namespace Frantics.Final
                 return;
 
             // Shooting is only allowed while free-moving and grounded.
-            if (currentState != EPlayerState.FREE_MOVING || !m_IsStandingOnGround)
+            if (CurrentState != EPlayerState.FREE_MOVING || !m_IsStandingOnGround)
                 return;
 
             if (Time.time > m_ShootTimer && BikeBoostItem && BikeBoostItem.gameObject.activeSelf)

@@ -1,14 +1,9 @@
 using UnityEngine;
-using AudioList;
-using ParticleList;
 using LansaRex;
 using GalvoNor;
 using Frantics.Heavy;
 using Frantics.MiteMex;
-using Frantics.MiteMex.JumpEvents;
-using Frantics.Event.Client;
 using Frantics.Avatars;
-using Frantics.Final.Audio;
 
 namespace Frantics.Final
 {
@@ -49,7 +44,7 @@ namespace Frantics.Final
         {
             base.OnPlayerInitialized();
 
-            m_Stomp = CreateStomp(Final.ServerSpecificAssets.DefaultStompPrefab);
+            m_Stomp = CreateStomp(((FinalServerSpecificAssets)Final.ServerSpecificAssets).DefaultStompPrefab);
 
             m_CurrentSkates = new Skates();
             // Each player gets its own copies of the shared skate templates so hiding one player's

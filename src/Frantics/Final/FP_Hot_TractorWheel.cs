@@ -1,15 +1,10 @@
 using UnityEngine;
-using AudioList;
-using ParticleList;
+using static AudioList;
 using LansaRex;
 using GalvoNor;
 using Frantics.Hot;
 using Frantics.MiteMex;
-using Frantics.MiteMex.JumpEvents;
-using Frantics.Event.Client;
-using Frantics.Event;
 using Frantics.Boosts;
-using Frantics.Final.Audio;
 
 namespace Frantics.Final
 {

@@ -1,14 +1,11 @@
 using UnityEngine;
-using AudioList;
-using ParticleList;
+using static AudioList;
+using static ParticleList;
 using LansaRex;
 using GalvoNor;
 using Frantics.Ice;
 using Frantics.MiteMex;
-using Frantics.MiteMex.JumpEvents;
-using Frantics.Event.Client;
 using Frantics.Boosts;
-using Frantics.Final.Audio;
 
 namespace Frantics.Final
 {
@@ -89,7 +86,7 @@ namespace Frantics.Final
             }
 
             // Freezing only fires while free moving and standing on the ground.
-            if(currentState != FinalPlayer.EPlayerState.FREE_MOVING || m_IsStandingOnGround == false)
+            if(CurrentState != FinalPlayer.EPlayerState.FREE_MOVING || m_IsStandingOnGround == false)
             {
                 return;
             }

@@ -1,15 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AudioList;
-using ParticleList;
+using static AudioList;
 using LansaRex;
 using GalvoNor;
 using Frantics.MiteMex;
-using Frantics.MiteMex.JumpEvents;
-using Frantics.Event.Client;
+using static Frantics.MiteMex.JumpEvents;
 using Frantics.Avatars;
-using Frantics.Final.Audio;
 
 namespace Frantics.Final
 {

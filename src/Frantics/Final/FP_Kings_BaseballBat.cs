@@ -1,12 +1,8 @@
 using Frantics.Boosts;
 using UnityEngine;
-using ParticleList;
-using AudioList;
-using Frantics.Event.Client;
+using static AudioList;
 using Frantics.MiteMex;
 using LansaRex;
-using Frantics.MiteMex.JumpEvents;
-using Frantics.Final.Audio;
 
 namespace Frantics.Final
 {

@@ -1,12 +1,8 @@
 using UnityEngine;
-using AudioList;
-using ParticleList;
+using static ParticleList;
 using LansaRex;
 using Frantics.MiteMex;
-using Frantics.MiteMex.JumpEvents;
-using Frantics.Event.Client;
 using Frantics.Boosts;
-using Frantics.Final.Audio;
 
 namespace Frantics.Final
 {
@@ -63,7 +59,7 @@ namespace Frantics.Final
 
                 // Thrown bombs spawn 0.7 above the player so they clear the ground before the
                 // impulse is applied.
-                m_Bomb = GameObject.Instantiate(Final.ServerSpecificAssets.m_BombTemplate, FinalRules.Instance.BombIsThrown? cachedTransform.position + Vector3.up * 0.7f : cachedTransform.position, Quaternion.identity);
+                m_Bomb = GameObject.Instantiate(((FinalServerSpecificAssets)Final.ServerSpecificAssets).m_BombTemplate, FinalRules.Instance.BombIsThrown? cachedTransform.position + Vector3.up * 0.7f : cachedTransform.position, Quaternion.identity);
                 m_Bomb.InitializeParameters(SceneContext.PlayerManager.Players);
                 m_Bomb.SetPlayer(this);
 

@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using AudioList;
 using LansaRex;
 using GalvoNor;
 using Frantics.MiteMex;
-using Frantics.MiteMex.JumpEvents;
-using Frantics.Event.Client;
 using Frantics.Psycho;
 using Frantics.UIClient;
 
@@ -32,7 +29,7 @@ namespace Frantics.Final
             base.OnPlayerInitialized();
             // Parented to the player's parent, not the player, so it is destroyed explicitly in
             // OnDestroy.
-            m_Lance = GameObject.Instantiate(Final.ServerSpecificAssets.LancePrefab, this.cachedTransform.parent);           
+            m_Lance = GameObject.Instantiate(((FinalServerSpecificAssets)Final.ServerSpecificAssets).LancePrefab, this.cachedTransform.parent);           
             m_Lance.name = cachedTransform.name + "_Lance";
 
             // The same rotation speed rule is passed for both speed arguments.

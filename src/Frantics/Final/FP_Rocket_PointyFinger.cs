@@ -1,9 +1,6 @@
 using Frantics.Boosts;
 using UnityEngine;
-using ParticleList;
-using AudioList;
 using GalvoNor;
-using Frantics.Event.Client;
 
 namespace Frantics.Final
 {

@@ -1,11 +1,8 @@
 using UnityEngine;
-using AudioList;
-using ParticleList;
-using Frantics.Event.Client;
+using static AudioList;
+using static ParticleList;
 using Frantics.Boosts;
 using Frantics.MiteMex;
-using Frantics.MiteMex.JumpEvents;
-using Frantics.Final.Audio;
 
 namespace Frantics.Final
 {
@@ -59,14 +56,14 @@ namespace Frantics.Final
             }
 
             // Mines are laid only while free moving and standing on the ground.
-            if (currentState != FinalPlayer.EPlayerState.FREE_MOVING || m_IsStandingOnGround == false)
+            if (CurrentState != FinalPlayer.EPlayerState.FREE_MOVING || m_IsStandingOnGround == false)
             {
                 return;
             }
 
             if (m_MineBoostItem && m_MineBoostItem.gameObject.activeSelf)
             {
-                FinalMine newMine = GameObject.Instantiate(Final.ServerSpecificAssets.m_MineTemplate, cachedTransform.position, Quaternion.identity);
+                FinalMine newMine = GameObject.Instantiate(((FinalServerSpecificAssets)Final.ServerSpecificAssets).m_MineTemplate, cachedTransform.position, Quaternion.identity);
                 newMine.SetVisibility(true);
                 newMine.SetOwner(this);
 

@@ -5,6 +5,7 @@ using Frantics.PlayerComponents;
 using Frantics.UIClient;
 using GalvoNor;
 using GalvoNor.AI;
+using Frantics.Auction;
 using UnityEngine;
 
 namespace Frantics.Final
@@ -28,6 +29,8 @@ namespace Frantics.Final
         
         [SerializeField]
         private float m_ForgetDistance;
+        [SerializeField]
+        private Vector2 m_TimeToNextPosition, m_JumpCooldown, m_AttackDistance;
 
         /// <summary>
         /// Reused for every frame's tilt; only the message fields change before each raise.

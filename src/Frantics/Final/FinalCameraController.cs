@@ -59,7 +59,7 @@ namespace Frantics.Final
         {
             base.Start();
 
-            if (FlowManager.Instance.GameSelection.FinalMode == FinalGameModeType.FinalOne)
+            if (FlowManager.Instance.GameSelection.FinalMode == GameSelection.FinalGameMode.On)
             {
                 CopyCameraSettings(m_PostCrownAuctionFinalCamera);
                 LoadModule(m_PostCrownAuctionFinalCamera);
@@ -174,7 +174,7 @@ namespace Frantics.Final
         {
             m_OriginalTrackingPos = m_TrackingModule.transform.position;
             m_OriginalTrackingRot = m_TrackingModule.transform.rotation;
-            m_OriginalTrackingSettings = m_TrackingModule.GetCurrentSettings();
+            m_OriginalTrackingSettings = (BaseTrackingCameraModuleSettings)m_TrackingModule.GetCurrentSettings();
 
             m_MainCamera = m_Camera.Cam;
             m_OriginalCulling = m_MainCamera.cullingMask;

@@ -3,7 +3,7 @@ using GalvoNor;
 using UnityEngine;
 using UnityEngine.Networking;
 using Frantics.UIClient;
-using Frantics.Final.UI;
+using Frantics.Auction;
 
 namespace Frantics.Final
 {

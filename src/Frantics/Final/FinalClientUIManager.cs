@@ -1,13 +1,8 @@
 using DG.Tweening;
-using ExitGames.Client.Photon;
 using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using Frantics.WhichOne;
-using GameLogic;
 using LansaRex;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 
 namespace Frantics.Final

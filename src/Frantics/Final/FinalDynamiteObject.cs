@@ -1,16 +1,8 @@
 using UnityEngine;
 using GalvoNor;
-using GalvoNor.Extensions;
 using Frantics.Core;
-using Frantics.Core.Networking;
-using LansaRex.NpgExtensions;
-using LansaRex.RailSystem;
 using Frantics.Boosts;
 using Frantics.PlayerComponents;
-using ParticleList = global::ParticleList;
-using ParticleHelper = global::ParticleHelper;
-using AudioList = global::AudioList;
-using AudioHelper = global::AudioHelper;
 using System.Linq;
 using System;
 

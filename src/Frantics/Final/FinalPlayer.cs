@@ -6,12 +6,10 @@ using Frantics.Boosts;
 using Frantics.MiteMex;
 using Frantics.Particles;
 using Frantics.PlayerComponents;
-using Frantics.Scenes.PlayerSelection.Scripts;
 using Frantics.UIClient;
+using Frantics.Auction;
 using GalvoNor;
-using GalvoNor.Reporting;
 using LansaRex.CameraSystem;
-using LansaRex.PotionSystem;
 using UnityEngine;
 
 namespace Frantics.Final
@@ -122,7 +120,7 @@ namespace Frantics.Final
                 AvatarWidget.ShowName = !onlyShowPhoto;
                 AvatarWidget.AnimalMode = AnimalDisplayMode.Hidden;
                 AvatarWidget.ShowPhoto = true;
-                AvatarWidget.Mode = onlyShowPhoto ? DisplayMode.PHOTO : DisplayMode.FULL;
+                AvatarWidget.Mode = onlyShowPhoto ? DisplayMode.None : DisplayMode.Crowns;
                 AvatarWidget.IsWaitingForReady = !onlyShowPhoto && isWaitingForReady;
             }
         }

@@ -232,6 +232,7 @@ namespace Frantics.Final {
 
     [Header("Tutorial")]
     public float TutorialAuctionDuration;
+    public Vector2 FoxVOAboutItemsDelay;
     public float MovementPracticeTime;
     public float ButtonActionPracticeTime;
 

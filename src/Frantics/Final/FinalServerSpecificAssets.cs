@@ -1,6 +1,5 @@
 using Frantics.Core;
 using Frantics.Heavy;
-using Frantics.Mine;
 using Frantics.Psycho;
 using UnityEngine;
 

@@ -82,9 +82,9 @@ namespace Frantics.Final
 
             // Runs whether thrown or not, so a coin that sinks below the fail-safe level is always
             // replaced rather than lost.
-            if( this.transform.position.y < this.Final.GameState.FailSafeCoinGroundLevelCheck )
+            if( this.transform.position.y < this.Final.SpecificGameState.FailSafeCoinGroundLevelCheck )
             {
-                this.SpawnRealCoin( this.Final.GameState.FailSafeCoinSpawnPoint.transform.position, this.Final.GameState.FailSafeCoinSpawnPoint.rotation );
+                this.SpawnRealCoin( this.Final.SpecificGameState.FailSafeCoinSpawnPoint.transform.position, this.Final.SpecificGameState.FailSafeCoinSpawnPoint.rotation );
             }
         }
 
@@ -131,8 +131,8 @@ namespace Frantics.Final
             if( other.gameObject.layer == LayerMask.NameToLayer( "GameplayGround" ) )
             {
                 Vector3 groundPos = other.bounds.center;
-                groundPos.y = this.Final.GameState.FailSafeCoinSpawnPoint.transform.position.y;
-                this.SpawnRealCoin( groundPos, this.Final.GameState.FailSafeCoinSpawnPoint.rotation );
+                groundPos.y = this.Final.SpecificGameState.FailSafeCoinSpawnPoint.transform.position.y;
+                this.SpawnRealCoin( groundPos, this.Final.SpecificGameState.FailSafeCoinSpawnPoint.rotation );
             }
         }
     }

@@ -53,7 +53,7 @@ namespace Frantics.Final
 
         public IEnumerator AuctionWinTutorial()
         {
-            AudioList.Sounds audioToPlay = this.m_PlayFinalGame ? AudioList.Sounds.FINAL_TUTORIAL_VOICE_EVAGRIS : AudioList.Sounds.AUCTION_TUTORIAL_VOICE_EVAGRIS;
+            AudioList.Sounds audioToPlay = this.m_PlayFinalGame ? AudioList.Sounds.FINAL_INS_AUCTION_HOWTOWIN : AudioList.Sounds.AUCTION_INS_CROWN_HOWTOWIN;
             AudioClipHandle voiceOver = AudioHelper.PlayAudio( audioToPlay );
 
             // Falls back to 4 seconds when no clip handle comes back, so the hint still shows for

@@ -1,6 +1,4 @@
 using Frantics.UIClient;
-using GalvoNor.Common;
-using GalvoNor.Localization;
 using UnityEngine;
 
 

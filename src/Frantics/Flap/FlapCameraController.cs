@@ -3,8 +3,6 @@ using UnityEngine;
 using LansaRex.CameraSystem;
 using GalvoNor;
 using Frantics.Core;
-using Frantics.Map;
-using Frantics.Player;
 
 namespace Frantics.Flap
 {

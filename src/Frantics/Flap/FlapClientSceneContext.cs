@@ -1,6 +1,5 @@
 using UnityEngine;
 using Frantics.Core;
-using Frantics.Map;
 
 namespace Frantics.Flap
 {

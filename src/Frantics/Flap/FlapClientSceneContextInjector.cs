@@ -1,6 +1,5 @@
 using System.Reflection;
 using UnityEngine;
-using GalvoNor.Exceptions;
 
 namespace Frantics.Flap
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using TMPro;
-using NapLocalization;
-using LansaRex.Prototype.NapLocalization;
 using Frantics.UIClient;
 using Frantics.Core;
 using GalvoNor;

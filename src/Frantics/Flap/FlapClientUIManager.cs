@@ -1,9 +1,5 @@
-using ExitGames.Client.Photon;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using GameLogic;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 
 namespace Frantics.Flap

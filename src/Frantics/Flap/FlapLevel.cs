@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Frantics.Flap.Events;
-using Frantics.Player;
 using GalvoNor;
 using UnityEngine;
 using Frantics.Core;

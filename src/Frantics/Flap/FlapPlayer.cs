@@ -726,7 +726,7 @@ namespace Frantics.Flap
 			viewportPoint.y = Mathf.Clamp01(viewportPoint.y);
 			Vector3 effectPos = Camera.main.ViewportToWorldPoint(viewportPoint);
 			effectPos.z = 0;
-			ParticleHelper.PlayParticleSystem(ParticleList.ParticleSystems.PRT_IMP_EDGEEXPLOSION, effectPos, upVector, deleteAfterTime: 3f);
+			ParticleHelper.PlayParticleSystem(ParticleList.ParticleSystems.PRT_IMP_EDGEEXPLOSION, effectPos, upVector, duration: 3f);
 
 			ClearSabotages();
 		}

@@ -5,7 +5,6 @@ using System.Linq;
 using Frantics.Core;
 using Frantics.Particles;
 using Frantics.PlayerComponents;
-using Frantics.Points;
 using Frantics.UI;
 using Frantics.UIClient;
 using UnityEngine;

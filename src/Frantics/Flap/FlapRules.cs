@@ -73,6 +73,7 @@ namespace Frantics.Flap
 		/// Lives removed from each player who has not finished when the countdown ends.
 		/// </summary>
 		public int UnfinishedHeartPenalty					= 1;
+		public Vector2 HeartsUIOffsetEndOfRound, HeartsUIOffsetRight, HeartsUIOffsetLeft, HeartsUIOffsetTop, HeartsUIOffsetBottom;
 
 		[Header("Player Physics")]
 		[Tooltip("Impulse force on a 'flap'")]

@@ -30,7 +30,7 @@ namespace Frantics.Flap
     {
       base.OnEnable();
 
-      if( m_StunActiveEffect != ParticleList.ParticleSystems.PRT_UNDEFINED )
+      if( m_StunActiveEffect != ParticleList.ParticleSystems.NONE )
       {
         // The effect is spawned once per enable and parented to this object, so it travels with
         // it.
@@ -85,7 +85,7 @@ namespace Frantics.Flap
       }
 
       // The ground sound plays once per instance, however many ground hits follow.
-      if( other.gameObject.CompareTag( "Ground" ) && m_SoundOnGroundHit != AudioList.Sounds.UNDEFINED && !m_DidPlayGroundHitSound )
+      if( other.gameObject.CompareTag( "Ground" ) && m_SoundOnGroundHit != AudioList.Sounds.NONE && !m_DidPlayGroundHitSound )
       {
         m_DidPlayGroundHitSound = true;
         AudioHelper.PlayAudio( m_SoundOnGroundHit );

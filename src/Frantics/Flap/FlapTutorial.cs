@@ -88,8 +88,7 @@ namespace Frantics.Flap
       yield return PlaySecundaryControlAnimation( "FlapJetpack", FlapRules.Instance.SecundaryControlHoldTime, () => 
       { 
         SetActionButtonEnable( true ); 
-      }, 
-      playInGameAnimation: true, fadeAfter:true );
+      } );
 
       yield return new WaitForPlatypusRealtime( FlapRules.Instance.ButtonPracticeTime );
 

@@ -48,6 +48,8 @@ namespace Frantics.Heavy
         private float m_CloseToGoalAggresionMultiplier;
         [SerializeField]
         private float m_BallBetweenPlayerAndGoalAggressionMultiplier;
+        [SerializeField]
+        private Vector2 m_ThinkTimeRange, m_StompDistanceRange, m_StompMaxDotProdRange, m_StompIntervalRange, m_AggressionRandomnessRange;
 
         protected override void InitializeAI()
         {

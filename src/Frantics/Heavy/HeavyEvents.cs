@@ -1,5 +1,4 @@
 using UnityEngine;
-using Frantics.Polling;
 using GalvoNor;
 
 namespace Frantics.Heavy

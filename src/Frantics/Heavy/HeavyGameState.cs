@@ -1,5 +1,4 @@
 using Frantics.Core;
-using Frantics.Polling;
 using GalvoNor;
 using LansaRex.Trophies;
 using System.Collections;

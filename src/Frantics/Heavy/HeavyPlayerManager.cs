@@ -4,14 +4,12 @@ using System.Linq;
 
 using Frantics.Core;
 using Frantics.PlayerComponents;
-using Frantics.KNUI;
 using Frantics.UIClient;
 
 using UnityEngine;
 
 using GalvoNor;
 
-using MyBox;
 
 using Random = UnityEngine.Random;
 

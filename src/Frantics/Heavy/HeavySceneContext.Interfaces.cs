@@ -5,11 +5,6 @@ namespace Frantics.Heavy
 {
     #region IHeavySceneContextInjector
 
-    public interface IHeavySceneContextInjector
-    {
-        HeavySceneContext HeavySceneContext { get; set; }
-    }
-
     /// <summary>
     /// Sets the context from the nearest HeavySceneContext among parents, including inactive ones.
     /// When none is found, it logs a warning and leaves the property null.

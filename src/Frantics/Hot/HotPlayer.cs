@@ -1,11 +1,9 @@
 using Frantics.Avatars;
-using Frantics.Cosmetic;
 using Frantics.PlayerComponents;
 using Frantics.UI;
 using Frantics.UIClient;
 using GalvoNor;
 using GalvoNor.Audio;
-using GalvoNor.DI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

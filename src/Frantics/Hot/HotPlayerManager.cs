@@ -6,6 +6,7 @@ namespace Frantics.Hot
 	using System.Collections.Generic;
 	using System.Linq;
     using UIClient;
+    using GalvoNor;
 
     [RequireComponent(typeof(RaceStatisticsTracker))]
     public class HotPlayerManager : ServerPlayerManager, IHotSceneContextInjector

@@ -1,10 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using UI;
 using DG.Tweening;
-using CameraEffects;
 using UnityEngine.PostProcessing;
+using Frantics.Core;
 
 namespace Frantics.Hot{
     /// <summary>

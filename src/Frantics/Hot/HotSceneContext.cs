@@ -1,13 +1,9 @@
 using UnityEngine;
 using Frantics.Core;
-using UI;
 using GalvoNor;
-using Frantics.Duelyst;
 using UnityEngine.Networking;
 using DG.Tweening;
-using CameraEffects;
 using UnityEngine.PostProcessing;
-using Frantics.Management;
 
 namespace Frantics.Hot {
     public class HotSceneContext : ServerSceneContext

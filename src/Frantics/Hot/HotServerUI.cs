@@ -3,13 +3,10 @@ using UnityEngine;
 using UnityEngine.Events;
 using Frantics.Core;
 using System.Collections.Generic;
-using UI;
 using System.Linq;
 using Frantics.UIServer;
 using TMPro;
-using Frantics.Management;
 using Frantics.UI;
-using Frantics.Duelyst;
 using UnityEngine.UI;
 
 namespace Frantics.Hot {

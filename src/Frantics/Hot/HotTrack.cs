@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UI;
 using UnityEngine.UI;
 
 namespace Frantics.Hot{

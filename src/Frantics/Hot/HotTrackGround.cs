@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using EasyButtons;
 using UnityEngine;
-using Zorro.Core.Asset;
 using System.Linq;
-using PathologicalGames;
 
 namespace Frantics.Hot
 {

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using UnityEngine;
-using Zorro.Core;
-using Platypus.Utils;
-using EasyButtons;
 using GalvoNor;
 using LansaRex;
-using Platypus.RemoteConfig;
 
 namespace Frantics.Hot
 {

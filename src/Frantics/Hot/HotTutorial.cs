@@ -1,11 +1,10 @@
 using System;
 using System.Collections;
 using System.Linq;
-using D;
+using static D;
 using Frantics.Core;
 using Frantics.PlayerComponents;
 using Frantics.UIClient;
-using Platypus;
 using UnityEngine;
 using UnityEngine.Events;
 using GalvoNor;

@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using EasyButtons;
 using JetBrains.Annotations;
 using Microsoft.Win32.SafeHandles;
-using Zorro.Core;
-using Platypus;
-using Platypus.Online;
 using Frantics.Particles;
 
 namespace Frantics.Hot

@@ -20,6 +20,8 @@ namespace Frantics.Ice
         private int m_MaxScore;
         [SerializeField]
         private ServerPlayer m_Target;
+        [SerializeField]
+        private Vector2 m_TimeToNextPosition, m_JumpCooldown, m_StackJumpMultiplier;
         private Vector3 m_TargetPosition;
 
         public IceAI()

@@ -1,7 +1,6 @@
 namespace Frantics.Ice
 {
     using Frantics.Core;
-    using Frantics.Stats;
 	using Frantics.UIClient;
     using GalvoNor;
     using UnityEngine;

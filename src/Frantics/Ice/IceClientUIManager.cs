@@ -1,9 +1,6 @@
-using ExitGames.Client.Photon;
 using Frantics.Cust;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 
 namespace Frantics.Ice
@@ -14,6 +11,18 @@ namespace Frantics.Ice
     public interface IIceSceneContextInjector
     {
         IceSceneContext IceSceneContext { get; set; }
+    }
+
+    public static class IIceSceneContextInjectorExtensions
+    {
+        public static void Inject(this IIceSceneContextInjector context, GameObject gameObject)
+        {
+            context.IceSceneContext = gameObject.GetComponentInParent<IceSceneContext>(true);
+            if (context.IceSceneContext == null)
+            {
+                D.GameWarning("Missing " + typeof(IceSceneContext).Name + " in scene!", null);
+            }
+        }
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 namespace Frantics.Ice
 {
-    using Frantics.Stats;
     using GalvoNor;
     using UnityEngine;
     using UnityEngine.Events;

@@ -1,9 +1,6 @@
-using ExitGames.Client.Photon;
 using Frantics.Trappy;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 
 namespace Frantics.Jog

@@ -1,19 +1,17 @@
 using DG.Tweening;
-using D = global::D;
 using LansaRex.Trophies;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System;
 using Frantics.Core;
-using Frantics.Systems.Tutorial;
 using Frantics.TheFox;
 using UnityEngine.Networking;
-using AudioList;
+using static AudioList;
 using GalvoNor;
 using Frantics.UI;
 using Frantics.PlayerComponents;
-using Systems.Tutorial;
 
 namespace Frantics.Jog
 {
@@ -565,7 +563,7 @@ namespace Frantics.Jog
             {
                 KNEvents.Instance.Raise(new GameplayRoundEndEvent()
                 {
-                    PlayerWinnersIndex = roundWinners,
+                    PlayerWinnersIndex = roundWinners.ToArray(),
                     RoundNumber = CurrentRound
                 });
             }

@@ -2,7 +2,6 @@ using Frantics.Core;
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using D = global::D;
 using GalvoNor;
 
 namespace Frantics.Jog

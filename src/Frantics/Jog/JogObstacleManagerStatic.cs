@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Frantics.Core;
 using UnityEngine;
-using D = global::D;
 using System.Linq;
 using GalvoNor;
 

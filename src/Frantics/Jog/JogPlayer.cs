@@ -101,6 +101,7 @@ namespace Frantics.Jog
         private bool m_BlockingInput;
         private Transform m_BottomPlayerTransform; 
         private bool m_Dashed;
+        private Vector2 m_AvatarWidgetOffset;
 
         #endregion
 
@@ -305,7 +306,7 @@ namespace Frantics.Jog
 
             // Once the round has a result, sabotages are dropped, but only after the old boost of
             // that type has already been removed above.
-            if (((JogGameState)this.JogSceneContext.GameState).CurrentRoundResult != JogGameState.ERoundResult.NO_WINNER)
+            if (((JogGameState)this.JogSceneContext.GameState).CurrentRoundResult != JogGameState.RoundResultStates.NONE)
             {
                 return;
             }
@@ -626,7 +627,7 @@ namespace Frantics.Jog
 
             //only go to end game if round is not over already and submission
             //if not, go back to sabotage phase
-            if (!m_RoundEnded && ((JogGameState)this.JogSceneContext.GameState).CurrentRoundResult == JogGameState.ERoundResult.NO_WINNER)
+            if (!m_RoundEnded && ((JogGameState)this.JogSceneContext.GameState).CurrentRoundResult == JogGameState.RoundResultStates.NONE)
             {
                 //if no sabotage rule or no available targets to sabotage to or sabotages disabled go back to normal submission
                 var normalFlow = !this.JogSceneContext.GameRules.SabotagesEnabled || ClientState.AlivePlayerGUIDs == null || ClientState.AlivePlayerGUIDs.Length == 0 || ClientState.SabotagesDisabled;
@@ -930,7 +931,7 @@ namespace Frantics.Jog
             }
             else if (m_PushParticleSystem != ParticleList.ParticleSystems.NONE)
             {
-                Transform boneTransform = AvatarView.GetBoneTransform(pushingRight ? Frantics.Avatars.AvatarSkeletonInfo.SkeletonBones.HAND_RT : Frantics.Avatars.AvatarSkeletonInfo.SkeletonBones.HAND_LT  );
+                Transform boneTransform = AvatarView.GetBoneTransform(pushingRight ? Frantics.Avatars.AvatarSkeletonInfo.SkeletonBones.HAND_R : Frantics.Avatars.AvatarSkeletonInfo.SkeletonBones.HAND_L  );
                 // A negative duration is passed, and the effect is parented to the pushing hand
                 // bone.
                 ParticleHelper.PlayParticleSystem(m_PushParticleSystem, Vector3.zero, Vector3.up, -1f, false, boneTransform);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Frantics.Common;
 using GalvoNor;
-using TrophiesType = global::TrophiesType;
 using UnityEngine;
 using Frantics.PlayerComponents;
 using Frantics.Core;

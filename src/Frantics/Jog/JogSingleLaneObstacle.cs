@@ -1,4 +1,3 @@
-using D;
 using GalvoNor;
 using UnityEngine;
 

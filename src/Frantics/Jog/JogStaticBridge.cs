@@ -1,8 +1,7 @@
-using D;
+using static D;
 using GalvoNor;
 using System.Collections.Generic;
 using UnityEngine;
-using Zenject;
 
 namespace Frantics.Jog
 {

@@ -1,7 +1,6 @@
-using D;
+using static D;
 using GalvoNor;
 using UnityEngine;
-using Zenject;
 
 namespace Frantics.Jog
 {

@@ -1,8 +1,6 @@
-using D;
 using GalvoNor;
 using System.Collections.Generic;
 using UnityEngine;
-using Zenject;
 
 namespace Frantics.Jog
 {

@@ -1,7 +1,5 @@
-using D;
 using GalvoNor;
 using UnityEngine;
-using Zenject;
 
 namespace Frantics.Jog
 {

@@ -15,6 +15,8 @@ namespace Frantics.Kings
     {
         [SerializeField]
         private float m_ForceCoeff = -10f;
+        [SerializeField]
+        private Vector2 m_HitDelayMinMax, m_CannonLaunchMinMax;
 
         private AIGyroMovement m_AIGyroMovement;
         private AISteerToTarget m_PlatformTarget;

@@ -80,7 +80,7 @@ namespace Frantics.Kings
             // The ternary yields 1 either way, so only the sign of the rotation's quaternion y
             // component sets the direction.
             m_InvertDirection = Mathf.Sign(cachedTransform.rotation.y) * (KingsSceneContext.KingsRules.LauncherOnTop ? 1 : 1);
-            ParticleHelper.PlayParticleSystem(ParticleList.ParticleSystems.PRT_IMP_WHITEPUFF, cachedTransform.position);
+            ParticleHelper.PlayParticleSystem(ParticleList.ParticleSystems.PRT_IMP_WHITEPUFF, cachedTransform.position, Vector3.up);
         }
 
         void MountPlayer(ServerPlayer player)

@@ -1,7 +1,3 @@
-using ExitGames.Client.Photon;
-using GameLogic;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 using Frantics.UIClient;
 using Frantics.UIServer;

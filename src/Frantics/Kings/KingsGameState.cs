@@ -4,7 +4,6 @@ using Frantics.Boosts;
 using Frantics.UIClient;
 using Frantics.Kings;
 using Frantics.Core;
-using Frantics.ManagedUI;
 using GalvoNor;
 using System.Linq;
 using GalvoNor.Audio;

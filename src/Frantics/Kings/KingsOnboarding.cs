@@ -7,7 +7,6 @@ using LansaRex.CameraSystem;
 using Frantics.UI;
 using Frantics.Core;
 using Frantics.PlayerComponents;
-using Frantics.UI.WidgetSystem;
 
 namespace Frantics.Kings
 {

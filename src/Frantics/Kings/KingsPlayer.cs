@@ -293,7 +293,7 @@ namespace Frantics.Kings
             if (collision.collider.gameObject.layer == m_GroundLayer)
             {
 
-                if (currentState == EPlayerState.AIRBORNE)
+                if (CurrentState == EPlayerState.AIRBORNE)
                 { 
                     if (!cachedRigidbody.freezeRotation)
                     {
@@ -314,7 +314,7 @@ namespace Frantics.Kings
                 {
                     // Hits are counted only while airborne, at least 0.1 seconds after the last
                     // hit with the same player, and above a squared speed of 8.
-                    if (currentState == EPlayerState.AIRBORNE && Time.time - GetLastCollisionTimeStampWithPlayer(player) > 0.1f)
+                    if (CurrentState == EPlayerState.AIRBORNE && Time.time - GetLastCollisionTimeStampWithPlayer(player) > 0.1f)
                     {
                         if (cachedRigidbody.velocity.sqrMagnitude > 8)
                         {

@@ -5,8 +5,7 @@ using Frantics.UIClient;
 using System.Linq;
 using System.Collections.Generic;
 using System;
-using Frantics.KingsClient;
-using Frantics.Stadium;
+using GalvoNor;
 
 namespace Frantics.Kings
 {

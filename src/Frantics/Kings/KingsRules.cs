@@ -44,6 +44,7 @@ namespace Frantics.Kings {
 		[Header("Juggling club settings")]
 		public float JugglingClubForcePower = 15.0f;
 		public float JugglingClubTorquePower = 3;
+		public Vector2 PlayerVsPlayerExtraForce;
 		public float SpringPower = 1.0f;
 
 		[Header("Control")]
@@ -90,7 +91,6 @@ namespace Frantics.Kings {
 			JugglingClubForcePower = 15.0f;
 			JugglingClubTorquePower = 3.0f;
 
-			// Sets a member not declared in this file, so it is inherited from GameRules.
 			PlayerVsPlayerExtraForce = new Vector2(10.0f, 35.0f);
 
 			SpringPower = 1.0f;

@@ -1,10 +1,6 @@
-using ExitGames.Client.Photon;
 using Frantics.Trappy;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using GameLogic;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 using DG.Tweening;
 

@@ -5,7 +5,7 @@ using Frantics.Core;
 using Frantics.Spawners;
 using Frantics.UIClient;
 using Frantics.TheFox;
-using Frantics.PlayerComponents.ServerPlayer;
+using static Frantics.PlayerComponents.ServerPlayer;
 
 namespace Frantics.Lock {
 	/// <summary>

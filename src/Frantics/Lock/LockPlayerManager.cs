@@ -60,7 +60,7 @@ namespace Frantics.Lock
 
         private void OnButtonDownMessage(LockButtonDownMessageEvent e)
         {
-            SetPlayerButtonDown(e.PlayerGuid, (int)e.Message.ButtonId);
+            SetPlayerButtonDown(e.PlayerGuid, e.Message.ButtonId);
         }
 
         private void OnGyroAxisMessage(LockGyroAxisMessageEvent e)

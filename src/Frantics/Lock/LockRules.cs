@@ -3,17 +3,6 @@ using Frantics.Core;
 
 namespace Frantics.Lock
 {
-    /// <summary>
-    /// How a bomb reacts when caught in another bomb's explosion; set separately for armed and
-    /// unarmed bombs below.
-    /// </summary>
-    public enum BombExplosionReactions
-    {
-        DO_NOTHING,
-        EXPLODE,
-        RUN_AWAY,
-    }
-
     [CreateAssetMenu(menuName = "Game rules/Lock")]
     public class LockRules : GameRules
     {

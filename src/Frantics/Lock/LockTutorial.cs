@@ -99,7 +99,7 @@ namespace Frantics.Lock
             {
                 m_PlayedMergedTutorial = true;
                 SetGyroEnable(false);
-                yield return PlaySpecificAnimation("MergeBomb");
+                yield return PlaySpecificAnimation("MergeBomb", -1f);
                 SetGyroEnable(true);
             }
         }

@@ -8,6 +8,17 @@ namespace Frantics.Networking
 {
     public class PlayerDataMessage2 : MyNetworkManager.PlayerDataMessage
     {
+        public string PlayerGuid;
+        public int AvatarId;
+        public int ColorId;
+        public byte[] PhotoData;
+        public bool DeletePlayer;
+        public bool ReinitPlayer;
+        public string Name;
+        public string SKU;
+        public int ServerBuildNumber;
+        public string UniqueSessionId;
+        public bool IsAI;
         public string GameId;
 
         public override void Deserialize(NetworkReader reader)

@@ -4,11 +4,6 @@ using Debug = UnityDBG.D;
 
 namespace Frantics.Pass
 {
-    public interface IPassSceneContextInjector
-    {
-        PassServerSceneContext PassSceneContext { set; }
-    }
-
     public static class IPassSceneContextInjectorExtensions
     {
         /// <summary>

@@ -1,15 +1,8 @@
-using ExitGames.Client.Photon;
-using GameLogic;
-using Frantics.Passive;
 using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 using UnityEngine.UI;
-using static GameLogic.FranticsExplosionActor;
-using static SALSA_Update;
 using DG.Tweening;
 
 namespace Frantics.Pass

@@ -3,15 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using GalvoNor;
 using UnityEngine;
-using Frantics.Pass.VO;
-using MEC;
 using LansaRex;
-using ParticleList;
+using static ParticleList;
 using Frantics.Core;
 using Frantics.Particles;
+using Frantics.PlayerComponents;
 using UnityDBG;
 using UnityEngine.SceneManagement;
-using FMOD_SALSA;
 
 namespace Frantics.Pass
 {

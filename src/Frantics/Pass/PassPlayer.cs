@@ -6,11 +6,8 @@ using DG.Tweening;
 using Frantics.PlayerComponents;
 using Frantics.UIClient;
 using LansaRex;
-using FMODUnity;
 using UnityDBG;
 using Frantics.Core;
-using Frantics.Serialization;
-using MEC;
 
 namespace Frantics.Pass
 {

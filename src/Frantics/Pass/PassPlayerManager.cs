@@ -2,13 +2,14 @@ using System.Linq;
 using System.Collections.Generic;
 
 using UnityEngine;
-using ExtensionMethods;
 
 using UnityEngine.Events;
 using GalvoNor;
 using UnityDBG;
 using Frantics.UIClient;
 using System;
+using Frantics.Core;
+using Frantics.PlayerComponents;
 
 using Debug = UnityDBG.D;
 
@@ -187,7 +188,7 @@ namespace Frantics.Pass
                 // loser.
                 Debug.GameLog("Holding Player: " + HoldingPlayer.PlayerData.Guid + "should be same as exploded player:" + e.PlayerGuid);
             }
-            RemainingPlayers.Remove(GetPlayerFromGuid(e.PlayerGuid));
+            RemainingPlayers.Remove(GetPlayerFromGuid<PassPlayer>(e.PlayerGuid));
             foreach (PassPlayer player in Players)
             {
                 if (player.Guid != e.PlayerGuid)

@@ -4,7 +4,6 @@ using Frantics.PlayerComponents;
 using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using Frantics.UIServer.StateServer;
 using GalvoNor;
 using UnityEngine;
 using UnityEngine.SceneManagement;

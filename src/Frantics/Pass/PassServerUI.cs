@@ -2,7 +2,6 @@ using Frantics.PlayerComponents;
 using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using Frantics.UIServer.StateServer;
 using GalvoNor;
 
 using Debug = UnityDBG.D;

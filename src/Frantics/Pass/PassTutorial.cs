@@ -1,10 +1,8 @@
 using Frantics.Core;
 using Frantics.PlayerComponents;
-using Frantics.Players;
 using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using Frantics.UIServer.StateServer;
 using GalvoNor;
 using System.Collections;
 using System.Collections.Generic;
@@ -51,7 +49,7 @@ namespace Frantics.Pass
 
                 yield return new WaitForPlatypusRealtime(1.0f);
                 // StartFlow runs as the callback once the press animation is done.
-                yield return PlaySecundaryControlAnimation("PressButton", PassRules.Instance.TutorialAnimationHoldDuration, () => StartFlow(), changeLabelText: true, gameplayPauseStartEnd: true);
+                yield return PlaySecundaryControlAnimation("PressButton", PassRules.Instance.TutorialAnimationHoldDuration, () => StartFlow());
             }
             else
             {

@@ -3,7 +3,6 @@ using Frantics.Auction;
 using Frantics.Avatars;
 using Frantics.Boosts;
 using Frantics.Core;
-using Frantics.Filth;
 using Frantics.UI;
 using Frantics.UIServer;
 using GalvoNor;
@@ -604,14 +603,14 @@ namespace Frantics.PlayerComponents
             switch (boostType)
             {
                 case BoostType.Frozen:
-                    AudioHelper.PlayAudio(sabotageCount > FranticsSettings.FlowConfig.SabotageFisttimesVOTimes ? AudioList.Sounds.VO_SABOTAGE_FROZEN : AudioList.Sounds.VO_SABOTAGE_FROZEN_FIRSTTIME);
+                    AudioHelper.PlayAudio(sabotageCount > FranticsSettings.FlowConfig.SabotageFisttimesVOTimes ? AudioList.Sounds.GEN_FOX_FREEZERAY : AudioList.Sounds.GEN_FOX_FREEZERAY_FIRSTTIMES);
                     AudioHelper.PlayAvatarAudio(AudioList.Sounds.CHS_DUMMY_SURPRISED, AvatarInfo.AvatarID);
                     AudioHelper.PlayAudio(AudioList.Sounds.GEN_FREEZERAY);
                     ParticleHelper.PlayParticleSystem(ParticleList.ParticleSystems.PRT_FREEZERAY, Vector3.zero, Vector3.forward, 2f, false, VisualsRoot.transform, true);
 
                     break;
                 case BoostType.Moonshine:
-                    AudioHelper.PlayAudio(sabotageCount > FranticsSettings.FlowConfig.SabotageFisttimesVOTimes ? AudioList.Sounds.VO_SABOTAGE_MOONSHINE : AudioList.Sounds.VO_SABOTAGE_MOONSHINE_FIRSTTIME);
+                    AudioHelper.PlayAudio(sabotageCount > FranticsSettings.FlowConfig.SabotageFisttimesVOTimes ? AudioList.Sounds.GEN_FOX_HOTSAUCE : AudioList.Sounds.GEN_FOX_HOTSAUCE_FIRSTTIMES);
                     AudioHelper.PlayAvatarAudio(AudioList.Sounds.CHS_DUMMY_MOONSHINEDRINK, AvatarInfo.AvatarID);
                     m_MoonshinedCount++;
                     // The trophy fires only on exactly the third moonshine since the last Reset,
@@ -622,7 +621,7 @@ namespace Frantics.PlayerComponents
                     }
                     break;
                 case BoostType.BottleRocket:
-                    AudioHelper.PlayAudio(sabotageCount > FranticsSettings.FlowConfig.SabotageFisttimesVOTimes ? AudioList.Sounds.VO_SABOTAGE_BOTTLEROCKET : AudioList.Sounds.VO_SABOTAGE_BOTTLEROCKET_FIRSTTIME);
+                    AudioHelper.PlayAudio(sabotageCount > FranticsSettings.FlowConfig.SabotageFisttimesVOTimes ? AudioList.Sounds.GEN_FOX_BOTTLEROCKET : AudioList.Sounds.GEN_FOX_BOTTLEROCKET_FIRSTTIMES);
                     AudioHelper.PlayAvatarAudio(AudioList.Sounds.CHS_DUMMY_SURPRISED, AvatarInfo.AvatarID);
                     break;
                 default:

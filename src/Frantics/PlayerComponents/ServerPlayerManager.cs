@@ -460,7 +460,7 @@ namespace Frantics.PlayerComponents
                     if (SceneContext.LevelName == FlowManager.Instance.GetActiveGame().levelName)
                     {
                         string announcement = "GEN_CONNECTION_AI_TAKEN_OVER".NapLocalized(UIServerHelper.GetFormattedPlayerName(serverPlayer.PlayerData));
-                        UIServerAnnouncement.Instance.PushAnnouncement(new ServerAnnouncementSetup(announcement, guid));
+                        UIServerAnnouncement.Instance.PushAnnouncement(new ServerAnnouncementSetup(announcement, guid, true, 2.5f));
                     }
                 }
             }
@@ -474,7 +474,7 @@ namespace Frantics.PlayerComponents
                 if (SceneContext.LevelName == FlowManager.Instance.GetActiveGame().levelName)
                 {
                     string announcement = "GEN_CONNECTION_RECONNECTED".NapLocalized(UIServerHelper.GetFormattedPlayerName(serverPlayer.PlayerData));
-                    UIServerAnnouncement.Instance.PushAnnouncement(new ServerAnnouncementSetup(announcement, guid));
+                    UIServerAnnouncement.Instance.PushAnnouncement(new ServerAnnouncementSetup(announcement, guid, false, 2.5f));
                 }
 
             }

@@ -2,8 +2,6 @@ using Frantics.Core;
 using Frantics.UI;
 using Frantics.UIClient;
 using GalvoNor.Audio;
-using GalvoNor.DynamicLoad;
-using GalvoNor.Vibrators;
 using UnityEngine;
 
 using Debug = UnityDBG.D;

@@ -1,11 +1,6 @@
-using ExitGames.Client.Photon;
-using GameLogic;
-using Frantics.Passive;
 using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

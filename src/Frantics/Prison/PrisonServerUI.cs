@@ -1,6 +1,5 @@
 using Frantics.UIClient;
 using Frantics.UIServer;
-using GenericUI;
 using GalvoNor;
 using UnityEngine;
 
@@ -87,7 +86,7 @@ namespace Frantics.Prison
 			string message = PrisonRules.Instance.PreHoldText.NapLocalized(formattedLeftPlayerName, formattedRightPlayerName);
 			
 			// The very long stay time keeps the hint up until the exit callback hides it.
-			MessageWidget.ShowHint(new Frantics.UI.HintSetup()
+			GenericUI.MessageWidget.ShowHint(new Frantics.UI.HintSetup()
 			                       {
 										hintText = message,
 										stayOnScreenTime = 9999999,
@@ -99,7 +98,7 @@ namespace Frantics.Prison
 
 		private void OnExitShowHoldDown(FSMState to)
 		{
-			MessageWidget.HideHint();
+			GenericUI.MessageWidget.HideHint();
 		}
 
 		private void OnEnterShowSelectedPlayers(FSMState to)
@@ -109,7 +108,7 @@ namespace Frantics.Prison
 			
 			string message = PrisonRules.Instance.ShowSelectedPlayersText.NapLocalized(formattedLeftPlayerName, formattedRightPlayerName);
 			
-			MessageWidget.ShowHint(new Frantics.UI.HintSetup()
+			GenericUI.MessageWidget.ShowHint(new Frantics.UI.HintSetup()
 			                       {
 										hintText = message,
 										stayOnScreenTime = 9999999,
@@ -121,14 +120,14 @@ namespace Frantics.Prison
 		
 		private void OnExitShowSelectedPlayers(FSMState from)
 		{
-			MessageWidget.HideHint();
+			GenericUI.MessageWidget.HideHint();
 		}
 
 		private void OnEnterShowPreCountdownText(FSMState from)
 		{
 			// This text is a rules key, so unlike the other hints it is left to the widget to
 			// localize.
-			MessageWidget.ShowHint(new Frantics.UI.HintSetup()
+			GenericUI.MessageWidget.ShowHint(new Frantics.UI.HintSetup()
 			                       {
 										hintText = PrisonRules.Instance.PreCountdownText,
 										stayOnScreenTime = 9999999,
@@ -139,7 +138,7 @@ namespace Frantics.Prison
 
 		private void OnExitShowPreCountdownText(FSMState to)
 		{
-			MessageWidget.HideHint();
+			GenericUI.MessageWidget.HideHint();
 		}
 
 		private void OnEnterShowCountdownText(FSMState from)
@@ -149,7 +148,7 @@ namespace Frantics.Prison
 
 		private void OnExitShowCountdownText(FSMState to)
 		{
-			MessageWidget.HideHint();
+			GenericUI.MessageWidget.HideHint();
 		}
 
 		/// <summary>
@@ -162,7 +161,7 @@ namespace Frantics.Prison
 			{
 				case PrisonPlayerManager.HoldResult.BOTH_PLAYERS_HOLD:
 				{
-					MessageWidget.ShowHint(new Frantics.UI.HintSetup()
+					GenericUI.MessageWidget.ShowHint(new Frantics.UI.HintSetup()
 					{
 						hintText = PrisonRules.Instance.BothHoldText,
 						stayOnScreenTime = 9999999,
@@ -172,7 +171,7 @@ namespace Frantics.Prison
 				}
 				case PrisonPlayerManager.HoldResult.NEITHER_HOLD:
 				{
-					MessageWidget.ShowHint(new Frantics.UI.HintSetup()
+					GenericUI.MessageWidget.ShowHint(new Frantics.UI.HintSetup()
 					{
 						hintText = PrisonRules.Instance.NeitherHoldText,
 						stayOnScreenTime = 9999999,
@@ -185,7 +184,7 @@ namespace Frantics.Prison
 				case PrisonPlayerManager.HoldResult.SINGLE_PLAYER_HOLD:
 				{
 					string message = PrisonRules.Instance.BetrayalText.NapLocalized( UIServerHelper.GetFormattedPlayerName(PrisonSceneContext.PlayerManager.GetDataForPlayer(m_SingleDropID), true));
-					MessageWidget.ShowHint(new Frantics.UI.HintSetup()
+					GenericUI.MessageWidget.ShowHint(new Frantics.UI.HintSetup()
 					{
 						hintText = message,
 						stayOnScreenTime = 9999999,

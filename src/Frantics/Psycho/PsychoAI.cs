@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Frantics.UIClient;
-using Frantics.UIClient.Input;
 using GalvoNor;
 using GalvoNor.AI;
 
@@ -39,6 +38,8 @@ namespace Frantics.Psycho
 		
 		[SerializeField]
 		private float m_AggressionMinimumSpeed;
+		[SerializeField]
+		private Vector2 m_ThinkTimeRange, m_AttackDistanceRange, m_AttackIntervalRange, m_AggressionRandomnessRange, m_PreferGroundDonutsAggressionRange, m_AggressionSpeedRandomnessRange;
 
 		/// <summary>
 		/// Defaults are set in the constructor so serialized inspector values can still override

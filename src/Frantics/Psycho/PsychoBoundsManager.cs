@@ -27,6 +27,7 @@ namespace Frantics.Psycho
 		};
 
 		private Dictionary<Transform, float> m_Objects;
+		private Vector2 m_Bounds;
 
 		public PsychoBoundsManager()
 		{

@@ -1,7 +1,6 @@
 using Frantics.Core;
 using GalvoNor;
 using LansaRex.CameraSystem;
-using LansaRex.Social;
 using UnityEngine;
 
 namespace Frantics.Psycho

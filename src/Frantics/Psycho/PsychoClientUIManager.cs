@@ -1,8 +1,5 @@
-using ExitGames.Client.Photon;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 
 namespace Frantics.Psycho
@@ -21,5 +18,17 @@ namespace Frantics.Psycho
     public interface IPsychoClientSceneContextInjector
     {
         PsychoClientSceneContext PsychoClientSceneContext { get; set; }
+    }
+
+    public static class IPsychoClientSceneContextInjectorExtensions
+    {
+        public static void Inject(this IPsychoClientSceneContextInjector context, GameObject gameObject)
+        {
+            context.PsychoClientSceneContext = gameObject.GetComponentInParent<PsychoClientSceneContext>();
+            if (context.PsychoClientSceneContext == null)
+            {
+                D.GameWarning("Missing " + typeof(PsychoClientSceneContext).Name + " in scene!", null);
+            }
+        }
     }
 }

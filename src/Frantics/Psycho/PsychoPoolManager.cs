@@ -5,7 +5,6 @@ namespace Frantics.Psycho
 	using Networking;
 	using GalvoNor;
 	using UnityEngine;
-	using UnityEngine.Assertions;
 
 	/// <summary>
 	/// Keeps one pool per donut prefab, so each kind of donut is rented from and returned to its

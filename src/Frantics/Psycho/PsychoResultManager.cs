@@ -5,7 +5,6 @@ namespace Frantics.Psycho
 	using UnityEngine;
 	using GalvoNor;
 	using static D;
-	using UIServer.Resources;
 	using Networking;
 	using Core;
 	using Boosts;

@@ -2,7 +2,6 @@ namespace Frantics.Psycho
 {
 	using Core;
 	using UnityEngine;
-	using UnityEngine.Assertions;
 
 	/// <summary>
 	/// Holds the lance prefabs that are used only on the server.

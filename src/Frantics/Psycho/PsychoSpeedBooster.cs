@@ -2,7 +2,6 @@ namespace Frantics.Psycho
 {
 	using UnityEngine;
 	using GalvoNor;
-	using NType = Avatars.PlayerState.ENoGlobalTriggerType;
 	using Boosts;
 
 	public class PsychoSpeedBooster : BaseGameObject

@@ -2,11 +2,6 @@ using UnityEngine;
 
 namespace Frantics.Rocket
 {
-	public interface IRocketSceneContextInjector
-	{
-		RocketServerSceneContext Rocket { get; set; }
-	}
-
 	public static class IRocketSceneContextInjectorExtensions
 	{
 		public static void Inject(this IRocketSceneContextInjector context, GameObject gameObject)

@@ -8,7 +8,7 @@ using TMPro;
 using UnityEngine;
 using Frantics.TheFox;
 using Frantics.UIClient;
-using ParticleList;
+using static ParticleList;
 using GalvoNor.Audio;
 
 namespace Frantics.Rocket

@@ -8,7 +8,6 @@ namespace Frantics.Rocket
 	using GalvoNor;
 	using Avatars;
 	using Core;
-	using Sound;
 
 	public class RocketBooster : BaseGameObject, IRocketPart
 	{
@@ -132,7 +131,7 @@ namespace Frantics.Rocket
 		{
 			base.Start();
 
-			if (Stats.Particles != ParticleList.ParticleSystems.INVALID)
+			if (Stats.Particles != ParticleList.ParticleSystems.NONE)
 			{
 				CreateParticles();
 			}

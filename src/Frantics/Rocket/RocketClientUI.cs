@@ -1,4 +1,3 @@
-using Frantics.UI.UnSpecified;
 using Frantics.UIClient;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,10 +1,7 @@
-using ExitGames.Client.Photon;
 using Frantics.Core;
 using Frantics.Heavy;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 using UnityEngine.UI;
 

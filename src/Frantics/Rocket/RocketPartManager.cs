@@ -61,8 +61,8 @@ namespace Frantics.Rocket
         {
             Dictionary<RocketPartPosition, List<IRocketPart>> result = new Dictionary<RocketPartPosition, List<IRocketPart>>();
 
-            result.Add(RocketPartPosition.LEFT, new List<IRocketPart> { GetFrame(DefaultFrameType) });
-            result.Add(RocketPartPosition.RIGHT, new List<IRocketPart> { GetBooster(DefaultBoosterType) });
+            result.Add(RocketPartPosition.FRAME, new List<IRocketPart> { GetFrame(DefaultFrameType) });
+            result.Add(RocketPartPosition.BOOSTER, new List<IRocketPart> { GetBooster(DefaultBoosterType) });
 
             return result;
         }

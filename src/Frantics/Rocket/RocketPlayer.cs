@@ -8,7 +8,6 @@ using Frantics.UI;
 using Frantics.UIClient;
 using GalvoNor;
 using GalvoNor.Audio;
-using LANSAREX.Network.Messaging;
 using LansaRex.Trophies;
 using UnityEngine;
 using UnityEngine.UI;

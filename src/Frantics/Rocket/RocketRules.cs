@@ -86,6 +86,7 @@ namespace Frantics.Rocket
 		public float                            RaceCameraRemovePlayerDistance          = 15.0f;
 		public float                            RaceCameraDelayRemoveTracking           = 2.5f;
 		public float							StartLineToRaceCamTransitionDuration	= 2.0f;
+		public Vector2							RaceOffset;
 
 		// Assemble configurations
 		[Header("Assemble configurations")]

@@ -62,7 +62,7 @@ public class RocketTutorial : BaseTutorial, IRocketSceneContextInjector
             Transform point = m_Spawn.GetNextSpawnPoint();
             player.transform.position = point.position;
             player.ApplyParts(Rocket.PartManager.GetDefaultParts());
-            player.UpdateVehicleParts();
+            player.UpdateVehicleParts(true);
             player.EnablePhysics(false);
         }
     }
@@ -210,7 +210,7 @@ public class RocketTutorial : BaseTutorial, IRocketSceneContextInjector
     public IEnumerator StartAssemblySequence()
     {
         m_HasPlayedAssemblyTutorial = true;
-        yield return PlaySpecificAnimation("Assembly");
+        yield return PlaySpecificAnimation("Assembly", -1f);
     }
 }
 }

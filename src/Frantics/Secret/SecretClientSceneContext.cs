@@ -2,15 +2,9 @@ using UnityEngine;
 using Frantics.Core;
 using UnityEngine.Networking;
 using TMPro;
-using ScriptableObjectArchitecture;
 
 namespace Frantics.Secret
 {
-public interface ISecretClientSceneContextInjector
-{
-    SecretClientSceneContext SecretClientSceneContext { get; set; }
-}
-
 /// <summary>
 /// Finds the client context on this object or a parent; logs a warning and leaves null when none
 /// exists.

@@ -1,6 +1,7 @@
 using System;
 using GalvoNor;
 using UnityEngine;
+using Frantics.PlayerComponents;
 
 namespace Frantics.Secret
 {

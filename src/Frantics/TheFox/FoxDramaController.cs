@@ -1,4 +1,3 @@
-using InControl;
 using GalvoNor;
 using GalvoNor.Audio;
 using System;

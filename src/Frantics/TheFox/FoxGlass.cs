@@ -27,7 +27,7 @@ namespace Frantics.TheFox
             // Keeps the glass, and the splash parented under its liquid, alive across scene loads.
             DontDestroyOnLoad(this.gameObject);
 
-            var particleSystem = ParticleHelper.PlayParticleSystem(this.m_SplashPRT, this.m_LiquidSurface.position, this.m_LiquidSurface.transform.parent.up, emitter: null, loop: true);
+            var particleSystem = ParticleHelper.PlayParticleSystem(this.m_SplashPRT, this.m_LiquidSurface.position, this.m_LiquidSurface.transform.parent.up, keepRunning: true);
             // attach particle system to the liquid
             particleSystem.transform.SetParent(this.m_LiquidSurface.transform);
             particleSystem.transform.localPosition = Vector3.zero;

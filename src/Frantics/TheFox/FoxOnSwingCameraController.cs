@@ -8,5 +8,12 @@ namespace Frantics.TheFox
     /// </summary>
     public class FoxOnSwingCameraController : Frantics.Core.BaseGameCameraController
     {
+        public virtual void SetFoxIntroCamera(float duration = 0.0f)
+        {
+        }
+
+        public virtual void SetGamePlayCamera(float duration = 0.0f)
+        {
+        }
     }
 }

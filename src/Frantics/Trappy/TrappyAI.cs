@@ -24,6 +24,10 @@ namespace Frantics.Trappy
 
         [SerializeField]
         private float m_MoveWithoutStressChance;
+        [SerializeField]
+        private Vector2 m_EvaluateDuration;
+        private List<Vector2> m_AvailableDirs;
+        private Vector2 m_PreventDirection;
 
         private AISwipeMovement m_SwipeMovement;
         

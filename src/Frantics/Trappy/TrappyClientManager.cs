@@ -1,4 +1,4 @@
-using Frantics.Common.GenericSwipeInput;
+using static Frantics.Common.GenericSwipeInput;
 using Frantics.Core;
 using Frantics.UIClient;
 using GalvoNor;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Frantics.UIClient;
-using KNEntityComponentEvent;
 using UnityEngine.Networking;
 
 namespace Frantics.Trappy

@@ -391,7 +391,7 @@ namespace Frantics.Trappy
 
             var player = m_PlayerManager.GetPlayerFromGuid<TrappyPlayer>(e.PlayerGuid);
 
-            if (e.Message.TrapType == TrappyClientState.TrapType.PLACE)
+            if (e.Message.TrapType == TrappyClientState.TrapType.BOMB)
             {
                 if (m_TrappyGameStarted)
                 {

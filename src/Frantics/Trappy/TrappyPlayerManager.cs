@@ -9,11 +9,9 @@ using Frantics.Wrapper;
 using Frantics.UI;
 using Frantics.UIServer;
 using DG.Tweening;
-using ParticleList;
+using static ParticleList;
 using UnityEngine.Networking;
-using Frantics.Systems;
 using GalvoNor;
-using Frantics.Loadout;
 
 namespace Frantics.Trappy
 {

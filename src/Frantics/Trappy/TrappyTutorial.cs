@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Frantics.Core;
-using Frantics.UIServer.Tutorial;
 using GalvoNor;
 
 namespace Frantics.Trappy

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Network = Frantics.Multiplayer.Network;
 
 namespace Frantics.Triggers {
     /// <summary>

@@ -1,7 +1,6 @@
 using Frantics.Flap;
 using Frantics.PlayerComponents;
 using System.Linq;
-using UnityEngine.SocialPlatforms;
 using Frantics.Core;
 using UnityEngine;
 

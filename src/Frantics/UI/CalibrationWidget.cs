@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using GalvoNor;
 using GalvoNor.Audio;
-using Frantics.UIClient.UIClientGeneric;
+using static Frantics.UIClient.UIClientGeneric;
 
 namespace Frantics.UI
 {

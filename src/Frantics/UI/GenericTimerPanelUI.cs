@@ -1,4 +1,4 @@
-using Frantics.UIClient.UIClientGeneric;
+using static Frantics.UIClient.UIClientGeneric;
 using GalvoNor;
 using TMPro;
 using UnityEngine;

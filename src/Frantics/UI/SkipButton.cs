@@ -2,16 +2,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using Frantics.Player;
 
-using GalvoNor.UI;
 
 using UnityEngine;
 using UnityEngine.UI;
-using GalvoNor.Layout;
 using UnityEngine.EventSystems;
-using Frantics.Player;
-using Frantics.Level;
 using GalvoNor;
 using GalvoNor.Audio;
 

@@ -1,4 +1,3 @@
-using Frantics.Util.Logging;
 using GalvoNor;
 using UnityEngine;
 using UnityEngine.UI;

@@ -12,31 +12,6 @@ using UnityEngine.UI;
 
 namespace Frantics.UIClient
 {
-	public enum UIClientStates
-	{
-		EMPTY,
-		INTRO,
-		LOOK_AT_TV,
-		WAIT_FOR_OTHER_PLAYERS,
-		SKIP_BUTTON,
-		CALIBRATE,
-		ACTION_BUTTON,
-		ACTION_LAUNCHER,
-		ACTION_SWIPE,
-		MOVEMENT,
-		WIN_GAME,
-		LOSE_GAME,
-		WIN_ROUND,
-		LOSE_ROUND,
-		DEAD,
-		PLAYER_CHOICE,
-		SABOTAGE_TIMER,
-		NOT_ENOUGH_COINS,
-		GENERIC_TIMER,
-		RECONNECT,
-		DISABLE_GAME
-	}
-
 	/// <summary>
 	/// UIClientGeneric is a state machine that controls the elements on the client's device.
 	/// When a level starts it shows a Look At TV overlay. At any time a client state can be
@@ -254,7 +229,7 @@ namespace Frantics.UIClient
 		{
 			get
 			{
-				return (ClientSceneContext.GameRules.GameControlsMode == Core.MyGameControlsMode.GYRO_2D_CLIENT) ? m_Gyro2DIndicator : m_Gyro3DIndicator;
+				return (ClientSceneContext.GameRules.GameControlsMode == Core.EGameControlsMode.GYRO2D) ? m_Gyro2DIndicator : m_Gyro3DIndicator;
 			}
 		}
 
@@ -969,7 +944,7 @@ namespace Frantics.UIClient
 
 		private void OnEnterCalibrateState(FSMState fromState)
 		{
-			if (ClientSceneContext.GameRules.GameControlsMode == MyGameControlsMode.GYRO_2D_CLIENT)
+			if (ClientSceneContext.GameRules.GameControlsMode == EGameControlsMode.GYRO2D)
 			{
 				m_CalibrateUI2DWidget.gameObject.SetActive(true);
 			}

@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using Frantics.Core;
 using Frantics.Lobby;
-using Frantics.Util;
-using Frantics.Util.Logging;
 using GalvoNor;
 using LansaRex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using XboxCertificationTool;
 
 namespace Frantics.UIClient
 {

@@ -1,4 +1,3 @@
-using Frantics.Inventory;
 using Frantics.UI;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
-using ExitGames.Client.Photon;
 using Frantics.UIServer;
-using PhotonWrapper;
 using UnityEngine;
 
 namespace Frantics.UIClient

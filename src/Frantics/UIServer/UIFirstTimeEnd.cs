@@ -1,6 +1,5 @@
 using GalvoNor;
 using LansaRex;
-using FranticsWin;
 using Frantics;
 using Frantics.Cust;
 using Frantics.Core;
@@ -8,7 +7,6 @@ using UnityEngine;
 using System.Collections;
 using DG.Tweening;
 using System.Collections.Generic;
-using D = global::D; 
 
 namespace Frantics.UIServer
 {
@@ -38,7 +36,7 @@ namespace Frantics.UIServer
 		protected override void Awake()
 		{
 			base.Awake ();
-			this.Inject();
+			this.Inject(gameObject);
 			KNEvents.Instance.AddListener<SkipMessageEvent>(OnSkipButtonPressed);
 		}
 

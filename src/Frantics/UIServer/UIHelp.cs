@@ -5,7 +5,6 @@ using GalvoNor;
 using GalvoNor.Audio;
 using LansaRex;
 using Frantics.Core;
-using FranticsWin;
 using DG.Tweening;
 using Frantics;
 using Frantics.Cust;
@@ -77,7 +76,7 @@ namespace Frantics.UIServer
 		protected override void Awake()
 		{
 			base.Awake();
-			this.Inject();
+			this.Inject(gameObject);
 			m_StepsNum = DotPositions.Length;
 			m_Hidden = (m_CanvasGroup.alpha == 0.0f);
 			

@@ -1,9 +1,7 @@
 using GalvoNor;
-using FranticsWin;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Frantics.UIServer;
-using D = global::D; 
 
 namespace Frantics.UIServer
 {

@@ -5,7 +5,6 @@ using LansaRex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using D = global::D; 
 
 namespace Frantics.UIServer
 {

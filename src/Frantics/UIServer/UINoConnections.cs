@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FranticsWin;
 using GalvoNor;
 using Frantics.Core;
 

@@ -115,6 +115,7 @@ namespace Frantics.UIServer
         float m_LastRestartPressTimeStamp;
         float m_LastOptionToggleTimeStamp;
         GameObject m_LastSelection;
+        Vector2 m_CurrentScrollSpeed;
         bool m_ShowIP = false;
 
 

@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using Frantics.Core;
 using DG.Tweening;
+using GalvoNor;
 
 namespace Frantics.UIServer
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core.Canvas;
 using Frantics.Core;
 using LansaRex;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Core.Canvas;
 using Frantics.Core;
 using UnityEngine;
 using UnityEngine.UI;

@@ -46,7 +46,7 @@ namespace Frantics.UIServer
             var curRunningGame = FlowManager.Instance.GetNextNonItermezzoLevel(true).Minigame;
             var minigamesPlayed = FlowManager.Instance.MinigamesPlayed;
             var games = FlowManager.Instance.GameSelection.Games;
-            if (FlowManager.Instance.GameSelection.FinalMode != FinalMode.None)
+            if (FlowManager.Instance.GameSelection.FinalMode != GameSelection.FinalGameMode.Off)
             {
                 // This adds to the selection's own list, so each call with a final mode set
                 // appends the final scene once more.

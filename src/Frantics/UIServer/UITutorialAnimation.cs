@@ -50,7 +50,7 @@ namespace Frantics.UIServer
 
         void PlayAudio(TutorialAnimationSetup setup)
         {
-            if (setup.StartVO != AudioList.Sounds.NULL)
+            if (setup.StartVO != AudioList.Sounds.NONE)
             {
                 m_Audio = AudioHelper.PlayAudio(setup.StartVO);
             }

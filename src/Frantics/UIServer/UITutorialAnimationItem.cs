@@ -1,5 +1,4 @@
 using GalvoNor;
-using GalvoNor.Utility;
 using GalvoNor.Audio;
 using Frantics.Core;
 using Frantics.UI;

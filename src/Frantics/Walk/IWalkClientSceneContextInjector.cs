@@ -1,8 +1,5 @@
-using ExitGames.Client.Photon;
 using Frantics.UIClient;
 using Frantics.UIServer;
-using PhotonWrapper;
-using PhotonWrapper.Client;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Frantics;
-using Systems;
 using Frantics.Core;
 using LansaRex.CameraSystem;
 

@@ -5,6 +5,7 @@ using TMPro;
 using Frantics.UI;
 using Frantics.Wrapper;
 using GalvoNor;
+using Frantics.Core;
 
 namespace Frantics.Walk
 {

@@ -63,7 +63,7 @@ namespace Frantics.Walk
             PlayerData currentPlayerData = PlayerData.LocalData;
 
             //set notification state
-            m_ReadyButton.GetComponent<ButtonNotificationController>().SetNotificationState(false);
+            m_ReadyButton.GetComponent<ButtonNotificationController>().SetNotificationState(false, true, 500, true, false, true);
 
             //Set initial state
             m_ReadyButton.gameObject.SetActive(false);

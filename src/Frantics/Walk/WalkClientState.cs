@@ -4,7 +4,6 @@ using UnityEngine.Networking;
 using System.Linq;
 
 using Frantics.UIClient;
-using UnityDBG.Attributes;
 
 using Frantics.Wrapper;
 

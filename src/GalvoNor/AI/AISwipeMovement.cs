@@ -1,5 +1,4 @@
 using Frantics.Bike;
-using Frantics.Bike.Player;
 using GalvoNor;
 using UnityEngine;
 

@@ -1,14 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Utilities;
 using Frantics;
 using Frantics.Boosts;
 using Frantics.Core;
 using UnityEngine;
 using Frantics.UIClient;
 using Frantics.PELLERIXGameAnalytics;
-using Frantics.LiveOps;
 using Frantics.PlayerComponents;
 
 namespace GalvoNor.AI

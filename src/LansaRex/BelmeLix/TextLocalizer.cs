@@ -103,7 +103,7 @@ namespace LansaRex.BelmeLix
 				{
 					OverrideSizeForLang oversize = m_OverrideSizes.Find( delegate( OverrideSizeForLang s )
 					{
-						return s.Lang == BelmeLix.Instance.CurrentLangCode;
+						return s.Lang == NapLoc.Instance.CurrentLangCode;
 					} );
 
 					if ( oversize != null )
@@ -127,7 +127,7 @@ namespace LansaRex.BelmeLix
 			
 			if ( m_ShouldFormatText )
 			{
-				bool isArabic		= BelmeLix.Instance.IsArabic;
+				bool isArabic		= NapLoc.Instance.IsArabic;
 
 				if ( isArabic )
 				{
@@ -148,7 +148,7 @@ namespace LansaRex.BelmeLix
 					m_Text.characterSpacing = charSpacing;
 				}
 				
-				bool isJapanese 		= BelmeLix.Instance.CurrentLangCode.ToLower() == "ja-jp";
+				bool isJapanese 		= NapLoc.Instance.CurrentLangCode.ToLower() == "ja-jp";
 				
 				// Japanese font has a specific line spacing, therefore ignore our default line spacing
 				// Arabic has some weird text-layout problems in some languages when using the default line spacing

@@ -93,6 +93,7 @@ namespace LansaRex.CameraSystem
         [SerializeField] private bool m_LockXAxis;
         [SerializeField] private bool b_ClampXMinMax;
         [SerializeField] private bool b_ClampZMinMax;
+        [SerializeField] private Vector2 m_ClampXMinMax, m_ClampZMinMax;
         [Tooltip("Prevent translating camera in Y axis")]
         [SerializeField] private bool m_LockYAxis;
         [Tooltip("Prevent translating camera in Z axis")]

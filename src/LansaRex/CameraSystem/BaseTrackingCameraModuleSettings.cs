@@ -41,6 +41,7 @@ namespace LansaRex.CameraSystem
         public bool                      lockXAxis;
         public bool                      clampXAxis;
         public bool                      clampZAxis;
+        public Vector2                   clampXMinMax, clampZMinMax;
         public bool                      lockYAxis;
         public bool                      lockZAxis;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Remoting;
 using UnityEngine;
 using UnityEngine.Events;
 using Object = System.Object;

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Host
+{
+    /// <summary>
+    /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B]` or
+    /// `client [--server ADDRESS] [--name NAME] [--seconds S]`.
+    /// </summary>
+    public class HostOptions
+    {
+        public bool IsServer = true;
+        public int Players = 4;
+        public float Seconds = 600f;
+        public List<string> Pack = new List<string>();
+        public string ServerAddress = "127.0.0.1";
+        public string Name = "Phone";
+
+        public static HostOptions Parse(string[] args)
+        {
+            var options = new HostOptions();
+            if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
+            {
+                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] | host client [--server ADDRESS] [--name NAME] [--seconds S]");
+            }
+            options.IsServer = args[0] == "server";
+            for (int i = 1; i < args.Length; i++)
+            {
+                string value = i + 1 < args.Length ? args[i + 1] : null;
+                switch (args[i])
+                {
+                    case "--players": options.Players = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
+                    case "--seconds": options.Seconds = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
+                    case "--pack": options.Pack.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
+                    case "--server": options.ServerAddress = value; i++; break;
+                    case "--name": options.Name = value; i++; break;
+                    default: throw new ArgumentException("unknown option " + args[i]);
+                }
+            }
+            return options;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+
+namespace Host
+{
+    /// <summary>
+    /// Boots the program as its first scene would: the device type is set, the scene builders are
+    /// registered, the init scene is loaded, and frames run until the game quits or the time is up.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            HostOptions options = HostOptions.Parse(args);
+            Boot(options);
+
+            int frames = 0;
+            while (UnityEngine.Time.realtimeSinceStartup < options.Seconds && !Engine.QuitRequested)
+            {
+                Engine.Step();
+                frames++;
+            }
+            Console.WriteLine("[Host] stopped after " + frames + " frames");
+            return 0;
+        }
+
+        /// <summary>Sets the device type, registers the scene builders and asks for the init scene (built on the next frame).</summary>
+        public static void Boot(HostOptions options)
+        {
+            if (options.IsServer)
+            {
+                NetworkTypeHandler.SetServer();
+            }
+            else
+            {
+                NetworkTypeHandler.SetClient();
+            }
+            Console.WriteLine("[Host] " + (options.IsServer ? "TV (server)" : "phone (client)") + " starting");
+
+            Scenes.SceneBuilders.RegisterAll(options);
+            SceneManager.LoadScene(Frantics.EssentialSceneNames.GetServerSceneName(Frantics.EssentialSceneNames.SCENE_INIT));
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class FoxLayerBehaviour
+{
+    public Vector2 RandomDelay;
+}

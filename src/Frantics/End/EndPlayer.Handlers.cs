@@ -1,0 +1,9 @@
+namespace Frantics.End
+{
+    public partial class EndPlayer
+    {
+        private void OnPlayerButtonDownEvent(byte buttonId)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Frantics.GTBasic
+{
+    public partial class GTBasicPlayer
+    {
+        private void OnPlayerButtonDownEvent(byte buttonId)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Frantics.Secret
+{
+    public partial class SecretPlayer
+    {
+        private void OnPlayerButtonDownEvent(byte buttonId)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class ScrollUV
+{
+    public Vector2 scrollRate;
+}

@@ -1,0 +1,27 @@
+// Stand-in for the engine's AudioMixer (UnityEngine.Audio): keeps the values set on its exposed parameters; nothing is mixed.
+using System.Collections.Generic;
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> m_Parameters = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            m_Parameters[name] = value;
+            return true;
+        }
+
+        /// <summary>False (and 0) for a parameter never set.</summary>
+        public bool GetFloat(string name, out float value)
+        {
+            return m_Parameters.TryGetValue(name, out value);
+        }
+
+        public bool ClearFloat(string name)
+        {
+            return m_Parameters.Remove(name);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the engine's TextAsset (UnityEngine): the text of a file (Resources.Load of "<path>.txt").
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        private readonly byte[] m_Bytes;
+
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
+        }
+
+        internal TextAsset(byte[] bytes)
+        {
+            m_Bytes = bytes;
+        }
+
+        public string text
+        {
+            get { return Encoding.UTF8.GetString(m_Bytes); }
+        }
+
+        public byte[] bytes
+        {
+            get { return m_Bytes; }
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+}

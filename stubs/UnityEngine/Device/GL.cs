@@ -1,0 +1,61 @@
+// Stand-in for the engine's GL (UnityEngine): immediate-mode drawing; there is no graphics device, so nothing is drawn.
+namespace UnityEngine
+{
+    public static class GL
+    {
+        public const int TRIANGLES = 4;
+        public const int QUADS = 7;
+
+        public static void PushMatrix()
+        {
+        }
+
+        public static void PopMatrix()
+        {
+        }
+
+        public static void LoadOrtho()
+        {
+        }
+
+        public static void LoadPixelMatrix(float left, float right, float bottom, float top)
+        {
+        }
+
+        public static void LoadProjectionMatrix(Matrix4x4 mat)
+        {
+        }
+
+        public static void MultMatrix(Matrix4x4 m)
+        {
+        }
+
+        public static void Begin(int mode)
+        {
+        }
+
+        public static void End()
+        {
+        }
+
+        public static void Color(Color c)
+        {
+        }
+
+        public static void TexCoord(Vector3 v)
+        {
+        }
+
+        public static void TexCoord2(float x, float y)
+        {
+        }
+
+        public static void Vertex3(float x, float y, float z)
+        {
+        }
+
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
+        {
+        }
+    }
+}

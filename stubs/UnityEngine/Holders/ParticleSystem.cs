@@ -1,0 +1,453 @@
+// Stand-in for the engine's ParticleSystem (UnityEngine) with its module structs, MinMaxCurve/MinMaxGradient and
+// ParticleSystemRenderer: a holder that keeps its settings and its play state; no particles move. As in the engine the
+// modules are views on the system, so writes through a copied module struct reach the system. Emit counts particles
+// (they live for the start lifetime on the stand-in's time); a system plays until Stop, or until its duration has
+// passed when it does not loop.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum ParticleSystemStopBehavior
+    {
+        StopEmittingAndClear = 0,
+        StopEmitting = 1
+    }
+
+    public enum ParticleSystemCurveMode
+    {
+        Constant = 0,
+        Curve = 1,
+        TwoCurves = 2,
+        TwoConstants = 3
+    }
+
+    public enum ParticleSystemGradientMode
+    {
+        Color = 0,
+        Gradient = 1,
+        TwoColors = 2,
+        TwoGradients = 3,
+        RandomColor = 4
+    }
+
+    public enum ParticleSystemSimulationSpace
+    {
+        Local = 0,
+        World = 1,
+        Custom = 2
+    }
+
+    public enum ParticleSystemShapeType
+    {
+        Sphere = 0,
+        Hemisphere = 2,
+        Cone = 4,
+        Box = 5,
+        Mesh = 6,
+        Circle = 10,
+        Edge = 12
+    }
+
+    public enum ParticleSystemRenderMode
+    {
+        Billboard = 0,
+        Stretch = 1,
+        HorizontalBillboard = 2,
+        VerticalBillboard = 3,
+        Mesh = 4,
+        None = 5
+    }
+
+    public class ParticleSystemRenderer : Renderer
+    {
+        public ParticleSystemRenderMode renderMode { get; set; }
+        public Mesh mesh { get; set; }
+        public Material trailMaterial { get; set; }
+        public float lengthScale { get; set; } = 2f;
+        public float velocityScale { get; set; }
+        public float minParticleSize { get; set; }
+        public float maxParticleSize { get; set; } = 0.5f;
+    }
+
+    public sealed class ParticleSystem : Component
+    {
+        #region Value types
+
+        public struct MinMaxCurve
+        {
+            private ParticleSystemCurveMode m_Mode;
+            private float m_ConstantMin;
+            private float m_ConstantMax;
+            private float m_CurveMultiplier;
+            private AnimationCurve m_CurveMin;
+            private AnimationCurve m_CurveMax;
+
+            public MinMaxCurve(float constant)
+            {
+                m_Mode = ParticleSystemCurveMode.Constant;
+                m_ConstantMin = 0f;
+                m_ConstantMax = constant;
+                m_CurveMultiplier = 0f;
+                m_CurveMin = null;
+                m_CurveMax = null;
+            }
+
+            public MinMaxCurve(float min, float max)
+                : this(max)
+            {
+                m_Mode = ParticleSystemCurveMode.TwoConstants;
+                m_ConstantMin = min;
+            }
+
+            public MinMaxCurve(float multiplier, AnimationCurve curve)
+                : this(0f)
+            {
+                m_Mode = ParticleSystemCurveMode.Curve;
+                m_CurveMultiplier = multiplier;
+                m_CurveMax = curve;
+            }
+
+            public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
+            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
+            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
+            public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
+            public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
+            public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
+            public AnimationCurve curveMin { get { return m_CurveMin; } set { m_CurveMin = value; } }
+            public AnimationCurve curveMax { get { return m_CurveMax; } set { m_CurveMax = value; } }
+
+            /// <summary>The value at a point of the system's life (0..1), the midpoint between two constants.</summary>
+            public float Evaluate(float time)
+            {
+                switch (m_Mode)
+                {
+                    case ParticleSystemCurveMode.TwoConstants:
+                        return (m_ConstantMin + m_ConstantMax) * 0.5f;
+                    case ParticleSystemCurveMode.Curve:
+                    case ParticleSystemCurveMode.TwoCurves:
+                        return m_CurveMax != null ? m_CurveMax.Evaluate(time) * m_CurveMultiplier : 0f;
+                    default:
+                        return m_ConstantMax;
+                }
+            }
+
+            public static implicit operator MinMaxCurve(float constant)
+            {
+                return new MinMaxCurve(constant);
+            }
+        }
+
+        public struct MinMaxGradient
+        {
+            private ParticleSystemGradientMode m_Mode;
+            private Color m_ColorMin;
+            private Color m_ColorMax;
+
+            public MinMaxGradient(Color color)
+            {
+                m_Mode = ParticleSystemGradientMode.Color;
+                m_ColorMin = Color.black;
+                m_ColorMax = color;
+            }
+
+            public MinMaxGradient(Color min, Color max)
+            {
+                m_Mode = ParticleSystemGradientMode.TwoColors;
+                m_ColorMin = min;
+                m_ColorMax = max;
+            }
+
+            public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
+            public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
+            public Color colorMin { get { return m_ColorMin; } set { m_ColorMin = value; } }
+            public Color colorMax { get { return m_ColorMax; } set { m_ColorMax = value; } }
+
+            public Color Evaluate(float time)
+            {
+                return m_Mode == ParticleSystemGradientMode.TwoColors ? Color.Lerp(m_ColorMin, m_ColorMax, 0.5f) : m_ColorMax;
+            }
+
+            public static implicit operator MinMaxGradient(Color color)
+            {
+                return new MinMaxGradient(color);
+            }
+        }
+
+        #endregion
+
+        #region Modules (views on the system)
+
+        public struct MainModule
+        {
+            internal ParticleSystem m_System;
+
+            public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
+            public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
+            public bool prewarm { get { return m_System.m_Prewarm; } set { m_System.m_Prewarm = value; } }
+            public MinMaxCurve startDelay { get { return m_System.m_StartDelay; } set { m_System.m_StartDelay = value; } }
+            public MinMaxCurve startLifetime { get { return m_System.m_StartLifetime; } set { m_System.m_StartLifetime = value; } }
+            public float startLifetimeMultiplier { get { return m_System.m_StartLifetime.constantMax; } set { m_System.m_StartLifetime.constantMax = value; } }
+            public MinMaxCurve startSpeed { get { return m_System.m_StartSpeed; } set { m_System.m_StartSpeed = value; } }
+            public float startSpeedMultiplier { get { return m_System.m_StartSpeed.constantMax; } set { m_System.m_StartSpeed.constantMax = value; } }
+            public MinMaxCurve startSize { get { return m_System.m_StartSize; } set { m_System.m_StartSize = value; } }
+            public float startSizeMultiplier { get { return m_System.m_StartSize.constantMax; } set { m_System.m_StartSize.constantMax = value; } }
+            public MinMaxCurve startRotation { get { return m_System.m_StartRotation; } set { m_System.m_StartRotation = value; } }
+            public MinMaxGradient startColor { get { return m_System.m_StartColor; } set { m_System.m_StartColor = value; } }
+            public MinMaxCurve gravityModifier { get { return m_System.m_GravityModifier; } set { m_System.m_GravityModifier = value; } }
+            public float simulationSpeed { get { return m_System.m_SimulationSpeed; } set { m_System.m_SimulationSpeed = value; } }
+            public ParticleSystemSimulationSpace simulationSpace { get { return m_System.m_SimulationSpace; } set { m_System.m_SimulationSpace = value; } }
+            public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
+            public int maxParticles { get { return m_System.m_MaxParticles; } set { m_System.m_MaxParticles = value; } }
+            public bool useUnscaledTime { get { return m_System.m_UseUnscaledTime; } set { m_System.m_UseUnscaledTime = value; } }
+        }
+
+        public struct EmissionModule
+        {
+            internal ParticleSystem m_System;
+
+            public bool enabled { get { return m_System.m_EmissionEnabled; } set { m_System.m_EmissionEnabled = value; } }
+            public MinMaxCurve rateOverTime { get { return m_System.m_RateOverTime; } set { m_System.m_RateOverTime = value; } }
+            public float rateOverTimeMultiplier { get { return m_System.m_RateOverTime.constantMax; } set { m_System.m_RateOverTime.constantMax = value; } }
+            public MinMaxCurve rateOverDistance { get { return m_System.m_RateOverDistance; } set { m_System.m_RateOverDistance = value; } }
+        }
+
+        public struct ShapeModule
+        {
+            internal ParticleSystem m_System;
+
+            public bool enabled { get { return m_System.m_ShapeEnabled; } set { m_System.m_ShapeEnabled = value; } }
+            public ParticleSystemShapeType shapeType { get { return m_System.m_ShapeType; } set { m_System.m_ShapeType = value; } }
+            public float angle { get { return m_System.m_ShapeAngle; } set { m_System.m_ShapeAngle = value; } }
+            public float radius { get { return m_System.m_ShapeRadius; } set { m_System.m_ShapeRadius = value; } }
+            public float arc { get { return m_System.m_ShapeArc; } set { m_System.m_ShapeArc = value; } }
+            public Vector3 position { get { return m_System.m_ShapePosition; } set { m_System.m_ShapePosition = value; } }
+            public Vector3 rotation { get { return m_System.m_ShapeRotation; } set { m_System.m_ShapeRotation = value; } }
+            public Vector3 scale { get { return m_System.m_ShapeScale; } set { m_System.m_ShapeScale = value; } }
+        }
+
+        #endregion
+
+        #region Settings
+
+        private float m_Duration = 5f;
+        private bool m_Loop = true;
+        private bool m_Prewarm;
+        private MinMaxCurve m_StartDelay = 0f;
+        private MinMaxCurve m_StartLifetime = 5f;
+        private MinMaxCurve m_StartSpeed = 5f;
+        private MinMaxCurve m_StartSize = 1f;
+        private MinMaxCurve m_StartRotation = 0f;
+        private MinMaxGradient m_StartColor = Color.white;
+        private MinMaxCurve m_GravityModifier = 0f;
+        private float m_SimulationSpeed = 1f;
+        private ParticleSystemSimulationSpace m_SimulationSpace;
+        private bool m_PlayOnAwake = true;
+        private int m_MaxParticles = 1000;
+        private bool m_UseUnscaledTime;
+        private bool m_EmissionEnabled = true;
+        private MinMaxCurve m_RateOverTime = 10f;
+        private MinMaxCurve m_RateOverDistance = 0f;
+        private bool m_ShapeEnabled = true;
+        private ParticleSystemShapeType m_ShapeType = ParticleSystemShapeType.Cone;
+        private float m_ShapeAngle = 25f;
+        private float m_ShapeRadius = 1f;
+        private float m_ShapeArc = 360f;
+        private Vector3 m_ShapePosition;
+        private Vector3 m_ShapeRotation;
+        private Vector3 m_ShapeScale = Vector3.one;
+
+        public MainModule main { get { return new MainModule { m_System = this }; } }
+        public EmissionModule emission { get { return new EmissionModule { m_System = this }; } }
+        public ShapeModule shape { get { return new ShapeModule { m_System = this }; } }
+
+        #endregion
+
+        #region Play state
+
+        private bool m_Playing;
+        private bool m_Paused;
+        private bool m_Emitting;
+        private double m_PlayClock;
+        private double m_PausedAt;
+        private double m_ManualTime;
+        // The time (on the system's clock) at which each emitted particle dies.
+        private List<double> m_ParticleDeaths = new List<double>();
+
+        private double Clock
+        {
+            get
+            {
+                if (m_Paused)
+                {
+                    return m_PausedAt;
+                }
+                return ((m_UseUnscaledTime ? Time.unscaledTime : Time.time) + m_ManualTime) * m_SimulationSpeed;
+            }
+        }
+
+        private void Settle()
+        {
+            if (m_Playing && m_Emitting && !m_Loop && !m_Paused && Clock - m_PlayClock >= m_Duration)
+            {
+                m_Emitting = false;
+            }
+            double now = Clock;
+            m_ParticleDeaths.RemoveAll(death => death <= now);
+            if (m_Playing && !m_Emitting && m_ParticleDeaths.Count == 0)
+            {
+                m_Playing = false;
+            }
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                Settle();
+                return m_Playing && !m_Paused;
+            }
+        }
+
+        public bool isEmitting
+        {
+            get
+            {
+                Settle();
+                return m_Emitting && !m_Paused;
+            }
+        }
+
+        public bool isStopped
+        {
+            get
+            {
+                Settle();
+                return !m_Playing && !m_Paused;
+            }
+        }
+
+        public bool isPaused
+        {
+            get { return m_Paused; }
+        }
+
+        public int particleCount
+        {
+            get
+            {
+                Settle();
+                return m_ParticleDeaths.Count;
+            }
+        }
+
+        public float time
+        {
+            get { return m_Playing || m_Paused ? (float)(Clock - m_PlayClock) : 0f; }
+            set { m_PlayClock = Clock - value; }
+        }
+
+        private IEnumerable<ParticleSystem> Systems(bool withChildren)
+        {
+            if (!withChildren)
+            {
+                return new[] { this };
+            }
+            return GetComponentsInChildren<ParticleSystem>(true);
+        }
+
+        public void Play(bool withChildren = true)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren))
+            {
+                if (ps.m_Paused)
+                {
+                    double pausedFor = ps.m_PausedAt - ps.m_PlayClock;
+                    ps.m_Paused = false;
+                    ps.m_PlayClock = ps.Clock - pausedFor;
+                }
+                else if (!ps.m_Playing || !ps.m_Emitting)
+                {
+                    ps.m_PlayClock = ps.Clock;
+                }
+                ps.m_Playing = true;
+                ps.m_Emitting = true;
+            }
+        }
+
+        public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren))
+            {
+                ps.m_Paused = false;
+                ps.m_Emitting = false;
+                if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear)
+                {
+                    ps.m_ParticleDeaths.Clear();
+                }
+                ps.Settle();
+            }
+        }
+
+        public void Pause(bool withChildren = true)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren))
+            {
+                if (!ps.m_Paused)
+                {
+                    ps.m_PausedAt = ps.Clock;
+                    ps.m_Paused = true;
+                }
+            }
+        }
+
+        public void Clear(bool withChildren = true)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren))
+            {
+                ps.m_ParticleDeaths.Clear();
+            }
+        }
+
+        public void Emit(int count)
+        {
+            double death = Clock + m_StartLifetime.Evaluate(0f);
+            for (int i = 0; i < count && m_ParticleDeaths.Count < m_MaxParticles; i++)
+            {
+                m_ParticleDeaths.Add(death);
+            }
+            m_Playing = true;
+        }
+
+        public bool IsAlive(bool withChildren = true)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren))
+            {
+                if (!ps.isStopped)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Moves the system's clock on by t (from its start when restart is set).</summary>
+        public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren))
+            {
+                if (restart)
+                {
+                    ps.m_ParticleDeaths.Clear();
+                    ps.m_PlayClock = ps.Clock;
+                    ps.m_Playing = true;
+                    ps.m_Emitting = true;
+                }
+                ps.m_ManualTime += t;
+                ps.Pause(false);
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,245 @@
+// Stand-in for the engine's Rigidbody (UnityEngine): a holder that keeps what is set; nothing is simulated.
+// Forces change the kept velocity at once as the force mode says (Force/Acceleration over one fixed step,
+// Impulse/VelocityChange immediately; the mass divides Force and Impulse); position and rotation are the transform's.
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Force = 0,
+        Acceleration = 5,
+        Impulse = 1,
+        VelocityChange = 2
+    }
+
+    [System.Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0,
+        FreezePositionX = 2,
+        FreezePositionY = 4,
+        FreezePositionZ = 8,
+        FreezeRotationX = 16,
+        FreezeRotationY = 32,
+        FreezeRotationZ = 64,
+        FreezePosition = 14,
+        FreezeRotation = 112,
+        FreezeAll = 126
+    }
+
+    public enum RigidbodyInterpolation
+    {
+        None = 0,
+        Interpolate = 1,
+        Extrapolate = 2
+    }
+
+    public enum CollisionDetectionMode
+    {
+        Discrete = 0,
+        Continuous = 1,
+        ContinuousDynamic = 2,
+        ContinuousSpeculative = 3
+    }
+
+    public class Rigidbody : Component
+    {
+        private Vector3 m_Velocity;
+        private Vector3 m_AngularVelocity;
+        private float m_Mass = 1f;
+        private bool m_Sleeping;
+
+        public Vector3 velocity
+        {
+            get { return m_Velocity; }
+            set { m_Velocity = value; }
+        }
+
+        public Vector3 angularVelocity
+        {
+            get { return m_AngularVelocity; }
+            set { m_AngularVelocity = Vector3.ClampMagnitude(value, maxAngularVelocity); }
+        }
+
+        public float mass
+        {
+            get { return m_Mass; }
+            set { m_Mass = Mathf.Max(value, 1e-7f); }
+        }
+
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public bool useGravity { get; set; } = true;
+        public bool isKinematic { get; set; }
+        public bool detectCollisions { get; set; } = true;
+        public RigidbodyConstraints constraints { get; set; }
+        public RigidbodyInterpolation interpolation { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+        public Vector3 centerOfMass { get; set; }
+        public float maxAngularVelocity { get; set; } = 7f;
+        public float sleepThreshold { get; set; } = 0.005f;
+
+        public bool freezeRotation
+        {
+            get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
+            set
+            {
+                constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation;
+            }
+        }
+
+        public Vector3 worldCenterOfMass
+        {
+            get { return transform.TransformPoint(centerOfMass); }
+        }
+
+        public Vector3 position
+        {
+            get { return transform.position; }
+            set { transform.position = value; }
+        }
+
+        public Quaternion rotation
+        {
+            get { return transform.rotation; }
+            set { transform.rotation = value; }
+        }
+
+        public void MovePosition(Vector3 position)
+        {
+            transform.position = position;
+        }
+
+        public void MoveRotation(Quaternion rot)
+        {
+            transform.rotation = rot;
+        }
+
+        public void Sleep()
+        {
+            m_Sleeping = true;
+            m_Velocity = Vector3.zero;
+            m_AngularVelocity = Vector3.zero;
+        }
+
+        public void WakeUp()
+        {
+            m_Sleeping = false;
+        }
+
+        public bool IsSleeping()
+        {
+            return m_Sleeping;
+        }
+
+        public Vector3 GetPointVelocity(Vector3 worldPoint)
+        {
+            return m_Velocity + Vector3.Cross(m_AngularVelocity, worldPoint - worldCenterOfMass);
+        }
+
+        #region Forces
+
+        // The change of velocity one call gives (the body's inertia is taken as its mass for torques).
+        private Vector3 VelocityChange(Vector3 amount, ForceMode mode)
+        {
+            switch (mode)
+            {
+                case ForceMode.Force:
+                    return amount * (Time.fixedDeltaTime / m_Mass);
+                case ForceMode.Acceleration:
+                    return amount * Time.fixedDeltaTime;
+                case ForceMode.Impulse:
+                    return amount / m_Mass;
+                default:
+                    return amount;
+            }
+        }
+
+        private static Vector3 Mask(Vector3 change, RigidbodyConstraints c, RigidbodyConstraints fx, RigidbodyConstraints fy, RigidbodyConstraints fz)
+        {
+            return new Vector3((c & fx) != 0 ? 0f : change.x, (c & fy) != 0 ? 0f : change.y, (c & fz) != 0 ? 0f : change.z);
+        }
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic)
+            {
+                return;
+            }
+            m_Sleeping = false;
+            m_Velocity += Mask(VelocityChange(force, mode), constraints,
+                RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
+        }
+
+        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(new Vector3(x, y, z), mode);
+        }
+
+        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(transform.TransformDirection(force), mode);
+        }
+
+        public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
+        {
+            AddRelativeForce(new Vector3(x, y, z), mode);
+        }
+
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic)
+            {
+                return;
+            }
+            m_Sleeping = false;
+            angularVelocity = m_AngularVelocity + Mask(VelocityChange(torque, mode), constraints,
+                RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
+        }
+
+        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force)
+        {
+            AddTorque(new Vector3(x, y, z), mode);
+        }
+
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+            AddTorque(transform.TransformDirection(torque), mode);
+        }
+
+        public void AddRelativeTorque(float x, float y, float z, ForceMode mode = ForceMode.Force)
+        {
+            AddRelativeTorque(new Vector3(x, y, z), mode);
+        }
+
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(force, mode);
+            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
+        }
+
+        /// <summary>As the engine: the force falls off linearly with the distance from the explosion to the body
+        /// (none beyond the radius; a radius of 0 gives the full force), pointing from the explosion (lowered by
+        /// upwardsModifier) to the body.</summary>
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+        {
+            Vector3 center = worldCenterOfMass;
+            Vector3 closest = center;
+            Collider collider = GetComponentInChildren<Collider>();
+            if (collider != null && collider.enabled)
+            {
+                closest = collider.ClosestPoint(explosionPosition);
+            }
+            float distance = Vector3.Distance(closest, explosionPosition);
+            if (explosionRadius > 0f && distance > explosionRadius)
+            {
+                return;
+            }
+            float scale = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
+            Vector3 origin = explosionPosition - Vector3.up * upwardsModifier;
+            Vector3 direction = (center - origin).normalized;
+            AddForce(direction * (explosionForce * scale), mode);
+        }
+
+        #endregion
+    }
+}

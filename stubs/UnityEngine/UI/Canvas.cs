@@ -1,0 +1,138 @@
+// Stand-in for the engine's Canvas and RenderMode (UnityEngine): a holder that keeps what is set; nothing is drawn.
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay = 0,
+        ScreenSpaceCamera = 1,
+        WorldSpace = 2
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class Canvas : Behaviour
+    {
+        [SerializeField]
+        private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
+
+        [SerializeField]
+        private Camera m_Camera;
+
+        [SerializeField]
+        private float m_PlaneDistance = 100f;
+
+        [SerializeField]
+        private float m_ScaleFactor = 1f;
+
+        [SerializeField]
+        private float m_ReferencePixelsPerUnit = 100f;
+
+        [SerializeField]
+        private bool m_OverrideSorting;
+
+        [SerializeField]
+        private bool m_PixelPerfect;
+
+        [SerializeField]
+        private int m_SortingOrder;
+
+        [SerializeField]
+        private string m_SortingLayerName = "Default";
+
+        [SerializeField]
+        private int m_TargetDisplay;
+
+        public RenderMode renderMode
+        {
+            get { return m_RenderMode; }
+            set { m_RenderMode = value; }
+        }
+
+        public Camera worldCamera
+        {
+            get { return m_Camera; }
+            set { m_Camera = value; }
+        }
+
+        public float planeDistance
+        {
+            get { return m_PlaneDistance; }
+            set { m_PlaneDistance = value; }
+        }
+
+        public float scaleFactor
+        {
+            get { return m_ScaleFactor; }
+            set { m_ScaleFactor = value; }
+        }
+
+        public float referencePixelsPerUnit
+        {
+            get { return m_ReferencePixelsPerUnit; }
+            set { m_ReferencePixelsPerUnit = value; }
+        }
+
+        public bool overrideSorting
+        {
+            get { return m_OverrideSorting; }
+            set { m_OverrideSorting = value; }
+        }
+
+        public bool pixelPerfect
+        {
+            get { return m_PixelPerfect; }
+            set { m_PixelPerfect = value; }
+        }
+
+        public int sortingOrder
+        {
+            get { return m_SortingOrder; }
+            set { m_SortingOrder = value; }
+        }
+
+        public string sortingLayerName
+        {
+            get { return m_SortingLayerName; }
+            set { m_SortingLayerName = value; }
+        }
+
+        public int targetDisplay
+        {
+            get { return m_TargetDisplay; }
+            set { m_TargetDisplay = value; }
+        }
+
+        /// <summary>A canvas with no canvas above it.</summary>
+        public bool isRootCanvas
+        {
+            get
+            {
+                Transform parent = transform.parent;
+                return parent == null || parent.GetComponentInParent<Canvas>() == null;
+            }
+        }
+
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                Transform t = transform.parent;
+                while (t != null)
+                {
+                    Canvas c = t.GetComponent<Canvas>();
+                    if (c != null)
+                    {
+                        root = c;
+                    }
+                    t = t.parent;
+                }
+                return root;
+            }
+        }
+
+        /// <summary>Layouts are not computed by the stand-in, so there is nothing to bring up to date.</summary>
+        public static void ForceUpdateCanvases()
+        {
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for the engine's CanvasScaler (UnityEngine.UI): keeps its scale settings; the canvas is not rescaled.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(Canvas))]
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode
+        {
+            ConstantPixelSize,
+            ScaleWithScreenSize,
+            ConstantPhysicalSize
+        }
+
+        [SerializeField]
+        private ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
+
+        [SerializeField]
+        protected float m_ScaleFactor = 1;
+
+        [SerializeField]
+        protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
+
+        [SerializeField]
+        protected float m_MatchWidthOrHeight = 0;
+
+        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
+        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
+        public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
+        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
+    }
+}

@@ -1,0 +1,102 @@
+// Stand-in for the engine's Slider (UnityEngine.UI): a value kept within min/max (rounded for whole numbers); a change invokes onValueChanged.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField]
+        private float m_MinValue = 0;
+
+        [SerializeField]
+        private float m_MaxValue = 1;
+
+        [SerializeField]
+        private bool m_WholeNumbers = false;
+
+        [SerializeField]
+        protected float m_Value;
+
+        [SerializeField]
+        private SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public float minValue
+        {
+            get { return m_MinValue; }
+            set { m_MinValue = value; Set(m_Value); }
+        }
+
+        public float maxValue
+        {
+            get { return m_MaxValue; }
+            set { m_MaxValue = value; Set(m_Value); }
+        }
+
+        public bool wholeNumbers
+        {
+            get { return m_WholeNumbers; }
+            set { m_WholeNumbers = value; Set(m_Value); }
+        }
+
+        public virtual float value
+        {
+            get { return wholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            set { Set(value); }
+        }
+
+        public float normalizedValue
+        {
+            get
+            {
+                if (Mathf.Approximately(minValue, maxValue))
+                {
+                    return 0;
+                }
+                return Mathf.InverseLerp(minValue, maxValue, value);
+            }
+            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
+        }
+
+        public SliderEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public virtual void SetValueWithoutNotify(float input)
+        {
+            Set(input, false);
+        }
+
+        private float ClampValue(float input)
+        {
+            float newValue = Mathf.Clamp(input, minValue, maxValue);
+            if (wholeNumbers)
+            {
+                newValue = Mathf.Round(newValue);
+            }
+            return newValue;
+        }
+
+        private void Set(float input, bool sendCallback = true)
+        {
+            float newValue = ClampValue(input);
+            if (m_Value == newValue)
+            {
+                return;
+            }
+
+            m_Value = newValue;
+            if (sendCallback)
+            {
+                m_OnValueChanged.Invoke(newValue);
+            }
+        }
+    }
+}
