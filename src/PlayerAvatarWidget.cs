@@ -17,6 +17,10 @@ using UnityEngine.UI;
 public class AvatarWidgetSetup
 {
     public bool UseCustomOffset;
+    /// <summary>
+    /// The follower's offset from its player while following, used when UseCustomOffset is set.
+    /// </summary>
+    public Vector2 FollowerOffset;
     public DisplayMode Mode;
     public AnimalDisplayMode AnimalMode;
     public float Spacing = -125;

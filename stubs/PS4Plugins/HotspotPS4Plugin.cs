@@ -1,5 +1,5 @@
-// Stand-in for the console's Wi-Fi hotspot plugin HotspotPS4Plugin (LansaRex): this machine has no console hotspot, so it
-// never runs and its network info is empty.
+// Stand-in for the console's Wi-Fi hotspot plugin HotspotPS4Plugin (LansaRex): only its network-info record is used;
+// this machine has no console hotspot, so the info the game holds stays empty.
 namespace LansaRex
 {
     public static class HotspotPS4Plugin
@@ -10,29 +10,6 @@ namespace LansaRex
             public string WifiName;
             public string WifiPassword;
             public string IPAddress;
-        }
-
-        /// <summary>Whether the hotspot is up: never here.</summary>
-        public static bool IsRunning()
-        {
-            return false;
-        }
-
-        /// <summary>Asks the console to open its hotspot; returns whether it started (never here).</summary>
-        public static bool Start()
-        {
-            return false;
-        }
-
-        /// <summary>Closes the hotspot (there is none here).</summary>
-        public static void Stop()
-        {
-        }
-
-        /// <summary>The running hotspot's name, password and address: all empty here.</summary>
-        public static WifiInfo GetWifiInfo()
-        {
-            return new WifiInfo();
         }
     }
 }

@@ -8,6 +8,7 @@ using GalvoNor;
 using System.Collections.Generic;
 using System.Linq;
 using LansaRex;
+using LansaRex.BelmeLix;
 using UnityEngine.Events.CustomEvents;
 
 namespace Frantics.UI

@@ -1,5 +1,6 @@
 // Stand-in for the engine's NetworkClient (UnityEngine.Networking): the client's connection to a server and the handlers installed on it.
-// Connect reaches a server listening in this process; a connection opened by another transport is taken with Connect(NetworkConnection).
+// Connect reaches a server listening on that port in this process directly, any other over TCP (TcpTransport: the result arrives in a
+// later frame); a connection opened by another transport is taken with Connect(NetworkConnection).
 using System.Collections.Generic;
 
 namespace UnityEngine.Networking
@@ -13,6 +14,8 @@ namespace UnityEngine.Networking
         private ConnectionConfig m_Config;
         private string m_ServerIp = string.Empty;
         private int m_ServerPort;
+        private int m_ConnectAttempt;
+        private bool m_Connecting;
 
         public NetworkClient()
         {
@@ -37,6 +40,12 @@ namespace UnityEngine.Networking
         public bool isConnected
         {
             get { return m_Connection != null && m_Connection.isConnected; }
+        }
+
+        /// <summary>True while a TCP connect runs in the background.</summary>
+        public bool isConnecting
+        {
+            get { return m_Connecting; }
         }
 
         public string serverIp
@@ -85,13 +94,15 @@ namespace UnityEngine.Networking
         }
 
         /// <summary>
-        /// Connects to the server listening on serverPort in this process: the server gets its Connect message, then this client.
-        /// With no such server the attempt fails and this client gets its Disconnect message.
+        /// Connects to the server: one listening on serverPort in this process is reached at once (the server gets its Connect message,
+        /// then this client); any other over TCP, in the background: a later frame gives this client its Connect message, or, when no
+        /// server answers within the config's ConnectTimeout and MaxConnectionAttempt, its Disconnect message.
         /// </summary>
         public void Connect(string serverIp, int serverPort)
         {
             m_ServerIp = serverIp;
             m_ServerPort = serverPort;
+            m_ConnectAttempt++;
 
             if (NetworkServer.active && NetworkServer.listenPort == serverPort)
             {
@@ -99,9 +110,35 @@ namespace UnityEngine.Networking
                 return;
             }
 
-            Debug.LogWarning("NetworkClient: no server listening on port " + serverPort + " in this process (" + serverIp + ")");
+            m_Connecting = true;
+            TcpTransport.BeginConnect(this, m_ConnectAttempt, serverIp, serverPort, m_Config);
+        }
+
+        /// <summary>The TCP connect of the given attempt succeeded; false when this client gave up on that attempt meanwhile.</summary>
+        internal bool OnTransportConnected(int attempt, NetworkConnection openConnection)
+        {
+            if (attempt != m_ConnectAttempt || !s_Clients.Contains(this))
+            {
+                return false;
+            }
+
+            m_Connecting = false;
+            Connect(openConnection);
+            return true;
+        }
+
+        /// <summary>The TCP connect of the given attempt failed: this client gets its Disconnect message.</summary>
+        internal void OnTransportConnectFailed(int attempt, string error)
+        {
+            if (attempt != m_ConnectAttempt || !s_Clients.Contains(this))
+            {
+                return;
+            }
+
+            m_Connecting = false;
+            Debug.LogWarning("NetworkClient: can't connect to " + m_ServerIp + ":" + m_ServerPort + ": " + error);
             m_Connection = new NetworkConnection();
-            m_Connection.address = serverIp;
+            m_Connection.address = m_ServerIp;
             InstallHandlers(m_Connection);
             m_Connection.InvokeHandlerNoData(MsgType.Disconnect);
         }
@@ -142,8 +179,11 @@ namespace UnityEngine.Networking
             return m_Connection.SendByChannel(msgType, msg, channelId);
         }
 
+        /// <summary>Closes the connection; a TCP connect still running is given up.</summary>
         public void Disconnect()
         {
+            m_ConnectAttempt++;
+            m_Connecting = false;
             if (m_Connection != null)
             {
                 m_Connection.Disconnect();

@@ -1,5 +1,6 @@
 // Stand-in for the engine's NetworkManager (UnityEngine.Networking): starts and stops the server and the client and turns their connect,
 // disconnect and error messages into the virtual On* calls a game's manager overrides. No scenes or player objects are spawned.
+// Its Update delivers, during the frame, what the TCP transport received (NetworkTransport.Pump); a subclass overriding Update calls base.Update.
 using UnityEngine.Networking.NetworkSystem;
 
 namespace UnityEngine.Networking
@@ -62,9 +63,18 @@ namespace UnityEngine.Networking
             }
         }
 
+        #region Frame
+        /// <summary>Hands over the connections and messages the transport received since the last frame.</summary>
+        protected virtual void Update()
+        {
+            NetworkTransport.Pump();
+        }
+        #endregion
+
         #region Start and stop
         public virtual bool StartServer()
         {
+            NetworkServer.Configure(connectionConfig, m_MaxConnections);
             if (!NetworkServer.Listen(m_NetworkPort))
             {
                 Debug.LogError("StartServer listen failed.");

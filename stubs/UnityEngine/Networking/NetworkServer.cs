@@ -1,7 +1,9 @@
 // Stand-in for the engine's NetworkServer (UnityEngine.Networking): the server's connections and the handlers installed on each of them.
-// Listening accepts in-process clients (NetworkClient.Connect to the listening port) and connections added by another transport.
+// Listening accepts in-process clients (NetworkClient.Connect to the listening port), TCP connections from other processes (TcpTransport,
+// on 127.0.0.1 unless Listen is given another address; not with dontListen) and connections added by another transport.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Net;
 
 namespace UnityEngine.Networking
 {
@@ -11,15 +13,36 @@ namespace UnityEngine.Networking
         private static readonly List<NetworkConnection> s_Connections = new List<NetworkConnection>();
         private static bool s_Active;
         private static int s_ListenPort;
+        private static string s_ListenAddress = string.Empty;
+        private static ConnectionConfig s_Config;
+        private static int s_MaxConnections;
 
         public static bool active
         {
             get { return s_Active; }
         }
 
+        /// <summary>The port listened on (the one taken, when Listen was given 0).</summary>
         public static int listenPort
         {
             get { return s_ListenPort; }
+        }
+
+        /// <summary>The address TCP connections are accepted on; empty when not listening over TCP.</summary>
+        public static string listenAddress
+        {
+            get { return s_ListenAddress; }
+        }
+
+        /// <summary>As the engine: no network listening, only clients of this process connect.</summary>
+        public static bool dontListen { get; set; }
+
+        /// <summary>The settings of the connections accepted from now on (timeouts) and how many may be open at once (0: any).</summary>
+        public static bool Configure(ConnectionConfig config, int maxConnections)
+        {
+            s_Config = config;
+            s_MaxConnections = maxConnections;
+            return true;
         }
 
         public static ReadOnlyCollection<NetworkConnection> connections
@@ -34,14 +57,40 @@ namespace UnityEngine.Networking
 
         public static bool Listen(int serverPort)
         {
-            s_ListenPort = serverPort;
-            s_Active = true;
-            return true;
+            return Listen(IPAddress.Loopback, serverPort);
         }
 
         public static bool Listen(string ipAddress, int serverPort)
         {
-            return Listen(serverPort);
+            IPAddress address;
+            if (!IPAddress.TryParse(ipAddress, out address))
+            {
+                Debug.LogError("NetworkServer: not an IP address: " + ipAddress);
+                return false;
+            }
+            return Listen(address, serverPort);
+        }
+
+        private static bool Listen(IPAddress address, int serverPort)
+        {
+            if (dontListen)
+            {
+                s_ListenPort = serverPort;
+                s_ListenAddress = string.Empty;
+                s_Active = true;
+                return true;
+            }
+
+            int boundPort;
+            if (!TcpTransport.StartListening(address, serverPort, s_Config, s_MaxConnections, out boundPort))
+            {
+                return false;
+            }
+
+            s_ListenPort = boundPort;
+            s_ListenAddress = address.ToString();
+            s_Active = true;
+            return true;
         }
 
         /// <summary>Installed on every current and future connection.</summary>
@@ -149,10 +198,12 @@ namespace UnityEngine.Networking
         /// <summary>Closes every connection, stops listening and forgets the handlers.</summary>
         public static void Shutdown()
         {
+            TcpTransport.StopListening();
             DisconnectAll();
             s_Handlers.Clear();
             s_Active = false;
             s_ListenPort = 0;
+            s_ListenAddress = string.Empty;
         }
     }
 }

@@ -1,4 +1,6 @@
-// Stand-in for the engine's NetworkTransport (UnityEngine.Networking): answers about connections as the transport would; nothing is queued.
+// Stand-in for the engine's NetworkTransport (UnityEngine.Networking): answers about connections as the transport would; writes go out at
+// once, so no send queue builds up. Pump (no engine counterpart) delivers what the TCP transport received: NetworkManager.Update calls it
+// once a frame; a program or test that uses the networking without a NetworkManager calls it itself.
 using System.Collections.Generic;
 
 namespace UnityEngine.Networking
@@ -54,6 +56,12 @@ namespace UnityEngine.Networking
 
             error = (byte)NetworkError.Ok;
             return conn.address;
+        }
+
+        /// <summary>Main thread, during the frame: accepted connections, finished connects and received messages are handed over.</summary>
+        public static void Pump()
+        {
+            TcpTransport.Pump();
         }
 
         /// <summary>Messages are handed over when sent, so no queue builds up.</summary>
