@@ -12,6 +12,7 @@ namespace Host.Scenes
         {
             GameObject root = SceneKit.Root("Core");
             Object.DontDestroyOnLoad(root);
+            SceneKit.Make<Frantics.Core.TimeManager>("TimeManager", root.transform);
             SceneKit.Make<GalvoNor.Audio.GlobalAudioManager>("GlobalAudioManager", root.transform);
             root.SetActive(true);
         }

@@ -1,7 +1,6 @@
+using Frantics.Core;
 using GalvoNor.Audio;
-using Host;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,13 +12,10 @@ namespace Game.Tests
         [Fact]
         public void TvBootBuildsTheBootObjectWithItsManagers()
         {
-            Engine.Reset();
-            Program.Boot(HostOptions.Parse(new[] { "server", "--players", "4" }));
-            Engine.Step();
+            TvBoot.Start();
 
-            var audio = Object.FindObjectOfType<GlobalAudioManager>();
-            Assert.NotNull(audio);
-            Assert.Equal("Core", audio.transform.parent.name);
+            Assert.Equal("Core", Object.FindObjectOfType<GlobalAudioManager>().transform.parent.name);
+            Assert.Same(TimeManager.Instance, Object.FindObjectOfType<TimeManager>());
         }
 
         [Fact]

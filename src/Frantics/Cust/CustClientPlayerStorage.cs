@@ -1,5 +1,4 @@
 using GalvoNor;
-using LansaRex.Localisation;
 using UnityEngine;
 
 namespace Frantics.Cust

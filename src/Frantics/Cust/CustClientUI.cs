@@ -3,7 +3,6 @@ using GalvoNor.Audio;
 using Frantics.Core;
 using Frantics.UI;
 using Frantics.UIClient;
-using LansaRex.Localisation;
 using UnityEngine;
 
 namespace Frantics.Cust

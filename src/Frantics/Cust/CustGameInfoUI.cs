@@ -1,5 +1,4 @@
 using LansaRex;
-using LansaRex.Localisation;
 using TMPro;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using LansaRex;
 using DG.Tweening;
 using Frantics.Cust;
-using Frantics.Trappy;
 using Frantics.UI;
 using Frantics.UIClient;
 using Frantics.UIServer;

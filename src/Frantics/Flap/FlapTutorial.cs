@@ -2,7 +2,6 @@ using System.Collections;
 using Frantics.Core;
 using GalvoNor;
 using UnityEngine;
-using Frantics.UIClient.UiElements;
 
 namespace Frantics.Flap
 {
@@ -99,7 +98,7 @@ namespace Frantics.Flap
         KNEvents.Instance.Raise( new FlapButtonUpMessageEvent()
         {
           PlayerGuid = FlapSceneContext.PlayerManager.Players[ i ].Guid,
-          Message = new ButtonUpMessage() { ButtonId = (int)ButtonType.ACTION }
+          Message = new ButtonUpMessage() { ButtonId = 1 } // the action button, the id FlapAI sends
         } );
       }
 

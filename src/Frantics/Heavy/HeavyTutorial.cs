@@ -4,7 +4,6 @@ using Frantics.UI;
 using Frantics.UIClient;
 using GalvoNor;
 using UnityEngine;
-using Frantics.Hot;
 
 namespace Frantics.Heavy
 {

@@ -1,4 +1,3 @@
-using Frantics.Trappy;
 using Frantics.UIClient;
 using Frantics.UIServer;
 using UnityEngine;

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using Frantics.Core;
+using TMPro;
 using UnityEngine;
 
 namespace Frantics
@@ -56,6 +58,28 @@ namespace Frantics
 		}
 
 		#endregion // Delayed actions
+
+		#region Text
+
+		/// <summary>
+		/// Counts the number shown in the text from one value to the other over the time, then shows
+		/// the last value exactly. Run it with StartCoroutine. With realtime the count runs on the
+		/// TimeManager's clock (real time that stops while the game is paused, like
+		/// WaitForPlatypusRealtime), else on scaled game time.
+		/// </summary>
+		public static IEnumerator AnimateTextCount(this MonoBehaviour behaviour, TMP_Text text, int from, int to, float time, bool realtime)
+		{
+			float elapsed = 0f;
+			while (elapsed < time)
+			{
+				text.text = Mathf.RoundToInt(Mathf.Lerp(from, to, elapsed / time)).ToString();
+				yield return null;
+				elapsed += realtime ? TimeManager.Instance.PlatypusDeltaTime : Time.deltaTime;
+			}
+			text.text = to.ToString();
+		}
+
+		#endregion // Text
 
 		#region UI
 

@@ -86,9 +86,9 @@ namespace LansaRex.BelmeLix
                 m_OrigFontMatName   = m_Text.fontSharedMaterial.name;
             }
 			
-			if ( Frantics.Core.FontManager.Instance )
+			if ( global::Frantics.Core.FontManager.Instance )
 			{
-				LanguageFontConfig fontConfig = Frantics.Core.FontManager.Instance.GetFontConfig( m_OrigFontMatName );
+				LanguageFontConfig fontConfig = global::Frantics.Core.FontManager.Instance.GetFontConfig( m_OrigFontMatName );
 				
 				if ( fontConfig != null && fontConfig.FontAsset != m_Text.font )
 				{
