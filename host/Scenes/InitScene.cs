@@ -1,20 +1,108 @@
+using Frantics;
+using Frantics.Avatars;
+using Frantics.Core;
+using Frantics.UIServer;
+using GalvoNor.Audio;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Host.Scenes
 {
     /// <summary>
-    /// InitScene_server: the boot object that holds the managers the game's classes expect, kept
-    /// across scene loads.
+    /// InitScene_server: the boot object "Core" that holds the managers the game's classes expect,
+    /// kept across scene loads, in the order the scene wakes them.
     /// </summary>
     public static class InitScene
     {
+        private static readonly AvatarInfo.EAnimalType[] s_Animals =
+        {
+            AvatarInfo.EAnimalType.BABOON, AvatarInfo.EAnimalType.CHICKEN, AvatarInfo.EAnimalType.COW, AvatarInfo.EAnimalType.ELEPHANT,
+            AvatarInfo.EAnimalType.ELK, AvatarInfo.EAnimalType.HOUND, AvatarInfo.EAnimalType.CROC, AvatarInfo.EAnimalType.GIRAFFE,
+        };
+
+        private static readonly Color[] s_Colors = { Color.red, Color.blue, Color.green, Color.yellow, Color.magenta, Color.cyan, Color.white, Color.gray };
+
         public static void BuildServer(HostOptions options)
         {
+            MyNetworkManager.AIPlayerCount = options.Players;
+
             GameObject root = SceneKit.Root("Core");
             Object.DontDestroyOnLoad(root);
-            SceneKit.Make<Frantics.Core.TimeManager>("TimeManager", root.transform);
-            SceneKit.Make<GalvoNor.Audio.GlobalAudioManager>("GlobalAudioManager", root.transform);
+            Transform core = root.transform;
+
+            SceneKit.Make<TimeManager>("TimeManager", core);
+            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core);
+            BuildAvatars(core);
+            SceneKit.Make<MyNetworkManager>("MyNetworkManager", core);
+            SceneKit.Make<ScoringManager>("ScoringManager", core);
+            SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
+            BuildTransitionCover(core);
+            SceneKit.Make<SceneLoader>("SceneLoader", core);
+            SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
+            SceneKit.Make<FlowManager>("FlowManager", core);
+
             root.SetActive(true);
+        }
+
+        /// <summary>One loading definition (icon and menu picture left empty) per game the build holds, and the crown final.</summary>
+        private static MinigameLoadingDefinitions LoadingDefinitions()
+        {
+            var definitions = new System.Collections.Generic.List<MinigameLoadingDefinition>();
+            foreach (MiniGame game in Frantics.Wrapper.EnabledGames.LoadDefaultRules().GamesToPlay)
+            {
+                definitions.Add(new MinigameLoadingDefinition { Name = game.levelName });
+            }
+            definitions.Add(new MinigameLoadingDefinition { Name = "FinalCrowns" });
+            return ScriptableObject.CreateInstance<MinigameLoadingDefinitions>().Set("m_Definitions", definitions);
+        }
+
+        /// <summary>The avatars and colour sets that players are given, and the avatar factory with one prefab per animal.</summary>
+        private static void BuildAvatars(Transform core)
+        {
+            int count = s_Animals.Length;
+            var avatars = new AvatarInfo[count];
+            var colors = new PlayerColors[count];
+            var prefabs = new PlayerAvatarView[count];
+            for (int i = 0; i < count; i++)
+            {
+                avatars[i] = ScriptableObject.CreateInstance<AvatarInfo>();
+                avatars[i].name = s_Animals[i].ToString();
+                avatars[i].Set("m_AnimalType", s_Animals[i]).Set("m_NameKey", "GEN_Animal_" + s_Animals[i]);
+                colors[i] = new PlayerColors { AvatarColor = s_Colors[i], UIColor = s_Colors[i], UISecondaryColor = s_Colors[i] };
+                GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
+                prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Fill();
+            }
+            SceneKit.Make<AvatarDistributor>("AvatarDistributor", core)
+                .Set("m_avatars", avatars)
+                .Set("m_PlayerColors", colors)
+                .Set("DefaultColors", new PlayerColors { AvatarColor = Color.white, UIColor = Color.white, UISecondaryColor = Color.gray });
+
+            var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);
+            var generalLimits = ScriptableObject.CreateInstance<AvatarCustomizeOptions>();
+            generalLimits.name = "GeneralLimits";
+            SceneKit.Make<PlayerAvatarFactory>("PlayerAvatarFactory", core)
+                .Set("m_AvatarPrefabList", prefabList)
+                .Set("m_CustomizeOptionsPrefab", new[] { generalLimits })
+                .Fill();
+        }
+
+        /// <summary>
+        /// The page-turn cover shown between levels. Its animator stays on an inactive object: the
+        /// stand-in's animator plays no states, and the cover's waits end when its object is inactive.
+        /// </summary>
+        private static void BuildTransitionCover(Transform core)
+        {
+            TransitionCover cover = SceneKit.Make<TransitionCover>("TransitionCover", core);
+            TransitionBasicAnimation animation = SceneKit.Make<TransitionBasicAnimation>("TransitionAnimation", cover.transform).Fill();
+            animation.Set("m_CoverStateName", "Cover").Set("m_EndStateName", "Idle");
+            ((Animator)typeof(TransitionBasicAnimation).GetField("m_TransitionAnimator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(animation)).gameObject.SetActive(false);
+            cover.Set("m_TransitionAnimation", animation);
+            UIServerInstructionView instructions = SceneKit.Ui<UIServerInstructionView>("Instructions", cover.transform)
+                .Set("m_MessageWidgetPrefab", Widgets.MessageWidget().gameObject)
+                .Set("m_ScoreTableWidgetPrefab", SceneKit.Template<UIServerScoreTable>().Set("m_AvatarWidgetPrefab", SceneKit.Prefab<PlayerAvatarWidget>().gameObject).Fill().gameObject)
+                .Fill();
+            cover.Set("m_Instructions", instructions);
+            cover.Fill();
         }
     }
 }

@@ -1,3 +1,4 @@
+using Frantics;
 using UnityEngine.StandIn;
 
 namespace Host.Scenes
@@ -7,7 +8,9 @@ namespace Host.Scenes
     {
         public static void RegisterAll(HostOptions options)
         {
-            Engine.RegisterScene(Frantics.EssentialSceneNames.GetServerSceneName(Frantics.EssentialSceneNames.SCENE_INIT), () => InitScene.BuildServer(options));
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildServer(options));
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), () => Cust.BuildServer(options));
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildServer);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
+using Object = UnityEngine.Object;
 
 namespace Host.Scenes
 {
@@ -16,6 +17,63 @@ namespace Host.Scenes
     public static class SceneFill
     {
         private const int MaxDepth = 4;
+
+        /// <summary>The plain kind a scene would hold where a field names an abstract engine type.</summary>
+        private static readonly Dictionary<Type, Type> s_Concrete = new Dictionary<Type, Type>
+        {
+            { typeof(TMPro.TMP_Text), typeof(TMPro.TextMeshProUGUI) },
+            { typeof(UnityEngine.UI.Graphic), typeof(UnityEngine.UI.Image) },
+            { typeof(UnityEngine.UI.MaskableGraphic), typeof(UnityEngine.UI.Image) },
+            { typeof(UnityEngine.UI.Selectable), typeof(UnityEngine.UI.Button) },
+            { typeof(Collider), typeof(BoxCollider) },
+            { typeof(Renderer), typeof(MeshRenderer) },
+            { typeof(LansaRex.CameraSystem.BaseCameraModule), typeof(LansaRex.CameraSystem.FixedCameraModule) },
+        };
+
+        /// <summary>Components that the scene's objects hold beside the one a field names, because that one's code reads them.</summary>
+        private static readonly Dictionary<Type, Type[]> s_Companions = new Dictionary<Type, Type[]>
+        {
+            { typeof(PlayerAvatarWidget), new[] { typeof(UIFollower), typeof(CanvasGroup) } },
+            { typeof(Frantics.UIServer.UIServerImageScaleAnimation), new[] { typeof(UIFollower) } },
+            { typeof(Frantics.UI.UIServerMessageWidget), new[] { typeof(CanvasGroup) } },
+            { typeof(Frantics.UIServer.UIServerGameTimer), new[] { typeof(CanvasGroup), typeof(Animator) } },
+            { typeof(Frantics.UI.CountdownUI), new[] { typeof(Animator), typeof(AnimationCallback) } },
+            { typeof(Frantics.UIServer.UIHelp), new[] { typeof(Canvas) } },
+            { typeof(LansaRex.CameraSystem.ModularCamera), new[] { typeof(Camera) } },
+            { typeof(Frantics.PlayerComponents.ServerPlayer), new[] { typeof(Rigidbody), typeof(CapsuleCollider) } },
+            { typeof(Frantics.SelScreenNavigator), new[] { typeof(Canvas) } },
+            { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
+            { typeof(Frantics.SelMessagePanel), new[] { typeof(CanvasGroup), typeof(UnityEngine.UI.Image) } },
+            { typeof(Frantics.SelMenuButton), new[] { typeof(UnityEngine.UI.Button) } },
+        };
+
+        /// <summary>Prefab kinds whose templates need values a plain fill can't give: made by their own builder.</summary>
+        private static readonly Dictionary<Type, Func<Component>> s_Templates = new Dictionary<Type, Func<Component>>
+        {
+            { typeof(Frantics.UI.UIServerMessageWidget), Widgets.MessageWidget },
+            { typeof(Frantics.UIButtonsAvailable), Widgets.ButtonsAvailable },
+        };
+
+        /// <summary>Kinds that a scene links by hand (one screen to another): never made up, left empty when a builder does not set them.</summary>
+        private static readonly Type[] s_Linked = { typeof(Frantics.SelBaseScreenController) };
+
+        /// <summary>Adds the companions of a kind (and of its base kinds) that the object does not hold yet.</summary>
+        public static void AddCompanions(GameObject go, Type type)
+        {
+            for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
+            {
+                if (s_Companions.TryGetValue(t, out Type[] companions))
+                {
+                    foreach (Type companion in companions)
+                    {
+                        if (go.GetComponent(companion) == null)
+                        {
+                            go.AddComponent(companion);
+                        }
+                    }
+                }
+            }
+        }
 
         public static T Fill<T>(this T component) where T : Component
         {
@@ -47,6 +105,14 @@ namespace Host.Scenes
             }
         }
 
+        /// <summary>A plain UI object: a rect with a text child, which code that looks for a label or a first child finds.</summary>
+        private static GameObject WithLabel(GameObject go)
+        {
+            go.AddComponent<RectTransform>();
+            SceneKit.Make("Text", go.transform).AddComponent<TMPro.TextMeshProUGUI>();
+            return go;
+        }
+
         private static bool IsSerialized(FieldInfo field)
         {
             return (field.IsPublic || field.IsDefined(typeof(SerializeField), true)) && !field.IsNotSerialized && !field.IsInitOnly;
@@ -54,29 +120,50 @@ namespace Host.Scenes
 
         private static bool IsEmpty(object value)
         {
-            return value == null || (value is UnityEngine.Object o && o == null);
+            return value == null || (value is Object o && o == null);
         }
 
         private static object Make(Type type, string fieldName, Transform parent, int depth, HashSet<Type> building)
         {
             string name = fieldName.StartsWith("m_") ? fieldName.Substring(2) : fieldName;
             bool prefab = name.IndexOf("Prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("Template", StringComparison.OrdinalIgnoreCase) >= 0;
-            if (building.Contains(type) || type.IsAbstract || type.IsInterface)
+            if (s_Concrete.TryGetValue(type, out Type concrete))
+            {
+                type = concrete;
+            }
+            if (building.Contains(type) || type.IsAbstract || type.IsInterface || s_Linked.Any(t => t.IsAssignableFrom(type)))
             {
                 return null;
             }
             if (type == typeof(GameObject))
             {
-                return prefab ? Engine.CreatePrefab(name) : SceneKit.Make(name, parent);
+                return WithLabel(prefab ? Engine.CreatePrefab(name) : SceneKit.Make(name, parent));
+            }
+            if (type == typeof(RectTransform))
+            {
+                return WithLabel(SceneKit.Make(name, parent)).AddComponent<RectTransform>();
             }
             if (type == typeof(Transform))
             {
                 return SceneKit.Make(name, parent).transform;
             }
+            if (prefab && s_Templates.TryGetValue(type, out Func<Component> template))
+            {
+                return template();
+            }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 GameObject go = prefab ? Engine.CreatePrefab(name) : SceneKit.Make(name, parent);
+                go.AddComponent<RectTransform>();
                 Component component = go.GetComponent(type) ?? go.AddComponent(type);
+                AddCompanions(go, type);
+                foreach (Component companion in go.GetComponents<Component>())
+                {
+                    if (companion != component)
+                    {
+                        Fill(companion, depth + 1, building);
+                    }
+                }
                 building.Add(type);
                 Fill(component, depth + 1, building);
                 building.Remove(type);
@@ -91,6 +178,12 @@ namespace Host.Scenes
             if (type == typeof(Material))
             {
                 return new Material((Shader)null) { name = name };
+            }
+            if (typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                var asset = (Object)Activator.CreateInstance(type);
+                asset.name = name;
+                return asset;
             }
             return null;
         }

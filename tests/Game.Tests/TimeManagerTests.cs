@@ -24,6 +24,7 @@ namespace Game.Tests
         {
             TvBoot.Start();
             var waiter = new GameObject("Waiter").AddComponent<Waiter>();
+            Object.DontDestroyOnLoad(waiter.gameObject);
             waiter.StartCoroutine(waiter.WaitOneSecond());
 
             TimeManager.Instance.SetPaused(true);

@@ -98,7 +98,7 @@ namespace Frantics.Bike
                     p.BaseClientState.ActionButtonInteractable = false;
                     p.BikeButtonUp();
                     BikeSceneContext.SpecificPlayerManager.SpawnPlayerToPosition(p.Guid);
-					ParticleHelper.PlayParticleSystem(ParticleList.ParticleSystems.PRT_IMP_WHITEPUFF, p.cachedTransform.position);
+					ParticleHelper.PlayParticleSystem(ParticleList.ParticleSystems.PRT_IMP_WHITEPUFF, p.cachedTransform.position, Vector3.up);
 				}
 
             }

@@ -777,7 +777,7 @@ namespace Frantics.Jog
         {
             // The hearts live on the server UI canvas and not under the player, so OnDestroy has
             // to destroy them explicitly.
-            m_Hearts = Instantiate(m_HeartsPrefab, ((JogServerUI)this.JogSceneContext.ServerUI).Canvas.transform) as UIServerPlayerHearts;
+            m_Hearts = Instantiate(m_HeartsPrefab, this.JogSceneContext.ServerUI.Canvas.transform) as UIServerPlayerHearts;
             m_Hearts.Initialize(VisualsRoot, new Vector2(0, -100), PlayerData.UIColor);
         }
 

@@ -1,0 +1,62 @@
+using Frantics.UIServer;
+using UnityEngine;
+using LansaRex.CameraSystem;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+
+namespace Host.Scenes
+{
+    /// <summary>
+    /// What every `_server` level scene holds: the scene context at the root, the main camera, the
+    /// event system and the TV's generic UI with its widget templates.
+    /// </summary>
+    public static class ServerLevel
+    {
+        /// <summary>The inactive root holding the scene context; activate it when the scene is built.</summary>
+        public static T Root<T>(string sceneName) where T : Component
+        {
+            GameObject root = SceneKit.Root(sceneName);
+            T context = root.AddComponent<T>();
+            Camera camera = SceneKit.Make<Camera>("Main Camera", root.transform);
+            camera.gameObject.tag = "MainCamera";
+            camera.gameObject.AddComponent<CameraEffectsController>().Fill();
+            SceneKit.Make<EventSystem>("EventSystem", root.transform);
+            SceneKit.Make<LansaRex.WindowFocusManager>("WindowFocusManager", root.transform);
+            return context;
+        }
+
+        /// <summary>A manager of the level under the root, its serialized references filled with plain objects.</summary>
+        public static T Part<T>(Component root) where T : Component
+        {
+            return SceneKit.Make<T>(typeof(T).Name, root.transform).Fill();
+        }
+
+        /// <summary>The player manager with its player and AI prefabs (templates holding the level's player and AI classes).</summary>
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null)
+            where TManager : Component where TPlayer : Component where TAI : Component
+        {
+            GameObject player = SceneKit.Prefab<TPlayer>().gameObject;
+            GameObject ai = SceneKit.Prefab<TAI>().gameObject;
+            TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
+                .Set("m_PlayerPrefab", player)
+                .Set("m_NPCPrefab", ai)
+                .Set("m_CanAddPlayers", canAddPlayers);
+            setup?.Invoke(manager);
+            return manager.Fill();
+        }
+
+        /// <summary>
+        /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
+        /// that component's own references before the rest are filled.
+        /// </summary>
+        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null) where TSpecific : Component
+        {
+            GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
+            go.AddComponent<Canvas>();
+            TSpecific specific = go.AddComponent<TSpecific>();
+            setup?.Invoke(specific);
+            specific.Fill();
+            return go.AddComponent<UIServerGeneric>().Fill();
+        }
+    }
+}

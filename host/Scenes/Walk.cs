@@ -1,0 +1,41 @@
+using Frantics.TheFox;
+using Frantics.Walk;
+using Frantics;
+using UnityEngine;
+
+namespace Host.Scenes
+{
+    /// <summary>Walk_server: the walk between games, where the fox announces the next game once the players are ready.</summary>
+    public static class Walk
+    {
+        public static void BuildServer()
+        {
+            WalkSceneContext context = ServerLevel.Root<WalkSceneContext>("Walk_server");
+            ServerLevel.Part<WalkNetworking>(context);
+            ServerLevel.Part<WalkGameState>(context);
+            ServerLevel.Players<WalkPlayerManager, WalkPlayer, WalkAI>(context, false);
+            ServerLevel.Ui<WalkServerUI>(context);
+            ServerLevel.Part<WalkCameraController>(context);
+            BuildFox(context.transform);
+            ServerLevel.Part<WalkEnvironmentSpawner>(context);
+            context.gameObject.SetActive(true);
+        }
+
+        /// <summary>The fox who announces the next game: its drama controller with the lip sync, the additive animation layer and the tail.</summary>
+        private static void BuildFox(Transform root)
+        {
+            Fox fox = SceneKit.Make<Fox>("Fox", root);
+            Transform head = SceneKit.Make("head", fox.transform).transform;
+            SceneKit.Make(Fox.LEFT_EYE_NAME, head);
+            SceneKit.Make(Fox.RIGHT_EYE_NAME, head);
+            FoxDramaController drama = SceneKit.Make<FoxDramaController>("FoxDrama", fox.transform);
+            SceneKit.Make<LipSync>("LipSync", drama.transform).Fill();
+            FoxAdditiveController additive = SceneKit.Make<FoxAdditiveController>("FoxAdditive", drama.transform);
+            additive.Set("m_Animator", additive.gameObject.AddComponent<Animator>()).Fill();
+            drama.Set("m_FoxAnimator", additive.Anim)
+                .Set("m_FoxTail", SceneKit.Make<MeshRenderer>("FoxTail", drama.transform).gameObject)
+                .Fill();
+            fox.Set("m_FoxDramaController", drama).Fill();
+        }
+    }
+}
