@@ -41,6 +41,8 @@ namespace Host.Scenes
             { typeof(Frantics.UIServer.UIHelp), new[] { typeof(Canvas) } },
             { typeof(LansaRex.CameraSystem.ModularCamera), new[] { typeof(Camera) } },
             { typeof(Frantics.PlayerComponents.ServerPlayer), new[] { typeof(Rigidbody), typeof(CapsuleCollider) } },
+            { typeof(Frantics.Jog.JogPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
+            { typeof(Frantics.Jog.JogAI), new[] { typeof(GalvoNor.AI.AISwipeMovement) } },
             { typeof(Frantics.SelScreenNavigator), new[] { typeof(Canvas) } },
             { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
             { typeof(Frantics.SelMessagePanel), new[] { typeof(CanvasGroup), typeof(UnityEngine.UI.Image) } },
@@ -52,6 +54,7 @@ namespace Host.Scenes
         {
             { typeof(Frantics.UI.UIServerMessageWidget), Widgets.MessageWidget },
             { typeof(Frantics.UIButtonsAvailable), Widgets.ButtonsAvailable },
+            { typeof(PlayerAvatarWidget), Widgets.AvatarWidget },
         };
 
         /// <summary>Kinds that a scene links by hand (one screen to another): never made up, left empty when a builder does not set them.</summary>

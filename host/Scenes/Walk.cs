@@ -22,7 +22,7 @@ namespace Host.Scenes
         }
 
         /// <summary>The fox who announces the next game: its drama controller with the lip sync, the additive animation layer and the tail.</summary>
-        private static void BuildFox(Transform root)
+        public static void BuildFox(Transform root)
         {
             Fox fox = SceneKit.Make<Fox>("Fox", root);
             Transform head = SceneKit.Make("head", fox.transform).transform;

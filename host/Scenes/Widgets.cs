@@ -24,6 +24,20 @@ namespace Host.Scenes
             return buttons.Fill();
         }
 
+        /// <summary>A player's avatar widget, whose hearts panel holds the heart template (an animator in the layout, with its two halves).</summary>
+        public static PlayerAvatarWidget AvatarWidget()
+        {
+            PlayerAvatarWidget widget = SceneKit.Template<PlayerAvatarWidget>();
+            RectTransform hearts = SceneKit.Ui<RectTransform>("HeartsPanel", widget.transform);
+            Animator heart = SceneKit.Ui<Animator>("Heart", hearts);
+            heart.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
+            SceneKit.Ui<UnityEngine.UI.Image>("Left", heart.transform);
+            SceneKit.Ui<UnityEngine.UI.Image>("Right", heart.transform);
+            heart.gameObject.SetActive(false);
+            widget.Set("m_HeartsPanel", hearts).Set("m_HeartAnimatorTemplate", heart);
+            return widget.Fill();
+        }
+
         /// <summary>The hint banner, with one slide (appear below the screen edge, show, hide) that every hint position falls back to.</summary>
         public static UIServerMessageWidget MessageWidget()
         {

@@ -132,7 +132,15 @@ namespace GalvoNor
 			Listener[] snapshot = listeners.ToArray();
 			for (int i = 0; i < snapshot.Length; i++)
 			{
-				if (!snapshot[i].Removed)
+				// A listener of a destroyed scene object is dropped: the game's scripts do not all
+				// remove their listeners when their scene unloads.
+				UnityEngine.Object owner = snapshot[i].Handler.Target as UnityEngine.Object;
+				if (!ReferenceEquals(owner, null) && owner == null)
+				{
+					snapshot[i].Removed = true;
+					listeners.Remove(snapshot[i]);
+				}
+				else if (!snapshot[i].Removed)
 				{
 					snapshot[i].Invoke(e);
 				}
