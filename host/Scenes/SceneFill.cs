@@ -55,6 +55,7 @@ namespace Host.Scenes
             { typeof(Frantics.UI.UIServerMessageWidget), Widgets.MessageWidget },
             { typeof(Frantics.UIButtonsAvailable), Widgets.ButtonsAvailable },
             { typeof(PlayerAvatarWidget), Widgets.AvatarWidget },
+            { typeof(Frantics.UIServer.UIRoundScoreScreen), Widgets.RoundScoreScreen },
         };
 
         /// <summary>Kinds that a scene links by hand (one screen to another): never made up, left empty when a builder does not set them.</summary>
@@ -148,7 +149,7 @@ namespace Host.Scenes
             }
             if (type == typeof(Transform))
             {
-                return SceneKit.Make(name, parent).transform;
+                return SceneKit.Make(name, parent).AddComponent<RectTransform>();
             }
             if (prefab && s_Templates.TryGetValue(type, out Func<Component> template))
             {

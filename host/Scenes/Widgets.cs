@@ -38,6 +38,26 @@ namespace Host.Scenes
             return widget.Fill();
         }
 
+        /// <summary>The round score screen: a panel, the pointy hat, and a layout with one score-table slot per seat.</summary>
+        public static Frantics.UIServer.UIRoundScoreScreen RoundScoreScreen()
+        {
+            var screen = SceneKit.Template<Frantics.UIServer.UIRoundScoreScreen>();
+            var layout = SceneKit.Ui<UnityEngine.UI.VerticalLayoutGroup>("Layout", screen.transform);
+            for (int i = 0; i < 8; i++)
+            {
+                SceneKit.Ui<RectTransform>("Slot" + i, layout.transform).localPosition = new Vector3(0f, -100f * i, 0f);
+            }
+            var rules = ScriptableObject.CreateInstance<Frantics.Core.ResultScreenRules>();
+            rules.ThreePlayer_Animal_LocalX = new[] { -2f, 0f, 2f };
+            rules.FourPlayer_Animal_LocalX = new[] { -3f, -1f, 1f, 3f };
+            rules.ThreePlayer_AvatarWidget_ScreenX = new[] { 0.25f, 0.5f, 0.75f };
+            rules.FourPlayer_AvatarWidget_ScreenX = new[] { 0.2f, 0.4f, 0.6f, 0.8f };
+            rules.AvatarWidget_ScreenY = 0.5f;
+            GameObject scoreText = UnityEngine.StandIn.Engine.CreatePrefab("TextScore");
+            scoreText.AddComponent<TMPro.TextMeshProUGUI>();
+            return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Fill();
+        }
+
         /// <summary>The hint banner, with one slide (appear below the screen edge, show, hide) that every hint position falls back to.</summary>
         public static UIServerMessageWidget MessageWidget()
         {
