@@ -1,0 +1,94 @@
+using Frantics;
+using Frantics.Core;
+using Frantics.Cust;
+using Frantics.Networking;
+using Frantics.PlayerComponents;
+using GalvoNor;
+using UnityEngine.Networking;
+using UnityEngine.Networking.NetworkSystem;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Players joining the TV and the AI's messages (issue 7).</summary>
+    public class NetworkTests
+    {
+        [Fact]
+        public void APhonesPlayerDataCreatesItsPlayerOnTheTv()
+        {
+            TvBoot.Start(players: 2);
+            var phone = new NetworkClient();
+            try
+            {
+                phone.Connect("127.0.0.1", NetworkServer.listenPort);
+                phone.Send(MyNetworkManager.PLAYER_DATA_MSG, Join(NetworkVersioning.V1));
+
+                PlayerData player = MyNetworkManager.Instance.GetPlayerData("phone-1");
+                Assert.Equal("Ana", player.PlayerName);
+                Assert.Equal(5, player.AvatarId);
+                Assert.False(player.IsAI);
+            }
+            finally
+            {
+                phone.Shutdown();
+            }
+        }
+
+        [Fact]
+        public void APhoneIsRefusedWhenItsVersionDiffersOrASessionRuns()
+        {
+            TvBoot.Start(players: 2);
+            var phone = new NetworkClient();
+            int reason = -1;
+            phone.RegisterHandler(MyNetworkManager.REJECT_MSG, m => reason = m.ReadMessage<IntegerMessage>().value);
+            try
+            {
+                phone.Connect("127.0.0.1", NetworkServer.listenPort);
+                phone.Send(MyNetworkManager.PLAYER_DATA_MSG, Join(NetworkVersioning.V1 + 1));
+                Assert.Equal((int)MyNetworkManager.DisconnectionReason.VersionMismatch, reason);
+
+                MyNetworkManager.Instance.SignInPlayersEnabled = false;
+                phone.Connect("127.0.0.1", NetworkServer.listenPort);
+                phone.Send(MyNetworkManager.PLAYER_DATA_MSG, Join(NetworkVersioning.V1));
+                Assert.Equal((int)MyNetworkManager.DisconnectionReason.GameFullOrNotFound, reason);
+                Assert.False(MyNetworkManager.Instance.HasPlayer("phone-1"));
+            }
+            finally
+            {
+                phone.Shutdown();
+            }
+        }
+
+        [Fact]
+        public void AStateSentToAnAiPlayerReachesItsAiAsAnEvent()
+        {
+            CustSceneContext lobby = TvBoot.StartLobby();
+            ServerPlayer player = lobby.CustPlayerManager.Players[0];
+            var state = new CustClientState { UIState = CustUIClientStates.FINISHED };
+            CustStateUpdateMessageEvent received = null;
+            KNEvents.KNEventDelegate<CustStateUpdateMessageEvent> listener = e => received = e;
+            KNEvents.Instance.AddListener(listener);
+            try
+            {
+                NetworkSender.Instance.SendMessageToClient(lobby.LevelId, state, player.Guid);
+            }
+            finally
+            {
+                KNEvents.Instance.RemoveListener(listener);
+            }
+
+            Assert.Equal(player.Guid, received.PlayerGuid);
+            Assert.Same(state, received.Message);
+            Assert.True(player.AI.IsInState(CustUIClientStates.FINISHED));
+        }
+
+        private static PlayerDataMessage2 Join(int version)
+        {
+            return new PlayerDataMessage2
+            {
+                PlayerGuid = "phone-1", Name = "Ana", AvatarId = 5, ColorId = PlayerData.NO_COLOR_ID, ServerBuildNumber = version,
+                SKU = string.Empty, UniqueSessionId = string.Empty, GameId = string.Empty
+            };
+        }
+    }
+}
