@@ -6,7 +6,9 @@ namespace Host
 {
     /// <summary>
     /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B]` or
-    /// `client [--server ADDRESS] [--name NAME] [--seconds S]`.
+    /// `client [--server ADDRESS] [--name NAME] [--seconds S]`; either side may add `--realtime`,
+    /// which paces the frames to the clock (each frame takes at least Engine.FrameStep of real time),
+    /// so that a TV and a phone in two processes keep step.
     /// </summary>
     public class HostOptions
     {
@@ -16,13 +18,14 @@ namespace Host
         public List<string> Pack = new List<string>();
         public string ServerAddress = "127.0.0.1";
         public string Name = "Phone";
+        public bool Realtime = false;
 
         public static HostOptions Parse(string[] args)
         {
             var options = new HostOptions();
             if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
             {
-                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] | host client [--server ADDRESS] [--name NAME] [--seconds S]");
+                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--realtime] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--realtime]");
             }
             options.IsServer = args[0] == "server";
             for (int i = 1; i < args.Length; i++)
@@ -35,6 +38,7 @@ namespace Host
                     case "--pack": options.Pack.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
                     case "--server": options.ServerAddress = value; i++; break;
                     case "--name": options.Name = value; i++; break;
+                    case "--realtime": options.Realtime = true; break;
                     default: throw new ArgumentException("unknown option " + args[i]);
                 }
             }

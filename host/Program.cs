@@ -16,10 +16,20 @@ namespace Host
             Boot(options);
 
             int frames = 0;
+            var clock = System.Diagnostics.Stopwatch.StartNew();
             while (UnityEngine.Time.realtimeSinceStartup < options.Seconds && !Engine.QuitRequested)
             {
                 Engine.Step();
                 frames++;
+                if (options.Realtime)
+                {
+                    // The frame may not end before the clock has caught up with the stand-in's time.
+                    double ahead = frames * (double)Engine.FrameStep - clock.Elapsed.TotalSeconds;
+                    if (ahead > 0)
+                    {
+                        System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                    }
+                }
             }
             Console.WriteLine("[Host] stopped after " + frames + " frames");
             return 0;
@@ -39,7 +49,10 @@ namespace Host
             Console.WriteLine("[Host] " + (options.IsServer ? "TV (server)" : "phone (client)") + " starting");
 
             Scenes.SceneBuilders.RegisterAll(options);
-            SceneManager.LoadScene(Frantics.EssentialSceneNames.GetServerSceneName(Frantics.EssentialSceneNames.SCENE_INIT));
+            string init = Frantics.EssentialSceneNames.SCENE_INIT;
+            SceneManager.LoadScene(options.IsServer
+                ? Frantics.EssentialSceneNames.GetServerSceneName(init)
+                : Frantics.EssentialSceneNames.GetClientSceneName(init));
         }
     }
 }

@@ -36,5 +36,18 @@ namespace Host.Scenes
                 .Fill();
             return crate.gameObject;
         }
+
+        /// <summary>
+        /// Cust_client: the phone's lobby. Its own screens (CustClientUI and the customisation
+        /// screens it drives) are left out of the build for now: the generic phone UI stands alone.
+        /// </summary>
+        public static void BuildClient()
+        {
+            CustClientSceneContext context = ClientLevel.Root<CustClientSceneContext>("Cust_client");
+            ClientLevel.Part<CustNetworking>(context);
+            ClientLevel.Part<CustClientManager>(context);
+            ClientLevel.Ui(context);
+            context.gameObject.SetActive(true);
+        }
     }
 }

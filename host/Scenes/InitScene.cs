@@ -9,8 +9,9 @@ using UnityEngine.StandIn;
 namespace Host.Scenes
 {
     /// <summary>
-    /// InitScene_server: the boot object "Core" that holds the managers the game's classes expect,
-    /// kept across scene loads, in the order the scene wakes them.
+    /// InitScene_server and InitScene_client: the boot object "Core" that holds the managers the
+    /// game's classes expect, kept across scene loads, in the order the scene wakes them. The TV and
+    /// the phone hand out the same avatars and colour sets, in the same order.
     /// </summary>
     public static class InitScene
     {
@@ -44,6 +45,31 @@ namespace Host.Scenes
             root.SetActive(true);
         }
 
+        /// <summary>
+        /// The phone's boot object: it connects to the TV at --server as --name, then loads the
+        /// levels the TV tells it to.
+        /// </summary>
+        public static void BuildClient(HostOptions options)
+        {
+            MyNetworkManager.ServerAddress = options.ServerAddress;
+            MyNetworkManager.LocalPlayerName = options.Name;
+
+            GameObject root = SceneKit.Root("Core");
+            Object.DontDestroyOnLoad(root);
+            Transform core = root.transform;
+
+            SceneKit.Make<TimeManager>("TimeManager", core);
+            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core);
+            SceneKit.Make<VibrationManager>("VibrationManager", core);
+            BuildDistributor(core);
+            SceneKit.Make<MyNetworkManager>("MyNetworkManager", core);
+            SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
+            SceneKit.Make<SceneLoader>("SceneLoader", core);
+            SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
+
+            root.SetActive(true);
+        }
+
         /// <summary>One loading definition (icon and menu picture left empty) per game the build holds, and the crown final.</summary>
         private static MinigameLoadingDefinitions LoadingDefinitions()
         {
@@ -56,26 +82,34 @@ namespace Host.Scenes
             return ScriptableObject.CreateInstance<MinigameLoadingDefinitions>().Set("m_Definitions", definitions);
         }
 
-        /// <summary>The avatars and colour sets that players are given, and the avatar factory with one prefab per animal.</summary>
-        private static void BuildAvatars(Transform core)
+        /// <summary>The avatars and colour sets that players are given (one per animal, in one order on both sides).</summary>
+        private static AvatarDistributor BuildDistributor(Transform core)
         {
             int count = s_Animals.Length;
             var avatars = new AvatarInfo[count];
             var colors = new PlayerColors[count];
-            var prefabs = new PlayerAvatarView[count];
             for (int i = 0; i < count; i++)
             {
                 avatars[i] = ScriptableObject.CreateInstance<AvatarInfo>();
                 avatars[i].name = s_Animals[i].ToString();
                 avatars[i].Set("m_AnimalType", s_Animals[i]).Set("m_NameKey", "GEN_Animal_" + s_Animals[i]);
                 colors[i] = new PlayerColors { AvatarColor = s_Colors[i], UIColor = s_Colors[i], UISecondaryColor = s_Colors[i] };
-                GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
-                prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Fill();
             }
-            SceneKit.Make<AvatarDistributor>("AvatarDistributor", core)
+            return SceneKit.Make<AvatarDistributor>("AvatarDistributor", core)
                 .Set("m_avatars", avatars)
                 .Set("m_PlayerColors", colors)
                 .Set("DefaultColors", new PlayerColors { AvatarColor = Color.white, UIColor = Color.white, UISecondaryColor = Color.gray });
+        }
+
+        /// <summary>The TV's avatars and colour sets, and the avatar factory with one prefab per animal.</summary>
+        private static void BuildAvatars(Transform core)
+        {
+            BuildDistributor(core);
+            var prefabs = new PlayerAvatarView[s_Animals.Length];
+            for (int i = 0; i < prefabs.Length; i++)
+            {
+                prefabs[i] = Engine.CreatePrefab(s_Animals[i].ToString()).AddComponent<PlayerAvatarView>().Fill();
+            }
 
             var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);
             var generalLimits = ScriptableObject.CreateInstance<AvatarCustomizeOptions>();

@@ -3,7 +3,7 @@ using UnityEngine.StandIn;
 
 namespace Host.Scenes
 {
-    /// <summary>Registers a builder for every scene the game loads by name.</summary>
+    /// <summary>Registers a builder for every scene the game loads by name, the TV's and the phone's.</summary>
     public static class SceneBuilders
     {
         public static void RegisterAll(HostOptions options)
@@ -12,6 +12,10 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), () => Cust.BuildServer(options));
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
+
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), Cust.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
         }
     }
 }

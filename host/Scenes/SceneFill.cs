@@ -28,6 +28,7 @@ namespace Host.Scenes
             { typeof(Collider), typeof(BoxCollider) },
             { typeof(Renderer), typeof(MeshRenderer) },
             { typeof(LansaRex.CameraSystem.BaseCameraModule), typeof(LansaRex.CameraSystem.FixedCameraModule) },
+            { typeof(UnityEngine.UI.LayoutGroup), typeof(UnityEngine.UI.VerticalLayoutGroup) },
         };
 
         /// <summary>Components that the scene's objects hold beside the one a field names, because that one's code reads them.</summary>
@@ -47,6 +48,9 @@ namespace Host.Scenes
             { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
             { typeof(Frantics.SelMessagePanel), new[] { typeof(CanvasGroup), typeof(UnityEngine.UI.Image) } },
             { typeof(Frantics.SelMenuButton), new[] { typeof(UnityEngine.UI.Button) } },
+            { typeof(Frantics.UI.ClientSettingsPanel), new[] { typeof(CanvasGroup) } },
+            { typeof(Frantics.UI.PressButton), new[] { typeof(UnityEngine.UI.Button), typeof(Animator) } },
+            { typeof(Frantics.UI.SkipButton), new[] { typeof(UnityEngine.UI.Button), typeof(Animator), typeof(ButtonFillController) } },
         };
 
         /// <summary>Prefab kinds whose templates need values a plain fill can't give: made by their own builder.</summary>
@@ -60,6 +64,24 @@ namespace Host.Scenes
 
         /// <summary>Kinds that a scene links by hand (one screen to another): never made up, left empty when a builder does not set them.</summary>
         private static readonly Type[] s_Linked = { typeof(Frantics.SelBaseScreenController) };
+
+        /// <summary>
+        /// Adds, before a kind is added, the plain kind for each abstract kind its RequireComponent
+        /// names (which the engine can't add by itself): a scene's object holds a concrete one.
+        /// </summary>
+        public static void AddRequired(GameObject go, Type type)
+        {
+            foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                {
+                    if (required != null && required.IsAbstract && s_Concrete.TryGetValue(required, out Type concrete) && go.GetComponent(required) == null)
+                    {
+                        go.AddComponent(concrete);
+                    }
+                }
+            }
+        }
 
         /// <summary>Adds the companions of a kind (and of its base kinds) that the object does not hold yet.</summary>
         public static void AddCompanions(GameObject go, Type type)
@@ -87,17 +109,35 @@ namespace Host.Scenes
 
         private static void Fill(object target, int depth, HashSet<Type> building)
         {
+            Fill(target, (target as Component) != null ? ((Component)target).transform : null, depth, building);
+        }
+
+        /// <summary>
+        /// Fills the target's empty references; the objects made for them go under parent. A
+        /// [Serializable] class of the game held in a field is filled the same way, its objects
+        /// under the same parent, as the scene file holds them inline.
+        /// </summary>
+        private static void Fill(object target, Transform parent, int depth, HashSet<Type> building)
+        {
             if (depth >= MaxDepth)
             {
                 return;
             }
-            Transform parent = (target as Component) != null ? ((Component)target).transform : null;
             for (Type type = target.GetType(); type != null && type.Assembly.GetName().Name == "Game"; type = type.BaseType)
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!IsSerialized(field) || !IsEmpty(field.GetValue(target)))
+                    if (!IsSerialized(field))
                     {
+                        continue;
+                    }
+                    object current = field.GetValue(target);
+                    if (!IsEmpty(current))
+                    {
+                        if (IsInlineClass(field.FieldType))
+                        {
+                            Fill(current, parent, depth + 1, building);
+                        }
                         continue;
                     }
                     object value = Make(field.FieldType, field.Name, parent, depth, building);
@@ -115,6 +155,12 @@ namespace Host.Scenes
             go.AddComponent<RectTransform>();
             SceneKit.Make("Text", go.transform).AddComponent<TMPro.TextMeshProUGUI>();
             return go;
+        }
+
+        private static bool IsInlineClass(Type type)
+        {
+            return type.IsClass && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
+                && type.Assembly.GetName().Name == "Game";
         }
 
         private static bool IsSerialized(FieldInfo field)
@@ -159,6 +205,7 @@ namespace Host.Scenes
             {
                 GameObject go = prefab ? Engine.CreatePrefab(name) : SceneKit.Make(name, parent);
                 go.AddComponent<RectTransform>();
+                AddRequired(go, type);
                 Component component = go.GetComponent(type) ?? go.AddComponent(type);
                 AddCompanions(go, type);
                 foreach (Component companion in go.GetComponents<Component>())

@@ -21,6 +21,16 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
+        /// <summary>Walk_client: the phone between games (the games list, the ready button, the fox's tactical talk).</summary>
+        public static void BuildClient()
+        {
+            WalkClientSceneContext context = ClientLevel.Root<WalkClientSceneContext>("Walk_client");
+            ClientLevel.Part<WalkNetworking>(context);
+            ClientLevel.Part<WalkClientManager>(context);
+            ClientLevel.Ui(context, ClientLevel.Specific<WalkClientUI>());
+            context.gameObject.SetActive(true);
+        }
+
         /// <summary>The fox who announces the next game: its drama controller with the lip sync, the additive animation layer and the tail.</summary>
         public static void BuildFox(Transform root)
         {

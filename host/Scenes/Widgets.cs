@@ -66,5 +66,25 @@ namespace Host.Scenes
             slide.Set("YAppear", -200f).Set("YVisible", 0f).Set("YHide", -200f);
             return widget;
         }
+
+        /// <summary>The phone's ready button: a button with a label and the glow that calls for a press.</summary>
+        public static UnityEngine.UI.Button ReadyButton()
+        {
+            UnityEngine.UI.Button button = SceneKit.Template<UnityEngine.UI.Button>("ReadyButton");
+            button.gameObject.AddComponent<UnityEngine.UI.Image>();
+            button.gameObject.AddComponent<Animator>();
+            button.gameObject.AddComponent<ButtonNotificationController>();
+            SceneKit.Make("Text", button.transform).AddComponent<TMPro.TextMeshProUGUI>();
+            return button.Fill();
+        }
+
+        /// <summary>The phone's settings panel: its leave-game page fades with a canvas group of its own.</summary>
+        public static ClientSettingsPanel SettingsPanel()
+        {
+            ClientSettingsPanel panel = SceneKit.Template<ClientSettingsPanel>("SettingsPanel");
+            CanvasGroup leave = SceneKit.Ui<CanvasGroup>("LeaveGamePanel", panel.transform);
+            SceneKit.Make("Text", leave.transform).AddComponent<TMPro.TextMeshProUGUI>();
+            return panel.Set("m_LeaveGamePanel", leave.GetComponent<RectTransform>()).Fill();
+        }
     }
 }

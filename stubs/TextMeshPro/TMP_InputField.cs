@@ -22,6 +22,9 @@ namespace TMPro
             set { m_Text = value ?? string.Empty; }
         }
 
+        /// <summary>The most characters the field takes (0: no limit).</summary>
+        public int characterLimit { get; set; }
+
         public TMP_FontAsset fontAsset
         {
             get { return m_GlobalFontAsset; }

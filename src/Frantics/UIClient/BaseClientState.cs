@@ -147,16 +147,14 @@ namespace Frantics.UIClient
             return (equal && base.IsEqual(s));
         }
 
-        /// <summary>
-        /// These empty overrides replace the SyncState versions, so this class's own Serialize and
-        /// Deserialize write and read nothing.
-        /// </summary>
         public override void Serialize(NetworkWriter writer)
         {
+            base.Serialize(writer);
         }
 
         public override void Deserialize(NetworkReader reader)
         {
+            base.Deserialize(reader);
         }
     }
 }

@@ -62,6 +62,12 @@ public static class NapLocStringExtensions
 		return name.NapEnglishRTLFixed();
 	}
 
+	/// <summary>Shows text that code made on a text input field (the player edits it from there).</summary>
+	public static void SetNapText(this TMP_InputField inputField, string text)
+	{
+		inputField.text = text;
+	}
+
 	/// <summary>
 	/// Shows text that code made (already localized) on a TMP text: in Arabic it is shaped and the
 	/// text set right to left. A TextLocalizer on the same object stops replacing the text with its
