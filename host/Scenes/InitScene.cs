@@ -127,9 +127,10 @@ namespace Host.Scenes
         private static void BuildTransitionCover(Transform core)
         {
             TransitionCover cover = SceneKit.Make<TransitionCover>("TransitionCover", core);
-            TransitionBasicAnimation animation = SceneKit.Make<TransitionBasicAnimation>("TransitionAnimation", cover.transform).Fill();
-            animation.Set("m_CoverStateName", "Cover").Set("m_EndStateName", "Idle");
-            ((Animator)typeof(TransitionBasicAnimation).GetField("m_TransitionAnimator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(animation)).gameObject.SetActive(false);
+            TransitionBasicAnimation animation = SceneKit.Make<TransitionBasicAnimation>("TransitionAnimation", cover.transform);
+            Animator animator = SceneKit.Make<Animator>("TransitionAnimator", animation.transform);
+            animator.gameObject.SetActive(false);
+            animation.Set("m_TransitionAnimator", animator).Set("m_CoverStateName", "Cover").Set("m_EndStateName", "Idle").Fill();
             cover.Set("m_TransitionAnimation", animation);
             UIServerInstructionView instructions = SceneKit.Ui<UIServerInstructionView>("Instructions", cover.transform)
                 .Set("m_MessageWidgetPrefab", Widgets.MessageWidget().gameObject)
