@@ -15,9 +15,4 @@ public class BitMaskAttribute : Attribute
     {
         m_EnumType = enumType;
     }
-
-    public Type EnumType
-    {
-        get { return m_EnumType; }
-    }
 }

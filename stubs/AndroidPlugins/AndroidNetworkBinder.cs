@@ -8,11 +8,6 @@ namespace LansaRex.Android
     {
         private bool m_WifiLocked;
 
-        public bool IsWifiLocked
-        {
-            get { return m_WifiLocked; }
-        }
-
         public void SetWifiLock(bool locked)
         {
             m_WifiLocked = locked;

@@ -22,12 +22,6 @@ namespace Dreamteck.Splines
             get { return m_Closed; }
         }
 
-        /// <summary>Replaces the control points (positions in local space).</summary>
-        public void SetPoints(SplinePoint[] points)
-        {
-            m_Points = points ?? new SplinePoint[0];
-        }
-
         /// <summary>Joins the last point back to the first.</summary>
         public void Close()
         {

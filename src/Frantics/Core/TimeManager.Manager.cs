@@ -76,11 +76,6 @@ namespace Frantics.Core
 			get { return m_PlatypusDeltaTime; }
 		}
 
-		public bool IsSlowMoActive
-		{
-			get { return m_SlowMoActive; }
-		}
-
 		#endregion
 
 		#region Unity Methods

@@ -18,11 +18,6 @@ namespace Frantics.Final
 
         #region Properties
 
-        public List<FinalGroundPart> GroundParts
-        {
-            get { return m_GroundParts; }
-        }
-
         #endregion
 
         protected override void Awake()

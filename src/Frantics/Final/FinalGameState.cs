@@ -119,11 +119,6 @@ namespace Frantics.Final
 			get { return m_AuctionItemsRules; }
 		}
 
-		public List<BoostType> BoostsInAuction
-		{
-			get { return m_BoostsInAuction; }
-		}
-
 		public Collider NoAirbreakZone
 		{
 			get { return m_NoAirbreakZone; }

@@ -18,16 +18,6 @@ namespace Frantics.Final
 
         #region Properties
 
-        public List<GameObject> PlacedItems
-        {
-            get { return m_PlacedItems; }
-        }
-
-        public int PlacedItemsCount
-        {
-            get { return m_PlacedItems.Count; }
-        }
-
         #endregion
 
         #region Lifecycle

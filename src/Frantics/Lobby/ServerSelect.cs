@@ -27,26 +27,6 @@ namespace Frantics.Lobby
 
         #region Getters/Setters
 
-        public UIClientServerList ServerList
-        {
-            get
-            {
-                return m_ServerList;
-            }
-            set
-            {
-                m_ServerList = value;
-            }
-        }
-
-        public bool IsConnecting
-        {
-            get
-            {
-                return m_IsConnecting;
-            }
-        }
-
         #endregion // Getters/Setters
 
         #region MonoBehaviour

@@ -67,11 +67,6 @@ namespace Frantics.Psycho
 			get { return m_Player; }
 		}
 
-		public EDonutType DonutType
-		{
-			get { return m_DonutType; }
-		}
-
 		public bool IsValuable
 		{
 			get { return m_DonutType == EDonutType.VALUABLE; }

@@ -81,11 +81,6 @@ namespace Frantics.Psycho
 			get { return m_Owner; }
 		}
 
-		public bool IsInPowerMove
-		{
-			get { return m_IsInPowerMove; }
-		}
-
 		/// <summary>
 		/// A disabled lance neither swings nor hits players; turning it off stops a running power
 		/// move.

@@ -163,8 +163,6 @@ namespace Frantics.UIServer
 
         public RectTransform AvatarsPanel { get { return m_AvatarsPanel; } }
 
-        public UIServerGameSpecific SpecificUI { get { return m_SpecificUI; } }
-
         public UIServerGameTimer GameTimer { get { return m_GameTimer; } }
 
         public UIRoundScoreScreen RoundScoreScreen { get { return m_RoundScoreScreen; } }

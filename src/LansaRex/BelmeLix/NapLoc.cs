@@ -155,14 +155,6 @@ namespace LansaRex.BelmeLix
 			get { return NapLocale.GetPreferredLangCodes(); }
 		}
 
-		/// <summary>
-		/// The folder given to LoadAssetBundles; empty before.
-		/// </summary>
-		public string AssetBundlesPath
-		{
-			get { return m_AssetBundlesPath; }
-		}
-
 		#endregion // Getters/Setters
 
 		#region Constructors

@@ -43,11 +43,6 @@ namespace LansaRex.Cloud
 			}
 		}
 
-		public bool IsInitialized
-		{
-			get { return m_Client != null; }
-		}
-
 		/// <summary>
 		/// The service client events go to; null before Initialize.
 		/// </summary>

@@ -18,10 +18,5 @@ namespace UnityEngine.Audio
         {
             return m_Parameters.TryGetValue(name, out value);
         }
-
-        public bool ClearFloat(string name)
-        {
-            return m_Parameters.Remove(name);
-        }
     }
 }

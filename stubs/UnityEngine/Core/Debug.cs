@@ -16,11 +16,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
-
         public static bool developerConsoleVisible { get; set; }
 
         public static void Log(object message)

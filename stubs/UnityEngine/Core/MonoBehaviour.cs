@@ -76,10 +76,5 @@ namespace UnityEngine
         }
 
         #endregion
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

@@ -34,11 +34,6 @@ namespace UnityEngine
             get { return s_UnscaledDeltaTime; }
         }
 
-        public static float fixedTime
-        {
-            get { return (float)s_FixedTime; }
-        }
-
         public static float fixedDeltaTime
         {
             get { return s_FixedDeltaTime; }

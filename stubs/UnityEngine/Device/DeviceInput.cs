@@ -40,14 +40,6 @@ namespace UnityEngine.StandIn
         public static void Press(KeyCode key) { Press(Input.KeyName(key)); }
         public static void Release(KeyCode key) { Release(Input.KeyName(key)); }
 
-        public static void SetAxis(string axisName, float value)
-        {
-            lock (s_Lock)
-            {
-                s_Axes[axisName] = value;
-            }
-        }
-
         /// <summary>Called by the host after each frame: "down" and "up" last one frame.</summary>
         public static void EndFrame()
         {

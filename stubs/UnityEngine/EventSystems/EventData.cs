@@ -79,8 +79,6 @@ namespace UnityEngine.EventSystems
         public float distance;
         public int index;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
-        public Vector2 screenPosition;
         public Camera eventCamera;
 
         public bool isValid
@@ -119,11 +117,6 @@ namespace UnityEngine.EventSystems
             hovered = new List<GameObject>();
         }
 
-        public GameObject pointerEnter { get; set; }
-        public GameObject lastPress { get; private set; }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
         public List<GameObject> hovered;
         public bool eligibleForClick { get; set; }
@@ -140,35 +133,10 @@ namespace UnityEngine.EventSystems
 
         private GameObject m_PointerPress;
 
-        public GameObject pointerPress
-        {
-            get { return m_PointerPress; }
-            set
-            {
-                if (m_PointerPress == value)
-                {
-                    return;
-                }
-                lastPress = m_PointerPress;
-                m_PointerPress = value;
-            }
-        }
-
-        /// <summary>The camera of the raycast that entered the object (null: screen-space overlay).</summary>
-        public Camera enterEventCamera
-        {
-            get { return pointerCurrentRaycast.eventCamera; }
-        }
-
         /// <summary>The camera of the raycast that pressed the object (null: screen-space overlay).</summary>
         public Camera pressEventCamera
         {
             get { return pointerPressRaycast.eventCamera; }
-        }
-
-        public bool IsPointerMoving()
-        {
-            return delta.sqrMagnitude > 0.0f;
         }
     }
 }

@@ -41,12 +41,6 @@ namespace UnityEngine.EventSystems
             set { m_sendNavigationEvents = value; }
         }
 
-        public int pixelDragThreshold
-        {
-            get { return m_DragThreshold; }
-            set { m_DragThreshold = value; }
-        }
-
         public BaseInputModule currentInputModule
         {
             get { return m_CurrentInputModule; }
@@ -119,11 +113,6 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject(int pointerId)
         {
             return false;
-        }
-
-        public void UpdateModules()
-        {
-            // The module list is read from this object's components when a module is needed.
         }
 
         protected override void OnEnable()

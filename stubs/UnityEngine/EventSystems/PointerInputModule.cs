@@ -5,10 +5,6 @@ namespace UnityEngine.EventSystems
 {
     public abstract class PointerInputModule : BaseInputModule
     {
-        public const int kMouseLeftId = -1;
-        public const int kMouseRightId = -2;
-        public const int kMouseMiddleId = -3;
-
         protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
 
         protected bool GetPointerData(int id, out PointerEventData data, bool create)

@@ -28,12 +28,6 @@ namespace UnityEngine.EventSystems
         [SerializeField]
         private bool m_ForceModuleActive;
 
-        public bool forceModuleActive
-        {
-            get { return m_ForceModuleActive; }
-            set { m_ForceModuleActive = value; }
-        }
-
         public float inputActionsPerSecond
         {
             get { return m_InputActionsPerSecond; }
@@ -44,18 +38,6 @@ namespace UnityEngine.EventSystems
         {
             get { return m_RepeatDelay; }
             set { m_RepeatDelay = value; }
-        }
-
-        public string horizontalAxis
-        {
-            get { return m_HorizontalAxis; }
-            set { m_HorizontalAxis = value; }
-        }
-
-        public string verticalAxis
-        {
-            get { return m_VerticalAxis; }
-            set { m_VerticalAxis = value; }
         }
 
         public string submitButton

@@ -12,12 +12,6 @@ namespace UnityEngine.Events
             get { return RuntimeListeners<UnityEventBase, List<Delegate>>.Of(this); }
         }
 
-        /// <summary>Persistent listeners come from scenes, which the stand-in does not load: always 0.</summary>
-        public int GetPersistentEventCount()
-        {
-            return 0;
-        }
-
         public void RemoveAllListeners()
         {
             m_Listeners.Clear();

@@ -20,9 +20,6 @@ namespace UnityEngine
     {
         public string functionName { get; set; } = "";
         public string stringParameter { get; set; } = "";
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
         public float time { get; set; }
     }
 
@@ -81,11 +78,6 @@ namespace UnityEngine
         {
             get { return m_Events.ToArray(); }
             set { m_Events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); }
-        }
-
-        public void AddEvent(AnimationEvent evt)
-        {
-            m_Events.Add(evt);
         }
     }
 
@@ -197,7 +189,6 @@ namespace UnityEngine
             set { m_Clip = value; }
         }
 
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
         internal float Elapsed
@@ -234,20 +225,10 @@ namespace UnityEngine
             return state;
         }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            m_States[newName] = new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode, m_Owner = this };
-        }
-
         public AnimationClip GetClip(string name)
         {
             AnimationState state = this[name];
             return state != null ? state.clip : null;
-        }
-
-        public int GetClipCount()
-        {
-            return m_States.Count;
         }
 
         /// <summary>True from Play until the clip's length has passed (a looping clip plays until Stop).</summary>
@@ -318,10 +299,6 @@ namespace UnityEngine
         public void Rewind()
         {
             m_StartTime = Time.time;
-        }
-
-        public void Sample()
-        {
         }
     }
 

@@ -56,8 +56,6 @@ namespace UnityEngine
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
         public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return 1f; } }
-        public int tagHash { get { return 0; } }
         public bool loop { get { return m_Loop; } }
 
         /// <summary>Matches the state's full path ("Layer.State") or its short name.</summary>
@@ -65,12 +63,6 @@ namespace UnityEngine
         {
             int hash = Animator.StringToHash(name);
             return hash == m_FullPath || hash == m_ShortName;
-        }
-
-        /// <summary>States carry no tags here.</summary>
-        public bool IsTag(string tag)
-        {
-            return false;
         }
     }
 
@@ -102,14 +94,6 @@ namespace UnityEngine
         }
 
         public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
-        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash)
-        {
-        }
-
-        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash)
         {
         }
     }
@@ -144,10 +128,6 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public bool applyRootMotion { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
-        public bool fireEvents { get; set; } = true;
 
         public float speed
         {
@@ -162,16 +142,6 @@ namespace UnityEngine
                 }
                 m_Speed = value;
             }
-        }
-
-        public bool isInitialized
-        {
-            get { return isActiveAndEnabled; }
-        }
-
-        public bool hasBoundPlayables
-        {
-            get { return runtimeAnimatorController != null; }
         }
 
         #region Hashes
@@ -227,11 +197,6 @@ namespace UnityEngine
             get { return m_Parameters.Count; }
         }
 
-        public AnimatorControllerParameter GetParameter(int index)
-        {
-            return m_Parameters[index];
-        }
-
         private void Set(int id, AnimatorControllerParameterType type, object value)
         {
             if (!m_Values.ContainsKey(id))
@@ -273,11 +238,6 @@ namespace UnityEngine
 
         #region Layers
 
-        public int layerCount
-        {
-            get { return m_LayerNames.Count; }
-        }
-
         /// <summary>Layer 0 is "Base Layer"; other names get the next index when first asked for.</summary>
         public int GetLayerIndex(string layerName)
         {
@@ -294,11 +254,6 @@ namespace UnityEngine
         public string GetLayerName(int layerIndex)
         {
             return layerIndex >= 0 && layerIndex < m_LayerNames.Count ? m_LayerNames[layerIndex] : "";
-        }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            return layerIndex >= 0 && layerIndex < m_LayerWeights.Count ? m_LayerWeights[layerIndex] : 0f;
         }
 
         public void SetLayerWeight(int layerIndex, float weight)
@@ -399,11 +354,6 @@ namespace UnityEngine
             Enter(layer, NameOf(stateNameHash), stateNameHash, normalizedTime);
         }
 
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity)
-        {
-            Enter(layer, stateName, 0, float.NegativeInfinity);
-        }
-
         /// <summary>No blending here: the state is entered at once.</summary>
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
         {
@@ -449,12 +399,6 @@ namespace UnityEngine
             return info;
         }
 
-        /// <summary>No transitions run: there is never a next state.</summary>
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo();
-        }
-
         public bool IsInTransition(int layerIndex)
         {
             return false;
@@ -470,16 +414,6 @@ namespace UnityEngine
             return new[] { new AnimatorClipInfo { m_Clip = ClipOf(state), m_Weight = 1f } };
         }
 
-        public int GetCurrentAnimatorClipInfoCount(int layerIndex)
-        {
-            return GetCurrentAnimatorClipInfo(layerIndex).Length;
-        }
-
-        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex)
-        {
-            return new AnimatorClipInfo[0];
-        }
-
         #endregion
 
         #region Control
@@ -490,23 +424,7 @@ namespace UnityEngine
             m_ManualTime += deltaTime;
         }
 
-        /// <summary>Back to the start: no states, parameters at their defaults.</summary>
-        public void Rebind()
-        {
-            m_States.Clear();
-            List<int> ids = new List<int>(m_Values.Keys);
-            foreach (int id in ids)
-            {
-                object value = m_Values[id];
-                m_Values[id] = value is bool ? (object)false : value is int ? (object)0 : (object)0f;
-            }
-        }
-
         public void StopPlayback()
-        {
-        }
-
-        public void StartPlayback()
         {
         }
 

@@ -38,7 +38,6 @@ namespace UnityEngine
         public int channels { get { return m_Channels; } }
         public int frequency { get { return m_Frequency; } }
         public float length { get { return (float)m_Samples / m_Frequency; } }
-        public bool loadInBackground { get { return false; } }
 
         private float[] Data
         {
@@ -68,31 +67,6 @@ namespace UnityEngine
             }
             return true;
         }
-
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            float[] target = Data;
-            if (target.Length == 0)
-            {
-                return false;
-            }
-            int start = offsetSamples * m_Channels;
-            for (int i = 0; i < data.Length; i++)
-            {
-                target[(start + i) % target.Length] = data[i];
-            }
-            return true;
-        }
-
-        public bool LoadAudioData()
-        {
-            return true;
-        }
-
-        public bool UnloadAudioData()
-        {
-            return true;
-        }
     }
 
     public sealed class AudioSource : Behaviour
@@ -112,15 +86,10 @@ namespace UnityEngine
         public bool playOnAwake { get; set; } = true;
         public int priority { get; set; } = 128;
         public float spatialBlend { get; set; }
-        public float panStereo { get; set; }
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public float dopplerLevel { get; set; } = 1f;
         public float spread { get; set; }
         public AudioRolloffMode rolloffMode { get; set; }
-        public bool bypassEffects { get; set; }
-        public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
 
         private static double Clock
         {
@@ -212,12 +181,6 @@ namespace UnityEngine
             }
         }
 
-        public int timeSamples
-        {
-            get { return m_Clip != null ? (int)(time * m_Clip.frequency) : 0; }
-            set { time = m_Clip != null ? (float)value / m_Clip.frequency : 0f; }
-        }
-
         public void Play()
         {
             m_Paused = false;
@@ -236,11 +199,6 @@ namespace UnityEngine
             m_Playing = true;
             m_StartPosition = 0f;
             m_StartClock = Clock + delay;
-        }
-
-        public void PlayScheduled(double time)
-        {
-            Play();
         }
 
         /// <summary>One-shots do not change the source's own clip or state.</summary>

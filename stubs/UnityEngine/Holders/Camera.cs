@@ -36,14 +36,10 @@ namespace UnityEngine
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture { get; set; }
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
         public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public bool useOcclusionCulling { get; set; } = true;
         public int targetDisplay { get; set; }
 
         #region Cameras
@@ -68,27 +64,6 @@ namespace UnityEngine
         public static Camera current
         {
             get { return null; }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> result = new List<Camera>();
-                foreach (Camera c in Object.FindObjectsOfType<Camera>())
-                {
-                    if (c.isActiveAndEnabled)
-                    {
-                        result.Add(c);
-                    }
-                }
-                return result.ToArray();
-            }
-        }
-
-        public static int allCamerasCount
-        {
-            get { return allCameras.Length; }
         }
 
         #endregion
@@ -181,11 +156,6 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return ViewportToScreenPoint(WorldToViewportPoint(position));
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
         }
 
         /// <summary>From the near plane through the point (along the view direction when orthographic).</summary>

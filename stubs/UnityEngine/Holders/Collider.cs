@@ -43,7 +43,6 @@ namespace UnityEngine
         }
 
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
 
         public Rigidbody attachedRigidbody
         {
@@ -95,11 +94,6 @@ namespace UnityEngine
         }
 
         public virtual Vector3 ClosestPoint(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
-
-        public Vector3 ClosestPointOnBounds(Vector3 position)
         {
             return bounds.ClosestPoint(position);
         }

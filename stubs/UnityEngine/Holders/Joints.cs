@@ -4,9 +4,7 @@ namespace UnityEngine
 {
     public struct JointMotor
     {
-        public float targetVelocity { get; set; }
         public float force { get; set; }
-        public bool freeSpin { get; set; }
     }
 
     public struct JointSpring
@@ -33,7 +31,6 @@ namespace UnityEngine
         public float breakForce { get; set; } = float.PositiveInfinity;
         public float breakTorque { get; set; } = float.PositiveInfinity;
         public bool enableCollision { get; set; }
-        public bool enablePreprocessing { get; set; } = true;
     }
 
     public class FixedJoint : Joint
@@ -44,7 +41,6 @@ namespace UnityEngine
     {
         public bool useMotor { get; set; }
         public JointMotor motor { get; set; }
-        public bool useSpring { get; set; }
         public JointSpring spring { get; set; }
         public bool useLimits { get; set; }
         public JointLimits limits { get; set; }

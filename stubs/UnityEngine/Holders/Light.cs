@@ -23,10 +23,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
-        public float bounceIntensity { get; set; } = 1f;
         public int cullingMask { get; set; } = -1;
     }
 
@@ -39,7 +36,6 @@ namespace UnityEngine
         public float aspectRatio { get; set; } = 1f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 10f;
-        public int ignoreLayers { get; set; }
     }
 
     public class LODGroup : Component
@@ -52,8 +48,6 @@ namespace UnityEngine
             get { return m_Enabled; }
             set { m_Enabled = value; }
         }
-
-        public int lodCount { get { return 1; } }
 
         /// <summary>Keeps the forced level (-1 lets the group choose again).</summary>
         public void ForceLOD(int index)

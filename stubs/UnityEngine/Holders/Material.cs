@@ -43,11 +43,6 @@ namespace UnityEngine
             return shader;
         }
 
-        public bool isSupported
-        {
-            get { return true; }
-        }
-
         public static void SetGlobalVector(string name, Vector4 value)
         {
             s_Globals[PropertyToID(name)] = value;
@@ -56,27 +51,6 @@ namespace UnityEngine
         public static void SetGlobalVector(int nameID, Vector4 value)
         {
             s_Globals[nameID] = value;
-        }
-
-        public static Vector4 GetGlobalVector(string name)
-        {
-            object value;
-            return s_Globals.TryGetValue(PropertyToID(name), out value) && value is Vector4 v ? v : Vector4.zero;
-        }
-
-        public static void SetGlobalFloat(string name, float value)
-        {
-            s_Globals[PropertyToID(name)] = value;
-        }
-
-        public static void SetGlobalColor(string name, Color value)
-        {
-            s_Globals[PropertyToID(name)] = value;
-        }
-
-        public static void SetGlobalTexture(string name, Texture value)
-        {
-            s_Globals[PropertyToID(name)] = value;
         }
     }
 
@@ -110,20 +84,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-
-        public int renderQueue
-        {
-            get { return m_RenderQueue >= 0 ? m_RenderQueue : 2000; }
-            set { m_RenderQueue = value; }
-        }
-
-        public bool enableInstancing { get; set; }
-
-        public string[] shaderKeywords
-        {
-            get { return new List<string>(m_Keywords).ToArray(); }
-            set { m_Keywords = new HashSet<string>(value ?? new string[0]); }
-        }
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
@@ -192,18 +152,6 @@ namespace UnityEngine
             return new Vector2(st.z, st.w);
         }
 
-        public void SetTextureScale(string name, Vector2 value)
-        {
-            Vector4 st = GetST(name);
-            m_Properties[Shader.PropertyToID(name + "_ST")] = new Vector4(value.x, value.y, st.z, st.w);
-        }
-
-        public Vector2 GetTextureScale(string name)
-        {
-            Vector4 st = GetST(name);
-            return new Vector2(st.x, st.y);
-        }
-
         public Color color
         {
             get { return GetColor("_Color"); }
@@ -222,19 +170,11 @@ namespace UnityEngine
             set { SetTextureOffset("_MainTex", value); }
         }
 
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
-        }
-
         #endregion
 
         #region Keywords
 
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
 
         #endregion
 
@@ -248,11 +188,6 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         private Dictionary<int, object> m_Properties = new Dictionary<int, object>();
-
-        public bool isEmpty
-        {
-            get { return m_Properties.Count == 0; }
-        }
 
         internal MaterialPropertyBlock Copy()
         {

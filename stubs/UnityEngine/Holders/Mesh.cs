@@ -63,7 +63,6 @@ namespace UnityEngine
         public Matrix4x4[] bindposes { get { return Copy(m_BindPoses); } set { m_BindPoses = Copy(value); } }
         public BoneWeight[] boneWeights { get { return Copy(m_BoneWeights); } set { m_BoneWeights = Copy(value); } }
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
-        public int subMeshCount { get { return 1; } }
 
         private Vector2[] GetUVChannel(int channel)
         {
@@ -80,23 +79,6 @@ namespace UnityEngine
             m_UVs[channel] = Copy(uvs);
         }
 
-        public void GetUVs(int channel, List<Vector2> uvs)
-        {
-            uvs.Clear();
-            uvs.AddRange(GetUVChannel(channel));
-        }
-
-        public void SetVertices(List<Vector3> inVertices)
-        {
-            vertices = inVertices.ToArray();
-        }
-
-        public void GetVertices(List<Vector3> outVertices)
-        {
-            outVertices.Clear();
-            outVertices.AddRange(m_Vertices);
-        }
-
         public void SetTriangles(int[] triangles, int submesh)
         {
             m_Triangles = Copy(triangles);
@@ -105,11 +87,6 @@ namespace UnityEngine
         public void SetTriangles(List<int> triangles, int submesh)
         {
             m_Triangles = triangles.ToArray();
-        }
-
-        public int[] GetTriangles(int submesh)
-        {
-            return Copy(m_Triangles);
         }
 
         public void Clear()
@@ -161,18 +138,6 @@ namespace UnityEngine
                 normals[i] = normals[i].normalized;
             }
             m_Normals = normals;
-        }
-
-        public void RecalculateTangents()
-        {
-        }
-
-        public void MarkDynamic()
-        {
-        }
-
-        public void UploadMeshData(bool markNoLongerReadable)
-        {
         }
 
         internal void CopyFrom(Mesh source)

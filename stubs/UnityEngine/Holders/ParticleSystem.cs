@@ -63,11 +63,6 @@ namespace UnityEngine
     {
         public ParticleSystemRenderMode renderMode { get; set; }
         public Mesh mesh { get; set; }
-        public Material trailMaterial { get; set; }
-        public float lengthScale { get; set; } = 2f;
-        public float velocityScale { get; set; }
-        public float minParticleSize { get; set; }
-        public float maxParticleSize { get; set; } = 0.5f;
     }
 
     public sealed class ParticleSystem : Component
@@ -110,12 +105,8 @@ namespace UnityEngine
 
             public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float curveMultiplier { get { return m_CurveMultiplier; } set { m_CurveMultiplier = value; } }
             public AnimationCurve curve { get { return m_CurveMax; } set { m_CurveMax = value; } }
-            public AnimationCurve curveMin { get { return m_CurveMin; } set { m_CurveMin = value; } }
-            public AnimationCurve curveMax { get { return m_CurveMax; } set { m_CurveMax = value; } }
 
             /// <summary>The value at a point of the system's life (0..1), the midpoint between two constants.</summary>
             public float Evaluate(float time)
@@ -160,8 +151,6 @@ namespace UnityEngine
 
             public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
-            public Color colorMin { get { return m_ColorMin; } set { m_ColorMin = value; } }
-            public Color colorMax { get { return m_ColorMax; } set { m_ColorMax = value; } }
 
             public Color Evaluate(float time)
             {
@@ -184,22 +173,10 @@ namespace UnityEngine
 
             public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = value; } }
             public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
-            public bool prewarm { get { return m_System.m_Prewarm; } set { m_System.m_Prewarm = value; } }
             public MinMaxCurve startDelay { get { return m_System.m_StartDelay; } set { m_System.m_StartDelay = value; } }
             public MinMaxCurve startLifetime { get { return m_System.m_StartLifetime; } set { m_System.m_StartLifetime = value; } }
-            public float startLifetimeMultiplier { get { return m_System.m_StartLifetime.constantMax; } set { m_System.m_StartLifetime.constantMax = value; } }
-            public MinMaxCurve startSpeed { get { return m_System.m_StartSpeed; } set { m_System.m_StartSpeed = value; } }
-            public float startSpeedMultiplier { get { return m_System.m_StartSpeed.constantMax; } set { m_System.m_StartSpeed.constantMax = value; } }
-            public MinMaxCurve startSize { get { return m_System.m_StartSize; } set { m_System.m_StartSize = value; } }
-            public float startSizeMultiplier { get { return m_System.m_StartSize.constantMax; } set { m_System.m_StartSize.constantMax = value; } }
-            public MinMaxCurve startRotation { get { return m_System.m_StartRotation; } set { m_System.m_StartRotation = value; } }
             public MinMaxGradient startColor { get { return m_System.m_StartColor; } set { m_System.m_StartColor = value; } }
-            public MinMaxCurve gravityModifier { get { return m_System.m_GravityModifier; } set { m_System.m_GravityModifier = value; } }
-            public float simulationSpeed { get { return m_System.m_SimulationSpeed; } set { m_System.m_SimulationSpeed = value; } }
-            public ParticleSystemSimulationSpace simulationSpace { get { return m_System.m_SimulationSpace; } set { m_System.m_SimulationSpace = value; } }
             public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
-            public int maxParticles { get { return m_System.m_MaxParticles; } set { m_System.m_MaxParticles = value; } }
-            public bool useUnscaledTime { get { return m_System.m_UseUnscaledTime; } set { m_System.m_UseUnscaledTime = value; } }
         }
 
         public struct EmissionModule
@@ -207,9 +184,6 @@ namespace UnityEngine
             internal ParticleSystem m_System;
 
             public bool enabled { get { return m_System.m_EmissionEnabled; } set { m_System.m_EmissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return m_System.m_RateOverTime; } set { m_System.m_RateOverTime = value; } }
-            public float rateOverTimeMultiplier { get { return m_System.m_RateOverTime.constantMax; } set { m_System.m_RateOverTime.constantMax = value; } }
-            public MinMaxCurve rateOverDistance { get { return m_System.m_RateOverDistance; } set { m_System.m_RateOverDistance = value; } }
         }
 
         public struct ShapeModule
@@ -217,7 +191,6 @@ namespace UnityEngine
             internal ParticleSystem m_System;
 
             public bool enabled { get { return m_System.m_ShapeEnabled; } set { m_System.m_ShapeEnabled = value; } }
-            public ParticleSystemShapeType shapeType { get { return m_System.m_ShapeType; } set { m_System.m_ShapeType = value; } }
             public float angle { get { return m_System.m_ShapeAngle; } set { m_System.m_ShapeAngle = value; } }
             public float radius { get { return m_System.m_ShapeRadius; } set { m_System.m_ShapeRadius = value; } }
             public float arc { get { return m_System.m_ShapeArc; } set { m_System.m_ShapeArc = value; } }
@@ -309,15 +282,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isEmitting
-        {
-            get
-            {
-                Settle();
-                return m_Emitting && !m_Paused;
-            }
-        }
-
         public bool isStopped
         {
             get
@@ -330,15 +294,6 @@ namespace UnityEngine
         public bool isPaused
         {
             get { return m_Paused; }
-        }
-
-        public int particleCount
-        {
-            get
-            {
-                Settle();
-                return m_ParticleDeaths.Count;
-            }
         }
 
         public float time
@@ -429,23 +384,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        /// <summary>Moves the system's clock on by t (from its start when restart is set).</summary>
-        public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-            {
-                if (restart)
-                {
-                    ps.m_ParticleDeaths.Clear();
-                    ps.m_PlayClock = ps.Clock;
-                    ps.m_Playing = true;
-                    ps.m_Emitting = true;
-                }
-                ps.m_ManualTime += t;
-                ps.Pause(false);
-            }
         }
 
         #endregion

@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers { get; set; } = true;
-        public static bool autoSimulation { get; set; } = true;
 
         #region Collision settings
 
@@ -49,29 +48,6 @@ namespace UnityEngine
             {
                 s_IgnoredPairs.Remove(key);
             }
-        }
-
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
-        {
-            return collider1 != null && collider2 != null && s_IgnoredPairs.Contains(PairKey(collider1, collider2));
-        }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            int key = layer1 < layer2 ? layer1 * 32 + layer2 : layer2 * 32 + layer1;
-            if (ignore)
-            {
-                s_IgnoredLayers.Add(key);
-            }
-            else
-            {
-                s_IgnoredLayers.Remove(key);
-            }
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return s_IgnoredLayers.Contains(layer1 < layer2 ? layer1 * 32 + layer2 : layer2 * 32 + layer1);
         }
 
         #endregion
@@ -171,11 +147,6 @@ namespace UnityEngine
             return SphereCast(ray.origin, radius, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Cast(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        }
-
         #endregion
 
         #region Overlaps
@@ -196,11 +167,6 @@ namespace UnityEngine
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Fill(OverlapSphere(position, radius, layerMask, queryTriggerInteraction), results);
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return OverlapSphere(position, radius, layerMask, queryTriggerInteraction).Length > 0;
         }
 
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -232,11 +198,6 @@ namespace UnityEngine
             return OverlapBoxNonAlloc(center, halfExtents, results, Quaternion.identity);
         }
 
-        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default(Quaternion), int layermask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return OverlapBox(center, halfExtents, orientation == default(Quaternion) ? Quaternion.identity : orientation, layermask, queryTriggerInteraction).Length > 0;
-        }
-
         /// <summary>The capsule as spheres along its segment, a sixteenth of it apart.</summary>
         public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -253,11 +214,6 @@ namespace UnityEngine
                 }
             }
             return result.ToArray();
-        }
-
-        public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Fill(OverlapCapsule(point0, point1, radius, layerMask, queryTriggerInteraction), results);
         }
 
         private static int Fill(Collider[] found, Collider[] results)

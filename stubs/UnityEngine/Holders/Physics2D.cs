@@ -49,7 +49,6 @@ namespace UnityEngine
         public float angularVelocity { get; set; }
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
-        public float gravityScale { get; set; } = 1f;
         public RigidbodyType2D bodyType { get; set; }
         public bool simulated { get; set; } = true;
         public bool freezeRotation { get; set; }
@@ -143,7 +142,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public PhysicsMaterial2D sharedMaterial { get; set; }
-        public float density { get; set; } = 1f;
 
         public Rigidbody2D attachedRigidbody
         {
@@ -168,13 +166,6 @@ namespace UnityEngine
                 b.Encapsulate(transform.TransformPoint(localPoints[i] + offset));
             }
             return b;
-        }
-
-        public bool OverlapPoint(Vector2 point)
-        {
-            Bounds b = bounds;
-            Vector3 p = new Vector3(point.x, point.y, b.center.z);
-            return b.Contains(p);
         }
     }
 
@@ -211,18 +202,11 @@ namespace UnityEngine
     {
         private Vector2[] m_Points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
 
-        public float edgeRadius { get; set; }
-
         /// <summary>A copy each way, as in the engine.</summary>
         public Vector2[] points
         {
             get { return (Vector2[])m_Points.Clone(); }
             set { m_Points = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
-        }
-
-        public int pointCount
-        {
-            get { return m_Points.Length; }
         }
 
         public override Bounds bounds
@@ -258,11 +242,6 @@ namespace UnityEngine
                     m_Paths.RemoveRange(value, m_Paths.Count - value);
                 }
             }
-        }
-
-        public Vector2[] GetPath(int index)
-        {
-            return (Vector2[])m_Paths[index].Clone();
         }
 
         public void SetPath(int index, Vector2[] points)
@@ -326,13 +305,10 @@ namespace UnityEngine
         public JointMotor2D motor { get; set; }
         public bool useLimits { get; set; }
         public JointAngleLimits2D limits { get; set; }
-        public float jointAngle { get { return 0f; } }
-        public float jointSpeed { get { return 0f; } }
     }
 
     public class FixedJoint2D : AnchoredJoint2D
     {
-        public float dampingRatio { get; set; }
         public float frequency { get; set; }
     }
 
@@ -384,7 +360,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
         public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Rigidbody2D otherRigidbody { get { return m_OtherCollider != null ? m_OtherCollider.attachedRigidbody : null; } }
         public Vector2 relativeVelocity { get { return m_RelativeVelocity; } }
         public int contactCount { get { return m_Contacts.Length; } }
         public ContactPoint2D[] contacts { get { return (ContactPoint2D[])m_Contacts.Clone(); } }

@@ -38,11 +38,8 @@ namespace UnityEngine
             get { return m_Enabled && gameObject.activeInHierarchy; }
         }
 
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
 
         /// <summary>The world box: the object's position with no size unless the kind of renderer knows its shape.</summary>
         public virtual Bounds bounds
@@ -120,20 +117,9 @@ namespace UnityEngine
             }
         }
 
-        public void GetSharedMaterials(List<Material> m)
-        {
-            m.Clear();
-            m.AddRange(m_Materials);
-        }
-
         #endregion
 
         #region Property block
-
-        public bool HasPropertyBlock()
-        {
-            return m_PropertyBlock != null && !m_PropertyBlock.isEmpty;
-        }
 
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
@@ -184,7 +170,6 @@ namespace UnityEngine
         private Dictionary<int, float> m_BlendShapeWeights = new Dictionary<int, float>();
 
         public Mesh sharedMesh { get; set; }
-        public Transform rootBone { get; set; }
         public bool updateWhenOffscreen { get; set; }
         public SkinQuality quality { get; set; }
         public Bounds localBounds { get; set; }
@@ -226,11 +211,8 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
-        public AnimationCurve widthCurve { get; set; } = AnimationCurve.Linear(0f, 1f, 1f, 1f);
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
 
         public int positionCount
         {
@@ -253,13 +235,6 @@ namespace UnityEngine
             int n = Math.Min(positions.Length, m_Positions.Length);
             Array.Copy(positions, m_Positions, n);
         }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
-        }
     }
 
     public class TrailRenderer : Renderer
@@ -271,8 +246,6 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public bool emitting { get; set; } = true;
-        public bool autodestruct { get; set; }
-        public float minVertexDistance { get; set; } = 0.1f;
 
         /// <summary>No trail points are recorded here, so there is nothing to remove.</summary>
         public void Clear()
@@ -293,9 +266,6 @@ namespace UnityEngine
         private Vector2 m_Size = Vector2.one;
 
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
 
         public Sprite sprite
         {

@@ -59,13 +59,6 @@ namespace UnityEngine
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-
-        public Vector2 texelSize
-        {
-            get { return new Vector2(1f / Math.Max(1, width), 1f / Math.Max(1, height)); }
-        }
 
         #region Pixels (shared by the kinds of texture that hold some)
 
@@ -123,7 +116,6 @@ namespace UnityEngine
 
         public TextureFormat format { get; private set; }
         public int mipmapCount { get; private set; }
-        public bool isReadable { get { return true; } }
 
         public static Texture2D whiteTexture
         {
@@ -149,11 +141,6 @@ namespace UnityEngine
             x = wrapMode == TextureWrapMode.Clamp ? Mathf.Clamp(x, 0, m_Width - 1) : ((x % m_Width) + m_Width) % m_Width;
             y = wrapMode == TextureWrapMode.Clamp ? Mathf.Clamp(y, 0, m_Height - 1) : ((y % m_Height) + m_Height) % m_Height;
             return Pixels[y * m_Width + x];
-        }
-
-        public Color GetPixelBilinear(float u, float v)
-        {
-            return GetPixel((int)Math.Floor(u * m_Width), (int)Math.Floor(v * m_Height));
         }
 
         public void SetPixel(int x, int y, Color color)
@@ -328,33 +315,13 @@ namespace UnityEngine
 
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
 
         public bool Create()
         {
             return true;
         }
 
-        public bool IsCreated()
-        {
-            return true;
-        }
-
         public void Release()
-        {
-        }
-
-        public void DiscardContents()
-        {
-        }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-        {
-            return new RenderTexture(width, height, depthBuffer, format);
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
         {
         }
     }

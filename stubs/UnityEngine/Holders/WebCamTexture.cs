@@ -37,9 +37,7 @@ namespace UnityEngine
         public string deviceName { get; set; } = "";
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
-        public float requestedFPS { get; set; }
         public bool isPlaying { get { return false; } }
-        public bool didUpdateThisFrame { get { return false; } }
         public int videoRotationAngle { get { return 0; } }
         public bool videoVerticallyMirrored { get { return false; } }
 

@@ -62,15 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= 32) return string.Empty;
-            lock (s_Lock)
-            {
-                return s_NameByLayer[layer] ?? string.Empty;
-            }
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             if (layerNames == null) throw new ArgumentNullException("layerNames");

@@ -93,11 +93,6 @@ namespace UnityEngine
             if (delta > 180) delta -= 360;
             return a + delta * Clamp01(t);
         }
-        public static float InverseLerp(float a, float b, float value)
-        {
-            if (a != b) return Clamp01((value - a) / (b - a));
-            return 0f;
-        }
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Abs(target - current) <= maxDelta) return target;

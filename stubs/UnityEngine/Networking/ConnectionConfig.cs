@@ -24,34 +24,20 @@ namespace UnityEngine.Networking
     {
         private readonly List<QosType> m_Channels = new List<QosType>();
 
-        public ushort PacketSize { get; set; } = 1440;
-        public ushort FragmentSize { get; set; } = 500;
         public uint ResendTimeout { get; set; } = 1200;
         /// <summary>Milliseconds.</summary>
         public uint DisconnectTimeout { get; set; } = 2000;
         public uint ConnectTimeout { get; set; } = 2000;
         /// <summary>Milliseconds.</summary>
         public uint PingTimeout { get; set; } = 500;
-        public byte NetworkDropThreshold { get; set; } = 5;
-        public byte OverflowDropThreshold { get; set; } = 5;
         public byte MaxConnectionAttempt { get; set; } = 10;
         public ushort MaxSentMessageQueueSize { get; set; } = 512;
-
-        public int ChannelCount
-        {
-            get { return m_Channels.Count; }
-        }
 
         /// <summary>Adds a channel and returns its id.</summary>
         public byte AddChannel(QosType value)
         {
             m_Channels.Add(value);
             return (byte)(m_Channels.Count - 1);
-        }
-
-        public QosType GetChannel(byte idx)
-        {
-            return m_Channels[idx];
         }
     }
 }

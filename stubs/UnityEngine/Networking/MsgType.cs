@@ -7,11 +7,9 @@ namespace UnityEngine.Networking
         public const short Disconnect = 33;
         public const short Error = 34;
         public const short Ready = 35;
-        public const short NotReady = 36;
         public const short AddPlayer = 37;
         public const short RemovePlayer = 38;
         public const short Scene = 39;
-        public const short InternalHighest = 31;
         public const short Highest = 47;
     }
 

@@ -22,11 +22,6 @@ namespace UnityEngine.Networking
             s_Clients.Add(this);
         }
 
-        public static List<NetworkClient> allClients
-        {
-            get { return s_Clients; }
-        }
-
         public static bool active
         {
             get { return s_Clients.Count > 0; }
@@ -40,12 +35,6 @@ namespace UnityEngine.Networking
         public bool isConnected
         {
             get { return m_Connection != null && m_Connection.isConnected; }
-        }
-
-        /// <summary>True while a TCP connect runs in the background.</summary>
-        public bool isConnecting
-        {
-            get { return m_Connecting; }
         }
 
         public string serverIp
@@ -196,14 +185,6 @@ namespace UnityEngine.Networking
         {
             Disconnect();
             s_Clients.Remove(this);
-        }
-
-        public static void ShutdownAll()
-        {
-            foreach (NetworkClient client in s_Clients.ToArray())
-            {
-                client.Shutdown();
-            }
         }
     }
 }

@@ -76,11 +76,6 @@ namespace UnityEngine.Networking
             m_MessageHandlers.Remove(msgType);
         }
 
-        public bool CheckHandler(short msgType)
-        {
-            return m_MessageHandlers.ContainsKey(msgType);
-        }
-
         public bool InvokeHandlerNoData(short msgType)
         {
             return InvokeHandler(msgType, null, 0);

@@ -42,12 +42,6 @@ namespace UnityEngine.Networking
             set { m_MaxConnections = value; }
         }
 
-        public bool customConfig
-        {
-            get { return m_CustomConfig; }
-            set { m_CustomConfig = value; }
-        }
-
         /// <summary>Made on first use with the engine's two default channels: 0 reliable sequenced, 1 unreliable.</summary>
         public ConnectionConfig connectionConfig
         {
@@ -97,24 +91,6 @@ namespace UnityEngine.Networking
             OnStartClient(newClient);
             newClient.Connect(m_NetworkAddress, m_NetworkPort);
             return newClient;
-        }
-
-        /// <summary>A server and a client of this process connected to it.</summary>
-        public virtual NetworkClient StartHost()
-        {
-            OnStartHost();
-            if (!StartServer())
-            {
-                return null;
-            }
-            return StartClient();
-        }
-
-        public void StopHost()
-        {
-            OnStopHost();
-            StopServer();
-            StopClient();
         }
 
         public void StopServer()
@@ -234,10 +210,6 @@ namespace UnityEngine.Networking
         {
         }
 
-        public virtual void OnStartHost()
-        {
-        }
-
         public virtual void OnStopServer()
         {
         }
@@ -246,9 +218,6 @@ namespace UnityEngine.Networking
         {
         }
 
-        public virtual void OnStopHost()
-        {
-        }
         #endregion
     }
 }

@@ -112,11 +112,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public static void ClearHandlers()
-        {
-            s_Handlers.Clear();
-        }
-
         /// <summary>Adds an open connection: the server's handlers are installed on it, then its Connect handler is called.</summary>
         public static bool AddExternalConnection(NetworkConnection conn)
         {
@@ -133,16 +128,6 @@ namespace UnityEngine.Networking
             conn.Disconnected += OnConnectionDisconnected;
             conn.InvokeHandlerNoData(MsgType.Connect);
             return true;
-        }
-
-        public static void RemoveExternalConnection(int connectionId)
-        {
-            NetworkConnection conn = s_Connections.Find(c => c.connectionId == connectionId);
-            if (conn != null)
-            {
-                conn.Disconnected -= OnConnectionDisconnected;
-                s_Connections.Remove(conn);
-            }
         }
 
         /// <summary>Accepts a client of this process: returns the client's end of a new pair whose server end is added here.</summary>

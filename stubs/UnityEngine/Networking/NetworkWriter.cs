@@ -36,12 +36,6 @@ namespace UnityEngine.Networking
             return result;
         }
 
-        /// <summary>The underlying buffer (may be longer than what was written).</summary>
-        public byte[] AsArray()
-        {
-            return m_Buffer;
-        }
-
         public void SeekZero()
         {
             m_Position = 0;

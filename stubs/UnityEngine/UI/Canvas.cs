@@ -65,22 +65,10 @@ namespace UnityEngine
             set { m_ScaleFactor = value; }
         }
 
-        public float referencePixelsPerUnit
-        {
-            get { return m_ReferencePixelsPerUnit; }
-            set { m_ReferencePixelsPerUnit = value; }
-        }
-
         public bool overrideSorting
         {
             get { return m_OverrideSorting; }
             set { m_OverrideSorting = value; }
-        }
-
-        public bool pixelPerfect
-        {
-            get { return m_PixelPerfect; }
-            set { m_PixelPerfect = value; }
         }
 
         public int sortingOrder
@@ -99,35 +87,6 @@ namespace UnityEngine
         {
             get { return m_TargetDisplay; }
             set { m_TargetDisplay = value; }
-        }
-
-        /// <summary>A canvas with no canvas above it.</summary>
-        public bool isRootCanvas
-        {
-            get
-            {
-                Transform parent = transform.parent;
-                return parent == null || parent.GetComponentInParent<Canvas>() == null;
-            }
-        }
-
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                Transform t = transform.parent;
-                while (t != null)
-                {
-                    Canvas c = t.GetComponent<Canvas>();
-                    if (c != null)
-                    {
-                        root = c;
-                    }
-                    t = t.parent;
-                }
-                return root;
-            }
         }
 
         /// <summary>Layouts are not computed by the stand-in, so there is nothing to bring up to date.</summary>

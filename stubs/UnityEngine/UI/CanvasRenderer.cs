@@ -6,8 +6,6 @@ namespace UnityEngine
         private Color m_Color = Color.white;
         private float m_Alpha = 1f;
 
-        public bool cull { get; set; }
-
         public void SetColor(Color color)
         {
             m_Color = color;
@@ -21,11 +19,6 @@ namespace UnityEngine
         public void SetAlpha(float alpha)
         {
             m_Alpha = alpha;
-        }
-
-        public float GetAlpha()
-        {
-            return m_Alpha;
         }
 
         public void Clear()

@@ -66,11 +66,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual Material materialForRendering
-        {
-            get { return material; }
-        }
-
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
@@ -145,16 +140,6 @@ namespace UnityEngine.UI
             Callbacks.Layout -= action;
         }
 
-        public void RegisterDirtyVerticesCallback(UnityAction action)
-        {
-            Callbacks.Vertices += action;
-        }
-
-        public void UnregisterDirtyVerticesCallback(UnityAction action)
-        {
-            Callbacks.Vertices -= action;
-        }
-
         public void RegisterDirtyMaterialCallback(UnityAction action)
         {
             Callbacks.Material += action;
@@ -208,11 +193,5 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
     }
 }

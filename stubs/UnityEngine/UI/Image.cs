@@ -81,24 +81,6 @@ namespace UnityEngine.UI
             set { m_Type = value; SetVerticesDirty(); }
         }
 
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set { m_PreserveAspect = value; SetVerticesDirty(); }
-        }
-
-        public bool fillCenter
-        {
-            get { return m_FillCenter; }
-            set { m_FillCenter = value; SetVerticesDirty(); }
-        }
-
-        public FillMethod fillMethod
-        {
-            get { return m_FillMethod; }
-            set { m_FillMethod = value; SetVerticesDirty(); }
-        }
-
         /// <summary>Clamped to 0..1 as the engine does.</summary>
         public float fillAmount
         {
@@ -113,18 +95,6 @@ namespace UnityEngine.UI
                 m_FillAmount = clamped;
                 SetVerticesDirty();
             }
-        }
-
-        public bool fillClockwise
-        {
-            get { return m_FillClockwise; }
-            set { m_FillClockwise = value; SetVerticesDirty(); }
-        }
-
-        public int fillOrigin
-        {
-            get { return m_FillOrigin; }
-            set { m_FillOrigin = value; SetVerticesDirty(); }
         }
 
         /// <summary>Sprites carry no pixel size in the stand-in, so the rectangle keeps its size; layout listeners are told.</summary>

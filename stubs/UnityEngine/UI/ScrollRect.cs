@@ -58,8 +58,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-        public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
         public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
         public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
         public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
@@ -75,12 +73,6 @@ namespace UnityEngine.UI
         {
             get { return m_NormalizedPosition; }
             set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { SetNormalizedPosition(value, 0); }
         }
 
         public float verticalNormalizedPosition
@@ -104,11 +96,6 @@ namespace UnityEngine.UI
 
             m_NormalizedPosition = axis == 0 ? new Vector2(value, m_NormalizedPosition.y) : new Vector2(m_NormalizedPosition.x, value);
             m_OnValueChanged.Invoke(m_NormalizedPosition);
-        }
-
-        public virtual void StopMovement()
-        {
-            m_Velocity = Vector2.zero;
         }
     }
 }

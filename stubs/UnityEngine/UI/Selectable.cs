@@ -53,12 +53,6 @@ namespace UnityEngine.UI
             set { m_Colors = value; }
         }
 
-        public Graphic targetGraphic
-        {
-            get { return m_TargetGraphic; }
-            set { m_TargetGraphic = value; }
-        }
-
         /// <summary>Turning interactable off while selected clears the selection, as the engine does.</summary>
         public bool interactable
         {

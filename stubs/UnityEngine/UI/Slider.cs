@@ -50,28 +50,10 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        public float normalizedValue
-        {
-            get
-            {
-                if (Mathf.Approximately(minValue, maxValue))
-                {
-                    return 0;
-                }
-                return Mathf.InverseLerp(minValue, maxValue, value);
-            }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-        }
-
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
-        }
-
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
         }
 
         private float ClampValue(float input)

@@ -56,18 +56,6 @@ namespace UnityEngine.UI
             set { m_Alignment = value; SetVerticesDirty(); }
         }
 
-        public bool supportRichText
-        {
-            get { return m_RichText; }
-            set { m_RichText = value; SetVerticesDirty(); }
-        }
-
-        public bool resizeTextForBestFit
-        {
-            get { return m_BestFit; }
-            set { m_BestFit = value; SetVerticesDirty(); }
-        }
-
         public float lineSpacing
         {
             get { return m_LineSpacing; }

@@ -18,11 +18,6 @@ namespace UnityEngine.UI
             get { return m_Vertices.Count; }
         }
 
-        public int currentIndexCount
-        {
-            get { return m_Indices.Count; }
-        }
-
         public void Clear()
         {
             m_Vertices.Clear();
@@ -56,52 +51,6 @@ namespace UnityEngine.UI
         public void AddVert(UIVertex v)
         {
             m_Vertices.Add(v);
-        }
-
-        public void AddTriangle(int idx0, int idx1, int idx2)
-        {
-            m_Indices.Add(idx0);
-            m_Indices.Add(idx1);
-            m_Indices.Add(idx2);
-        }
-
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            int startIndex = currentVertCount;
-            for (int i = 0; i < 4; i++)
-            {
-                AddVert(verts[i]);
-            }
-            AddTriangle(startIndex, startIndex + 1, startIndex + 2);
-            AddTriangle(startIndex + 2, startIndex + 3, startIndex);
-        }
-
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            if (verts != null)
-            {
-                m_Vertices.AddRange(verts);
-            }
-            if (indices != null)
-            {
-                m_Indices.AddRange(indices);
-            }
-        }
-
-        /// <summary>Adds a triangle list: every three vertices form one triangle.</summary>
-        public void AddUIVertexTriangleStream(List<UIVertex> verts)
-        {
-            if (verts == null)
-            {
-                return;
-            }
-
-            int startIndex = currentVertCount;
-            m_Vertices.AddRange(verts);
-            for (int i = 0; i < verts.Count; i++)
-            {
-                m_Indices.Add(startIndex + i);
-            }
         }
 
         /// <summary>Fills stream with one vertex per index, i.e. the triangle list (shared corners repeat).</summary>

@@ -97,10 +97,8 @@ namespace UnityEngine.Video
         public bool isLooping { get { return m_Looping; } set { m_Looping = value; } }
         public bool skipOnDrop { get { return m_SkipOnDrop; } set { m_SkipOnDrop = value; } }
         public bool waitForFirstFrame { get { return m_WaitForFirstFrame; } set { m_WaitForFirstFrame = value; } }
-        public float playbackSpeed { get { return m_PlaybackSpeed; } set { m_PlaybackSpeed = value; } }
         public VideoAudioOutputMode audioOutputMode { get { return m_AudioOutputMode; } set { m_AudioOutputMode = value; } }
 
-        public bool isPrepared { get { return m_IsPrepared; } }
         public bool isPlaying { get { return m_IsPlaying; } }
         public bool isPaused { get { return m_IsPaused; } }
 
@@ -244,12 +242,6 @@ namespace UnityEngine.Video
         public void SetDirectAudioVolume(ushort trackIndex, float volume)
         {
             m_DirectVolumes[trackIndex] = volume;
-        }
-
-        public float GetDirectAudioVolume(ushort trackIndex)
-        {
-            float volume;
-            return m_DirectVolumes.TryGetValue(trackIndex, out volume) ? volume : 1f;
         }
 
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source)

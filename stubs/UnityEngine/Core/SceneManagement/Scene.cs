@@ -57,19 +57,6 @@ namespace UnityEngine.SceneManagement
             return Scenes.Get(m_Handle) != null;
         }
 
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            if (IsValid())
-            {
-                foreach (Transform t in Scenes.RootsOf(m_Handle))
-                {
-                    roots.Add(t.gameObject);
-                }
-            }
-            return roots.ToArray();
-        }
-
         public static bool operator ==(Scene lhs, Scene rhs)
         {
             return lhs.m_Handle == rhs.m_Handle;

@@ -12,30 +12,9 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
 
-        public static int sceneCount
-        {
-            get { return Scenes.LoadedScenes().Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return new Scene(Scenes.ActiveHandle);
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            Scenes.SceneData data = Scenes.Get(scene.handle);
-            if (data == null || !data.IsLoaded || scene.handle == Scenes.DontDestroyOnLoadHandle)
-            {
-                return false;
-            }
-            Scenes.ActiveHandle = scene.handle;
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(Scenes.LoadedScenes()[index].Handle);
         }
 
         public static Scene GetSceneByName(string name)

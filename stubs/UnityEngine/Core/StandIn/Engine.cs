@@ -170,18 +170,6 @@ namespace UnityEngine.StandIn
             }
         }
 
-        /// <summary>Calls a message on every script of every live object (e.g. "OnApplicationPause" with true).</summary>
-        public static void Broadcast(string methodName, params object[] args)
-        {
-            foreach (MonoBehaviour mb in World.s_Behaviours.ToArray())
-            {
-                if (!mb.m_Destroyed && mb.m_Awoken && mb.m_GameObject.IsLive)
-                {
-                    Messages.Send(mb, methodName, args);
-                }
-            }
-        }
-
         /// <summary>Destroys every object, clears the scene builders, resources cache and PlayerPrefs held in memory, and
         /// resets Time, Engine settings and the scene list, so that a test can start again in the same process.
         /// ResourcesRoot, PersistentDataPath and Platform are kept.</summary>
