@@ -52,8 +52,6 @@ namespace UnityEngine.StandIn
 
         internal static bool IsHeld(string name) { lock (s_Lock) { return s_Held.Contains(name); } }
         internal static bool IsDown(string name) { lock (s_Lock) { return s_Down.Contains(name); } }
-        internal static bool IsUp(string name) { lock (s_Lock) { return s_Up.Contains(name); } }
-        internal static bool AnyHeld() { lock (s_Lock) { return s_Held.Count > 0; } }
 
         internal static float Axis(string name)
         {

@@ -131,8 +131,6 @@ namespace UnityEngine.EventSystems
         public bool dragging { get; set; }
         public InputButton button { get; set; }
 
-        private GameObject m_PointerPress;
-
         /// <summary>The camera of the raycast that pressed the object (null: screen-space overlay).</summary>
         public Camera pressEventCamera
         {

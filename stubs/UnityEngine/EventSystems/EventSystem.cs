@@ -13,9 +13,6 @@ namespace UnityEngine.EventSystems
         [SerializeField]
         private bool m_sendNavigationEvents = true;
 
-        [SerializeField]
-        private int m_DragThreshold = 10;
-
         private GameObject m_CurrentSelected;
         private BaseInputModule m_CurrentInputModule;
         private bool m_SelectionGuard;

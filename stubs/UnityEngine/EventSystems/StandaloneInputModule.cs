@@ -25,9 +25,6 @@ namespace UnityEngine.EventSystems
         [SerializeField]
         private float m_RepeatDelay = 0.5f;
 
-        [SerializeField]
-        private bool m_ForceModuleActive;
-
         public float inputActionsPerSecond
         {
             get { return m_InputActionsPerSecond; }

@@ -28,27 +28,7 @@ namespace UnityEngine.EventSystems
             return isActiveAndEnabled;
         }
 
-        protected virtual void OnRectTransformDimensionsChange()
-        {
-        }
-
-        protected virtual void OnBeforeTransformParentChanged()
-        {
-        }
-
-        protected virtual void OnTransformParentChanged()
-        {
-        }
-
-        protected virtual void OnDidApplyAnimationProperties()
-        {
-        }
-
         protected virtual void OnCanvasGroupChanged()
-        {
-        }
-
-        protected virtual void OnCanvasHierarchyChanged()
         {
         }
 

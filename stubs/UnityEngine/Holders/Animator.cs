@@ -24,13 +24,6 @@ namespace UnityEngine
         UnscaledTime = 2
     }
 
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
-    }
-
     public class AnimatorControllerParameter
     {
         public string name { get; set; }

@@ -54,10 +54,5 @@ namespace UnityEngine
         {
             m_ForcedLOD = index;
         }
-
-        internal int ForcedLOD
-        {
-            get { return m_ForcedLOD; }
-        }
     }
 }

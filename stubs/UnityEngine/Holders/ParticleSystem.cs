@@ -31,24 +31,6 @@ namespace UnityEngine
         RandomColor = 4
     }
 
-    public enum ParticleSystemSimulationSpace
-    {
-        Local = 0,
-        World = 1,
-        Custom = 2
-    }
-
-    public enum ParticleSystemShapeType
-    {
-        Sphere = 0,
-        Hemisphere = 2,
-        Cone = 4,
-        Box = 5,
-        Mesh = 6,
-        Circle = 10,
-        Edge = 12
-    }
-
     public enum ParticleSystemRenderMode
     {
         Billboard = 0,
@@ -205,24 +187,16 @@ namespace UnityEngine
 
         private float m_Duration = 5f;
         private bool m_Loop = true;
-        private bool m_Prewarm;
         private MinMaxCurve m_StartDelay = 0f;
         private MinMaxCurve m_StartLifetime = 5f;
-        private MinMaxCurve m_StartSpeed = 5f;
-        private MinMaxCurve m_StartSize = 1f;
         private MinMaxCurve m_StartRotation = 0f;
         private MinMaxGradient m_StartColor = Color.white;
-        private MinMaxCurve m_GravityModifier = 0f;
         private float m_SimulationSpeed = 1f;
-        private ParticleSystemSimulationSpace m_SimulationSpace;
         private bool m_PlayOnAwake = true;
         private int m_MaxParticles = 1000;
         private bool m_UseUnscaledTime;
         private bool m_EmissionEnabled = true;
-        private MinMaxCurve m_RateOverTime = 10f;
-        private MinMaxCurve m_RateOverDistance = 0f;
         private bool m_ShapeEnabled = true;
-        private ParticleSystemShapeType m_ShapeType = ParticleSystemShapeType.Cone;
         private float m_ShapeAngle = 25f;
         private float m_ShapeRadius = 1f;
         private float m_ShapeArc = 360f;

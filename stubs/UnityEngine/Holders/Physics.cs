@@ -19,7 +19,6 @@ namespace UnityEngine
         public const int AllLayers = ~0;
 
         private static readonly HashSet<long> s_IgnoredPairs = new HashSet<long>();
-        private static readonly HashSet<int> s_IgnoredLayers = new HashSet<int>();
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers { get; set; } = true;

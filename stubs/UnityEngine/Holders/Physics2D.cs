@@ -169,35 +169,6 @@ namespace UnityEngine
         }
     }
 
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = Vector2.one;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector2 h = size * 0.5f;
-                return BoundsOf(new[] { new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y) });
-            }
-        }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float r = Math.Abs(radius) * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
-                return new Bounds(transform.TransformPoint(offset), new Vector3(r * 2f, r * 2f, 0f));
-            }
-        }
-    }
-
     public class EdgeCollider2D : Collider2D
     {
         private Vector2[] m_Points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };

@@ -253,13 +253,6 @@ namespace UnityEngine
         }
     }
 
-    public enum SpriteDrawMode
-    {
-        Simple = 0,
-        Sliced = 1,
-        Tiled = 2
-    }
-
     public class SpriteRenderer : Renderer
     {
         private Sprite m_Sprite;

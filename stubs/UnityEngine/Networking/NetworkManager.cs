@@ -16,9 +16,6 @@ namespace UnityEngine.Networking
         [SerializeField]
         private int m_MaxConnections = 4;
 
-        [SerializeField]
-        private bool m_CustomConfig;
-
         private ConnectionConfig m_ConnectionConfig;
 
         public NetworkClient client;

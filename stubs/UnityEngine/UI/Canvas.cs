@@ -24,13 +24,7 @@ namespace UnityEngine
         private float m_ScaleFactor = 1f;
 
         [SerializeField]
-        private float m_ReferencePixelsPerUnit = 100f;
-
-        [SerializeField]
         private bool m_OverrideSorting;
-
-        [SerializeField]
-        private bool m_PixelPerfect;
 
         [SerializeField]
         private int m_SortingOrder;

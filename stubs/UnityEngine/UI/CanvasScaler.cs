@@ -6,24 +6,11 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode
-        {
-            ConstantPixelSize,
-            ScaleWithScreenSize,
-            ConstantPhysicalSize
-        }
-
-        [SerializeField]
-        private ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
-
         [SerializeField]
         protected float m_ScaleFactor = 1;
 
         [SerializeField]
         protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
-
-        [SerializeField]
-        protected float m_MatchWidthOrHeight = 0;
 
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }

@@ -191,7 +191,5 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField]
-        private bool m_Maskable = true;
     }
 }

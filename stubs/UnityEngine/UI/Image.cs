@@ -11,15 +11,6 @@ namespace UnityEngine.UI
             Filled = 3
         }
 
-        public enum FillMethod
-        {
-            Horizontal = 0,
-            Vertical = 1,
-            Radial90 = 2,
-            Radial180 = 3,
-            Radial360 = 4
-        }
-
         [SerializeField]
         private Sprite m_Sprite;
 
@@ -29,22 +20,7 @@ namespace UnityEngine.UI
         private Type m_Type = Type.Simple;
 
         [SerializeField]
-        private bool m_PreserveAspect;
-
-        [SerializeField]
-        private bool m_FillCenter = true;
-
-        [SerializeField]
-        private FillMethod m_FillMethod = FillMethod.Radial360;
-
-        [SerializeField]
         private float m_FillAmount = 1.0f;
-
-        [SerializeField]
-        private bool m_FillClockwise = true;
-
-        [SerializeField]
-        private int m_FillOrigin;
 
         public Sprite sprite
         {

@@ -10,22 +10,10 @@ namespace UnityEngine.UI
         private bool m_IgnoreLayout = false;
 
         [SerializeField]
-        private float m_MinWidth = -1;
-
-        [SerializeField]
         private float m_MinHeight = -1;
 
         [SerializeField]
-        private float m_PreferredWidth = -1;
-
-        [SerializeField]
         private float m_PreferredHeight = -1;
-
-        [SerializeField]
-        private float m_FlexibleWidth = -1;
-
-        [SerializeField]
-        private float m_FlexibleHeight = -1;
 
         public virtual bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
         public virtual float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }

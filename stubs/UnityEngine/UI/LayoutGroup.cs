@@ -31,18 +31,6 @@ namespace UnityEngine.UI
         [SerializeField]
         protected float m_Spacing = 0;
 
-        [SerializeField]
-        protected bool m_ChildForceExpandWidth = true;
-
-        [SerializeField]
-        protected bool m_ChildForceExpandHeight = true;
-
-        [SerializeField]
-        protected bool m_ChildControlWidth = true;
-
-        [SerializeField]
-        protected bool m_ChildControlHeight = true;
-
         public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
     }
 

@@ -37,9 +37,6 @@ namespace UnityEngine.UI
         private MovementType m_MovementType = MovementType.Elastic;
 
         [SerializeField]
-        private float m_Elasticity = 0.1f;
-
-        [SerializeField]
         private bool m_Inertia = true;
 
         [SerializeField]

@@ -13,12 +13,6 @@ namespace UnityEngine.UI
         private TextAnchor m_Alignment = TextAnchor.UpperLeft;
 
         [SerializeField]
-        private bool m_RichText = true;
-
-        [SerializeField]
-        private bool m_BestFit;
-
-        [SerializeField]
         private float m_LineSpacing = 1f;
 
         public virtual string text
