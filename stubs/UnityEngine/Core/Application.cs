@@ -1,4 +1,4 @@
-// Stand-in for the engine's Application (UnityEngine): platform facts set by the host (Engine.Platform), paths,
+// Stand-in for the engine's Application (UnityEngine): platform facts (a Linux player), paths,
 // Quit (asks the host loop to stop: Engine.QuitRequested), OpenURL (logged), logMessageReceived (raised by Debug).
 using System;
 using System.Diagnostics;

@@ -1,5 +1,5 @@
-// Stand-in for the engine's Resources (UnityEngine): Load reads "<path>.json" under Engine.ResourcesRoot (the game's
-// src/Resources) into a new ScriptableObject, or a text file into a TextAsset (see UnityEngine.StandIn.ResourceFiles);
+// Stand-in for the engine's Resources (UnityEngine): Load reads "<path>.json" under the game's src/Resources
+// (found upward from the program's folder) into a new ScriptableObject, or a text file into a TextAsset (see UnityEngine.StandIn.ResourceFiles);
 // null when there is no such file. The same path gives the same instance.
 using System;
 using System.Collections.Generic;

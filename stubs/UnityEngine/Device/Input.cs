@@ -1,7 +1,6 @@
-// Stand-in for the engine's Input (UnityEngine): reads the stand-in device (UnityEngine.StandIn.DeviceInput), which by
-// default has nothing pressed, no touches and a gyroscope at rest.
+// Stand-in for the engine's Input (UnityEngine): a device with nothing pressed, no finger on the screen and the phone
+// resting upright (gravity (0,-1,0)); nothing on this machine drives it.
 using System;
-using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -11,71 +10,37 @@ namespace UnityEngine
 
         public static bool multiTouchEnabled { get; set; } = true;
 
-        public static Vector3 mousePosition { get { return DeviceInput.MousePosition; } }
-        public static Vector3 acceleration { get { return DeviceInput.Acceleration; } }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Vector3 acceleration { get { return new Vector3(0f, -1f, 0f); } }
         public static Gyroscope gyro { get { return s_Gyro; } }
 
-        public static int touchCount { get { lock (DeviceInput.Touches) { return DeviceInput.Touches.Count; } } }
-        public static Touch[] touches { get { lock (DeviceInput.Touches) { return DeviceInput.Touches.ToArray(); } } }
+        public static int touchCount { get { return 0; } }
+        public static Touch[] touches { get { return new Touch[0]; } }
 
         public static Touch GetTouch(int index)
         {
-            lock (DeviceInput.Touches)
-            {
-                if (index < 0 || index >= DeviceInput.Touches.Count)
-                {
-                    throw new ArgumentException("Index out of bounds.");
-                }
-                return DeviceInput.Touches[index];
-            }
+            throw new ArgumentException("Index out of bounds.");
         }
 
-        public static float GetAxis(string axisName) { return DeviceInput.Axis(axisName); }
+        public static float GetAxis(string axisName) { return 0f; }
 
-        public static bool GetButtonDown(string buttonName) { return DeviceInput.IsDown(buttonName); }
+        public static bool GetButtonDown(string buttonName) { return false; }
 
-        public static bool GetKey(KeyCode key) { return DeviceInput.IsHeld(KeyName(key)); }
-        public static bool GetKey(string name) { return DeviceInput.IsHeld(name); }
-        public static bool GetKeyDown(KeyCode key) { return DeviceInput.IsDown(KeyName(key)); }
-        public static bool GetKeyDown(string name) { return DeviceInput.IsDown(name); }
+        public static bool GetKey(KeyCode key) { return false; }
+        public static bool GetKey(string name) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyDown(string name) { return false; }
 
-        public static bool GetMouseButtonDown(int button) { return DeviceInput.IsDown("mouse " + button); }
-
-        /// <summary>The engine's name of a key ("a", "space", "left shift", "[+]", "f1", ...).</summary>
-        internal static string KeyName(KeyCode key)
-        {
-            switch (key)
-            {
-                case KeyCode.Return: return "return";
-                case KeyCode.Escape: return "escape";
-                case KeyCode.Space: return "space";
-                case KeyCode.UpArrow: return "up";
-                case KeyCode.DownArrow: return "down";
-                case KeyCode.LeftArrow: return "left";
-                case KeyCode.RightArrow: return "right";
-                case KeyCode.LeftShift: return "left shift";
-                case KeyCode.LeftControl: return "left ctrl";
-                case KeyCode.KeypadPlus: return "[+]";
-                case KeyCode.KeypadMinus: return "[-]";
-                case KeyCode.KeypadMultiply: return "[*]";
-                case KeyCode.KeypadEnter: return "enter";
-                case KeyCode.Keypad0: return "[0]";
-            }
-            int code = (int)key;
-            // Letters 'a'..'z' and digits '0'..'9' are their own characters; F1..F15 are 282..296.
-            if ((code >= 'a' && code <= 'z') || (code >= '0' && code <= '9')) return ((char)code).ToString();
-            if (code >= 282 && code <= 296) return "f" + (code - 282 + 1);
-            return key.ToString().ToLowerInvariant();
-        }
+        public static bool GetMouseButtonDown(int button) { return false; }
     }
 
-    /// <summary>The device's gyroscope: at rest unless the host sets DeviceInput's values.</summary>
+    /// <summary>The device's gyroscope, at rest.</summary>
     public class Gyroscope
     {
         public bool enabled { get; set; }
         public float updateInterval { get; set; } = 0.0166f;
-        public Vector3 gravity { get { return DeviceInput.Gravity; } }
-        public Vector3 userAcceleration { get { return DeviceInput.UserAcceleration; } }
+        public Vector3 gravity { get { return new Vector3(0f, -1f, 0f); } }
+        public Vector3 userAcceleration { get { return Vector3.zero; } }
     }
 
     public struct Touch

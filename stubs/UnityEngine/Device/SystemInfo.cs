@@ -1,5 +1,5 @@
 // Stand-in for the engine's SystemInfo (UnityEngine): describes this machine; it reports a gyroscope and an
-// accelerometer (the stand-in device in UnityEngine.StandIn.DeviceInput, at rest) and no vibration motor.
+// accelerometer (at rest: see Input) and no vibration motor.
 using System.Runtime.InteropServices;
 
 namespace UnityEngine

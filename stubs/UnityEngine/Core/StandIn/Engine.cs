@@ -7,13 +7,13 @@
 //   Engine.RunSeconds(5f);                   // frames until 5 s of unscaled time passed (or Application.Quit)
 //
 // A frame (Step): queued scene loads/unloads; time advances by FrameStep (scaled by Time.timeScale); pending Starts;
-// FixedUpdate as many times as the engine would for the elapsed time (FixedStep each), each followed by the coroutines
+// FixedUpdate as many times as the engine would for the elapsed time (Time.fixedDeltaTime each), each followed by the coroutines
 // waiting for WaitForFixedUpdate; pending Starts again; Update; coroutines (null, WaitForSeconds, WaitUntil/While,
 // AsyncOperation...) and Invoke timers; LateUpdate; WaitForEndOfFrame coroutines; then the Destroy queue.
 //
 // Prefabs: a prefab asset is a GameObject in no scene that never runs (no Awake/Update); Instantiate gives live copies.
-// Make one with CreatePrefab(name, components...) and add children under its transform, or build a root object inactive
-// (so nothing of it runs) and pass it to MakePrefab. An inactive template used directly would give inactive copies.
+// Make one with CreatePrefab(name, components...) and add children under its transform. An inactive template used
+// directly would give inactive copies.
 using System;
 using UnityEngine.SceneManagement;
 
@@ -27,37 +27,8 @@ namespace UnityEngine.StandIn
         /// <summary>Seconds of unscaled time per frame (default 1/30).</summary>
         public static float FrameStep { get; set; } = DefaultFrameStep;
 
-        /// <summary>Seconds per FixedUpdate (Time.fixedDeltaTime, default 0.02).</summary>
-        public static float FixedStep
-        {
-            get { return Time.s_FixedDeltaTime; }
-            set { Time.s_FixedDeltaTime = value; }
-        }
-
         /// <summary>Set by Application.Quit: the host's loop should stop.</summary>
         public static bool QuitRequested { get; set; }
-
-        /// <summary>The folder whose "<path>.json" files Resources.Load reads. Default: the first "src/Resources" found
-        /// upward from the program's folder or the current directory.</summary>
-        public static string ResourcesRoot
-        {
-            get { return ResourceFiles.Root; }
-            set { ResourceFiles.Root = value; }
-        }
-
-        /// <summary>Application.persistentDataPath (PlayerPrefs are saved there). Default: a folder of this process under the system temp folder.</summary>
-        public static string PersistentDataPath
-        {
-            get { return Application.s_PersistentDataPath; }
-            set { Application.s_PersistentDataPath = value; }
-        }
-
-        /// <summary>Application.platform (default LinuxPlayer); isMobilePlatform follows from it.</summary>
-        public static RuntimePlatform Platform
-        {
-            get { return Application.s_Platform; }
-            set { Application.s_Platform = value; }
-        }
 
         /// <summary>Raised by Reset, after the stand-in's own state is cleared: other stand-ins reset their statics here.</summary>
         public static event Action Resetting;
@@ -134,23 +105,6 @@ namespace UnityEngine.StandIn
             return go;
         }
 
-        /// <summary>Turns a root object (best built inactive, so that nothing of it ran) into an active prefab asset.</summary>
-        public static GameObject MakePrefab(GameObject root)
-        {
-            if (root.transform.parent != null)
-            {
-                throw new ArgumentException("Only a root object can become a prefab: " + root.name);
-            }
-            if (root.IsLive)
-            {
-                Debug.LogWarning("MakePrefab: '" + root.name + "' was active in a scene, its scripts already ran.");
-                World.DeactivateHierarchy(root);
-            }
-            ToAsset(root);
-            root.m_ActiveSelf = true;
-            return root;
-        }
-
         private static void ToAsset(GameObject go)
         {
             go.m_IsPrefabAsset = true;
@@ -172,7 +126,7 @@ namespace UnityEngine.StandIn
 
         /// <summary>Destroys every object, clears the scene builders, resources cache and PlayerPrefs held in memory, and
         /// resets Time, Engine settings and the scene list, so that a test can start again in the same process.
-        /// ResourcesRoot, PersistentDataPath and Platform are kept.</summary>
+        /// The resources folder, the persistent data path and the platform are kept.</summary>
         public static void Reset()
         {
             World.Reset();
@@ -185,7 +139,7 @@ namespace UnityEngine.StandIn
             Application.ResetState();
             Time.Reset();
             FrameStep = DefaultFrameStep;
-            FixedStep = DefaultFixedStep;
+            Time.s_FixedDeltaTime = DefaultFixedStep;
             QuitRequested = false;
             if (Resetting != null)
             {
