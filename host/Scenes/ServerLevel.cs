@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Frantics.UIServer;
 using UnityEngine;
 using LansaRex.CameraSystem;
@@ -31,32 +33,72 @@ namespace Host.Scenes
             return SceneKit.Make<T>(typeof(T).Name, root.transform).Fill();
         }
 
-        /// <summary>The player manager with its player and AI prefabs (templates holding the level's player and AI classes).</summary>
-        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null)
+        /// <summary>
+        /// The player manager with its player and AI prefabs (templates holding the level's player and AI classes);
+        /// player and ai set the prefabs' own values before the rest are filled.
+        /// </summary>
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
+            System.Action<TPlayer> player = null, System.Action<TAI> ai = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            GameObject player = SceneKit.Prefab<TPlayer>().gameObject;
-            GameObject ai = SceneKit.Prefab<TAI>().gameObject;
+            TPlayer playerPrefab = SceneKit.Template<TPlayer>();
+            player?.Invoke(playerPrefab);
+            TAI aiPrefab = SceneKit.Template<TAI>();
+            ai?.Invoke(aiPrefab);
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", player)
-                .Set("m_NPCPrefab", ai)
+                .Set("m_PlayerPrefab", playerPrefab.Fill().gameObject)
+                .Set("m_NPCPrefab", aiPrefab.Fill().gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
             return manager.Fill();
+        }
+
+        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
+        public static T CameraModule<T>(string name, Transform parent) where T : BaseCameraModule
+        {
+            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
+        }
+
+        /// <summary>The fox who hosts the level from a swing (a trapeze just below the height where it talks), and the camera's view of it.</summary>
+        public static Frantics.TheFox.Fox SwingFox(Component root)
+        {
+            Walk.BuildFox(root.transform);
+            Frantics.TheFox.Fox fox = root.GetComponentInChildren<Frantics.TheFox.Fox>(true);
+            fox.GetComponentInChildren<Frantics.TheFox.FoxDramaController>(true).gameObject.AddComponent<Animator>();
+            GameObject trapeze = SceneKit.Make("Trapez", fox.transform);
+            trapeze.transform.position = Vector3.up * 12f;
+            return fox.Set("m_UseSwing", true).Set("m_Trapez", trapeze);
         }
 
         /// <summary>
         /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
         /// that component's own references before the rest are filled.
         /// </summary>
-        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null) where TSpecific : Component
+        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null, System.Action<UIServerSettings> settings = null)
+            where TSpecific : Component
         {
             GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
             go.AddComponent<Canvas>();
             TSpecific specific = go.AddComponent<TSpecific>();
             setup?.Invoke(specific);
             specific.Fill();
-            return go.AddComponent<UIServerGeneric>().Fill();
+            UIServerGeneric generic = go.AddComponent<UIServerGeneric>();
+            if (settings != null)
+            {
+                UIServerSettings asset = ScriptableObject.CreateInstance<UIServerSettings>();
+                asset.name = root.gameObject.name + "_UIServerSettings";
+                settings(asset);
+                generic.Set("m_Setting", asset);
+            }
+            return generic.Fill();
+        }
+
+        /// <summary>The level's tutorial animations in its settings: the control ones (played while the players practise), the specific ones and the others.</summary>
+        public static void Tutorials(UIServerSettings settings, string[] control, string[] specific, string[] other)
+        {
+            settings.Set("m_ControlTutorial", new List<TutorialAnimationSetup>(control.Select(Widgets.Tutorial)))
+                .Set("m_SpecificTutorialAnimations", new List<TutorialAnimationSetup>(specific.Select(Widgets.Tutorial)))
+                .Set("m_TutorialAnimations", new List<TutorialAnimationSetup>(other.Select(Widgets.Tutorial)));
         }
     }
 }

@@ -58,6 +58,30 @@ namespace Host.Scenes
             return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Fill();
         }
 
+        /// <summary>
+        /// A tutorial animation shown on the TV: its item plays a placeholder clip (in real time, looping) whose
+        /// events mark where the phone's part starts looping (1 s) and the end of each run (3 s).
+        /// </summary>
+        public static Frantics.UIServer.TutorialAnimationSetup Tutorial(string identifier)
+        {
+            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>(identifier);
+            var clip = new AnimationClip { name = identifier, wrapMode = WrapMode.Loop };
+            clip.Set("m_Length", 3f).events = new[]
+            {
+                new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
+                new AnimationEvent { functionName = "SetEnd", time = 3f },
+            };
+            Animator animator = item.GetComponent<Animator>();
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { clip });
+            return new Frantics.UIServer.TutorialAnimationSetup
+            {
+                Identifier = identifier,
+                AnimationItemPrefab = item.Fill(),
+                SpriteChangeList = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup.SpriteChange>(),
+            };
+        }
+
         /// <summary>The hint banner, with one slide (appear below the screen edge, show, hide) that every hint position falls back to.</summary>
         public static UIServerMessageWidget MessageWidget()
         {

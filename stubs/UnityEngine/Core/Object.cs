@@ -167,6 +167,12 @@ namespace UnityEngine
             World.ScheduleDestroy(obj, t);
         }
 
+        /// <summary>The engine's older name of Destroy.</summary>
+        public static void DestroyObject(Object obj, float t = 0f)
+        {
+            Destroy(obj, t);
+        }
+
         public static void DestroyImmediate(Object obj)
         {
             World.DestroyNow(obj);

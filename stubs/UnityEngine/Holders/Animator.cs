@@ -2,7 +2,9 @@
 // AnimatorControllerParameter, StateMachineBehaviour): a holder that keeps its parameters and, per layer, the state last
 // played. Nothing is simulated: no transitions run, triggers stay set until reset. A state's normalized time grows with
 // the animator's time (scaled or unscaled as updateMode says, times speed, plus manual Update steps) over its clip's
-// length (1 s when the controller has no clip of the state's name).
+// length (1 s when the controller has no clip of the state's name). An animator whose controller has clips starts in
+// the first one (its default state); the events of the base layer's clip are sent to the animator's object as its time
+// passes them (Engine.Step), each loop again for a looping clip.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -405,6 +407,59 @@ namespace UnityEngine
                 return new AnimatorClipInfo[0];
             }
             return new[] { new AnimatorClipInfo { m_Clip = ClipOf(state), m_Weight = 1f } };
+        }
+
+        #endregion
+
+        #region Events
+
+        private LayerState m_EventsState;
+        private double m_EventsFiredUntil;
+
+        /// <summary>Sends the events of the base layer's clip that its time has passed since the last call.</summary>
+        internal void FireEvents()
+        {
+            if (!isActiveAndEnabled || runtimeAnimatorController == null)
+            {
+                return;
+            }
+            LayerState state;
+            if (!m_States.TryGetValue(0, out state))
+            {
+                AnimationClip[] clips = runtimeAnimatorController.animationClips;
+                if (clips.Length == 0 || clips[0] == null)
+                {
+                    return;
+                }
+                Enter(0, clips[0].name, 0, float.NegativeInfinity);
+                state = m_States[0];
+            }
+            AnimationClip clip = ClipOf(state);
+            float length = StateLength(state);
+            if (state != m_EventsState)
+            {
+                m_EventsState = state;
+                m_EventsFiredUntil = state.StartNormalized * length - 1e-6;
+            }
+            double now = NormalizedTime(0, state) * (double)length;
+            if (!clip.isLooping)
+            {
+                now = Math.Min(now, length);
+            }
+            AnimationEvent[] events = clip.events;
+            long lastLoop = clip.isLooping ? (long)Math.Floor(now / length) : 0;
+            for (long loop = (long)Math.Floor(Math.Max(m_EventsFiredUntil, 0) / length); loop <= lastLoop && events.Length > 0; loop++)
+            {
+                foreach (AnimationEvent e in events)
+                {
+                    double at = loop * (double)length + e.time;
+                    if (at > m_EventsFiredUntil && at <= now)
+                    {
+                        StandIn.Engine.SendMessage(gameObject, e.functionName, e.stringParameter);
+                    }
+                }
+            }
+            m_EventsFiredUntil = now;
         }
 
         #endregion

@@ -77,6 +77,10 @@ namespace UnityEngine.StandIn
             World.RunMessage("Update");
             Coroutines.Resume(Coroutines.WaitKind.NextFrame);
             Invokes.Run();
+            foreach (Animator animator in Object.FindObjectsOfType<Animator>())
+            {
+                animator.FireEvents();
+            }
             World.RunMessage("LateUpdate");
             Coroutines.Resume(Coroutines.WaitKind.EndOfFrame);
             World.ProcessDestroyQueue();
