@@ -6,7 +6,8 @@ namespace Host
 {
     /// <summary>
     /// Boots the program as its first scene would: the device type is set, the scene builders are
-    /// registered, the init scene is loaded, and frames run until the game quits or the time is up.
+    /// registered, the physics messages installed, the init scene is loaded, and frames run until the
+    /// game quits or the time is up.
     /// </summary>
     public static class Program
     {
@@ -49,6 +50,7 @@ namespace Host
             Console.WriteLine("[Host] " + (options.IsServer ? "TV (server)" : "phone (client)") + " starting");
 
             Scenes.SceneBuilders.RegisterAll(options);
+            Scenes.Triggers.Install();
             string init = Frantics.EssentialSceneNames.SCENE_INIT;
             SceneManager.LoadScene(options.IsServer
                 ? Frantics.EssentialSceneNames.GetServerSceneName(init)

@@ -43,7 +43,6 @@ namespace Host.Scenes
             context.GetComponentInChildren<FoxDramaController>(true).gameObject.AddComponent<FoxItemsAttacher>();
             ServerLevel.Part<JogServerSpecificAssets>(context);
             ServerLevel.Part<JogTutorialManager>(context);
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the engine's colliders (UnityEngine: Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider,
-// PhysicMaterial): holders of their shape; bounds come from the transform and the shape, nothing is simulated.
+// PhysicMaterial): holders of their shape; bounds come from the transform and the shape, and are the shape the physics
+// step (Simulation) and the host's trigger messages use.
 using System;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
 // Stand-in for the engine's collision data (UnityEngine: Collision, ContactPoint, RaycastHit): plain records. The engine
-// fills them; here the host (or Physics' queries) builds them through their constructors.
+// fills them; here the physics step (Simulation) and Physics' queries build them through their constructors.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,6 +1,7 @@
-// Stand-in for the engine's Physics (UnityEngine): settings are kept, nothing is simulated. Queries answer from the
-// bounds (spheres exactly) of the enabled colliders on active objects, respecting layer masks, trigger rules and the
-// collider pairs set to ignore each other: overlaps intersect the shapes, rays and sphere casts report the nearest hit.
+// Stand-in for the engine's Physics (UnityEngine): settings are kept; the physics step (Simulation) uses gravity and the
+// collider pairs set to ignore each other. Queries answer from the bounds (spheres exactly) of the enabled colliders on
+// active objects, respecting layer masks and trigger rules: overlaps intersect the shapes, rays and sphere casts report
+// the nearest hit.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -47,6 +48,11 @@ namespace UnityEngine
             {
                 s_IgnoredPairs.Remove(key);
             }
+        }
+
+        internal static bool Ignores(Collider collider1, Collider collider2)
+        {
+            return s_IgnoredPairs.Contains(PairKey(collider1, collider2));
         }
 
         #endregion

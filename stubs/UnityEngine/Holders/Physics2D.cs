@@ -1,8 +1,11 @@
 // Stand-in for the engine's 2D physics (UnityEngine: Rigidbody2D, Collider2D and its shapes, joints, Collision2D,
-// ContactPoint2D, RaycastHit2D, Physics2D, PhysicsMaterial2D): holders that keep what is set; nothing is simulated.
-// Physics2D.Raycast answers from the enabled 2D colliders' bounds in the XY plane.
+// ContactPoint2D, RaycastHit2D, Physics2D, PhysicsMaterial2D): holders that keep what is set. Each physics step
+// (Simulation) a simulated Rigidbody2D integrates in the XY plane: a dynamic one takes Physics2D.gravity, drag and
+// angular drag (none with freezeRotation), a kinematic one keeps its velocities; both then move by them. Joints are not
+// simulated. Physics2D.Raycast answers from the enabled 2D colliders' bounds in the XY plane.
 using System;
 using System.Collections.Generic;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -41,7 +44,7 @@ namespace UnityEngine
         public float bounciness { get; set; }
     }
 
-    public class Rigidbody2D : Component
+    public class Rigidbody2D : Component, ISimulatedBody
     {
         private float m_Mass = 1f;
 
@@ -135,6 +138,54 @@ namespace UnityEngine
         public void WakeUp()
         {
         }
+
+        #region Simulation
+
+        internal void Integrate(float dt)
+        {
+            if (!simulated || bodyType == RigidbodyType2D.Static)
+            {
+                return;
+            }
+            if (bodyType == RigidbodyType2D.Dynamic)
+            {
+                velocity = (velocity + Physics2D.gravity * dt) / (1f + drag * dt);
+                angularVelocity = freezeRotation ? 0f : angularVelocity / (1f + angularDrag * dt);
+            }
+            transform.position += (Vector3)(velocity * dt);
+            if (angularVelocity != 0f)
+            {
+                transform.rotation = Quaternion.Euler(0f, 0f, angularVelocity * dt) * transform.rotation;
+            }
+        }
+
+        bool ISimulatedBody.Moves
+        {
+            get { return simulated && bodyType == RigidbodyType2D.Dynamic; }
+        }
+
+        Vector3 ISimulatedBody.Velocity
+        {
+            get { return velocity; }
+            set { velocity = value; }
+        }
+
+        float ISimulatedBody.Mass
+        {
+            get { return m_Mass; }
+        }
+
+        Vector3 ISimulatedBody.Moved
+        {
+            get { return Vector3.zero; }
+        }
+
+        bool ISimulatedBody.Frozen(int axis)
+        {
+            return false;
+        }
+
+        #endregion
     }
 
     public class Collider2D : Behaviour
@@ -305,7 +356,7 @@ namespace UnityEngine
         public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
     }
 
-    /// <summary>What a 2D collision callback receives; the host builds it.</summary>
+    /// <summary>What a 2D collision callback receives; the physics step (Simulation) builds it.</summary>
     public class Collision2D
     {
         private readonly Collider2D m_Collider;

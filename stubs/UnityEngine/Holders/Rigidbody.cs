@@ -1,6 +1,10 @@
-// Stand-in for the engine's Rigidbody (UnityEngine): a holder that keeps what is set; nothing is simulated.
-// Forces change the kept velocity at once as the force mode says (Force/Acceleration over one fixed step,
-// Impulse/VelocityChange immediately; the mass divides Force and Impulse); position and rotation are the transform's.
+// Stand-in for the engine's Rigidbody (UnityEngine). Forces change the kept velocity at once as the force mode says
+// (Force/Acceleration over one fixed step, Impulse/VelocityChange immediately; the mass divides Force and Impulse);
+// position and rotation are the transform's. Each physics step (Simulation) a body that is not kinematic integrates:
+// gravity if useGravity, drag and angular drag, the constraints, then it moves by its velocity and turns by its angular
+// velocity; MovePosition/MoveRotation take effect at that step (a kinematic body moves only so).
+using UnityEngine.StandIn;
+
 namespace UnityEngine
 {
     public enum ForceMode
@@ -41,12 +45,17 @@ namespace UnityEngine
         ContinuousSpeculative = 3
     }
 
-    public class Rigidbody : Component
+    public class Rigidbody : Component, ISimulatedBody
     {
         private Vector3 m_Velocity;
         private Vector3 m_AngularVelocity;
         private float m_Mass = 1f;
         private bool m_Sleeping;
+        private Vector3 m_MoveTo;
+        private bool m_HasMoveTo;
+        private Quaternion m_TurnTo;
+        private bool m_HasTurnTo;
+        private Vector3 m_Moved;
 
         public Vector3 velocity
         {
@@ -105,12 +114,14 @@ namespace UnityEngine
 
         public void MovePosition(Vector3 position)
         {
-            transform.position = position;
+            m_MoveTo = position;
+            m_HasMoveTo = true;
         }
 
         public void MoveRotation(Quaternion rot)
         {
-            transform.rotation = rot;
+            m_TurnTo = rot;
+            m_HasTurnTo = true;
         }
 
         public void Sleep()
@@ -227,6 +238,66 @@ namespace UnityEngine
             Vector3 origin = explosionPosition - Vector3.up * upwardsModifier;
             Vector3 direction = (center - origin).normalized;
             AddForce(direction * (explosionForce * scale), mode);
+        }
+
+        #endregion
+
+        #region Simulation
+
+        /// <summary>One physics step: the pose MovePosition/MoveRotation asked for; then, unless kinematic, gravity, drag,
+        /// the constraints and the move by the velocities.</summary>
+        internal void Integrate(float dt)
+        {
+            Vector3 start = transform.position;
+            if (m_HasMoveTo)
+            {
+                transform.position = m_MoveTo;
+            }
+            if (m_HasTurnTo)
+            {
+                transform.rotation = m_TurnTo;
+            }
+            m_HasMoveTo = m_HasTurnTo = false;
+            if (!isKinematic)
+            {
+                Vector3 velocity = useGravity ? m_Velocity + Physics.gravity * dt : m_Velocity;
+                m_Velocity = Mask(velocity / (1f + drag * dt), constraints,
+                    RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
+                angularVelocity = Mask(m_AngularVelocity / (1f + angularDrag * dt), constraints,
+                    RigidbodyConstraints.FreezeRotationX, RigidbodyConstraints.FreezeRotationY, RigidbodyConstraints.FreezeRotationZ);
+                transform.position += m_Velocity * dt;
+                if (m_AngularVelocity != Vector3.zero)
+                {
+                    transform.rotation = Quaternion.AngleAxis(m_AngularVelocity.magnitude * dt * Mathf.Rad2Deg, m_AngularVelocity.normalized) * transform.rotation;
+                }
+            }
+            m_Moved = transform.position - start;
+        }
+
+        bool ISimulatedBody.Moves
+        {
+            get { return !isKinematic; }
+        }
+
+        Vector3 ISimulatedBody.Velocity
+        {
+            get { return m_Velocity; }
+            set { m_Velocity = value; }
+        }
+
+        float ISimulatedBody.Mass
+        {
+            get { return m_Mass; }
+        }
+
+        Vector3 ISimulatedBody.Moved
+        {
+            get { return m_Moved; }
+        }
+
+        bool ISimulatedBody.Frozen(int axis)
+        {
+            return (constraints & (RigidbodyConstraints)((int)RigidbodyConstraints.FreezePositionX << axis)) != 0;
         }
 
         #endregion

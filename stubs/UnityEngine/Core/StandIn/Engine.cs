@@ -7,8 +7,9 @@
 //   Engine.RunSeconds(5f);                   // frames until 5 s of unscaled time passed (or Application.Quit)
 //
 // A frame (Step): queued scene loads/unloads; time advances by FrameStep (scaled by Time.timeScale); pending Starts;
-// FixedUpdate as many times as the engine would for the elapsed time (Time.fixedDeltaTime each), each followed by the coroutines
-// waiting for WaitForFixedUpdate; pending Starts again; Update; coroutines (null, WaitForSeconds, WaitUntil/While,
+// FixedUpdate as many times as the engine would for the elapsed time (Time.fixedDeltaTime each), each followed by the physics
+// step (Simulation.Step), the host's trigger and collision messages (AfterPhysicsStep) and the coroutines waiting for
+// WaitForFixedUpdate; pending Starts again; Update; coroutines (null, WaitForSeconds, WaitUntil/While,
 // AsyncOperation...) and Invoke timers; LateUpdate; WaitForEndOfFrame coroutines; then the Destroy queue.
 //
 // Prefabs: a prefab asset is a GameObject in no scene that never runs (no Awake/Update); Instantiate gives live copies.
@@ -32,6 +33,9 @@ namespace UnityEngine.StandIn
 
         /// <summary>Raised by Reset, after the stand-in's own state is cleared: other stand-ins reset their statics here.</summary>
         public static event Action Resetting;
+
+        /// <summary>Called after each physics step: the host raises the engine's trigger and collision messages there.</summary>
+        public static Action AfterPhysicsStep { get; set; }
 
         /// <summary>Registers the builder of a scene: an action that creates the scene's objects when the game loads it.</summary>
         public static void RegisterScene(string name, Action build)
@@ -65,6 +69,11 @@ namespace UnityEngine.StandIn
                 try
                 {
                     World.RunMessage("FixedUpdate");
+                    Simulation.Step(Time.s_FixedDeltaTime);
+                    if (AfterPhysicsStep != null)
+                    {
+                        AfterPhysicsStep();
+                    }
                     Coroutines.Resume(Coroutines.WaitKind.FixedUpdate);
                 }
                 finally
@@ -141,6 +150,7 @@ namespace UnityEngine.StandIn
             FrameStep = DefaultFrameStep;
             Time.s_FixedDeltaTime = DefaultFixedStep;
             QuitRequested = false;
+            AfterPhysicsStep = null;
             if (Resetting != null)
             {
                 Resetting();

@@ -1,6 +1,6 @@
 // Part of the engine stand-in's runtime (no engine counterpart): finds the engine's messages (Awake, Update, ...) on a
-// script by name, at any visibility, most-derived declaration first (cached per type), and calls them; an exception in a
-// message is logged as the engine does and does not stop the frame.
+// script by name, at any visibility, most-derived declaration first (cached per type, name and argument count), and calls
+// them; an exception in a message is logged as the engine does and does not stop the frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,8 +19,8 @@ namespace UnityEngine.StandIn
                 || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject);
         }
 
-        /// <summary>The most-derived method with this name taking no arguments (or null).</summary>
-        internal static MethodInfo Find(Type type, string name)
+        /// <summary>The most-derived method with this name taking the given number of arguments, no arguments by default (or null).</summary>
+        internal static MethodInfo Find(Type type, string name, int argumentCount = 0)
         {
             Dictionary<string, MethodInfo> byName;
             if (!s_Cache.TryGetValue(type, out byName))
@@ -28,11 +28,12 @@ namespace UnityEngine.StandIn
                 byName = new Dictionary<string, MethodInfo>();
                 s_Cache[type] = byName;
             }
+            string key = argumentCount == 0 ? name : name + "/" + argumentCount;
             MethodInfo method;
-            if (!byName.TryGetValue(name, out method))
+            if (!byName.TryGetValue(key, out method))
             {
-                method = FindWithArguments(type, name, 0);
-                byName[name] = method;
+                method = FindWithArguments(type, name, argumentCount);
+                byName[key] = method;
             }
             return method;
         }
@@ -76,7 +77,7 @@ namespace UnityEngine.StandIn
         /// <summary>Sends a message with arguments, as the engine's SendMessage: the method may take the arguments or none.</summary>
         internal static void Send(Object target, string name, object[] args)
         {
-            MethodInfo method = FindWithArguments(target.GetType(), name, args.Length);
+            MethodInfo method = Find(target.GetType(), name, args.Length);
             if (method != null)
             {
                 Invoke(target, method, args);
