@@ -14,7 +14,7 @@ namespace Host.Scenes
     /// </summary>
     public static class Bouncy
     {
-        private const float StageSize = 12f;
+        private const float StageSize = 10f;
 
         public static void BuildServer()
         {
@@ -28,7 +28,7 @@ namespace Host.Scenes
             StageManager(context, stage.transform);
             SceneKit.Make<BouncyDangerManager>("BouncyDangerManager", context.transform)
                 .Set("m_HeatSeekingMissilePrefab", Missile())
-                .Set("m_MissileSpawnPoint", Point("MissileSpawnPoint", context.transform, new Vector3(0f, 6f, -StageSize)))
+                .Set("m_MissileSpawnPoint", SceneKit.Point("MissileSpawnPoint", context.transform, new Vector3(0f, 6f, -StageSize)))
                 .Fill();
             SceneKit.Make<BouncyDynamiteManager>("BouncyDynamiteManager", context.transform)
                 .Set("m_DynamitePrefab", Dynamite())
@@ -40,7 +40,6 @@ namespace Host.Scenes
             Camera(context, fox);
             ServerLevel.Part<BouncyTutorial>(context);
             ServerLevel.Part<BouncyServerSpecificAssets>(context);
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 
@@ -132,7 +131,7 @@ namespace Host.Scenes
         {
             ai.gameObject.AddComponent<AIGyroMovement>().Set("m_UpIsZ", true).Fill();
             ai.gameObject.AddComponent<AISteerToTarget>().Set("m_NormalizeVector", true).Fill();
-            ai.Set("m_MinButtonPressInterval", 2f).Set("m_MaxButtonPressInterval", 5f);
+            ai.Set("m_MinButtonPressInterval", 1f).Set("m_MaxButtonPressInterval", 3f);
         }
 
         private static void Camera(Component root, Frantics.TheFox.Fox fox)
@@ -188,13 +187,6 @@ namespace Host.Scenes
             BoxCollider box = Solid(name, parent, centre, size);
             box.isTrigger = true;
             return box.gameObject.AddComponent<T>();
-        }
-
-        private static Transform Point(string name, Transform parent, Vector3 position)
-        {
-            Transform point = SceneKit.Make(name, parent).transform;
-            point.position = position;
-            return point;
         }
     }
 }

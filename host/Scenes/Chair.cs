@@ -26,11 +26,11 @@ namespace Host.Scenes
             ChairSceneContext context = ServerLevel.Root<ChairSceneContext>("Chair_server");
             ServerLevel.Part<ChairNetworking>(context);
             ChairLevelManager levels = SceneKit.Make<ChairLevelManager>("ChairLevelManager", context.transform);
-            levels.Set("m_TutorialLevel", Level("TutorialLevel", levels.transform));
+            levels.Set("m_TutorialLevel", Level("TutorialLevel", levels.transform, 1));
             var list = new List<ChairLevel>();
             for (int i = 0; i < Levels; i++)
             {
-                list.Add(Level("Level" + i, levels.transform));
+                list.Add(Level("Level" + i, levels.transform, 2));
             }
             levels.Set("m_Levels", list).Fill();
             ServerLevel.Part<ChairGameState>(context).Set("m_LevelManager", levels);
@@ -47,7 +47,6 @@ namespace Host.Scenes
                 .Fill();
             ServerLevel.Part<ChairTutorial>(context).Set("m_TutorialCam", ServerLevel.CameraModule<FixedCameraModule>("TutorialCamera", context.transform));
             ServerLevel.Part<ChairServerSpecificAssets>(context).ChairMinePrefab = Mine();
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 
@@ -61,7 +60,7 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
-        private static ChairLevel Level(string name, Transform parent)
+        private static ChairLevel Level(string name, Transform parent, int turns)
         {
             ChairLevel level = SceneKit.Make<ChairLevel>(name, parent);
             level.gameObject.SetActive(false);
@@ -77,7 +76,7 @@ namespace Host.Scenes
             fall.size = new Vector3(TableWidth * 4f, 2f, TableLength * 3f);
             fall.gameObject.AddComponent<ChairFallTrigger>();
 
-            GameObject bullsEye = Point("BullsEye", t, new Vector3(0f, 0f, BullsEyeZ)).gameObject;
+            GameObject bullsEye = SceneKit.Point("BullsEye", t, new Vector3(0f, 0f, BullsEyeZ)).gameObject;
             for (int points = 1; points <= 3; points++)
             {
                 BoxCollider zone = SceneKit.Make<BoxCollider>(points + "PointZone", bullsEye.transform);
@@ -95,16 +94,16 @@ namespace Host.Scenes
 
             level.Set("m_WaitingPlayersSpawnManager", Line("WaitingSpawns", t, new Vector3(-TableWidth / 2f, 0f, -4f)))
                 .Set("m_PlayerSpawnManager", Line("LaunchSpawns", t, new Vector3(-TableWidth / 2f, 0f, 0f)))
-                .Set("m_NumberOfTurns", 2)
+                .Set("m_NumberOfTurns", turns)
                 .Set("m_BullsEyePoint", bullsEye)
                 .Set("m_MinimapCamera", minimap)
                 .Set("m_AIDestinationPoints", new List<Transform>
                 {
-                    Point("AITarget0", t, new Vector3(-1f, 0f, BullsEyeZ - 2f)),
-                    Point("AITarget1", t, new Vector3(1f, 0f, BullsEyeZ - 2f)),
-                    Point("AITarget2", t, new Vector3(0f, 0f, BullsEyeZ - 1f)),
+                    SceneKit.Point("AITarget0", t, new Vector3(-1f, 0f, BullsEyeZ - 2f)),
+                    SceneKit.Point("AITarget1", t, new Vector3(1f, 0f, BullsEyeZ - 2f)),
+                    SceneKit.Point("AITarget2", t, new Vector3(0f, 0f, BullsEyeZ - 1f)),
                 })
-                .Set("m_AimCameraChangePoint", Point("AimCameraChangePoint", t, new Vector3(0f, 0f, BullsEyeZ / 2f)));
+                .Set("m_AimCameraChangePoint", SceneKit.Point("AimCameraChangePoint", t, new Vector3(0f, 0f, BullsEyeZ / 2f)));
             foreach (string camera in new[] { "m_LevelCamera", "m_StartCamera", "m_EndCamera", "m_AimFarCamera", "m_AimNearCamera", "m_StaticCamera" })
             {
                 level.Set(camera, ServerLevel.CameraModule<FollowTrackingCameraModule>(camera.Substring(2), t));
@@ -184,13 +183,6 @@ namespace Host.Scenes
             trigger.isTrigger = true;
             trigger.radius = 0.5f;
             return mine.Fill();
-        }
-
-        private static Transform Point(string name, Transform parent, Vector3 position)
-        {
-            Transform point = SceneKit.Make(name, parent).transform;
-            point.localPosition = position;
-            return point;
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Frantics.Bouncy
 		[SerializeField]
 		private float m_DropHitMaxAngle = 45f;
 		[SerializeField]
-		private float m_DropHitForce = 6f;
+		private float m_DropHitForce = 10f;
 		[SerializeField]
 		private float m_StunDuration = 2f;
 		#endregion
@@ -380,9 +380,9 @@ namespace Frantics.Bouncy
 				case BoostType.Frozen:
 					m_IsFrozen = true;
 					SetDropping(false);
-					m_PlayerMovementController.SetActive(false);
 					Vector3 velocity = cachedRigidbody.velocity * BouncyRules.Instance.FrozenVeloctityMultiplier;
 					velocity.y = Mathf.Min(cachedRigidbody.velocity.y, 0f);
+					m_PlayerMovementController.SetActive(false);
 					cachedRigidbody.velocity = velocity;
 					break;
 			}

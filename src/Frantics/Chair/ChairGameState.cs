@@ -403,12 +403,12 @@ namespace Frantics.Chair
 
                 // In practice, running out of turns moves on to the jump tutorial instead of
                 // ending the round.
-                if (EGenericGameStates.PRACTICE.Equals(CurrentState))
+                if (CurrentState == EGenericGameStates.PRACTICE)
                 {
                     AudioHelper.PlayAudio(AudioList.Sounds.CHAIR_INS_ROUND);
                 }
             }
-            else if(EGenericGameStates.PRACTICE.Equals(CurrentState))
+            else if(CurrentState == EGenericGameStates.PRACTICE)
             {
                 ChairSceneContext.SpecificTutorial.StartJumpTutorial();
             }

@@ -45,17 +45,12 @@ namespace Frantics.Chair
 		/// Below this horizontal speed a chair counts as standing still.
 		/// </summary>
 		[SerializeField]
-		private float m_StopSpeed = 0.05f;
+		private float m_StopSpeed = 0.2f;
 		/// <summary>
 		/// A launched chair must stand still this long before its turn ends.
 		/// </summary>
 		[SerializeField]
-		private float m_StoppedDurationToEndTurn = 0.5f;
-		/// <summary>
-		/// The speed the rules' jump forces are fractions of.
-		/// </summary>
-		[SerializeField]
-		private float m_JumpSpeed = 3f;
+		private float m_StoppedDurationToEndTurn = 0.2f;
 		#endregion
 
 		#region Private Variables
@@ -280,7 +275,7 @@ namespace Frantics.Chair
 				return;
 			}
 			m_IsMyTurn = false;
-			D.GameLog("ChairPlayer.EndTurn - player: " + PlayerID + ", points: " + CurrentPoints + ", hits: " + m_HitPlayers.Count);
+			D.GameLog("ChairPlayer.EndTurn - player: " + PlayerID + ", at: " + cachedTransform.position + ", points: " + CurrentPoints + ", hits: " + m_HitPlayers.Count);
 
 			ChairSceneContext.ServerUI.CancelActionTimeout();
 			if (IsInState(EPlayerState.AIMING) || IsInState(EPlayerState.ROLLING))
@@ -338,11 +333,11 @@ namespace Frantics.Chair
 
 		/// <summary>
 		/// A hop forward (with some random turn) for a chair standing on the table that is slow
-		/// enough; the forces are fractions of the jump speed, a spring chair jumps higher and further.
+		/// enough, while its button may be pressed; a spring chair jumps higher and further.
 		/// </summary>
 		private void OnPlayerButtonDown(byte buttonId)
 		{
-			if (!m_JumpingEnabled || IsFalling || !IsAlive || Time.time < m_NextJumpTime
+			if (!m_JumpingEnabled || !ClientState.ActionButtonInteractable || IsFalling || !IsAlive || Time.time < m_NextJumpTime
 				|| !(IsInState(EPlayerState.ROLLING) || IsInState(EPlayerState.STOPPED))
 				|| !Physics.Raycast(cachedTransform.position + Vector3.up * 0.1f, Vector3.down, 0.3f, LayerMask.GetMask("GameplayGround"), QueryTriggerInteraction.Ignore))
 			{
@@ -363,7 +358,7 @@ namespace Frantics.Chair
 				: Random.Range(rules.UpwardJumpForceMin, rules.UpwardJumpForceMax);
 			Vector3 direction = Quaternion.Euler(0f, Random.Range(-rules.MaxRandomAngleForJump, rules.MaxRandomAngleForJump), 0f) * cachedTransform.forward;
 
-			cachedRigidbody.AddForce((direction * forward + Vector3.up * upward) * m_JumpSpeed, ForceMode.VelocityChange);
+			cachedRigidbody.AddForce(direction * forward + Vector3.up * upward, ForceMode.Impulse);
 			cachedRigidbody.angularVelocity = Vector3.up * Random.Range(-rules.MaxRandomAngularVelocity, rules.MaxRandomAngularVelocity) * Mathf.Deg2Rad;
 			cachedTransform.rotation = Quaternion.LookRotation(direction);
 			SetAnimationTrigger("CHAIR_jumpStart");

@@ -1,0 +1,39 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Bouncy and Chair played from the start by AI players to their results (issue 18).</summary>
+    public class BouncyChairTests
+    {
+        [Fact]
+        public void BouncyRoundsGoToTheLastPlayerOnTheStage()
+        {
+            string log = HostRun.Run("server --players 4 --seconds 170 --pack Bouncy");
+
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.Contains("FlowManager: level Bouncy complete, winners: AI-", log);
+            // Each round ended by the last player standing gives that player, and nobody else, its point.
+            string[] rounds = Regex.Split(log, "OnGameUpdate roundEnded! - roundWinners: ").Skip(1).ToArray();
+            Assert.NotEmpty(rounds);
+            foreach (string round in rounds)
+            {
+                var points = Regex.Matches(round, @"ScoringManager: \w+ has (\d) points in round").Take(4).Select(m => m.Groups[1].Value);
+                Assert.Equal("0001", string.Concat(points.OrderBy(p => p)));
+            }
+        }
+
+        [Fact]
+        public void ChairPlayersScoreTheGoalZonesTheirChairsRestIn()
+        {
+            string log = HostRun.Run("server --players 4 --seconds 390 --pack Chair", 240000);
+
+            Assert.DoesNotContain("[Exception]", log);
+            Assert.Contains("FlowManager: level Chair complete", log);
+            var points = Regex.Matches(log, @"ScoringManager: \w+ has (\d+) points in round (\d)").Select(m => int.Parse(m.Groups[1].Value)).ToList();
+            Assert.Contains(points, p => p > 0);
+            Assert.All(points, p => Assert.InRange(p, 0, 3));
+        }
+    }
+}
