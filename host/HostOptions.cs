@@ -6,9 +6,10 @@ namespace Host
 {
     /// <summary>
     /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B]` or
-    /// `client [--server ADDRESS] [--name NAME] [--seconds S]`; either side may add `--realtime`,
+    /// `client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [ACTS]]`; either side may add `--realtime`,
     /// which paces the frames to the clock (each frame takes at least Engine.FrameStep of real time),
-    /// so that a TV and a phone in two processes keep step.
+    /// so that a TV and a phone in two processes keep step, and `--port P`, the port the TV listens on
+    /// (0: any free one, which the TV prints) and the phone connects to.
     /// </summary>
     public class HostOptions
     {
@@ -19,13 +20,17 @@ namespace Host
         public string ServerAddress = "127.0.0.1";
         public string Name = "Phone";
         public bool Realtime = false;
+        public int Port = 7777;
+
+        /// <summary>What the phone's hand does (PhoneHand.Acts); empty: no hand, nothing on the phone is pressed.</summary>
+        public List<string> Hand = new List<string>();
 
         public static HostOptions Parse(string[] args)
         {
             var options = new HostOptions();
             if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
             {
-                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--realtime] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--realtime]");
+                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--realtime] [--port P]");
             }
             options.IsServer = args[0] == "server";
             for (int i = 1; i < args.Length; i++)
@@ -39,6 +44,12 @@ namespace Host
                     case "--server": options.ServerAddress = value; i++; break;
                     case "--name": options.Name = value; i++; break;
                     case "--realtime": options.Realtime = true; break;
+                    case "--port": options.Port = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
+                    case "--hand":
+                        bool hasActs = value != null && !value.StartsWith("--", StringComparison.Ordinal);
+                        options.Hand.AddRange(hasActs ? value.Split(',', StringSplitOptions.RemoveEmptyEntries) : new[] { "play" });
+                        i += hasActs ? 1 : 0;
+                        break;
                     default: throw new ArgumentException("unknown option " + args[i]);
                 }
             }

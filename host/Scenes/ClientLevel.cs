@@ -1,14 +1,19 @@
 using System;
+using Frantics.Common;
+using Frantics.UI;
 using Frantics.UIClient;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Host.Scenes
 {
     /// <summary>
     /// What every `_client` level scene holds: the scene context at the root, the UI camera, the
     /// event system, and the phone's generic UI with its settings (which name the level's own
-    /// screen prefab) and widget templates.
+    /// screen prefab) and widget templates; and the phone's building blocks: buttons with the calls
+    /// their scene file holds, and panels that cover the screen.
     /// </summary>
     public static class ClientLevel
     {
@@ -44,7 +49,10 @@ namespace Host.Scenes
         /// <summary>
         /// The phone's generic UI on a canvas under the root, with its widget templates and its
         /// settings: the level's own UI prefab (none: the generic screens alone) and the level's
-        /// values of the settings asset.
+        /// values of the settings asset. Its panels are drawn in this order, each over the ones
+        /// before: the level's screens, the widgets, the ready panel, the look-at-TV and waiting
+        /// overlays, how to play, the pause overlay, the settings button, the safe area (settings panel,
+        /// message bar, Wi-Fi notice) and the reconnect overlay.
         /// </summary>
         public static UIClientGeneric Ui(Component root, UIClientGameSpecific specificPrefab = null, Action<UIClientSettings> settings = null)
         {
@@ -58,11 +66,94 @@ namespace Host.Scenes
             GameObject go = SceneKit.Make("UIClientGeneric", root.transform);
             go.AddComponent<RectTransform>();
             go.AddComponent<Canvas>();
-            return go.AddComponent<UIClientGeneric>()
-                .Set("m_Setting", asset)
+            UIClientGeneric ui = go.AddComponent<UIClientGeneric>();
+            Transform t = go.transform;
+            ui.Set("m_SpecificClientUIContainer", SceneKit.Ui<RectTransform>("SpecificClientUIContainer", t))
+                .Set("m_GenericPrefabHolder", SceneKit.Ui<RectTransform>("GenericPrefabHolder", t))
+                .Set("m_ReadyPanel", SceneKit.Ui<RectTransform>("ReadyPanel", t).gameObject)
+                .Set("m_LookAtTVScreenOverlay", Overlay("LookAtTVScreenOverlay", t).transform)
+                .Set("m_WaitForOtherPlayersOverlay", Overlay("WaitForOtherPlayersOverlay", t).transform)
+                .Set("m_HowToPlayPrefabHolder", SceneKit.Ui<RectTransform>("HowToPlayPrefabHolder", t))
+                .Set("m_HowToPlayButton", Button("HowToPlayButton", t, ui.ShowHowToPlayPanel).transform)
+                .Set("m_PauseOverlay", Overlay("PauseOverlay", t).transform);
+            GameObject settingsButton = SceneKit.Ui<RectTransform>("SettingButtonPanel", t).gameObject;
+            Button("SettingsButton", settingsButton.transform).onClick.AddBoolPersistentListener(ui.ShowSettingsMenu, true);
+            ui.Set("m_SettingButtonPanel", settingsButton).Set("m_SafeArea", SceneKit.Ui<RectTransform>("SafeArea", t));
+
+            GameObject reconnect = Overlay("ReconnectOverlay", t);
+            GameObject tryAgain = SceneKit.Ui<RectTransform>("ReconnectPage1", reconnect.transform).gameObject;
+            Button("TryAgainButton", tryAgain.transform, ui.TryReconnect);
+            GameObject giveUp = SceneKit.Ui<RectTransform>("ReconnectPage2", reconnect.transform).gameObject;
+            Button("TryAgainButton", giveUp.transform, ui.TryReconnect);
+            Button("LeaveButton", giveUp.transform, ui.LeaveGame, ui.DisconnectAndLeaveGame);
+            ui.Set("m_ReconnectMainObject", reconnect).Set("m_ReconnectPage1Object", tryAgain).Set("m_ReconnectPage2Object", giveUp);
+
+            return ui.Set("m_Setting", asset)
                 .Set("m_ReadyButtonPrefab", Widgets.ReadyButton())
                 .Set("m_SettingsPanelPrefab", Widgets.SettingsPanel())
+                .Set("m_ActionSwipePrefab", SwipeArea())
+                .Set("m_WiFiDisconnectionPanelPrefab", WiFiNotice())
                 .Fill();
+        }
+
+        /// <summary>A button under the parent: an image that takes the touches, a label, and the calls its click makes, as its scene file holds them.</summary>
+        public static Button Button(string name, Transform parent, params UnityAction[] calls)
+        {
+            Button button = SceneKit.Ui<Button>(name, parent);
+            button.gameObject.AddComponent<Image>();
+            SceneKit.Make("Text", button.transform).AddComponent<TMPro.TextMeshProUGUI>();
+            foreach (UnityAction call in calls)
+            {
+                button.onClick.AddPersistentListener(call);
+            }
+            return button;
+        }
+
+        /// <summary>A panel covering the screen (stretched over its parent; its image takes the touches meant for what lies under it), hidden until the code shows it.</summary>
+        public static GameObject Overlay(string name, Transform parent, bool active = false)
+        {
+            Image image = SceneKit.Ui<Image>(name, parent);
+            image.rectTransform.anchorMin = Vector2.zero;
+            image.rectTransform.anchorMax = Vector2.one;
+            return active ? image.gameObject : Hidden(image.gameObject);
+        }
+
+        /// <summary>An object the scene holds inactive until the code shows it.</summary>
+        public static GameObject Hidden(GameObject go)
+        {
+            go.SetActive(false);
+            return go;
+        }
+
+        /// <summary>The swipe area: an image taking the touches, whose event trigger hands a finger's press and release to the swipe input; four direction markers.</summary>
+        private static GenericSwipeInput SwipeArea()
+        {
+            GenericSwipeInput swipe = SceneKit.Template<GenericSwipeInput>("ActionSwipe");
+            swipe.gameObject.AddComponent<Image>();
+            EventTrigger trigger = swipe.gameObject.AddComponent<EventTrigger>();
+            Trigger(trigger, EventTriggerType.PointerDown, swipe.PointerDown);
+            Trigger(trigger, EventTriggerType.PointerUp, swipe.PointerUp);
+            var markers = new GameObject[4];
+            for (int i = 0; i < markers.Length; i++)
+            {
+                markers[i] = SceneKit.Make("Direction" + i, swipe.transform);
+            }
+            return swipe.Set("m_SwipeDirectionImages", markers).Fill();
+        }
+
+        /// <summary>An entry of the trigger that calls the method when the event reaches it.</summary>
+        public static void Trigger(EventTrigger trigger, EventTriggerType type, UnityAction call)
+        {
+            var entry = new EventTrigger.Entry { eventID = type };
+            entry.callback.AddPersistentListener(call);
+            trigger.triggers.Add(entry);
+        }
+
+        /// <summary>The notice that the phone's Wi-Fi is off: a panel over the screen, its help page, and the bar that reports the connection.</summary>
+        private static UIClientWiFiDisconnection WiFiNotice()
+        {
+            UIClientWiFiDisconnection notice = SceneKit.Template<UIClientWiFiDisconnection>("WiFiDisconnection");
+            return notice.Set("m_MainPanel", Overlay("MainPanel", notice.transform, true)).Fill();
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Host.Scenes
             SceneKit.Make<TimeManager>("TimeManager", core);
             SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core);
             BuildAvatars(core);
-            SceneKit.Make<MyNetworkManager>("MyNetworkManager", core);
+            SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<ScoringManager>("ScoringManager", core);
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
@@ -62,10 +62,11 @@ namespace Host.Scenes
             SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core);
             SceneKit.Make<VibrationManager>("VibrationManager", core);
             BuildDistributor(core);
-            SceneKit.Make<MyNetworkManager>("MyNetworkManager", core);
+            SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
+            PhoneHand.AddTo(core, options);
 
             root.SetActive(true);
         }

@@ -47,6 +47,16 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
+        /// <summary>Jog_client: the phone's swipe area (lanes left and right, jump up, slide down) and the generic screens.</summary>
+        public static void BuildClient()
+        {
+            JogClientSceneContext context = ClientLevel.Root<JogClientSceneContext>("Jog_client");
+            ClientLevel.Part<JogNetworking>(context);
+            ClientLevel.Part<JogClientManager>(context);
+            ClientLevel.Ui(context, ClientLevel.Specific<JogClientUI>());
+            context.gameObject.SetActive(true);
+        }
+
         /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
         private static T Module<T>(string name, Transform parent) where T : BaseCameraModule
         {

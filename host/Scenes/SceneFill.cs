@@ -49,6 +49,8 @@ namespace Host.Scenes
             { typeof(Frantics.SelMessagePanel), new[] { typeof(CanvasGroup), typeof(UnityEngine.UI.Image) } },
             { typeof(Frantics.SelMenuButton), new[] { typeof(UnityEngine.UI.Button) } },
             { typeof(Frantics.UI.ClientSettingsPanel), new[] { typeof(CanvasGroup) } },
+            { typeof(UnityEngine.UI.Button), new[] { typeof(UnityEngine.UI.Image) } },
+            { typeof(Frantics.UI.TargetAvatarButton), new[] { typeof(UnityEngine.UI.Button), typeof(Animator) } },
             { typeof(Frantics.UI.PressButton), new[] { typeof(UnityEngine.UI.Button), typeof(Animator) } },
             { typeof(Frantics.UI.SkipButton), new[] { typeof(UnityEngine.UI.Button), typeof(Animator), typeof(ButtonFillController) } },
         };
@@ -60,6 +62,15 @@ namespace Host.Scenes
             { typeof(Frantics.UIButtonsAvailable), Widgets.ButtonsAvailable },
             { typeof(PlayerAvatarWidget), Widgets.AvatarWidget },
             { typeof(Frantics.UIServer.UIRoundScoreScreen), Widgets.RoundScoreScreen },
+        };
+
+        /// <summary>Prefabs held as plain objects whose copies the code expects to hold a component: made by their own builder, by field name.</summary>
+        private static readonly Dictionary<string, Func<Component>> s_NamedTemplates = new Dictionary<string, Func<Component>>
+        {
+            { "m_PlayerAvatarWidgetPrefab", () => SceneKit.Prefab<UIPlayerAvatarWidget_Client>("PlayerAvatarWidget") },
+            { "m_FoxTipPrefab", Widgets.TextBubble },
+            { "m_AnimalResponsePrefab", Widgets.TextBubble },
+            { "m_DialogueViewPrefab", () => SceneKit.Prefab<Frantics.UI.WalkDialogue>("DialogueView") },
         };
 
         /// <summary>Kinds that a scene links by hand (one screen to another): never made up, left empty when a builder does not set them.</summary>
@@ -184,6 +195,10 @@ namespace Host.Scenes
             if (building.Contains(type) || type.IsAbstract || type.IsInterface || s_Linked.Any(t => t.IsAssignableFrom(type)))
             {
                 return null;
+            }
+            if (type == typeof(GameObject) && s_NamedTemplates.TryGetValue(fieldName, out Func<Component> named))
+            {
+                return named().gameObject;
             }
             if (type == typeof(GameObject))
             {

@@ -78,6 +78,14 @@ namespace Host.Scenes
             return button.Fill();
         }
 
+        /// <summary>A speech bubble of the phone's dialogue: its image and, under it, its text.</summary>
+        public static WalkTextBubble TextBubble()
+        {
+            WalkTextBubble bubble = SceneKit.Template<WalkTextBubble>("TextBubble");
+            SceneKit.Make("Text", bubble.transform).AddComponent<TMPro.TextMeshProUGUI>();
+            return bubble.Fill();
+        }
+
         /// <summary>The phone's settings panel: its leave-game page fades with a canvas group of its own.</summary>
         public static ClientSettingsPanel SettingsPanel()
         {

@@ -285,6 +285,17 @@ namespace Frantics.Cust
             {
                 player.Box.SelfieBlitz();
             }
+
+            // The phone analyses the selfie and then shows the animal it gave: a free one, at random.
+            if (player.PlayerData.AvatarId == PlayerData.NO_AVATAR_ID)
+            {
+                List<int> free = Enumerable.Range(0, AvatarDistributor.Instance.Avatars.Length)
+                    .Where(id => !MyNetworkManager.Instance.GetPlayers(true, false).Any(d => d.AvatarId == id)).ToList();
+                if (free.Count > 0)
+                {
+                    GiveAvatar(player, free[UnityEngine.Random.Range(0, free.Count)]);
+                }
+            }
         }
 
         /// <summary>
@@ -309,6 +320,14 @@ namespace Frantics.Cust
                 return;
             }
 
+            GiveAvatar(player, avatarId);
+        }
+
+        /// <summary>
+        /// The player becomes the animal: its avatar is rebuilt, and every phone learns which animals are taken.
+        /// </summary>
+        private void GiveAvatar(CustPlayer player, int avatarId)
+        {
             if (player.PlayerData.AvatarId != avatarId)
             {
                 player.PlayerData.AvatarId = avatarId;

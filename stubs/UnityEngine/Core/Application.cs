@@ -1,4 +1,4 @@
-// Stand-in for the engine's Application (UnityEngine): platform facts (a Linux player), paths,
+// Stand-in for the engine's Application (UnityEngine): platform facts (a Linux player), paths, reachability (the stand-in device's Wi-Fi),
 // Quit (asks the host loop to stop: Engine.QuitRequested), OpenURL (logged), logMessageReceived (raised by Debug).
 using System;
 using System.Diagnostics;
@@ -72,7 +72,7 @@ namespace UnityEngine
 
         public static NetworkReachability internetReachability
         {
-            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+            get { return Device.NetworkReachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
         }
 
         public static void OpenURL(string url)

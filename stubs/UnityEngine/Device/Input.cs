@@ -1,5 +1,6 @@
-// Stand-in for the engine's Input (UnityEngine): a device with nothing pressed, no finger on the screen and the phone
-// resting upright (gravity (0,-1,0)); nothing on this machine drives it.
+// Stand-in for the engine's Input (UnityEngine): nothing is pressed; the fingers on the screen and the way the phone is
+// held come from the stand-in device (UnityEngine.StandIn.Device), which the host's hand moves. Untouched, no finger is
+// on the screen and the phone rests upright (gravity (0,-1,0)).
 using System;
 
 namespace UnityEngine
@@ -11,15 +12,21 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
 
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static Vector3 acceleration { get { return new Vector3(0f, -1f, 0f); } }
+
+        /// <summary>The accelerometer: gravity and what the hand adds to it, in units of g.</summary>
+        public static Vector3 acceleration { get { return StandIn.Device.Gravity + StandIn.Device.UserAcceleration; } }
         public static Gyroscope gyro { get { return s_Gyro; } }
 
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
+        public static int touchCount { get { return StandIn.Device.Touches.Count; } }
+        public static Touch[] touches { get { return StandIn.Device.Touches.ToArray(); } }
 
         public static Touch GetTouch(int index)
         {
-            throw new ArgumentException("Index out of bounds.");
+            if (index < 0 || index >= StandIn.Device.Touches.Count)
+            {
+                throw new ArgumentException("Index out of bounds.");
+            }
+            return StandIn.Device.Touches[index];
         }
 
         public static float GetAxis(string axisName) { return 0f; }
@@ -34,13 +41,13 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return false; }
     }
 
-    /// <summary>The device's gyroscope, at rest.</summary>
+    /// <summary>The device's gyroscope: the gravity and user acceleration of the stand-in device.</summary>
     public class Gyroscope
     {
         public bool enabled { get; set; }
         public float updateInterval { get; set; } = 0.0166f;
-        public Vector3 gravity { get { return new Vector3(0f, -1f, 0f); } }
-        public Vector3 userAcceleration { get { return Vector3.zero; } }
+        public Vector3 gravity { get { return StandIn.Device.Gravity; } }
+        public Vector3 userAcceleration { get { return StandIn.Device.UserAcceleration; } }
     }
 
     public struct Touch

@@ -2,7 +2,8 @@
 // AnimatorControllerParameter, StateMachineBehaviour): a holder that keeps its parameters and, per layer, the state last
 // played. Nothing is simulated: no transitions run, triggers stay set until reset. A state's normalized time grows with
 // the animator's time (scaled or unscaled as updateMode says, times speed, plus manual Update steps) over its clip's
-// length (1 s when the controller has no clip of the state's name).
+// length (1 s when the controller has no clip of the state's name). The events of the clip a state plays are called, as
+// the engine does after Update, on the scripts of the animator's object when its time passes theirs (UnityEngine.StandIn.Engine).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -108,7 +109,11 @@ namespace UnityEngine
             public int ShortNameHash;
             public double StartClock;
             public float StartNormalized;
+            public float EventsCalledTo;
         }
+
+        // The animators whose current states play clips with events.
+        private static readonly List<Animator> s_WithEvents = new List<Animator>();
 
         private List<string> m_LayerNames = new List<string> { BaseLayer };
         private List<float> m_LayerWeights = new List<float> { 1f };
@@ -334,7 +339,51 @@ namespace UnityEngine
             }
             state.StartClock = Clock;
             state.StartNormalized = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            state.EventsCalledTo = state.StartNormalized - 1e-6f;
             m_States[layer] = state;
+            AnimationClip clip = ClipOf(state);
+            if (clip != null && clip.events.Length > 0 && !s_WithEvents.Contains(this))
+            {
+                s_WithEvents.Add(this);
+            }
+        }
+
+        /// <summary>Called by the engine loop after Update: each animation event whose time the playing states passed since the last call.</summary>
+        internal static void CallEvents()
+        {
+            s_WithEvents.RemoveAll(a => a == null);
+            foreach (Animator animator in s_WithEvents.ToArray())
+            {
+                if (animator.isActiveAndEnabled)
+                {
+                    animator.CallOwnEvents();
+                }
+            }
+        }
+
+        private void CallOwnEvents()
+        {
+            foreach (KeyValuePair<int, LayerState> pair in new List<KeyValuePair<int, LayerState>>(m_States))
+            {
+                LayerState state = pair.Value;
+                AnimationClip clip = ClipOf(state);
+                float from = state.EventsCalledTo;
+                float to = NormalizedTime(pair.Key, state);
+                state.EventsCalledTo = to;
+                foreach (AnimationEvent e in clip != null ? clip.events : new AnimationEvent[0])
+                {
+                    // Once per pass of the clip over the event's time; a clip that does not loop passes once.
+                    float at = e.time / StateLength(state);
+                    int last = clip.isLooping ? (int)Math.Floor(to - at) : Math.Min(0, (int)Math.Floor(to - at));
+                    for (int pass = Math.Max(0, (int)Math.Floor(from - at) + 1); pass <= last; pass++)
+                    {
+                        foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
+                        {
+                            StandIn.Messages.Call(script, e.functionName);
+                        }
+                    }
+                }
+            }
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

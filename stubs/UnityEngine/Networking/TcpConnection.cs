@@ -212,6 +212,12 @@ namespace UnityEngine.Networking
         #endregion
 
         #region Closing
+        /// <summary>The network went away under the connection: the socket closes and the next Pump ends the connection as broken.</summary>
+        internal void Break()
+        {
+            CloseSocket();
+        }
+
         /// <summary>This end closed: the socket closes, so the other end's reader sees the stream end.</summary>
         protected override void TransportDisconnect()
         {

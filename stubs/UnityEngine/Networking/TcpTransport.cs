@@ -3,6 +3,7 @@
 // connects on a background thread (ConnectTimeout ms per attempt, MaxConnectionAttempt attempts, ResendTimeout ms apart). Everything that happens on those
 // threads is queued and carried out by Pump on the main thread, during the frame (NetworkTransport.Pump, called by NetworkManager.Update):
 // accepted sockets join NetworkServer, finished connects reach their NetworkClient, then every TcpConnection delivers what it received.
+// While the stand-in device's Wi-Fi is off (Device.NetworkReachable), every connection breaks and connects fail.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -119,6 +120,11 @@ namespace UnityEngine.Networking
         private static ConnectResult Connect(NetworkClient client, int attempt, string serverIp, int serverPort, ConnectionConfig config)
         {
             ConnectResult result = new ConnectResult { Client = client, Attempt = attempt, Config = config };
+            if (!Device.NetworkReachable)
+            {
+                result.Error = "the network is unreachable (the device's Wi-Fi is off)";
+                return result;
+            }
 
             IPAddress[] addresses;
             try
@@ -229,6 +235,10 @@ namespace UnityEngine.Networking
 
             foreach (TcpConnection conn in s_Connections.ToArray())
             {
+                if (!Device.NetworkReachable)
+                {
+                    conn.Break();
+                }
                 conn.Pump();
             }
             s_Connections.RemoveAll(c => !c.isConnected);

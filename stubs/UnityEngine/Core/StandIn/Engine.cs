@@ -8,7 +8,7 @@
 //
 // A frame (Step): queued scene loads/unloads; time advances by FrameStep (scaled by Time.timeScale); pending Starts;
 // FixedUpdate as many times as the engine would for the elapsed time (Time.fixedDeltaTime each), each followed by the coroutines
-// waiting for WaitForFixedUpdate; pending Starts again; Update; coroutines (null, WaitForSeconds, WaitUntil/While,
+// waiting for WaitForFixedUpdate; pending Starts again; Update; animation events; coroutines (null, WaitForSeconds, WaitUntil/While,
 // AsyncOperation...) and Invoke timers; LateUpdate; WaitForEndOfFrame coroutines; then the Destroy queue.
 //
 // Prefabs: a prefab asset is a GameObject in no scene that never runs (no Awake/Update); Instantiate gives live copies.
@@ -75,6 +75,7 @@ namespace UnityEngine.StandIn
 
             World.RunPendingStarts();
             World.RunMessage("Update");
+            Animator.CallEvents();
             Coroutines.Resume(Coroutines.WaitKind.NextFrame);
             Invokes.Run();
             World.RunMessage("LateUpdate");

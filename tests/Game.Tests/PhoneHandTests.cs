@@ -1,0 +1,22 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The phone's hand (issue 14): a TV and a phone with the hand, two programs started as a player starts them.</summary>
+    public class PhoneHandTests
+    {
+        [Fact]
+        public void TheHandsPressInTheLobbyReachesTheTv()
+        {
+            using (HostProcess tv = HostProcess.Start("server --players 2 --seconds 60 --realtime --port 0"))
+            {
+                string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
+                using (HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 60 --realtime --hand --port " + port))
+                {
+                    // The hand accepts the notice that the phone has no camera, which takes a black selfie and tells the TV.
+                    tv.WaitFor("Cust: Phoney took the selfie");
+                }
+            }
+        }
+    }
+}
