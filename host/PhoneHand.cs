@@ -23,12 +23,13 @@ namespace Host
     /// accelerometer), and holds it flat and still while a calibration shows. It never calls the game's
     /// methods or raises its events.
     /// ACTS, comma separated: play (press what shows; the default), settings (once: the settings panel's
-    /// tilt input and gyro calibration), wifi (once, in a minigame: the phone's Wi-Fi goes off for a few
-    /// seconds and comes back), leave (once, in a minigame: leave the game from the settings). Each act
-    /// waits until the hand has been in a level for a while.
+    /// tilt input, gyro calibration and help pages), wifi (once, in a minigame: the phone's Wi-Fi goes off
+    /// for a few seconds and comes back), leave (once, in a minigame: leave the game from the settings).
+    /// `act@Level` does the act in that level instead. Each act waits until the hand has been in the
+    /// level for a while.
     /// A level that needs something particular of the hand has an entry in s_Levels.
     /// </summary>
-    public partial class PhoneHand : MonoBehaviour
+    public class PhoneHand : MonoBehaviour
     {
         #region Per-level entries
 
@@ -63,7 +64,7 @@ namespace Host
 
         private const float SwipeStep = 60f;
         private const int SwipeFrames = 5;
-        private const float ActDelay = 8f;
+        private const float ActDelay = 5f;
 
         private readonly Finger m_Finger = new Finger();
         private readonly Random m_Random = new Random(14);
@@ -72,7 +73,17 @@ namespace Host
         private ClientSceneContext m_Level;
         private float m_LevelSince;
         private GameObject m_LastUsed;
-        private bool m_HoldStill;
+        /// <summary>While not zero, the gravity the phone is held at (still); else it wanders about its rest.</summary>
+        private Vector3 m_Held;
+
+        /// <summary>
+        /// How the player holds the phone at rest: where the tilt reads level, as a calibration screen's
+        /// marker shows it (flat, until a calibration in the settings makes another angle the neutral one).
+        /// </summary>
+        private static Vector3 Rest
+        {
+            get { return Quaternion.Inverse(Quaternion.Euler(Frantics.FranticsSettings.FlowConfig.NeutralRotation)) * new Vector3(0f, 0f, -1f); }
+        }
 
         /// <summary>Puts the hand on the phone being booted when the command line asks for one.</summary>
         public static void AddTo(Transform core, HostOptions options)
@@ -95,10 +106,10 @@ namespace Host
         /// <summary>The phone moves in the hand every frame: a slow wander, or flat and still while a calibration shows.</summary>
         private void Update()
         {
-            bool calibrating = m_HoldStill || Object.FindObjectsOfType<Frantics.UI.CalibrationWidget>().Length > 0;
             float t = Time.realtimeSinceStartup;
-            Vector3 tilt = calibrating ? Vector3.zero : new Vector3(0.35f * Mathf.Sin(0.9f * t), 0.35f * Mathf.Sin(0.6f * t + 1f), 0f);
-            Device.Gravity = new Vector3(tilt.x, tilt.y, -1f).normalized;
+            Vector3 wander = Rest + new Vector3(0.35f * Mathf.Sin(0.9f * t), 0.35f * Mathf.Sin(0.6f * t + 1f), 0f);
+            bool calibrating = Object.FindObjectsOfType<Frantics.UI.CalibrationWidget>().Length > 0;
+            Device.Gravity = m_Held != Vector3.zero ? m_Held : (calibrating ? Rest : wander.normalized);
         }
 
         private IEnumerator Play()
@@ -249,7 +260,7 @@ namespace Host
             }
             else if (control.GetComponent<EventTrigger>() is EventTrigger area && area.triggers.All(e => e.eventID != EventTriggerType.PointerClick))
             {
-                yield return Swipe(control, level.Swipes[m_Random.Next(level.Swipes.Length)]);
+                yield return Swipe(control, level.Swipes[m_Random.Next(level.Swipes.Length)], SwipeStep);
             }
             else if (control.GetComponents<MonoBehaviour>().Any(c => c is IPointerDownHandler && !(c is Selectable) && !(c is EventTrigger)))
             {
@@ -269,7 +280,8 @@ namespace Host
             m_Finger.Up();
         }
 
-        private IEnumerator Swipe(GameObject control, Vector2 direction)
+        /// <summary>The finger goes down on the control and slides a step each frame in the direction, then lifts.</summary>
+        private IEnumerator Swipe(GameObject control, Vector2 direction, float step)
         {
             Console.WriteLine("[Hand] swipe " + Direction(direction) + " on " + control.name + " (" + m_Level.LevelName + ")");
             Vector2 at = ScreenPoint(control);
@@ -277,7 +289,7 @@ namespace Host
             for (int i = 1; i <= SwipeFrames; i++)
             {
                 yield return null;
-                m_Finger.Move(at + direction * SwipeStep * i);
+                m_Finger.Move(at + direction * step * i);
             }
             yield return null;
             m_Finger.Up();
@@ -321,10 +333,121 @@ namespace Host
 
         #endregion
 
+        #region Acts
+
+        /// <summary>
+        /// The next act, when the level suits it: the level it names (`act@Level`), else the settings
+        /// in any level and the others in a minigame.
+        /// </summary>
         private IEnumerator NextAct(ClientSceneContext level)
         {
-            yield break;
+            string[] parts = m_Acts[0].Split('@');
+            string act = parts[0];
+            bool suits = parts.Length > 1 ? parts[1] == level.LevelName : act == "settings" || level.MiniGame.GameType == Frantics.GameType.Minigame;
+            if (!suits)
+            {
+                yield break;
+            }
+            m_Acts.RemoveAt(0);
+            Console.WriteLine("[Hand] act: " + act + " (" + level.LevelName + ")");
+            switch (act)
+            {
+                case "settings":
+                    yield return Settings();
+                    break;
+                case "wifi":
+                    yield return WiFiDrop();
+                    break;
+                case "leave":
+                    yield return Leave();
+                    break;
+                default:
+                    Console.WriteLine("[Hand] no such act: " + act);
+                    break;
+            }
         }
+
+        /// <summary>
+        /// The settings panel: the tilt input goes to the accelerometer, then the gyro is calibrated
+        /// with the phone held as the player holds it to play (tilted towards the player); the panel
+        /// closes.
+        /// </summary>
+        private IEnumerator Settings()
+        {
+            yield return UseWhenShown("the settings button", c => Calls(c, "ShowSettingsMenu"));
+            yield return UseWhenShown("tilt input", c => IsSetting(c, Frantics.UI.ClientSettingsButton.SettingType.INPUT_TYPE));
+            yield return UseWhenShown("accelerometer", c => Calls(c, "EnableAccelerometer"));
+            yield return UseWhenShown("back", c => Calls(c, "OpenMainPanel"));
+            yield return UseWhenShown("gyro calibration", c => IsSetting(c, Frantics.UI.ClientSettingsButton.SettingType.CALIBRATION));
+            yield return UseWhenShown("start calibrating", c => Calls(c, "OpenCalibrationPanel"));
+            m_Held = new Vector3(0f, -0.34f, -0.94f);
+            yield return UseWhenShown("confirm, holding the phone tilted towards the player", c => c.GetComponent<GyroCalibrationButton>() != null, 3f);
+            m_Held = Vector3.zero;
+            Console.WriteLine("[Hand] the tilt now reads level with the phone held at gravity " + Rest);
+            yield return Wait(3f);
+            yield return UseWhenShown("help", c => IsSetting(c, Frantics.UI.ClientSettingsButton.SettingType.HELP));
+            for (int page = 0; page < 4; page++)
+            {
+                yield return Wait(1f);
+                GameObject pages = Object.FindObjectOfType<Frantics.UIClient.UIClientFirstTimeUse>().gameObject;
+                yield return Swipe(pages, Vector2.left, 120f);
+            }
+            // The last page calibrates while the phone is held still, then the panel returns to its main page.
+            yield return Wait(6f);
+            yield return UseWhenShown("close", c => Calls(c, "ClickedClose"));
+        }
+
+        /// <summary>The phone's Wi-Fi goes off for a few seconds: its connection to the TV breaks and can't be made again until it is back.</summary>
+        private IEnumerator WiFiDrop()
+        {
+            Console.WriteLine("[Hand] the phone's Wi-Fi goes off");
+            Device.NetworkReachable = false;
+            yield return Wait(6f);
+            Device.NetworkReachable = true;
+            Console.WriteLine("[Hand] the phone's Wi-Fi is back on");
+        }
+
+        /// <summary>Leaves the game from the settings panel, confirming on its leave page.</summary>
+        private IEnumerator Leave()
+        {
+            yield return UseWhenShown("the settings button", c => Calls(c, "ShowSettingsMenu"));
+            yield return UseWhenShown("leave the game", c => IsSetting(c, Frantics.UI.ClientSettingsButton.SettingType.DISCONNECT));
+            yield return UseWhenShown("yes, leave", c => Calls(c, "ClickedLeaveGame"));
+            m_Options.Hand.Remove("play");
+        }
+
+        /// <summary>Waits (a while at most) for a control of that kind to show, then uses it: held for the given seconds, else as Use does.</summary>
+        private IEnumerator UseWhenShown(string what, Func<GameObject, bool> which, float holdSeconds = 0f)
+        {
+            float end = Time.realtimeSinceStartup + 10f;
+            GameObject control = null;
+            while (control == null && Time.realtimeSinceStartup < end)
+            {
+                control = Reachable().FirstOrDefault(which);
+                yield return null;
+            }
+            if (control == null)
+            {
+                Console.WriteLine("[Hand] no " + what + " shows");
+                yield break;
+            }
+            yield return holdSeconds > 0f ? Press(control, holdSeconds, "hold " + what + ":") : Use(control, s_Default);
+        }
+
+        /// <summary>A button whose click calls the method (a persistent call of the scene).</summary>
+        private static bool Calls(GameObject control, string method)
+        {
+            Button button = control.GetComponent<Button>();
+            return button != null && Enumerable.Range(0, button.onClick.GetPersistentEventCount()).Any(i => button.onClick.GetPersistentMethodName(i) == method);
+        }
+
+        private static bool IsSetting(GameObject control, Frantics.UI.ClientSettingsButton.SettingType type)
+        {
+            Frantics.UI.ClientSettingsButton setting = control.GetComponent<Frantics.UI.ClientSettingsButton>();
+            return setting != null && setting.Type == type;
+        }
+
+        #endregion
 
         /// <summary>
         /// The finger on the screen: the touch that Input reports (finger 0), and the pointer events the

@@ -90,7 +90,7 @@ namespace Host.Scenes
 
             return ui.Set("m_Setting", asset)
                 .Set("m_ReadyButtonPrefab", Widgets.ReadyButton())
-                .Set("m_SettingsPanelPrefab", Widgets.SettingsPanel())
+                .Set("m_SettingsPanelPrefab", ClientSettings.Panel())
                 .Set("m_ActionSwipePrefab", SwipeArea())
                 .Set("m_WiFiDisconnectionPanelPrefab", WiFiNotice())
                 .Fill();

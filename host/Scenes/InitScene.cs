@@ -38,6 +38,7 @@ namespace Host.Scenes
             SceneKit.Make<ScoringManager>("ScoringManager", core);
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
+            SceneKit.Ui<UIServerAnnouncement>("UIServerAnnouncement", core).Fill();
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             SceneKit.Make<FlowManager>("FlowManager", core);

@@ -85,14 +85,5 @@ namespace Host.Scenes
             SceneKit.Make("Text", bubble.transform).AddComponent<TMPro.TextMeshProUGUI>();
             return bubble.Fill();
         }
-
-        /// <summary>The phone's settings panel: its leave-game page fades with a canvas group of its own.</summary>
-        public static ClientSettingsPanel SettingsPanel()
-        {
-            ClientSettingsPanel panel = SceneKit.Template<ClientSettingsPanel>("SettingsPanel");
-            CanvasGroup leave = SceneKit.Ui<CanvasGroup>("LeaveGamePanel", panel.transform);
-            SceneKit.Make("Text", leave.transform).AddComponent<TMPro.TextMeshProUGUI>();
-            return panel.Set("m_LeaveGamePanel", leave.GetComponent<RectTransform>()).Fill();
-        }
     }
 }

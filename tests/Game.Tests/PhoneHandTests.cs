@@ -18,5 +18,22 @@ namespace Game.Tests
                 }
             }
         }
+
+        [Fact]
+        public void APhoneWhoseWiFiDropsComesBackAsTheSamePlayer()
+        {
+            using (HostProcess tv = HostProcess.Start("server --players 2 --seconds 60 --realtime --port 0"))
+            {
+                string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
+                using (HostProcess phone = HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 60 --realtime --hand play,wifi@Cust --port " + port))
+                {
+                    string guid = tv.WaitFor(@"Player added: Phoney \(guid ([^,]+),").Groups[1].Value;
+                    phone.WaitFor("Disconnected from the TV at 127.0.0.1 \\(ConnectionLost\\)");
+                    tv.WaitFor("Player disconnected: Phoney \\(guid " + guid + "\\)");
+                    phone.WaitFor("Joined the TV as Phoney \\(guid " + guid);
+                    tv.WaitFor("Player added: Phoney \\(guid " + guid);
+                }
+            }
+        }
     }
 }
