@@ -108,7 +108,10 @@ namespace Host.Scenes
             var prefabs = new PlayerAvatarView[s_Animals.Length];
             for (int i = 0; i < prefabs.Length; i++)
             {
-                prefabs[i] = Engine.CreatePrefab(s_Animals[i].ToString()).AddComponent<PlayerAvatarView>().Fill();
+                GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
+                // The head bone, where the crowns the player won sit.
+                SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform);
+                prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Fill();
             }
 
             var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);

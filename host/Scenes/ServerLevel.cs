@@ -35,14 +35,20 @@ namespace Host.Scenes
         public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
+            return Players<TManager, TPlayer>(root, canAddPlayers, setup, SceneKit.Prefab<TAI>().gameObject);
+        }
+
+        /// <summary>The player manager of a level without AI (no NPC prefab: the AI players stand as the level's players).</summary>
+        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null)
+            where TManager : Component where TPlayer : Component
+        {
             GameObject player = SceneKit.Prefab<TPlayer>().gameObject;
-            GameObject ai = SceneKit.Prefab<TAI>().gameObject;
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
                 .Set("m_PlayerPrefab", player)
-                .Set("m_NPCPrefab", ai)
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
-            return manager.Fill();
+            // Set after the fill: a level without AI keeps it empty.
+            return manager.Fill().Set("m_NPCPrefab", ai);
         }
 
         /// <summary>

@@ -58,10 +58,26 @@ namespace Host.Scenes
             return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Fill();
         }
 
-        /// <summary>The hint banner, with one slide (appear below the screen edge, show, hide) that every hint position falls back to.</summary>
+        /// <summary>
+        /// The hint banner, with one slide (appear below the screen edge, show, hide) that every hint position falls back to,
+        /// its two title frames, whose first child is the backing tinted in the game's colour, and its two description
+        /// panels (with a title, without), each shown with its text.
+        /// </summary>
         public static UIServerMessageWidget MessageWidget()
         {
-            UIServerMessageWidget widget = SceneKit.Prefab<UIServerMessageWidget>();
+            UIServerMessageWidget widget = SceneKit.Template<UIServerMessageWidget>();
+            foreach (string frame in new[] { "m_TitleFrame", "m_TitleFrameBig" })
+            {
+                GameObject go = SceneKit.Make(frame.Substring(2), widget.transform);
+                SceneKit.Ui<UnityEngine.UI.Image>("Backing", go.transform);
+                widget.Set(frame, go);
+            }
+            foreach (string text in new[] { "m_DescriptionTextWithTitle", "m_DescriptionTextWithoutTitle" })
+            {
+                Transform panel = SceneKit.Make(text.Substring(2) + "Panel", widget.transform).transform;
+                widget.Set(text, SceneKit.Ui<TMPro.TextMeshProUGUI>("Text", panel));
+            }
+            widget.Fill();
             object slide = SceneKit.AddEntry(widget, "m_Animations");
             slide.Set("YAppear", -200f).Set("YVisible", 0f).Set("YHide", -200f);
             return widget;

@@ -155,18 +155,23 @@ namespace Frantics.Core
 		{
 			List<string> names = winners.Where(p => p != null).Select(p => p.PlayerName).ToList();
 
+			string message;
 			if (names.Count == 0)
 			{
-				return "END_NoWinner".NapLocalized();
+				message = "END_NoWinner".NapLocalized();
 			}
-
-			if (names.Count == 1)
+			else if (names.Count == 1)
 			{
-				return "END_WinnerSingle".NapLocalized(names[0]);
+				message = "END_WinnerSingle".NapLocalized(names[0]);
+			}
+			else
+			{
+				string allButLast = string.Join(", ", names.Take(names.Count - 1).ToArray());
+				message = "END_WinnerTie".NapLocalized(allButLast, names[names.Count - 1]);
 			}
 
-			string allButLast = string.Join(", ", names.Take(names.Count - 1).ToArray());
-			return "END_WinnerTie".NapLocalized(allButLast, names[names.Count - 1]);
+			D.CoreLog("ScoringManager: end of the game: " + message);
+			return message;
 		}
 
 		#endregion

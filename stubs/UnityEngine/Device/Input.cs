@@ -1,12 +1,15 @@
 // Stand-in for the engine's Input (UnityEngine): a device with nothing pressed, no finger on the screen and the phone
-// resting upright (gravity (0,-1,0)); nothing on this machine drives it.
+// resting upright (gravity (0,-1,0)); only the pad's buttons that the host's hand presses (Engine.PressKey) go down.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public static class Input
     {
         static readonly Gyroscope s_Gyro = new Gyroscope();
+        static HashSet<string> s_Pressed = new HashSet<string>();
+        static HashSet<string> s_Down = new HashSet<string>();
 
         public static bool multiTouchEnabled { get; set; } = true;
 
@@ -29,9 +32,25 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKeyDown(string name) { return false; }
+        public static bool GetKeyDown(string name) { return s_Down.Contains(name); }
 
         public static bool GetMouseButtonDown(int button) { return false; }
+
+        /// <summary>Presses a button by the name the game asks for it: it is down during the next frame.</summary>
+        internal static void Press(string name) { s_Pressed.Add(name); }
+
+        /// <summary>At a frame's start the buttons pressed since the last one go down, for this frame only.</summary>
+        internal static void BeginFrame()
+        {
+            s_Down = s_Pressed;
+            s_Pressed = new HashSet<string>();
+        }
+
+        internal static void ReleaseAll()
+        {
+            s_Pressed.Clear();
+            s_Down.Clear();
+        }
     }
 
     /// <summary>The device's gyroscope, at rest.</summary>

@@ -45,10 +45,17 @@ namespace UnityEngine.StandIn
             ResourceFiles.Register(path, asset);
         }
 
+        /// <summary>The host's hand presses a pad button (by the name the game reads it with): Input.GetKeyDown sees it during the next frame.</summary>
+        public static void PressKey(string name)
+        {
+            Input.Press(name);
+        }
+
         /// <summary>Runs one frame.</summary>
         public static void Step()
         {
             Scenes.ProcessPending();
+            Input.BeginFrame();
 
             Time.s_FrameCount++;
             Time.s_UnscaledDeltaTime = FrameStep;
@@ -138,6 +145,7 @@ namespace UnityEngine.StandIn
             PlayerPrefs.ResetMemory();
             Application.ResetState();
             Time.Reset();
+            Input.ReleaseAll();
             FrameStep = DefaultFrameStep;
             Time.s_FixedDeltaTime = DefaultFixedStep;
             QuitRequested = false;
