@@ -1,5 +1,6 @@
 using Frantics;
 using Frantics.Avatars;
+using Frantics.Boosts;
 using Frantics.Core;
 using Frantics.UIServer;
 using GalvoNor.Audio;
@@ -36,6 +37,7 @@ namespace Host.Scenes
             BuildAvatars(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core);
             SceneKit.Make<ScoringManager>("ScoringManager", core);
+            BuildBoosts(core);
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
             SceneKit.Make<SceneLoader>("SceneLoader", core);
@@ -101,7 +103,7 @@ namespace Host.Scenes
                 .Set("DefaultColors", new PlayerColors { AvatarColor = Color.white, UIColor = Color.white, UISecondaryColor = Color.gray });
         }
 
-        /// <summary>The TV's avatars and colour sets, and the avatar factory with one prefab per animal.</summary>
+        /// <summary>The TV's avatars and colour sets, and the avatar factory with one prefab per animal (with its head bone).</summary>
         private static void BuildAvatars(Transform core)
         {
             BuildDistributor(core);
@@ -109,6 +111,8 @@ namespace Host.Scenes
             for (int i = 0; i < prefabs.Length; i++)
             {
                 prefabs[i] = Engine.CreatePrefab(s_Animals[i].ToString()).AddComponent<PlayerAvatarView>().Fill();
+                // The skeleton's head bone, which the game looks up by name (the fox's eyes follow it).
+                SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefabs[i].transform).transform.localPosition = Vector3.up * 1.5f;
             }
 
             var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);
@@ -117,6 +121,15 @@ namespace Host.Scenes
             SceneKit.Make<PlayerAvatarFactory>("PlayerAvatarFactory", core)
                 .Set("m_AvatarPrefabList", prefabList)
                 .Set("m_CustomizeOptionsPrefab", new[] { generalLimits })
+                .Fill();
+        }
+
+        /// <summary>The boost catalogue with the prefab of each boost a level hands out: the pointy hat's double score.</summary>
+        private static void BuildBoosts(Transform core)
+        {
+            var prefabs = new[] { new BoostPrefabList.BoostPrefab { id = BoostType.DoubleScore, prefab = SceneKit.Prefab<DoubleScoreBoostItem>().gameObject } };
+            SceneKit.Make<BoostItemFactory>("BoostItemFactory", core)
+                .Set("m_BoostItemPrefabs", ScriptableObject.CreateInstance<BoostPrefabList>().Set("m_BoostPrefabs", prefabs))
                 .Fill();
         }
 

@@ -48,7 +48,7 @@ namespace Host.Scenes
         }
 
         /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
-        private static T Module<T>(string name, Transform parent) where T : BaseCameraModule
+        public static T Module<T>(string name, Transform parent) where T : BaseCameraModule
         {
             return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
         }

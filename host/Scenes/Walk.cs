@@ -45,7 +45,7 @@ namespace Host.Scenes
             drama.Set("m_FoxAnimator", additive.Anim)
                 .Set("m_FoxTail", SceneKit.Make<MeshRenderer>("FoxTail", drama.transform).gameObject)
                 .Fill();
-            fox.Set("m_FoxDramaController", drama).Fill();
+            fox.Set("m_FoxDramaController", drama).Set("m_FoxAnimator", additive.Anim).Fill();
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Frantics.Hot
             HotVehicleFrame playerCar = col.GetComponent<HotVehicleFrame>();
             if (playerCar != null)
             {
-                KNEvents.Instance.Raise(new PlayerEnterFocusTrigger { player = playerCar.Player });
+                KNEvents.Instance.Raise(new PlayerEnterFocusTrigger { player = (HotPlayer)playerCar.Player });
             }
         }
     }

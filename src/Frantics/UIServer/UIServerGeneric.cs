@@ -1112,7 +1112,8 @@ namespace Frantics.UIServer
         }
 
         /// <summary>
-        /// Plays the animation once through (at most the longest wait), then hides it.
+        /// Plays the animation once through (at most the longest wait, in real time: the tutorials
+        /// play theirs in slow motion), then hides it.
         /// </summary>
         public IEnumerator DisplayTutorialAnimationAndWait(TutorialAnimationSetup setup, bool allowPause = false)
         {
@@ -1125,7 +1126,7 @@ namespace Frantics.UIServer
             float waited = 0f;
             while (!playedOnce && waited < m_TutorialAnimationMaxWait)
             {
-                waited += Time.deltaTime;
+                waited += Time.unscaledDeltaTime;
                 yield return null;
             }
 

@@ -472,7 +472,7 @@ namespace LansaRex.CameraSystem
         {
             // Counts down on the game time manager's delta, while the motion below uses
             // Time.deltaTime; the two clocks may differ.
-            m_POITimer -= Frantics.Core.TimeManager.Instance.PlatypusDeltaTime;
+            m_POITimer -= global::Frantics.Core.TimeManager.Instance.PlatypusDeltaTime;
 
             if (m_POITimer <= 0f)
             {
@@ -717,7 +717,7 @@ namespace LansaRex.CameraSystem
         {
             // The elapsed time is divided by the duration below, so a zero duration makes the
             // curve sample NaN or infinity on the first tick.
-            m_CameraShakeTimer += Frantics.Core.TimeManager.Instance.PlatypusDeltaTime;
+            m_CameraShakeTimer += global::Frantics.Core.TimeManager.Instance.PlatypusDeltaTime;
 
             if (!b_ShakeStunsCamera)
             {
