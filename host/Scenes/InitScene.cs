@@ -110,16 +110,10 @@ namespace Host.Scenes
             var prefabs = new PlayerAvatarView[s_Animals.Length];
             for (int i = 0; i < prefabs.Length; i++)
             {
-<<<<<<< HEAD
                 GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
-                // The head bone, where the crowns the player won sit.
-                SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform);
+                // The skeleton's head bone, which the game looks up by name: the crowns the player won sit there, the fox's eyes follow it.
+                SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform).transform.localPosition = Vector3.up * 1.5f;
                 prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Fill();
-=======
-                prefabs[i] = Engine.CreatePrefab(s_Animals[i].ToString()).AddComponent<PlayerAvatarView>().Fill();
-                // The skeleton's head bone, which the game looks up by name (the fox's eyes follow it).
-                SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefabs[i].transform).transform.localPosition = Vector3.up * 1.5f;
->>>>>>> wt20
             }
 
             var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);
