@@ -43,7 +43,6 @@ namespace Host.Scenes
             context.GetComponentInChildren<FoxDramaController>(true).gameObject.AddComponent<FoxItemsAttacher>();
             ServerLevel.Part<JogServerSpecificAssets>(context);
             ServerLevel.Part<JogTutorialManager>(context);
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 
@@ -58,7 +57,7 @@ namespace Host.Scenes
         }
 
         /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
-        private static T Module<T>(string name, Transform parent) where T : BaseCameraModule
+        public static T Module<T>(string name, Transform parent) where T : BaseCameraModule
         {
             return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
         }

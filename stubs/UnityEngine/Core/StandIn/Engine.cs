@@ -7,8 +7,9 @@
 //   Engine.RunSeconds(5f);                   // frames until 5 s of unscaled time passed (or Application.Quit)
 //
 // A frame (Step): queued scene loads/unloads; time advances by FrameStep (scaled by Time.timeScale); pending Starts;
-// FixedUpdate as many times as the engine would for the elapsed time (Time.fixedDeltaTime each), each followed by the coroutines
-// waiting for WaitForFixedUpdate; pending Starts again; Update; animation events; coroutines (null, WaitForSeconds, WaitUntil/While,
+// FixedUpdate as many times as the engine would for the elapsed time (Time.fixedDeltaTime each), each followed by the physics
+// step (Simulation.Step), the host's trigger and collision messages (AfterPhysicsStep) and the coroutines waiting for
+// WaitForFixedUpdate; pending Starts again; Update; animation events; coroutines (null, WaitForSeconds, WaitUntil/While,
 // AsyncOperation...) and Invoke timers; LateUpdate; WaitForEndOfFrame coroutines; then the Destroy queue.
 //
 // Prefabs: a prefab asset is a GameObject in no scene that never runs (no Awake/Update); Instantiate gives live copies.
@@ -33,6 +34,9 @@ namespace UnityEngine.StandIn
         /// <summary>Raised by Reset, after the stand-in's own state is cleared: other stand-ins reset their statics here.</summary>
         public static event Action Resetting;
 
+        /// <summary>Called after each physics step: the host raises the engine's trigger and collision messages there.</summary>
+        public static Action AfterPhysicsStep { get; set; }
+
         /// <summary>Registers the builder of a scene: an action that creates the scene's objects when the game loads it.</summary>
         public static void RegisterScene(string name, Action build)
         {
@@ -45,10 +49,17 @@ namespace UnityEngine.StandIn
             ResourceFiles.Register(path, asset);
         }
 
+        /// <summary>The host's hand presses a pad button (by the name the game reads it with): Input.GetKeyDown sees it during the next frame.</summary>
+        public static void PressKey(string name)
+        {
+            Input.Press(name);
+        }
+
         /// <summary>Runs one frame.</summary>
         public static void Step()
         {
             Scenes.ProcessPending();
+            Input.BeginFrame();
 
             Time.s_FrameCount++;
             Time.s_UnscaledDeltaTime = FrameStep;
@@ -65,6 +76,11 @@ namespace UnityEngine.StandIn
                 try
                 {
                     World.RunMessage("FixedUpdate");
+                    Simulation.Step(Time.s_FixedDeltaTime);
+                    if (AfterPhysicsStep != null)
+                    {
+                        AfterPhysicsStep();
+                    }
                     Coroutines.Resume(Coroutines.WaitKind.FixedUpdate);
                 }
                 finally
@@ -139,9 +155,11 @@ namespace UnityEngine.StandIn
             PlayerPrefs.ResetMemory();
             Application.ResetState();
             Time.Reset();
+            Input.ReleaseAll();
             FrameStep = DefaultFrameStep;
             Time.s_FixedDeltaTime = DefaultFixedStep;
             QuitRequested = false;
+            AfterPhysicsStep = null;
             if (Resetting != null)
             {
                 Resetting();
