@@ -137,9 +137,9 @@ namespace Host.Scenes
         private static void Camera(Component root, Frantics.TheFox.Fox fox)
         {
             BouncyCameraController camera = SceneKit.Make<BouncyCameraController>("BouncyCameraController", root.transform);
-            camera.Set("m_StartModule", ServerLevel.CameraModule<RelativeTrackingCameraModule>("StartModule", camera.transform))
-                .Set("m_GameCamera", ServerLevel.CameraModule<RelativeTrackingCameraModule>("GameCamera", camera.transform))
-                .Set("m_RoundResultCamera", ServerLevel.CameraModule<RelativeTrackingCameraModule>("RoundResultCamera", camera.transform))
+            camera.Set("m_StartModule", Jog.Module<RelativeTrackingCameraModule>("StartModule", camera.transform))
+                .Set("m_GameCamera", Jog.Module<RelativeTrackingCameraModule>("GameCamera", camera.transform))
+                .Set("m_RoundResultCamera", Jog.Module<RelativeTrackingCameraModule>("RoundResultCamera", camera.transform))
                 .Set("m_Fox", fox.transform)
                 .Fill();
         }

@@ -40,12 +40,12 @@ namespace Host.Scenes
                 new[] { "AimTutorial", "JumpButtonTutorial" }, new string[0], new[] { "MinePlacementTutorial" }));
             Frantics.TheFox.Fox fox = ServerLevel.SwingFox(context);
             ChairCameraController camera = SceneKit.Make<ChairCameraController>("ChairCameraController", context.transform);
-            camera.Set("m_StartModule", ServerLevel.CameraModule<FixedCameraModule>("StartModule", camera.transform))
-                .Set("m_FoxIntroCameraModule", ServerLevel.CameraModule<FixedCameraModule>("FoxIntroCamera", camera.transform))
-                .Set("m_GameplayCameraModule", ServerLevel.CameraModule<FixedCameraModule>("GameplayCamera", camera.transform))
+            camera.Set("m_StartModule", Jog.Module<FixedCameraModule>("StartModule", camera.transform))
+                .Set("m_FoxIntroCameraModule", Jog.Module<FixedCameraModule>("FoxIntroCamera", camera.transform))
+                .Set("m_GameplayCameraModule", Jog.Module<FixedCameraModule>("GameplayCamera", camera.transform))
                 .Set("m_Fox", fox.transform)
                 .Fill();
-            ServerLevel.Part<ChairTutorial>(context).Set("m_TutorialCam", ServerLevel.CameraModule<FixedCameraModule>("TutorialCamera", context.transform));
+            ServerLevel.Part<ChairTutorial>(context).Set("m_TutorialCam", Jog.Module<FixedCameraModule>("TutorialCamera", context.transform));
             ServerLevel.Part<ChairServerSpecificAssets>(context).ChairMinePrefab = Mine();
             context.gameObject.SetActive(true);
         }
@@ -106,7 +106,7 @@ namespace Host.Scenes
                 .Set("m_AimCameraChangePoint", SceneKit.Point("AimCameraChangePoint", t, new Vector3(0f, 0f, BullsEyeZ / 2f)));
             foreach (string camera in new[] { "m_LevelCamera", "m_StartCamera", "m_EndCamera", "m_AimFarCamera", "m_AimNearCamera", "m_StaticCamera" })
             {
-                level.Set(camera, ServerLevel.CameraModule<FollowTrackingCameraModule>(camera.Substring(2), t));
+                level.Set(camera, Jog.Module<FollowTrackingCameraModule>(camera.Substring(2), t));
             }
             return level.Fill();
         }

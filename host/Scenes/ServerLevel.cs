@@ -41,22 +41,24 @@ namespace Host.Scenes
             System.Action<TPlayer> player = null, System.Action<TAI> ai = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            TPlayer playerPrefab = SceneKit.Template<TPlayer>();
-            player?.Invoke(playerPrefab);
             TAI aiPrefab = SceneKit.Template<TAI>();
             ai?.Invoke(aiPrefab);
-            TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", playerPrefab.Fill().gameObject)
-                .Set("m_NPCPrefab", aiPrefab.Fill().gameObject)
-                .Set("m_CanAddPlayers", canAddPlayers);
-            setup?.Invoke(manager);
-            return manager.Fill();
+            return Players<TManager, TPlayer>(root, canAddPlayers, setup, aiPrefab.Fill().gameObject, player);
         }
 
-        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
-        public static T CameraModule<T>(string name, Transform parent) where T : BaseCameraModule
+        /// <summary>The player manager of a level without AI (no NPC prefab: the AI players stand as the level's players).</summary>
+        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null,
+            System.Action<TPlayer> player = null)
+            where TManager : Component where TPlayer : Component
         {
-            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
+            TPlayer playerPrefab = SceneKit.Template<TPlayer>();
+            player?.Invoke(playerPrefab);
+            TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
+                .Set("m_PlayerPrefab", playerPrefab.Fill().gameObject)
+                .Set("m_CanAddPlayers", canAddPlayers);
+            setup?.Invoke(manager);
+            // Set after the fill: a level without AI keeps it empty.
+            return manager.Fill().Set("m_NPCPrefab", ai);
         }
 
         /// <summary>The fox who hosts the level from a swing (a trapeze just below the height where it talks), and the camera's view of it.</summary>

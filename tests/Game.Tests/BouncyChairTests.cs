@@ -14,13 +14,13 @@ namespace Game.Tests
 
             Assert.DoesNotContain("[Exception]", log);
             Assert.Contains("FlowManager: level Bouncy complete, winners: AI-", log);
-            // Each round ended by the last player standing gives that player, and nobody else, its point.
+            // A round ended on the stage gives its last player (none when the last ones fall together), and nobody else, a point.
             string[] rounds = Regex.Split(log, "OnGameUpdate roundEnded! - roundWinners: ").Skip(1).ToArray();
             Assert.NotEmpty(rounds);
             foreach (string round in rounds)
             {
                 var points = Regex.Matches(round, @"ScoringManager: \w+ has (\d) points in round").Take(4).Select(m => m.Groups[1].Value);
-                Assert.Equal("0001", string.Concat(points.OrderBy(p => p)));
+                Assert.Equal(char.IsDigit(round[0]) ? "0001" : "0000", string.Concat(points.OrderBy(p => p)));
             }
         }
 

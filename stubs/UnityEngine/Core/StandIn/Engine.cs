@@ -9,7 +9,7 @@
 // A frame (Step): queued scene loads/unloads; time advances by FrameStep (scaled by Time.timeScale); pending Starts;
 // FixedUpdate as many times as the engine would for the elapsed time (Time.fixedDeltaTime each), each followed by the physics
 // step (Simulation.Step), the host's trigger and collision messages (AfterPhysicsStep) and the coroutines waiting for
-// WaitForFixedUpdate; pending Starts again; Update; coroutines (null, WaitForSeconds, WaitUntil/While,
+// WaitForFixedUpdate; pending Starts again; Update; animation events; coroutines (null, WaitForSeconds, WaitUntil/While,
 // AsyncOperation...) and Invoke timers; LateUpdate; WaitForEndOfFrame coroutines; then the Destroy queue.
 //
 // Prefabs: a prefab asset is a GameObject in no scene that never runs (no Awake/Update); Instantiate gives live copies.
@@ -49,10 +49,17 @@ namespace UnityEngine.StandIn
             ResourceFiles.Register(path, asset);
         }
 
+        /// <summary>The host's hand presses a pad button (by the name the game reads it with): Input.GetKeyDown sees it during the next frame.</summary>
+        public static void PressKey(string name)
+        {
+            Input.Press(name);
+        }
+
         /// <summary>Runs one frame.</summary>
         public static void Step()
         {
             Scenes.ProcessPending();
+            Input.BeginFrame();
 
             Time.s_FrameCount++;
             Time.s_UnscaledDeltaTime = FrameStep;
@@ -84,12 +91,9 @@ namespace UnityEngine.StandIn
 
             World.RunPendingStarts();
             World.RunMessage("Update");
+            Animator.CallEvents();
             Coroutines.Resume(Coroutines.WaitKind.NextFrame);
             Invokes.Run();
-            foreach (Animator animator in Object.FindObjectsOfType<Animator>())
-            {
-                animator.FireEvents();
-            }
             World.RunMessage("LateUpdate");
             Coroutines.Resume(Coroutines.WaitKind.EndOfFrame);
             World.ProcessDestroyQueue();
@@ -151,6 +155,7 @@ namespace UnityEngine.StandIn
             PlayerPrefs.ResetMemory();
             Application.ResetState();
             Time.Reset();
+            Input.ReleaseAll();
             FrameStep = DefaultFrameStep;
             Time.s_FixedDeltaTime = DefaultFixedStep;
             QuitRequested = false;
