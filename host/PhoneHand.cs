@@ -48,6 +48,8 @@ namespace Host
         {
             // The lobby's everybody-ready button fills after 2.5 s of holding.
             { "Cust", new LevelHand { HoldSeconds = 3f } },
+            // A chair is launched by pulling the launcher back, away from where it should go: up the table.
+            { "Chair", new LevelHand { Swipes = new[] { Vector2.down, new Vector2(-0.3f, -1f), new Vector2(0.3f, -1f) } } },
         };
 
         private static readonly LevelHand s_Default = new LevelHand();

@@ -24,7 +24,7 @@ namespace Host.Scenes
             ServerLevel.Part<BouncyGameState>(context).Set("m_SpikesHolder", Spikes(stage.transform));
             ServerLevel.Players<BouncyPlayerManager, BouncyPlayer, BouncyAI>(context, false, Spawns, Player, AI);
             ServerLevel.Ui<BouncyServerUI>(context, null, settings => ServerLevel.Tutorials(settings,
-                new[] { "MovementTutorial", "DropTutorial" }, new[] { "Dynamite" }, new string[0]));
+                new[] { "MovementTutorial", "DropTutorial" }, new[] { "Dynamite" }, new string[0], "MovementTutorial"));
             StageManager(context, stage.transform);
             SceneKit.Make<BouncyDangerManager>("BouncyDangerManager", context.transform)
                 .Set("m_HeatSeekingMissilePrefab", Missile())

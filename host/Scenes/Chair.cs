@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Linq;
 using Frantics.Chair;
 using Frantics.PlayerComponents;
 using LansaRex.CameraSystem;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host.Scenes
@@ -56,7 +58,7 @@ namespace Host.Scenes
             ChairClientSceneContext context = ClientLevel.Root<ChairClientSceneContext>("Chair_client");
             ClientLevel.Part<ChairNetworking>(context);
             ClientLevel.Part<ChairClientManager>(context);
-            ClientLevel.Ui(context, ClientLevel.Specific<ChairClientUI>(ui => ui.Set("m_LevelData", MapData()).Set("m_TutorialLevelData", MapData()[0])));
+            ClientLevel.Ui(context, ClientLevel.Specific<ChairClientUI>(Minimap));
             context.gameObject.SetActive(true);
         }
 
@@ -156,20 +158,37 @@ namespace Host.Scenes
             ai.Set("m_LevelData", maps).Set("m_TutorialLevelData", maps[0]).Set("m_MinimapImg", minimap).Set("m_BullsEyePoints", bullsEyes);
         }
 
-        /// <summary>Each level's minimap and its placement mask: blank placeholders of the map's size.</summary>
+        /// <summary>
+        /// The minimap screen: the map, whose touches (the trigger hands a finger's press and release to the screen)
+        /// place the mine, the placement mask over it and the marker of the chosen spot.
+        /// </summary>
+        private static void Minimap(ChairClientUI ui)
+        {
+            Image map = SceneKit.Ui<Image>("Minimap", ui.transform);
+            Image mask = SceneKit.Ui<Image>("MinimapMask", map.transform);
+            map.rectTransform.sizeDelta = mask.rectTransform.sizeDelta = new Vector2(TableWidth * 16f, TableLength * 16f);
+            EventTrigger trigger = map.gameObject.AddComponent<EventTrigger>();
+            ClientLevel.Trigger(trigger, EventTriggerType.PointerDown, ui.ClickedMinimapPanel);
+            ClientLevel.Trigger(trigger, EventTriggerType.PointerUp, ui.StoppedClickMinimapPanel);
+            List<ChairClientUI.ChairLevelData> maps = MapData();
+            ui.Set("m_MinimapImg", map).Set("m_MinimapMaskImg", mask).Set("m_LevelData", maps).Set("m_TutorialLevelData", maps[0]);
+        }
+
+        /// <summary>Each level's minimap and its placement mask (white: a mine may go anywhere on the map), placeholders of the map's size.</summary>
         private static List<ChairClientUI.ChairLevelData> MapData()
         {
             var maps = new List<ChairClientUI.ChairLevelData>();
             for (int i = 0; i < Levels; i++)
             {
-                maps.Add(new ChairClientUI.ChairLevelData { MapSprite = Map("Map" + i), MapMaskSprite = Map("MapMask" + i) });
+                maps.Add(new ChairClientUI.ChairLevelData { MapSprite = Map("Map" + i, Color.clear), MapMaskSprite = Map("MapMask" + i, Color.white) });
             }
             return maps;
         }
 
-        private static Sprite Map(string name)
+        private static Sprite Map(string name, Color colour)
         {
             var texture = new Texture2D((int)(TableWidth * 16f), (int)(TableLength * 16f));
+            texture.SetPixels(Enumerable.Repeat(colour, texture.width * texture.height).ToArray());
             Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.one / 2f);
             sprite.name = name;
             return sprite;

@@ -92,6 +92,7 @@ namespace Host.Scenes
                 .Set("m_ReadyButtonPrefab", Widgets.ReadyButton())
                 .Set("m_SettingsPanelPrefab", ClientSettings.Panel())
                 .Set("m_ActionSwipePrefab", SwipeArea())
+                .Set("m_ActionLauncherPrefab", Launcher())
                 .Set("m_WiFiDisconnectionPanelPrefab", WiFiNotice())
                 .Fill();
         }
@@ -141,8 +142,30 @@ namespace Host.Scenes
             return swipe.Set("m_SwipeDirectionImages", markers).Fill();
         }
 
+        /// <summary>
+        /// The launcher: its start image, whose trigger starts the pull when a finger goes down on it, and the dotted
+        /// circle whose far edge, 1200 pixels off, is a full pull.
+        /// </summary>
+        private static ClientSwipeLauncher Launcher()
+        {
+            ClientSwipeLauncher launcher = SceneKit.Template<ClientSwipeLauncher>("ActionLauncher");
+            Image start = SceneKit.Ui<Image>("StartImage", launcher.transform);
+            Trigger(start.gameObject.AddComponent<EventTrigger>(), EventTriggerType.PointerDown, launcher.StartSwipe);
+            Image circle = SceneKit.Ui<Image>("PartialDottedCircle", launcher.transform);
+            circle.rectTransform.sizeDelta = new Vector2(1200f, 1200f);
+            return launcher.Set("m_StartImage", start).Set("m_PartialDottedCircle", circle).Fill();
+        }
+
         /// <summary>An entry of the trigger that calls the method when the event reaches it.</summary>
         public static void Trigger(EventTrigger trigger, EventTriggerType type, UnityAction call)
+        {
+            var entry = new EventTrigger.Entry { eventID = type };
+            entry.callback.AddPersistentListener(call);
+            trigger.triggers.Add(entry);
+        }
+
+        /// <summary>An entry of the trigger that hands the event's data to the method.</summary>
+        public static void Trigger(EventTrigger trigger, EventTriggerType type, UnityAction<BaseEventData> call)
         {
             var entry = new EventTrigger.Entry { eventID = type };
             entry.callback.AddPersistentListener(call);

@@ -95,12 +95,15 @@ namespace Host.Scenes
             return generic.Fill();
         }
 
-        /// <summary>The level's tutorial animations in its settings: the control ones (played while the players practise), the specific ones and the others.</summary>
-        public static void Tutorials(UIServerSettings settings, string[] control, string[] specific, string[] other)
+        /// <summary>
+        /// The level's tutorial animations in its settings: the control ones (played while the players practise; the one
+        /// named calibrating has the phones calibrate their tilt), the specific ones and the others.
+        /// </summary>
+        public static void Tutorials(UIServerSettings settings, string[] control, string[] specific, string[] other, string calibrating = null)
         {
-            settings.Set("m_ControlTutorial", new List<TutorialAnimationSetup>(control.Select(Widgets.Tutorial)))
-                .Set("m_SpecificTutorialAnimations", new List<TutorialAnimationSetup>(specific.Select(Widgets.Tutorial)))
-                .Set("m_TutorialAnimations", new List<TutorialAnimationSetup>(other.Select(Widgets.Tutorial)));
+            settings.Set("m_ControlTutorial", control.Select(id => Widgets.Tutorial(id, id == calibrating)).ToList())
+                .Set("m_SpecificTutorialAnimations", specific.Select(id => Widgets.Tutorial(id, false)).ToList())
+                .Set("m_TutorialAnimations", other.Select(id => Widgets.Tutorial(id, false)).ToList());
         }
     }
 }

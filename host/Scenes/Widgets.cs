@@ -60,17 +60,23 @@ namespace Host.Scenes
 
         /// <summary>
         /// A tutorial animation shown on the TV: its item plays a placeholder clip (in real time, looping) whose
-        /// events mark where the phone's part starts looping (1 s) and the end of each run (3 s).
+        /// events mark where the phone's part starts looping (1 s) and the end of each run (3 s); one that teaches
+        /// the tilt first has the phones calibrate it (0.5 s, the first run waits for them).
         /// </summary>
-        public static Frantics.UIServer.TutorialAnimationSetup Tutorial(string identifier)
+        public static Frantics.UIServer.TutorialAnimationSetup Tutorial(string identifier, bool calibrates)
         {
             var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>(identifier);
             var clip = new AnimationClip { name = identifier, wrapMode = WrapMode.Loop };
-            clip.Set("m_Length", 3f).events = new[]
+            var events = new System.Collections.Generic.List<AnimationEvent>
             {
                 new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
                 new AnimationEvent { functionName = "SetEnd", time = 3f },
             };
+            if (calibrates)
+            {
+                events.Insert(0, new AnimationEvent { functionName = "TriggerClientGyroCalibration", time = 0.5f });
+            }
+            clip.Set("m_Length", 3f).events = events.ToArray();
             Animator animator = item.GetComponent<Animator>();
             animator.updateMode = AnimatorUpdateMode.UnscaledTime;
             animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { clip });

@@ -10,7 +10,7 @@ namespace Game.Tests
         [Fact]
         public void BouncyRoundsGoToTheLastPlayerOnTheStage()
         {
-            string log = HostRun.Run("server --players 4 --seconds 170 --pack Bouncy");
+            string log = HostRun.Run("server --players 4 --seconds 210 --pack Bouncy");
 
             Assert.DoesNotContain("[Exception]", log);
             Assert.Contains("FlowManager: level Bouncy complete, winners: AI-", log);
