@@ -22,9 +22,9 @@ namespace Host
     /// keyboard a text field opens. It tilts the phone in a slow wander (the gyro's gravity and the
     /// accelerometer), and holds it flat and still while a calibration shows. It never calls the game's
     /// methods or raises its events.
-    /// ACTS, comma separated: play (press what shows; the default), settings (once: the settings panel's
-    /// tilt input, gyro calibration and help pages), wifi (once, in a minigame: the phone's Wi-Fi goes off
-    /// for a few seconds and comes back), leave (once, in a minigame: leave the game from the settings).
+    /// ACTS, comma separated: play (press what shows; the default), and, once each in a minigame, in the
+    /// order given: settings (the settings panel's tilt input, gyro calibration and help pages), wifi (the
+    /// phone's Wi-Fi goes off for a few seconds and comes back), leave (leave the game from the settings).
     /// `act@Level` does the act in that level instead. Each act waits until the hand has been in the
     /// level for a while.
     /// A level that needs something particular of the hand has an entry in s_Levels.
@@ -336,14 +336,13 @@ namespace Host
         #region Acts
 
         /// <summary>
-        /// The next act, when the level suits it: the level it names (`act@Level`), else the settings
-        /// in any level and the others in a minigame.
+        /// The next act, when the level suits it: the level it names (`act@Level`), else a minigame.
         /// </summary>
         private IEnumerator NextAct(ClientSceneContext level)
         {
             string[] parts = m_Acts[0].Split('@');
             string act = parts[0];
-            bool suits = parts.Length > 1 ? parts[1] == level.LevelName : act == "settings" || level.MiniGame.GameType == Frantics.GameType.Minigame;
+            bool suits = parts.Length > 1 ? parts[1] == level.LevelName : level.MiniGame.GameType == Frantics.GameType.Minigame;
             if (!suits)
             {
                 yield break;
@@ -389,8 +388,11 @@ namespace Host
             for (int page = 0; page < 4; page++)
             {
                 yield return Wait(1f);
-                GameObject pages = Object.FindObjectOfType<Frantics.UIClient.UIClientFirstTimeUse>().gameObject;
-                yield return Swipe(pages, Vector2.left, 120f);
+                Frantics.UIClient.UIClientFirstTimeUse pages = Object.FindObjectOfType<Frantics.UIClient.UIClientFirstTimeUse>();
+                if (pages != null)
+                {
+                    yield return Swipe(pages.gameObject, Vector2.left, 120f);
+                }
             }
             // The last page calibrates while the phone is held still, then the panel returns to its main page.
             yield return Wait(6f);

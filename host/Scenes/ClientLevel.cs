@@ -85,7 +85,7 @@ namespace Host.Scenes
             Button("TryAgainButton", tryAgain.transform, ui.TryReconnect);
             GameObject giveUp = SceneKit.Ui<RectTransform>("ReconnectPage2", reconnect.transform).gameObject;
             Button("TryAgainButton", giveUp.transform, ui.TryReconnect);
-            Button("LeaveButton", giveUp.transform, ui.LeaveGame, ui.DisconnectAndLeaveGame);
+            Button("LeaveButton", giveUp.transform, ui.DisconnectAndLeaveGame, ui.LeaveGame);
             ui.Set("m_ReconnectMainObject", reconnect).Set("m_ReconnectPage1Object", tryAgain).Set("m_ReconnectPage2Object", giveUp);
 
             return ui.Set("m_Setting", asset)

@@ -78,7 +78,9 @@ namespace Host.Scenes
             };
             foreach (GameObject screen in screens)
             {
-                ((Component)screen.GetComponent<ICustClientScreen>()).Fill();
+                // The avatar widget (the camera's view, then the photo in the animal's ring) shows from the selfie to the confirmation.
+                Component component = (Component)screen.GetComponent<ICustClientScreen>();
+                component.Set("m_ShowAvatarWidget", System.Array.IndexOf(screens, screen) <= 4).Fill();
                 screen.SetActive(false);
             }
 

@@ -54,6 +54,8 @@ namespace Host.Scenes
         /// </summary>
         public static void BuildClient(HostOptions options)
         {
+            // A phone has a front camera for the selfie.
+            Device.Cameras.Add(new WebCamDevice { name = "Front Camera", isFrontFacing = true });
             MyNetworkManager.ServerAddress = options.ServerAddress;
             MyNetworkManager.LocalPlayerName = options.Name;
 

@@ -1,5 +1,5 @@
 // Stand-in for the phone's vibrator (the Android vibrator service, LansaRex.Android): nothing shakes here; each request
-// is recorded in order with its pattern, and the vibrator keeps whether a looping pattern is still on.
+// is recorded in order with its pattern and logged, and the vibrator keeps whether a looping pattern is still on.
 using System.Collections.Generic;
 
 namespace LansaRex.Android
@@ -38,10 +38,15 @@ namespace LansaRex.Android
         {
             s_Requests.Add(new Request { Pattern = (long[])pattern.Clone(), Repeat = repeat });
             s_Looping = repeat >= 0 && repeat < pattern.Length;
+            UnityEngine.Debug.Log("[Vibrator] pattern " + string.Join(",", pattern) + (s_Looping ? ", looping from " + repeat : string.Empty));
         }
 
         public static void Cancel()
         {
+            if (s_Looping)
+            {
+                UnityEngine.Debug.Log("[Vibrator] the looping pattern stops");
+            }
             s_Requests.Add(new Request { Cancel = true, Repeat = -1 });
             s_Looping = false;
         }

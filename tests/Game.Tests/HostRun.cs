@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Game.Tests
@@ -43,6 +44,7 @@ namespace Game.Tests
     {
         private readonly Process m_Process;
         private readonly BlockingCollection<string> m_Lines = new BlockingCollection<string>();
+        private readonly ConcurrentQueue<string> m_Seen = new ConcurrentQueue<string>();
 
         private HostProcess(string arguments)
         {
@@ -66,13 +68,15 @@ namespace Game.Tests
             var clock = Stopwatch.StartNew();
             while (m_Lines.TryTake(out string line, Math.Max(0, timeoutMs - (int)clock.ElapsedMilliseconds)))
             {
+                m_Seen.Enqueue(line);
                 Match match = regex.Match(line);
                 if (match.Success)
                 {
                     return match;
                 }
             }
-            throw new TimeoutException("no line matching '" + pattern + "' within " + timeoutMs + " ms");
+            throw new TimeoutException("no line matching '" + pattern + "' within " + timeoutMs + " ms; the last lines:\n"
+                + string.Join("\n", m_Seen.ToArray().Skip(Math.Max(0, m_Seen.Count - 40))));
         }
 
         public void Dispose()

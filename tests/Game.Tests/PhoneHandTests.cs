@@ -13,7 +13,7 @@ namespace Game.Tests
                 string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
                 using (HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 60 --realtime --hand --port " + port))
                 {
-                    // The hand accepts the notice that the phone has no camera, which takes a black selfie and tells the TV.
+                    // The hand takes the selfie, and the phone tells the TV.
                     tv.WaitFor("Cust: Phoney took the selfie");
                 }
             }

@@ -1341,6 +1341,11 @@ namespace Frantics.Core
 
             CloseClient();
             RaiseClientDisconnected(reason);
+            if (leaveGame)
+            {
+                // The disconnect above starts the phone's automatic reconnect at the end of the frame; leaving stops it.
+                KNEvents.Instance.Raise(new LeaveAfterDisconnect());
+            }
         }
 
         /// <summary>

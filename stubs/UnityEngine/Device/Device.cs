@@ -1,6 +1,7 @@
-// Part of the engine stand-in (no engine counterpart): the phone that Input, TouchScreenKeyboard, Application.internetReachability
-// and the network transport report. The host's hand moves it as a player's hand would; nothing else writes it. Untouched, no finger is
-// on the screen, the phone rests upright, no keyboard is open and the Wi-Fi is on.
+// Part of the engine stand-in (no engine counterpart): the phone that Input, TouchScreenKeyboard, WebCamTexture,
+// Application.internetReachability and the network transport report. The host gives it its cameras and its hand moves it as a
+// player's hand would; nothing else writes it. Untouched, no finger is on the screen, the phone rests upright, no keyboard is
+// open, it has no camera and the Wi-Fi is on.
 using System.Collections.Generic;
 
 namespace UnityEngine.StandIn
@@ -15,6 +16,9 @@ namespace UnityEngine.StandIn
 
         /// <summary>The acceleration the hand gives the device beside gravity (a shake), in g.</summary>
         public static Vector3 UserAcceleration = Vector3.zero;
+
+        /// <summary>The device's cameras (WebCamTexture.devices).</summary>
+        public static readonly List<WebCamDevice> Cameras = new List<WebCamDevice>();
 
         /// <summary>The on-screen keyboard a text field opened, until the next one opens.</summary>
         public static TouchScreenKeyboard Keyboard { get; internal set; }

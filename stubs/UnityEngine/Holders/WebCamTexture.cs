@@ -1,5 +1,6 @@
-// Stand-in for the engine's WebCamTexture and WebCamDevice (UnityEngine): this machine has no camera, so the device
-// list is empty and a webcam texture never plays (its size stays at the engine's 16x16 placeholder).
+// Stand-in for the engine's WebCamTexture and WebCamDevice (UnityEngine): the cameras are those of the stand-in device
+// (UnityEngine.StandIn.Device.Cameras; none on the TV). A webcam texture of one of them plays: it turns into a 64x48 picture
+// of what the camera sees (a plain gradient); until then, or without a camera, its size stays at the engine's 16x16 placeholder.
 namespace UnityEngine
 {
     public struct WebCamDevice
@@ -31,27 +32,41 @@ namespace UnityEngine
 
         public static WebCamDevice[] devices
         {
-            get { return new WebCamDevice[0]; }
+            get { return StandIn.Device.Cameras.ToArray(); }
         }
 
         public string deviceName { get; set; } = "";
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
-        public bool isPlaying { get { return false; } }
+        public bool isPlaying { get; private set; }
         public int videoRotationAngle { get { return 0; } }
         public bool videoVerticallyMirrored { get { return false; } }
 
-        /// <summary>No camera: nothing starts.</summary>
+        /// <summary>Starts the camera of that name (any, when no name is given), if the device has one.</summary>
         public void Play()
         {
+            if (!StandIn.Device.Cameras.Exists(c => deviceName == "" || c.name == deviceName))
+            {
+                return;
+            }
+            m_Width = 64;
+            m_Height = 48;
+            Color[] picture = Pixels;
+            for (int i = 0; i < picture.Length; i++)
+            {
+                picture[i] = new Color((i % m_Width) / (float)m_Width, (i / m_Width) / (float)m_Height, 0.5f);
+            }
+            isPlaying = true;
         }
 
         public void Pause()
         {
+            isPlaying = false;
         }
 
         public void Stop()
         {
+            isPlaying = false;
         }
 
         public Color GetPixel(int x, int y)
