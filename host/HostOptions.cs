@@ -6,7 +6,7 @@ namespace Host
 {
     /// <summary>
     /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B]` or
-    /// `client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [ACTS]]`; either side may add `--realtime`,
+    /// `client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [ACTS]] [--selftest]`; either side may add `--realtime`,
     /// which paces the frames to the clock (each frame takes at least Engine.FrameStep of real time),
     /// so that a TV and a phone in two processes keep step, and `--port P`, the port the TV listens on
     /// (0: any free one, which the TV prints) and the phone connects to.
@@ -22,6 +22,9 @@ namespace Host
         public bool Realtime = false;
         public int Port = 7777;
 
+        /// <summary>The phone runs its automated self-test (FlowConfig.AutomatedClientTest), with no TV.</summary>
+        public bool SelfTest = false;
+
         /// <summary>What the phone's hand does (PhoneHand.Acts); empty: no hand, nothing on the phone is pressed.</summary>
         public List<string> Hand = new List<string>();
 
@@ -30,7 +33,7 @@ namespace Host
             var options = new HostOptions();
             if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
             {
-                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--realtime] [--port P]");
+                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]");
             }
             options.IsServer = args[0] == "server";
             for (int i = 1; i < args.Length; i++)
@@ -44,6 +47,7 @@ namespace Host
                     case "--server": options.ServerAddress = value; i++; break;
                     case "--name": options.Name = value; i++; break;
                     case "--realtime": options.Realtime = true; break;
+                    case "--selftest": options.SelfTest = true; break;
                     case "--port": options.Port = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
                     case "--hand":
                         bool hasActs = value != null && !value.StartsWith("--", StringComparison.Ordinal);

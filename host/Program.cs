@@ -52,6 +52,13 @@ namespace Host
             Scenes.SceneBuilders.RegisterAll(options);
             Scenes.Triggers.Install();
             string init = Frantics.EssentialSceneNames.SCENE_INIT;
+            if (options.SelfTest)
+            {
+                // A test build of the phone: its settings ask for the automated test, which starts from the splash screen.
+                Frantics.FranticsSettings.FlowConfig.AutomatedClientTest = true;
+                SceneManager.LoadScene(Frantics.EssentialSceneNames.SCENE_SPLASH);
+                return;
+            }
             SceneManager.LoadScene(options.IsServer
                 ? Frantics.EssentialSceneNames.GetServerSceneName(init)
                 : Frantics.EssentialSceneNames.GetClientSceneName(init));

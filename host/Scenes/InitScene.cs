@@ -54,9 +54,15 @@ namespace Host.Scenes
         /// </summary>
         public static void BuildClient(HostOptions options)
         {
+            if (MyNetworkManager.Instance != null)
+            {
+                // The splash screen of a self-test run brought the boot object along.
+                return;
+            }
+
             // A phone has a front camera for the selfie.
             Device.Cameras.Add(new WebCamDevice { name = "Front Camera", isFrontFacing = true });
-            MyNetworkManager.ServerAddress = options.ServerAddress;
+            MyNetworkManager.ServerAddress = options.SelfTest ? null : options.ServerAddress;
             MyNetworkManager.LocalPlayerName = options.Name;
 
             GameObject root = SceneKit.Root("Core");
@@ -74,6 +80,27 @@ namespace Host.Scenes
             PhoneHand.AddTo(core, options);
 
             root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The splash screen that a self-test run of the phone starts from: the phone's boot object
+        /// (kept across scene loads; no TV to connect to), the automated test's runner, which begins as a
+        /// phone with no TV and waits for the init scene; the loading overlay; and the splash's
+        /// controller, which loads the init scene.
+        /// </summary>
+        public static void BuildSplash(HostOptions options)
+        {
+            BuildClient(options);
+            GameObject camera = Engine.CreatePrefab("WebCamWidget");
+            SceneKit.Make<Frantics.Wrapper.WebCamWidget>("WebCam", camera.transform).Fill();
+            SceneKit.Make<ClientAITestRunner>("ClientAITestRunner").Set("WebCamWidgetPrefab", camera);
+            GameObject load = SceneKit.Root("PersistantLoadUI");
+            load.AddComponent<RectTransform>();
+            load.AddComponent<Canvas>();
+            load.AddComponent<CanvasGroup>();
+            load.AddComponent<PersistantLoadUI>().Fill();
+            load.SetActive(true);
+            SceneKit.Make<SplashScreenController>("SplashScreenController");
         }
 
         /// <summary>One loading definition (icon and menu picture left empty) per game the build holds, and the crown final.</summary>

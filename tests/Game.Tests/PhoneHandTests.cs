@@ -35,5 +35,16 @@ namespace Game.Tests
                 }
             }
         }
+
+        [Fact]
+        public void TheSelfTestChecksTheDeviceInTheHandThenLoadsTheMinigames()
+        {
+            string log = HostRun.Run("client --selftest --hand --seconds 13");
+
+            Assert.Contains("Mockup client started", log);
+            Assert.Contains("RESULT_GYRO:GYRO_OK", log);
+            Assert.Contains("RESULT_ACCELEROMETER:ACCEL_OK", log);
+            Assert.Contains("SceneLoader: loading Bike_client", log);
+        }
     }
 }
