@@ -141,7 +141,7 @@ namespace Host
                 if (controls.Count > 0)
                 {
                     GameObject control = controls[m_Random.Next(controls.Count)];
-                    if (control == m_LastUsed)
+                    if (control == m_LastUsed && !IsSwipeArea(control))
                     {
                         // Pressed already and still there: a player gives it a moment before pressing again.
                         yield return Wait(2f);
@@ -258,7 +258,7 @@ namespace Host
             {
                 yield return Type(control, m_Options.Name);
             }
-            else if (control.GetComponent<EventTrigger>() is EventTrigger area && area.triggers.All(e => e.eventID != EventTriggerType.PointerClick))
+            else if (IsSwipeArea(control))
             {
                 yield return Swipe(control, level.Swipes[m_Random.Next(level.Swipes.Length)], SwipeStep);
             }
@@ -270,6 +270,13 @@ namespace Host
             {
                 yield return Press(control, 0.1f, "tap");
             }
+        }
+
+        /// <summary>An area that takes a finger's press and release but no clicks: it is swiped across.</summary>
+        private static bool IsSwipeArea(GameObject control)
+        {
+            EventTrigger area = control.GetComponent<EventTrigger>();
+            return area != null && area.triggers.All(e => e.eventID != EventTriggerType.PointerClick);
         }
 
         private IEnumerator Press(GameObject control, float seconds, string what)
