@@ -14,9 +14,6 @@ namespace UnityEngine.StandIn
         /// <summary>Gravity in the device's frame, in g: (0,-1,0) held upright, (0,0,-1) lying flat with the screen up.</summary>
         public static Vector3 Gravity = new Vector3(0f, -1f, 0f);
 
-        /// <summary>The acceleration the hand gives the device beside gravity (a shake), in g.</summary>
-        public static Vector3 UserAcceleration = Vector3.zero;
-
         /// <summary>The device's cameras (WebCamTexture.devices).</summary>
         public static readonly List<WebCamDevice> Cameras = new List<WebCamDevice>();
 

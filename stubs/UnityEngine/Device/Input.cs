@@ -17,8 +17,8 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-        /// <summary>The accelerometer: gravity and what the hand adds to it, in units of g.</summary>
-        public static Vector3 acceleration { get { return StandIn.Device.Gravity + StandIn.Device.UserAcceleration; } }
+        /// <summary>The accelerometer of a phone held still or tilted slowly: gravity, in units of g.</summary>
+        public static Vector3 acceleration { get { return StandIn.Device.Gravity; } }
         public static Gyroscope gyro { get { return s_Gyro; } }
 
         public static int touchCount { get { return StandIn.Device.Touches.Count; } }
@@ -61,13 +61,13 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The device's gyroscope: the gravity and user acceleration of the stand-in device.</summary>
+    /// <summary>The device's gyroscope: the gravity of the stand-in device; the hand never shakes it.</summary>
     public class Gyroscope
     {
         public bool enabled { get; set; }
         public float updateInterval { get; set; } = 0.0166f;
         public Vector3 gravity { get { return StandIn.Device.Gravity; } }
-        public Vector3 userAcceleration { get { return StandIn.Device.UserAcceleration; } }
+        public Vector3 userAcceleration { get { return Vector3.zero; } }
     }
 
     public struct Touch
