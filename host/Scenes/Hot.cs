@@ -15,7 +15,13 @@ namespace Host.Scenes
     public static class Hot
     {
         private const string Ground = "GameplayGround";
-        private const float WheelRadius = 0.5f;
+
+        /// <summary>The vehicles' layer: the project's collision settings keep vehicles from colliding with each other.</summary>
+        private const string Vehicle = "Vehicle";
+
+        /// <summary>How deep the ground's blocks are, and how much lower each track section starts than the last one ends.</summary>
+        private const float Depth = 2f;
+        private const float Step = 0.02f;
 
         /// <summary>How high over the ground the spawn points stand, so the wheels start clear of it.</summary>
         private const float SpawnHeight = 1.2f;
@@ -25,6 +31,7 @@ namespace Host.Scenes
         {
             HotSceneContext context = ServerLevel.Root<HotSceneContext>("Hot_server");
             ServerLevel.Part<HotNetworking>(context);
+            Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer(Vehicle), LayerMask.NameToLayer(Vehicle));
             Parts(context.transform);
             HotTrackManager tracks = Tracks(context.transform);
             Transform finish = SceneKit.Make("FinishLightbulbs", context.transform).transform;
@@ -56,6 +63,23 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
+        /// <summary>
+        /// Hot_client: the phone's gift choice (the generic player choice, with the part shown) and
+        /// the speeder (the action button, or a button that fills while it is held).
+        /// </summary>
+        public static void BuildClient()
+        {
+            HotClientSceneContext context = ClientLevel.Root<HotClientSceneContext>("Hot_client");
+            ClientLevel.Part<HotNetworking>(context);
+            ClientLevel.Part<HotClientManager>(context);
+            Frantics.UI.PressButton progressButton = SceneKit.Template<Frantics.UI.PressButton>("ProgressButton");
+            progressButton.gameObject.AddComponent<ButtonFillController>();
+            ClientLevel.Ui(context, ClientLevel.Specific<HotClientUI>(ui => ui
+                .Set("m_Rules", Resources.Load<HotRules>("Rules/HotRules"))
+                .Set("m_ProgressButtonPrefab", progressButton.Fill())));
+            context.gameObject.SetActive(true);
+        }
+
         #region Vehicle parts
 
         /// <summary>
@@ -72,18 +96,23 @@ namespace Host.Scenes
             }
             var engines = new List<HotVehicleEngine>
             {
-                Engine(HotVehicleEngine.EngineType.DRIVE_STANDARD, HotVehicleEngine.PropulsionType.DRIVE, AudioList.Sounds.HOT_MOTOR_NORMAL, 0f),
-                Engine(HotVehicleEngine.EngineType.OLD, HotVehicleEngine.PropulsionType.DRIVE, AudioList.Sounds.HOT_MOTOR_OLD, 0f),
-                Engine(HotVehicleEngine.EngineType.DIESEL, HotVehicleEngine.PropulsionType.DRIVE, AudioList.Sounds.HOT_MOTOR_DIESEL, 0f),
-                Engine(HotVehicleEngine.EngineType.JET, HotVehicleEngine.PropulsionType.PUSH_FORCE, AudioList.Sounds.HOT_MOTOR_JET, 12f),
-                Engine(HotVehicleEngine.EngineType.PROPELLOR, HotVehicleEngine.PropulsionType.PUSH_FORCE, AudioList.Sounds.HOT_PROPELLOR, 10f),
-                Engine(HotVehicleEngine.EngineType.SPRING, HotVehicleEngine.PropulsionType.SPRING, AudioList.Sounds.HOT_MOTOR_NORMAL, 6f),
+                Engine(HotVehicleEngine.EngineType.DRIVE_STANDARD, HotVehicleEngine.PropulsionType.DRIVE, AudioList.Sounds.HOT_MOTOR_NORMAL, -1000f, 30f),
+                Engine(HotVehicleEngine.EngineType.OLD, HotVehicleEngine.PropulsionType.DRIVE, AudioList.Sounds.HOT_MOTOR_OLD, -800f, 20f),
+                Engine(HotVehicleEngine.EngineType.DIESEL, HotVehicleEngine.PropulsionType.DRIVE, AudioList.Sounds.HOT_MOTOR_DIESEL, -900f, 60f),
+                Engine(HotVehicleEngine.EngineType.JET, HotVehicleEngine.PropulsionType.PUSH_FORCE, AudioList.Sounds.HOT_MOTOR_JET, 0f, 10f),
+                Engine(HotVehicleEngine.EngineType.PROPELLOR, HotVehicleEngine.PropulsionType.PUSH_FORCE, AudioList.Sounds.HOT_PROPELLOR, 0f, 9f),
+                Engine(HotVehicleEngine.EngineType.SPRING, HotVehicleEngine.PropulsionType.SPRING, AudioList.Sounds.HOT_MOTOR_NORMAL, 0f, 8f),
             };
-            var wheels = new List<HotVehicleWheel>();
-            foreach (HotVehicleWheel.WheelsType type in System.Enum.GetValues(typeof(HotVehicleWheel.WheelsType)))
+            var wheels = new List<HotVehicleWheel>
             {
-                wheels.Add(Wheel(type));
-            }
+                Wheel(HotVehicleWheel.WheelsType.STANDARD_WHEEL, 0.5f, HotTrackGround.ElementType.NORMAL),
+                Wheel(HotVehicleWheel.WheelsType.SQUARE_WHEEL, 0.45f, HotTrackGround.ElementType.NORMAL),
+                Wheel(HotVehicleWheel.WheelsType.BIG_WHEEL, 0.65f, HotTrackGround.ElementType.NORMAL),
+                Wheel(HotVehicleWheel.WheelsType.SKI, 0.4f, HotTrackGround.ElementType.ICE),
+                Wheel(HotVehicleWheel.WheelsType.BOUNCY_WHEEL, 0.55f, HotTrackGround.ElementType.NORMAL),
+                Wheel(HotVehicleWheel.WheelsType.CART_WHEEL, 0.5f, HotTrackGround.ElementType.ASPHALT),
+                Wheel(HotVehicleWheel.WheelsType.SPIKY_WHEEL, 0.5f, HotTrackGround.ElementType.SNOW),
+            };
             var boosts = new List<HotVehicleBoostItem>
             {
                 Boost<HotVehicleBoostItem>(HotVehicleBoostItem.BoostItemType.DEFAULT),
@@ -99,9 +128,11 @@ namespace Host.Scenes
 
         private static HotVehicleFrame Frame(HotVehicleFrame.FrameType type)
         {
-            HotVehicleFrame frame = Part<HotVehicleFrame>("Frame_" + type);
+            HotVehicleFrame frame = Part<HotVehicleFrame>("Frame_" + type, true);
+            frame.GetComponent<Rigidbody2D>().drag = 1f;
             frame.gameObject.AddComponent<PolygonCollider2D>().points = Box(2.4f, 0.6f, Vector2.zero);
             var head = SceneKit.Make<PolygonCollider2D>("Head", frame.transform);
+            head.gameObject.layer = frame.gameObject.layer;
             head.points = Box(0.5f, 0.5f, new Vector2(0f, 1.4f));
             return frame.Set("m_Type", type)
                 .Set("m_HeadCollider", head)
@@ -113,47 +144,59 @@ namespace Host.Scenes
                 .Fill();
         }
 
-        /// <summary>A drive engine turns the drive wheel; the others push with the given force.</summary>
-        private static HotVehicleEngine Engine(HotVehicleEngine.EngineType type, HotVehicleEngine.PropulsionType propulsion, AudioList.Sounds sound, float pushForce)
+        /// <summary>
+        /// A drive engine's motor turns the drive wheel (clockwise, in degrees a second) with the
+        /// given torque; the others push along the frame with the given force (the spring up and
+        /// forward, at once).
+        /// </summary>
+        private static HotVehicleEngine Engine(HotVehicleEngine.EngineType type, HotVehicleEngine.PropulsionType propulsion, AudioList.Sounds sound, float motorSpeed, float force)
         {
-            HotVehicleEngine engine = Part<HotVehicleEngine>("Engine_" + type);
+            HotVehicleEngine engine = Part<HotVehicleEngine>("Engine_" + type, true);
             engine.gameObject.AddComponent<FixedJoint2D>();
+            bool drive = propulsion == HotVehicleEngine.PropulsionType.DRIVE;
             var stats = new HotVehicleEngine.EngineStats
             {
                 PropulsionType = propulsion,
                 SoundsId = sound,
-                MaxMotorTorque = 1000f,
-                MotorSpeed = -900f,
-                PushForce = pushForce,
+                MotorSpeed = motorSpeed,
+                MaxMotorTorque = drive ? force : 0f,
+                PushForce = drive ? 0f : force,
+                PushForceAngle = propulsion == HotVehicleEngine.PropulsionType.SPRING ? 45f : 0f,
                 PushCurve = new AnimationCurve(),
-                Cooldown = 1.5f,
+                Cooldown = 1f,
             };
             return engine.Set("m_Type", type).Set("m_Stats", stats).Fill();
         }
 
-        private static HotVehicleWheel Wheel(HotVehicleWheel.WheelsType type)
+        /// <summary>A wheel of the given size whose motor grips half as well again on its favourite ground.</summary>
+        private static HotVehicleWheel Wheel(HotVehicleWheel.WheelsType type, float radius, HotTrackGround.ElementType favourite)
         {
-            HotVehicleWheel wheel = Part<HotVehicleWheel>("Wheel_" + type);
+            HotVehicleWheel wheel = Part<HotVehicleWheel>("Wheel_" + type, true);
             wheel.gameObject.AddComponent<HingeJoint2D>();
-            wheel.gameObject.AddComponent<PolygonCollider2D>().points = Box(2f * WheelRadius, 2f * WheelRadius, Vector2.zero);
+            wheel.gameObject.AddComponent<CircleCollider2D>().radius = radius;
             var stats = new HotVehicleWheel.WheelStats();
             foreach (HotVehicleWheel.WheelElementModifier modifier in stats.ElementModifiers)
             {
                 modifier.ParticlesSystems = new ParticleList.ParticleSystems[0];
+                modifier.MotorModifier = modifier.Element == favourite ? 1.5f : 1f;
             }
             return wheel.Set("m_Type", type).Set("m_Stats", stats).Fill();
         }
 
         private static HotVehicleBoostItem Boost<T>(HotVehicleBoostItem.BoostItemType type) where T : HotVehicleBoostItem
         {
-            return Part<T>("BoostItem_" + type).Set("m_Type", type).Fill();
+            return Part<T>("BoostItem_" + type, false).Set("m_Type", type).Fill();
         }
 
-        /// <summary>A part prefab: its body (kinematic, as on the platform) and its visuals.</summary>
-        private static T Part<T>(string name) where T : Component
+        /// <summary>A part prefab on the vehicles' layer with its visuals, and its body (kinematic, as on the platform) if it has one.</summary>
+        private static T Part<T>(string name, bool body) where T : Component
         {
             T part = SceneKit.Template<T>(name);
-            part.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            part.gameObject.layer = LayerMask.NameToLayer(Vehicle);
+            if (body)
+            {
+                part.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            }
             part.Set("m_Visuals", SceneKit.Make<MeshRenderer>("Visuals", part.transform).transform);
             return part;
         }
@@ -247,7 +290,11 @@ namespace Host.Scenes
                 .Fill();
         }
 
-        /// <summary>A flat section of the given length and ground, waiting inactive: its start marker at its origin, its end marker at its length; one second of race time per 3 units.</summary>
+        /// <summary>
+        /// A flat section of the given length and ground, waiting inactive: its start marker at its
+        /// origin, its end marker at its length and a step lower (so the next section's ground is
+        /// met from above, not by its end); one second of race time per 3 units.
+        /// </summary>
         private static HotTrack Track(string name, Transform parent, float length, HotTrackGround.ElementType element)
         {
             GameObject go = SceneKit.Make(name, parent);
@@ -255,18 +302,18 @@ namespace Host.Scenes
             HotTrack track = go.AddComponent<HotTrack>();
             GroundStrip("Ground", go.transform, Vector3.zero, length, element);
             return track.Set("m_StartPositionObject", Point("TrackStartPosition", go.transform, Vector3.zero))
-                .Set("m_EndPositionObject", Point("TrackEndPosition", go.transform, new Vector3(length, 0f, 0f)))
+                .Set("m_EndPositionObject", Point("TrackEndPosition", go.transform, new Vector3(length, -Step, 0f)))
                 .Set("m_AllowedTime", length / 3f)
                 .Set("m_MaxCoinRows", 0);
         }
 
-        /// <summary>Ground of the given element: an edge along the top of the section, on the ground layer.</summary>
+        /// <summary>Ground of the given element: an edge along the top of the section and down its ends (round a block of ground), on the ground layer.</summary>
         private static HotTrackGround GroundStrip(string name, Transform parent, Vector3 position, float length, HotTrackGround.ElementType element)
         {
             HotTrackGround ground = SceneKit.Make<HotTrackGround>(name, parent);
             ground.transform.localPosition = position;
             ground.gameObject.layer = LayerMask.NameToLayer(Ground);
-            ground.gameObject.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(0f, 0f), new Vector2(length, 0f) };
+            ground.gameObject.AddComponent<EdgeCollider2D>().points = new[] { new Vector2(0f, -Depth), new Vector2(0f, 0f), new Vector2(length, 0f), new Vector2(length, -Depth) };
             return ground.Set("m_Element", element);
         }
 

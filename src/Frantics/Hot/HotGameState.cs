@@ -219,7 +219,7 @@ namespace Frantics.Hot
 
         private static bool IsRacing(HotPlayer player)
         {
-            return HotPlayer.EPlayerState.RACE.Equals(player.CurrentState);
+            return player.CurrentState == HotPlayer.EPlayerState.RACE;
         }
 
         /// <summary>

@@ -471,8 +471,8 @@ namespace Frantics.Hot
             // reacts.
             if (this.HotSceneContext.PlayerManager.GetPlayerIndex(e.PlayerGuid) != PlayerID)
                 return;
-            if (HotPlayer.EPlayerState.RACE.Equals(this.CurrentState) ||
-                HotPlayer.EPlayerState.START_LINE.Equals(this.CurrentState))
+            if (this.CurrentState == HotPlayer.EPlayerState.RACE ||
+                this.CurrentState == HotPlayer.EPlayerState.START_LINE)
             {
                 this.EnableMotor(true);
             }
@@ -485,9 +485,9 @@ namespace Frantics.Hot
                 return;
             // Release also stops the motor in RACE_FINISH, while press is ignored there, so a
             // button still held at the finish cannot keep the motor running.
-            if (HotPlayer.EPlayerState.RACE.Equals(this.CurrentState) ||
-                HotPlayer.EPlayerState.START_LINE.Equals(this.CurrentState) ||
-                HotPlayer.EPlayerState.RACE_FINISH.Equals(this.CurrentState))
+            if (this.CurrentState == HotPlayer.EPlayerState.RACE ||
+                this.CurrentState == HotPlayer.EPlayerState.START_LINE ||
+                this.CurrentState == HotPlayer.EPlayerState.RACE_FINISH)
             {
                 this.EnableMotor(false);
             }

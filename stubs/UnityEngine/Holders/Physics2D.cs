@@ -1,8 +1,12 @@
 // Stand-in for the engine's 2D physics (UnityEngine: Rigidbody2D, Collider2D and its shapes, joints, Collision2D,
 // ContactPoint2D, RaycastHit2D, Physics2D, PhysicsMaterial2D): holders that keep what is set. Each physics step
 // (Simulation) a simulated Rigidbody2D integrates in the XY plane: a dynamic one takes Physics2D.gravity, drag and
-// angular drag (none with freezeRotation), a kinematic one keeps its velocities; both then move by them. Joints are not
-// simulated. Physics2D.Raycast answers from the enabled 2D colliders' bounds in the XY plane.
+// angular drag (none with freezeRotation), a kinematic one keeps its velocities; both then move by them. A body held by
+// an enabled joint to a connected body is carried by it instead: it keeps its place on it (turning freely on a hinge, at
+// the motor's speed when the motor is on, or fixed), moves with its velocity, and its colliders count as the connected
+// body's in the step; a hinge's turning motor rolls a wheel that stands on a solid, driving the connected body along the
+// ground at the wheel's rim speed as fast as the motor's torque allows. Layers set to ignore each other do not collide.
+// Physics2D.Raycast answers from the enabled 2D colliders' bounds in the XY plane.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -141,10 +145,35 @@ namespace UnityEngine
 
         #region Simulation
 
+        /// <summary>The body that carries this one: the end of its chain of joints (itself without one).</summary>
+        internal Rigidbody2D Carrier
+        {
+            get
+            {
+                Joint2D joint = HoldingJoint;
+                return joint != null ? joint.connectedBody.Carrier : this;
+            }
+        }
+
+        private Joint2D HoldingJoint
+        {
+            get
+            {
+                Joint2D joint = GetComponent<Joint2D>();
+                return joint != null && joint.isActiveAndEnabled && joint.connectedBody != null && joint.connectedBody != this ? joint : null;
+            }
+        }
+
         internal void Integrate(float dt)
         {
             if (!simulated || bodyType == RigidbodyType2D.Static)
             {
+                return;
+            }
+            Joint2D joint = HoldingJoint;
+            if (joint != null)
+            {
+                joint.Carry(this, dt);
                 return;
             }
             if (bodyType == RigidbodyType2D.Dynamic)
@@ -217,6 +246,22 @@ namespace UnityEngine
                 b.Encapsulate(transform.TransformPoint(localPoints[i] + offset));
             }
             return b;
+        }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+
+        /// <summary>The same box however the circle turns.</summary>
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector3 scale = transform.lossyScale;
+                float r = radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y));
+                return new Bounds(transform.TransformPoint(offset), new Vector3(2f * r, 2f * r, 0f));
+            }
         }
     }
 
@@ -312,6 +357,32 @@ namespace UnityEngine
         {
             get { return GetComponent<Rigidbody2D>(); }
         }
+
+        private Rigidbody2D m_CarriedBy;
+        private Vector3 m_Place;
+        private Quaternion m_Turn;
+
+        /// <summary>
+        /// Keeps the body where it was on the connected body when the joint first carried it, moving with it.
+        /// </summary>
+        internal virtual void Carry(Rigidbody2D body, float dt)
+        {
+            Transform to = connectedBody.transform;
+            if (m_CarriedBy != connectedBody)
+            {
+                m_CarriedBy = connectedBody;
+                m_Place = to.InverseTransformPoint(body.transform.position);
+                m_Turn = Quaternion.Inverse(to.rotation) * body.transform.rotation;
+            }
+            body.transform.position = to.TransformPoint(m_Place);
+            body.velocity = connectedBody.velocity;
+        }
+
+        /// <summary>The body's turn relative to the connected body when the joint first carried it.</summary>
+        internal Quaternion Turn
+        {
+            get { return m_CarriedBy.transform.rotation * m_Turn; }
+        }
     }
 
     public class AnchoredJoint2D : Joint2D
@@ -327,11 +398,53 @@ namespace UnityEngine
         public JointMotor2D motor { get; set; }
         public bool useLimits { get; set; }
         public JointAngleLimits2D limits { get; set; }
+
+        /// <summary>Turns freely on the connected body; the motor, when on, turns it at its speed.</summary>
+        internal override void Carry(Rigidbody2D body, float dt)
+        {
+            base.Carry(body, dt);
+            if (useMotor)
+            {
+                body.angularVelocity = motor.motorSpeed;
+            }
+            body.transform.rotation = Quaternion.Euler(0f, 0f, body.angularVelocity * dt) * body.transform.rotation;
+        }
+
+        /// <summary>
+        /// A contact of the step: a wheel whose motor turns and that stands on the other collider (pushed up out of it)
+        /// drives the body carrying it along the ground, towards the rim's speed (a clockwise turn rolls to +x), by at
+        /// most what the motor's torque gives in one step.
+        /// </summary>
+        internal static void Roll(Collision2D contact, float dt)
+        {
+            Rigidbody2D wheel = contact.otherCollider.attachedRigidbody;
+            HingeJoint2D hinge = wheel != null ? wheel.GetComponent<HingeJoint2D>() : null;
+            Vector2 normal = contact.GetContact(0).normal;
+            if (hinge == null || !hinge.useMotor || !hinge.isActiveAndEnabled || hinge.connectedBody == null || normal.y <= 0.5f)
+            {
+                return;
+            }
+            Rigidbody2D carrier = wheel.Carrier;
+            float radius = Mathf.Max(contact.otherCollider.bounds.extents.y, 0.01f);
+            Vector2 along = new Vector2(normal.y, -normal.x);
+            float rim = -hinge.motor.motorSpeed * Mathf.Deg2Rad * radius;
+            float speed = Vector2.Dot(carrier.velocity, along);
+            float change = Mathf.MoveTowards(speed, rim, hinge.motor.maxMotorTorque / radius / carrier.mass * dt) - speed;
+            carrier.velocity += along * change;
+        }
     }
 
     public class FixedJoint2D : AnchoredJoint2D
     {
         public float frequency { get; set; }
+
+        /// <summary>Keeps its turn on the connected body too.</summary>
+        internal override void Carry(Rigidbody2D body, float dt)
+        {
+            base.Carry(body, dt);
+            body.transform.rotation = Turn;
+            body.angularVelocity = connectedBody.angularVelocity;
+        }
     }
 
     public struct ContactPoint2D
@@ -439,6 +552,26 @@ namespace UnityEngine
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesStartInColliders { get; set; } = true;
+
+        private static readonly HashSet<int> s_IgnoredLayerPairs = new HashSet<int>();
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
+            if (ignore)
+            {
+                s_IgnoredLayerPairs.Add(key);
+            }
+            else
+            {
+                s_IgnoredLayerPairs.Remove(key);
+            }
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+        {
+            return s_IgnoredLayerPairs.Contains(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2));
+        }
 
         /// <summary>The nearest enabled 2D collider on an active object whose XY box the ray meets (one the ray starts
         /// inside counts at distance 0, as queriesStartInColliders says).</summary>

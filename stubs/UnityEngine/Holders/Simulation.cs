@@ -3,9 +3,11 @@
 // (Rigidbody.Integrate, Rigidbody2D.Integrate); then each solid (non-trigger) collider of a dynamic body that meets another
 // solid collider's bounds is pushed out along the axis of least penetration and loses its velocity into it (two dynamic
 // bodies share the push and the velocity by mass, as a plain inelastic bump; a body standing on a kinematic body that
-// MovePosition moved rides along). Colliders of one body, pairs set to Physics.IgnoreCollision and colliders without
-// extent are skipped. Each contact is kept, seen from both sides, as the Collision or Collision2D that the host hands to
-// OnCollisionEnter/Stay/Exit(2D) (host/Scenes/Triggers.cs). No friction, bounce, joints or torque from contacts; shapes
+// MovePosition moved rides along). Colliders of one body (a 2D body held by a joint counts as the one carrying it),
+// pairs set to Physics.IgnoreCollision, 2D layers set to Physics2D.IgnoreLayerCollision and colliders without extent are
+// skipped. Each contact is kept, seen from both sides, as the Collision or Collision2D that the host hands to
+// OnCollisionEnter/Stay/Exit(2D) (host/Scenes/Triggers.cs); the 2D ones then roll the wheels that motors turn
+// (HingeJoint2D.Roll). No other friction, no bounce, 3D joints or torque from contacts; shapes
 // are their bounds (axis-aligned boxes; 2D in the XY plane), and nothing stops a body passing a collider thinner than one
 // step's travel.
 using System;
@@ -74,7 +76,7 @@ namespace UnityEngine.StandIn
                     Rigidbody2D body2D = collider2D.attachedRigidbody;
                     if (body2D == null || body2D.simulated)
                     {
-                        Add(solids2D, collider2D, body2D, collider2D.bounds);
+                        Add(solids2D, collider2D, body2D != null ? body2D.Carrier : null, collider2D.bounds);
                     }
                 }
             }
@@ -82,6 +84,10 @@ namespace UnityEngine.StandIn
             s_Collisions2D.Clear();
             Resolve(solids, 3);
             Resolve(solids2D, 2);
+            foreach (Collision2D collision in s_Collisions2D)
+            {
+                HingeJoint2D.Roll(collision, dt);
+            }
         }
 
         private static void Add(List<Solid> solids, Component collider, ISimulatedBody body, Bounds box)
@@ -106,7 +112,8 @@ namespace UnityEngine.StandIn
                     Solid b = solids[j];
                     bool bothMove = b.Body != null && b.Body.Moves;
                     if (ReferenceEquals(a.Body, b.Body) || (bothMove && j < i)
-                        || (axes == 3 && Physics.Ignores((Collider)a.Collider, (Collider)b.Collider)))
+                        || (axes == 3 && Physics.Ignores((Collider)a.Collider, (Collider)b.Collider))
+                        || (axes == 2 && Physics2D.GetIgnoreLayerCollision(a.Collider.gameObject.layer, b.Collider.gameObject.layer)))
                     {
                         continue;
                     }

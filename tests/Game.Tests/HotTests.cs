@@ -1,0 +1,23 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Hot (issue 20): the assembly turns and the races, from the start to the level's result.</summary>
+    public class HotTests
+    {
+        [Fact]
+        public void EachRacesFinishingOrderScoresAndTheLevelEnds()
+        {
+            string log = HostRun.Run("server --players 4 --seconds 450 --pack Hot");
+
+            Match[] finishes = Regex.Matches(log, @"finished the race in place (\d): (\d+) points").Cast<Match>().ToArray();
+            Assert.Equal(new[] { 1, 2, 3, 4, 1, 2, 3, 4 }, finishes.Select(m => int.Parse(m.Groups[1].Value)));
+            // A place scores the players behind it, doubled under the pointy hat.
+            Assert.All(finishes, m => Assert.Contains(int.Parse(m.Groups[2].Value), new[] { 1, 2 }.Select(x => (4 - int.Parse(m.Groups[1].Value)) * x)));
+            Assert.Matches(@"FlowManager: level Hot complete, winners: AI-\d", log);
+            Assert.DoesNotContain("[Exception]", log);
+        }
+    }
+}
