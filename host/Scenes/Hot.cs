@@ -73,7 +73,7 @@ namespace Host.Scenes
             ClientLevel.Part<HotNetworking>(context);
             ClientLevel.Part<HotClientManager>(context);
             Frantics.UI.PressButton progressButton = SceneKit.Template<Frantics.UI.PressButton>("ProgressButton");
-            progressButton.gameObject.AddComponent<ButtonFillController>();
+            progressButton.gameObject.AddComponent<ButtonFillController>().Fill();
             ClientLevel.Ui(context, ClientLevel.Specific<HotClientUI>(ui => ui
                 .Set("m_Rules", Resources.Load<HotRules>("Rules/HotRules"))
                 .Set("m_ProgressButtonPrefab", progressButton.Fill())));
