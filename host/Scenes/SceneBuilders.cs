@@ -20,6 +20,7 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Hot"), Hot.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }
     }
 }
