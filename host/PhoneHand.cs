@@ -48,6 +48,8 @@ namespace Host
         {
             // The lobby's everybody-ready button fills after 2.5 s of holding.
             { "Cust", new LevelHand { HoldSeconds = 3f } },
+            // Hot's speeder drives the vehicle only while it is held.
+            { "Hot", new LevelHand { HoldSeconds = 3f } },
         };
 
         private static readonly LevelHand s_Default = new LevelHand();
