@@ -31,18 +31,47 @@ namespace Host.Scenes
             return SceneKit.Make<T>(typeof(T).Name, root.transform).Fill();
         }
 
-        /// <summary>The player manager with its player and AI prefabs (templates holding the level's player and AI classes).</summary>
-        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null)
+        /// <summary>
+        /// The player manager with its player and AI prefabs (templates holding the level's player and
+        /// AI classes); playerSetup and aiSetup give the prefabs what their own fields don't.
+        /// </summary>
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
+            System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            GameObject player = SceneKit.Prefab<TPlayer>().gameObject;
-            GameObject ai = SceneKit.Prefab<TAI>().gameObject;
+            TPlayer player = SceneKit.Prefab<TPlayer>();
+            playerSetup?.Invoke(player);
+            TAI ai = SceneKit.Prefab<TAI>();
+            aiSetup?.Invoke(ai);
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", player)
-                .Set("m_NPCPrefab", ai)
+                .Set("m_PlayerPrefab", player.gameObject)
+                .Set("m_NPCPrefab", ai.gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
             return manager.Fill();
+        }
+
+        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
+        public static T CameraModule<T>(string name, Transform parent) where T : BaseCameraModule
+        {
+            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
+        }
+
+        /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
+        public static void ControlTutorials(UIServerGeneric ui, params string[] identifiers)
+        {
+            var item = Widgets.TutorialAnimationItem();
+            var setups = new System.Collections.Generic.List<TutorialAnimationSetup>();
+            foreach (string identifier in identifiers)
+            {
+                setups.Add(new TutorialAnimationSetup
+                {
+                    Identifier = identifier,
+                    AnimationItemPrefab = item,
+                    SpriteChangeList = new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>(),
+                });
+            }
+            ui.Setting.Set("m_ControlTutorial", setups);
         }
 
         /// <summary>

@@ -438,6 +438,14 @@ namespace Frantics.Bike
 
 			UpdateSpeed(rules, track, dt);
 
+			// The race camera follows the leader: in a round, a rider further behind than the kill
+			// cam's margin (a lap fraction) drops out of the picture and is out.
+			if (SceneContext.GameState.CurrentState == GameStateBase.EGenericGameStates.ROUND && GetLapFractionBehindLeader(track) > rules.CameraDeadOffset)
+			{
+				Kill();
+				return;
+			}
+
 			// Where the track runs here and a little ahead, and how far the bike is from its
 			// middle, on the ground plane.
 			SplineResult centre = track.EvaluateSpline(m_LastTrackPercentage);

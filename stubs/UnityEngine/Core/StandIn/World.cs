@@ -17,6 +17,7 @@ namespace UnityEngine.StandIn
         internal static readonly List<ScriptableObject> s_ScriptableObjects = new List<ScriptableObject>();
         private static readonly List<Object> s_DestroyQueue = new List<Object>();
         private static readonly List<KeyValuePair<Object, double>> s_TimedDestroys = new List<KeyValuePair<Object, double>>();
+        private static readonly HashSet<(GameObject, Type)> s_Adding = new HashSet<(GameObject, Type)>();
 
         internal static void InitObject(Object o)
         {
@@ -75,16 +76,19 @@ namespace UnityEngine.StandIn
             {
                 return go.m_Transform as RectTransform ?? ReplaceWithRectTransform(go);
             }
+            // Two kinds that require each other are added once each, as the engine does.
+            s_Adding.Add((go, type));
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
                 {
-                    if (required != null && go.GetComponent(required) == null)
+                    if (required != null && go.GetComponent(required) == null && !s_Adding.Contains((go, required)))
                     {
                         AddComponent(go, required);
                     }
                 }
             }
+            s_Adding.Remove((go, type));
             Component c = CreateComponentRaw(type, go);
             Serialization.FillDefaults(c);
             if (go.IsLive)
