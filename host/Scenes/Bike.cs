@@ -40,6 +40,16 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
+        /// <summary>Bike_client: the phone's screens for the race (its action button is held to ride).</summary>
+        public static void BuildClient()
+        {
+            BikeClientSceneContext context = ClientLevel.Root<BikeClientSceneContext>("Bike_client");
+            ClientLevel.Part<BikeNetworking>(context);
+            ClientLevel.Part<BikeClientManager>(context);
+            ClientLevel.Ui(context, ClientLevel.Specific<BikeClientUI>());
+            context.gameObject.SetActive(true);
+        }
+
         /// <summary>The track manager with its two tracks (0: the tutorial's road, 1: the race track), their starts and spawn points.</summary>
         private static void Track(Transform root, SpawnInLine spawner)
         {

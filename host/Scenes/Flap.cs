@@ -36,6 +36,16 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
+        /// <summary>Flap_client: the phone's screens for the flight (its action button fires the jetpack), with the respawn message.</summary>
+        public static void BuildClient()
+        {
+            FlapClientSceneContext context = ClientLevel.Root<FlapClientSceneContext>("Flap_client");
+            ClientLevel.Part<FlapNetworking>(context);
+            ClientLevel.Part<FlapClientManager>(context);
+            ClientLevel.Ui(context, ClientLevel.Specific<FlapClientUI>());
+            context.gameObject.SetActive(true);
+        }
+
         /// <summary>A player (tagged as one, which the level's boxes look for) with the ground checker under its feet.</summary>
         private static void Player(FlapPlayer player)
         {
