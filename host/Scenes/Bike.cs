@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Dreamteck.Splines;
+using Frantics;
 using Frantics.Bike;
 using Frantics.TheFox;
 using GalvoNor.AI;
@@ -36,7 +37,7 @@ namespace Host.Scenes
             context.GetComponentInChildren<FoxDramaController>(true).gameObject.AddComponent<FoxItemsAttacher>();
             Tutorial(context.transform);
             KillZones(context.transform);
-            Triggers.AddTo(context.transform);
+            FastTracks(context.transform);
             context.gameObject.SetActive(true);
         }
 
@@ -115,11 +116,11 @@ namespace Host.Scenes
             BikeCameraController camera = SceneKit.Make<BikeCameraController>("BikeCameraController", root);
             foreach (string module in new[] { "m_TrackingCamera", "m_StartLineTrackingCamera", "m_TutorialDriveCamera", "m_WinCamera" })
             {
-                camera.Set(module, ServerLevel.CameraModule<RelativeTrackingCameraModule>(module.Substring(2), camera.transform));
+                camera.Set(module, Jog.Module<RelativeTrackingCameraModule>(module.Substring(2), camera.transform));
             }
             foreach (string module in new[] { "m_StartLineCamera", "m_TutorialLineStartCamera", "m_TutorialLineEndCamera", "m_FoxCamera" })
             {
-                camera.Set(module, ServerLevel.CameraModule<FixedCameraModule>(module.Substring(2), camera.transform));
+                camera.Set(module, Jog.Module<FixedCameraModule>(module.Substring(2), camera.transform));
             }
             camera.Fill();
         }
@@ -142,6 +143,17 @@ namespace Host.Scenes
                 SceneKit.Box(SceneKit.Make("Collider", bar.transform), new Vector3(i == 0 ? -57f : s_TutorialSteps[i - 1] + 3f, 0f, TutorialRoadZ), new Vector3(0.5f, 2f, 8f), false);
             }
             tutorial.Set("m_TutorialTriggers", triggers).Set("m_TutorialGates", gates).Fill();
+        }
+
+        /// <summary>A boost pad across the road early on each straight (the track manager switches them on a while after the start).</summary>
+        private static void FastTracks(Transform root)
+        {
+            for (int side = 0; side < 2; side++)
+            {
+                float sign = side == 0 ? 1f : -1f;
+                FastTrack pad = SceneKit.Make<FastTrack>("FastTrack" + side, root).Fill();
+                SceneKit.Box(pad.gameObject, new Vector3(-sign * 11f, 0f, -sign * Bend), new Vector3(6f, 4f, 8f), true);
+            }
         }
 
         /// <summary>The ground beyond the road's edges, where a rider who leaves the track falls: beside the straights, beyond the bends and the infield.</summary>

@@ -17,22 +17,23 @@ namespace Host.Scenes
     {
         private const int Rounds = 2;
         private const float LevelLength = 60f;
-        private const float CameraDistance = 20f;
+        private const float CameraDistance = 25f;
 
         public static void BuildServer()
         {
             FlapSceneContext context = ServerLevel.Root<FlapSceneContext>("Flap_server");
             ServerLevel.Part<FlapNetworking>(context);
             SceneKit.Make<FlapGameState>("FlapGameState", context.transform).Set("m_RoundLayouts", Layouts(context.transform)).Fill();
+            // The game's own UI hears of a kill before the player manager takes the life: both count it on the player's data.
+            ServerLevel.Part<FlapServerUI>(context);
             ServerLevel.Players<FlapPlayerManager, FlapPlayer, FlapAI>(context, false, null, Player,
-                ai => ai.Set("m_MinButtonPressInterval", 0.3f).Set("m_MaxButtonPressInterval", 0.9f));
-            ServerLevel.ControlTutorials(ServerLevel.Ui<FlapServerUI>(context), "GyroSide", "FlapJetpack");
+                ai => ai.Set("m_MinButtonPressInterval", 0.4f).Set("m_MaxButtonPressInterval", 1.2f).Set("m_BehindStressFactor", 0.05f).Set("m_AboveCenterStressFactor", 0.3f));
+            ServerLevel.ControlTutorials(ServerLevel.Ui(context), "GyroSide", "FlapJetpack");
             Camera(context);
             Walk.BuildFox(context.transform);
             SceneKit.Make<FlapTutorial>("FlapTutorial", context.transform).Set("m_PlaypenSpawnManager", Points("Playpen", context.transform, 4, new Vector3(0f, 4f, 0f))).Fill();
             ServerLevel.Part<FlapAIManager>(context);
             ServerLevel.Part<FlapServerSpecificAssets>(context);
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 
@@ -60,15 +61,25 @@ namespace Host.Scenes
         private static void Camera(Component root)
         {
             FlapCameraController camera = SceneKit.Make<FlapCameraController>("FlapCameraController", root.transform);
-            RelativeTrackingCameraModule tracking = ServerLevel.CameraModule<RelativeTrackingCameraModule>("TrackingCam", camera.transform)
+            RelativeTrackingCameraModule tracking = Jog.Module<RelativeTrackingCameraModule>("TrackingCam", camera.transform)
                 .Set("m_OffsetDirWorld", Vector3.forward).Set("m_OffsetDistance", CameraDistance);
+            Place(tracking.transform);
             ModularCamera main = root.GetComponentInChildren<Camera>(true).gameObject.AddComponent<ModularCamera>();
             camera.Set("m_Camera", main).Set("m_TrackingCam", tracking);
             foreach (string module in new[] { "m_FoxCamera", "m_TutorialCam", "m_FinishLine" })
             {
-                camera.Set(module, ServerLevel.CameraModule<FixedCameraModule>(module.Substring(2), camera.transform));
+                FixedCameraModule shot = Jog.Module<FixedCameraModule>(module.Substring(2), camera.transform);
+                Place(shot.transform);
+                camera.Set(module, shot);
             }
             camera.Fill();
+        }
+
+        /// <summary>A shot's place in the scene: the side view of the levels' start.</summary>
+        private static void Place(Transform shot)
+        {
+            shot.position = new Vector3(0f, 3f, CameraDistance);
+            shot.rotation = Quaternion.Euler(0f, 180f, 0f);
         }
 
         /// <summary>The round layouts, each holding one level.</summary>
@@ -112,10 +123,14 @@ namespace Host.Scenes
             }
             path.Set("m_Path", points.ToArray());
 
+            // Two pillars to fly past, one from the ground and one from the sky.
+            SceneKit.Box(SceneKit.Make<FlapDeathBox>("LowPillar", parent).gameObject, new Vector3(-22f, -5f, 0f), new Vector3(2f, 10f, 4f), false);
+            SceneKit.Box(SceneKit.Make<FlapDeathBox>("HighPillar", parent).gameObject, new Vector3(-42f, 14f, 0f), new Vector3(2f, 10f, 4f), false);
+
             GameObject respawners = SceneKit.Make("Respawners", parent);
             for (int i = 1; i <= 3; i++)
             {
-                Vector3 egg = new Vector3(-LevelLength * i / 4f, 6f, 0f);
+                Vector3 egg = new Vector3(-LevelLength * i / 4f, 3f, 0f);
                 SceneKit.Make<FlapRespawner>("Respawner" + i, respawners.transform)
                     .Set("m_SpawnManager", SceneKit.Make<SpawnToSpawners>("EggSpawn", respawners.transform).Set("m_SpawnManagers", new SpawnManager[] { Points("EggPoint", respawners.transform, 1, egg) }))
                     .Set("m_EggAnimators", new[] { SceneKit.Make<Animator>("Egg", respawners.transform) })

@@ -1,5 +1,6 @@
 using Frantics;
 using Frantics.Avatars;
+using Frantics.Boosts;
 using Frantics.Core;
 using Frantics.UIServer;
 using GalvoNor.Audio;
@@ -36,6 +37,7 @@ namespace Host.Scenes
             BuildAvatars(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core);
             SceneKit.Make<ScoringManager>("ScoringManager", core);
+            BuildBoosts(core);
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
             SceneKit.Make<SceneLoader>("SceneLoader", core);
@@ -101,14 +103,17 @@ namespace Host.Scenes
                 .Set("DefaultColors", new PlayerColors { AvatarColor = Color.white, UIColor = Color.white, UISecondaryColor = Color.gray });
         }
 
-        /// <summary>The TV's avatars and colour sets, and the avatar factory with one prefab per animal.</summary>
+        /// <summary>The TV's avatars and colour sets, and the avatar factory with one prefab per animal (with its head bone).</summary>
         private static void BuildAvatars(Transform core)
         {
             BuildDistributor(core);
             var prefabs = new PlayerAvatarView[s_Animals.Length];
             for (int i = 0; i < prefabs.Length; i++)
             {
-                prefabs[i] = Engine.CreatePrefab(s_Animals[i].ToString()).AddComponent<PlayerAvatarView>().Fill();
+                GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
+                // The skeleton's head bone, which the game looks up by name: the crowns the player won sit there, the fox's eyes follow it.
+                SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform).transform.localPosition = Vector3.up * 1.5f;
+                prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Fill();
             }
 
             var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);
@@ -117,6 +122,15 @@ namespace Host.Scenes
             SceneKit.Make<PlayerAvatarFactory>("PlayerAvatarFactory", core)
                 .Set("m_AvatarPrefabList", prefabList)
                 .Set("m_CustomizeOptionsPrefab", new[] { generalLimits })
+                .Fill();
+        }
+
+        /// <summary>The boost catalogue with the prefab of each boost a level hands out: the pointy hat's double score.</summary>
+        private static void BuildBoosts(Transform core)
+        {
+            var prefabs = new[] { new BoostPrefabList.BoostPrefab { id = BoostType.DoubleScore, prefab = SceneKit.Prefab<DoubleScoreBoostItem>().gameObject } };
+            SceneKit.Make<BoostItemFactory>("BoostItemFactory", core)
+                .Set("m_BoostItemPrefabs", ScriptableObject.CreateInstance<BoostPrefabList>().Set("m_BoostPrefabs", prefabs))
                 .Fill();
         }
 

@@ -39,22 +39,24 @@ namespace Host.Scenes
             System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            TPlayer player = SceneKit.Prefab<TPlayer>();
-            playerSetup?.Invoke(player);
             TAI ai = SceneKit.Prefab<TAI>();
             aiSetup?.Invoke(ai);
-            TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", player.gameObject)
-                .Set("m_NPCPrefab", ai.gameObject)
-                .Set("m_CanAddPlayers", canAddPlayers);
-            setup?.Invoke(manager);
-            return manager.Fill();
+            return Players<TManager, TPlayer>(root, canAddPlayers, setup, ai.gameObject, playerSetup);
         }
 
-        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
-        public static T CameraModule<T>(string name, Transform parent) where T : BaseCameraModule
+        /// <summary>The player manager of a level without AI (no NPC prefab: the AI players stand as the level's players).</summary>
+        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null,
+            System.Action<TPlayer> playerSetup = null)
+            where TManager : Component where TPlayer : Component
         {
-            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
+            TPlayer player = SceneKit.Prefab<TPlayer>();
+            playerSetup?.Invoke(player);
+            TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
+                .Set("m_PlayerPrefab", player.gameObject)
+                .Set("m_CanAddPlayers", canAddPlayers);
+            setup?.Invoke(manager);
+            // Set after the fill: a level without AI keeps it empty.
+            return manager.Fill().Set("m_NPCPrefab", ai);
         }
 
         /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
@@ -85,6 +87,14 @@ namespace Host.Scenes
             TSpecific specific = go.AddComponent<TSpecific>();
             setup?.Invoke(specific);
             specific.Fill();
+            return go.AddComponent<UIServerGeneric>().Fill();
+        }
+
+        /// <summary>The TV's generic UI on a canvas, which finds the level's own UI where the scene holds it under the root.</summary>
+        public static UIServerGeneric Ui(Component root)
+        {
+            GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
+            go.AddComponent<Canvas>();
             return go.AddComponent<UIServerGeneric>().Fill();
         }
     }
