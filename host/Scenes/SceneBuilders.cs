@@ -23,6 +23,7 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Bike"), Bike.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Flap"), Flap.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }
     }
 }

@@ -1,0 +1,39 @@
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The phone's hand (issue 14): a TV and a phone with the hand, two programs started as a player starts them.</summary>
+    public class PhoneHandTests
+    {
+        [Fact]
+        public void TheHandsPressInTheLobbyReachesTheTv()
+        {
+            using (HostProcess tv = HostProcess.Start("server --players 2 --seconds 60 --realtime --port 0"))
+            {
+                string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
+                using (HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 60 --realtime --hand --port " + port))
+                {
+                    // The hand accepts the notice that the phone has no camera, which takes a black selfie and tells the TV.
+                    tv.WaitFor("Cust: Phoney took the selfie");
+                }
+            }
+        }
+
+        [Fact]
+        public void APhoneWhoseWiFiDropsComesBackAsTheSamePlayer()
+        {
+            using (HostProcess tv = HostProcess.Start("server --players 2 --seconds 60 --realtime --port 0"))
+            {
+                string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
+                using (HostProcess phone = HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 60 --realtime --hand play,wifi@Cust --port " + port))
+                {
+                    string guid = tv.WaitFor(@"Player added: Phoney \(guid ([^,]+),").Groups[1].Value;
+                    phone.WaitFor("Disconnected from the TV at 127.0.0.1 \\(ConnectionLost\\)");
+                    tv.WaitFor("Player disconnected: Phoney \\(guid " + guid + "\\)");
+                    phone.WaitFor("Joined the TV as Phoney \\(guid " + guid);
+                    tv.WaitFor("Player added: Phoney \\(guid " + guid);
+                }
+            }
+        }
+    }
+}
