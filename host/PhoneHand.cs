@@ -48,6 +48,8 @@ namespace Host
         {
             // The lobby's everybody-ready button fills after 2.5 s of holding.
             { "Cust", new LevelHand { HoldSeconds = 3f } },
+            // The bike rides while the action button is held and slows down once it is let go.
+            { "Bike", new LevelHand { HoldSeconds = 2f } },
         };
 
         private static readonly LevelHand s_Default = new LevelHand();

@@ -94,15 +94,14 @@ namespace Host.Scenes
             Animator animator = item.GetComponent<Animator>();
             animator.SetBool("Show", false);
             animator.updateMode = AnimatorUpdateMode.UnscaledTime;
-            var clip = new AnimationClip { name = "Show" };
-            clip.events = new[]
+            var show = new AnimationClip { name = "Show" }.Set("m_Length", 2f);
+            show.events = new[]
             {
                 new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
                 new AnimationEvent { functionName = "SetEnd", time = 2f },
             };
-            StateClip show = item.gameObject.AddComponent<StateClip>();
-            show.Parameter = "Show";
-            show.Clip = clip;
+            animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { show });
+            item.gameObject.AddComponent<BoolTransition>().State = "Show";
             return item.Fill();
         }
 
