@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Frantics.Core;
 using Frantics.Flap;
-using GalvoNor.AI;
 using LansaRex.CameraSystem;
 using UnityEngine;
 
@@ -26,8 +25,9 @@ namespace Host.Scenes
             SceneKit.Make<FlapGameState>("FlapGameState", context.transform).Set("m_RoundLayouts", Layouts(context.transform)).Fill();
             // The game's own UI hears of a kill before the player manager takes the life: both count it on the player's data.
             ServerLevel.Part<FlapServerUI>(context);
-            ServerLevel.Players<FlapPlayerManager, FlapPlayer, FlapAI>(context, false, null, Player,
-                ai => ai.Set("m_MinButtonPressInterval", 0.4f).Set("m_MaxButtonPressInterval", 1.2f).Set("m_BehindStressFactor", 0.05f).Set("m_AboveCenterStressFactor", 0.3f));
+            ServerLevel.Players<FlapPlayerManager, FlapPlayer, FlapAI>(context, false, null, Player, ai => ai
+                .Set("m_MinButtonPressInterval", 0.4f).Set("m_MaxButtonPressInterval", 1.2f)
+                .Set("m_BehindStressFactor", 0.05f).Set("m_AboveCenterStressFactor", 0.3f));
             ServerLevel.ControlTutorials(ServerLevel.Ui(context), "GyroSide", "FlapJetpack");
             Camera(context);
             Walk.BuildFox(context.transform);
