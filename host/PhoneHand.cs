@@ -50,6 +50,8 @@ namespace Host
             { "Cust", new LevelHand { HoldSeconds = 3f } },
             // Hot's speeder drives the vehicle only while it is held.
             { "Hot", new LevelHand { HoldSeconds = 3f } },
+            // The bike rides while the action button is held and slows down once it is let go.
+            { "Bike", new LevelHand { HoldSeconds = 2f } },
         };
 
         private static readonly LevelHand s_Default = new LevelHand();

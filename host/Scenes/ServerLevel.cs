@@ -31,24 +31,49 @@ namespace Host.Scenes
             return SceneKit.Make<T>(typeof(T).Name, root.transform).Fill();
         }
 
-        /// <summary>The player manager with its player and AI prefabs (templates holding the level's player and AI classes).</summary>
-        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null)
+        /// <summary>
+        /// The player manager with its player and AI prefabs (templates holding the level's player and
+        /// AI classes); playerSetup and aiSetup give the prefabs what their own fields don't.
+        /// </summary>
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
+            System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            return Players<TManager, TPlayer>(root, canAddPlayers, setup, SceneKit.Prefab<TAI>().gameObject);
+            TAI ai = SceneKit.Prefab<TAI>();
+            aiSetup?.Invoke(ai);
+            return Players<TManager, TPlayer>(root, canAddPlayers, setup, ai.gameObject, playerSetup);
         }
 
         /// <summary>The player manager of a level without AI (no NPC prefab: the AI players stand as the level's players).</summary>
-        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null)
+        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null,
+            System.Action<TPlayer> playerSetup = null)
             where TManager : Component where TPlayer : Component
         {
-            GameObject player = SceneKit.Prefab<TPlayer>().gameObject;
+            TPlayer player = SceneKit.Prefab<TPlayer>();
+            playerSetup?.Invoke(player);
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", player)
+                .Set("m_PlayerPrefab", player.gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
             // Set after the fill: a level without AI keeps it empty.
             return manager.Fill().Set("m_NPCPrefab", ai);
+        }
+
+        /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
+        public static void ControlTutorials(UIServerGeneric ui, params string[] identifiers)
+        {
+            var item = Widgets.TutorialAnimationItem();
+            var setups = new System.Collections.Generic.List<TutorialAnimationSetup>();
+            foreach (string identifier in identifiers)
+            {
+                setups.Add(new TutorialAnimationSetup
+                {
+                    Identifier = identifier,
+                    AnimationItemPrefab = item,
+                    SpriteChangeList = new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>(),
+                });
+            }
+            ui.Setting.Set("m_ControlTutorial", setups);
         }
 
         /// <summary>
@@ -62,6 +87,14 @@ namespace Host.Scenes
             TSpecific specific = go.AddComponent<TSpecific>();
             setup?.Invoke(specific);
             specific.Fill();
+            return go.AddComponent<UIServerGeneric>().Fill();
+        }
+
+        /// <summary>The TV's generic UI on a canvas, which finds the level's own UI where the scene holds it under the root.</summary>
+        public static UIServerGeneric Ui(Component root)
+        {
+            GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
+            go.AddComponent<Canvas>();
             return go.AddComponent<UIServerGeneric>().Fill();
         }
     }
