@@ -30,7 +30,7 @@ namespace Host.Scenes
                 .Set("m_CoinSpawner", ServerLevel.Part<JogCoinSpawner>(context));
             ServerLevel.Part<JogGameState>(context);
             ServerLevel.Players<JogPlayerManager, JogPlayer, JogAI>(context, false, manager => manager.Set("m_PlayerSpawnManager", Spawns(manager.transform, lanes)));
-            ServerLevel.Ui<JogServerUI>(context);
+            ServerLevel.ControlTutorials(ServerLevel.Ui<JogServerUI>(context), "FriendlessRunner_Jump", "FriendlessRunner_AirControl");
             JogCameraController camera = SceneKit.Make<JogCameraController>("JogCameraController", context.transform);
             foreach (string module in new[] { "m_IntroFoxNearModule", "m_IntroFoxFarModule", "m_GameCamera" })
             {
@@ -110,20 +110,42 @@ namespace Host.Scenes
             return manager;
         }
 
+        /// <summary>
+        /// A stretch with its finish line; the tutorial's has, before that, the zones where the practice
+        /// teaches jumping (a long one, which the players must jump in), jumping again, moving across
+        /// the lanes and climbing on each other.
+        /// </summary>
         private static JogRound Level(string name, Transform parent, bool tutorial)
         {
             GameObject level = SceneKit.Make(name, parent);
             level.SetActive(false);
             JogFinishLine finish = SceneKit.Make<JogFinishLine>("FinishLine", level.transform).Set("m_TutorialFinish", tutorial);
-            finish.transform.position = new Vector3(0f, 0f, RoundLength);
-            BoxCollider line = finish.gameObject.AddComponent<BoxCollider>();
-            line.isTrigger = true;
-            line.size = new Vector3(Lanes, JogLane.MAX_ROWS, 1f);
-            line.center = new Vector3(0f, JogLane.MAX_ROWS / 2f, 0f);
+            Zone(finish.gameObject, RoundLength, 1f);
+            if (tutorial)
+            {
+                foreach ((JogTutorialManager.ETutorialStep step, float z, float depth) in new[]
+                {
+                    (JogTutorialManager.ETutorialStep.StartJump, 20f, 8f), (JogTutorialManager.ETutorialStep.SecondJump, 40f, 1f),
+                    (JogTutorialManager.ETutorialStep.AirControl, 55f, 1f), (JogTutorialManager.ETutorialStep.PiggyBack, 70f, 1f),
+                })
+                {
+                    Zone(SceneKit.Make<JogTutorialSectionTrigger>(step + "Trigger", level.transform).Set("m_TutorialStep", step).gameObject, z, depth);
+                }
+            }
             JogRound round = level.AddComponent<JogRound>();
             round.m_Finishline = finish.gameObject;
             round.m_Elevations = new JogElevation[0];
             return round;
+        }
+
+        /// <summary>A trigger across every lane and row, at z along the run, depth deep.</summary>
+        private static void Zone(GameObject go, float z, float depth)
+        {
+            go.transform.position = new Vector3(0f, 0f, z);
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(Lanes, JogLane.MAX_ROWS, depth);
+            box.center = new Vector3(0f, JogLane.MAX_ROWS / 2f, depth / 2f);
         }
     }
 }
