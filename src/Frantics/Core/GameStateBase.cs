@@ -536,11 +536,7 @@ namespace Frantics.Core
             }
 
             
-            if (FranticsSettings.FlowConfig.SkipGameIntro || (m_WinningCondition.SkipIntroInFirstRound && CurrentRound <= 1))
-            {
-                OnRoundIntroFinished();
-            }
-            else
+            if (!FranticsSettings.FlowConfig.SkipGameIntro && !(m_WinningCondition.SkipIntroInFirstRound && CurrentRound <= 1))
             {
                 yield return m_UIServer.EnterIntroRound();
             }
