@@ -49,7 +49,6 @@ namespace Host.Scenes
                 .Fill();
             Walk.BuildFox(context.transform);
             ServerLevel.Part<HeavyTutorial>(context);
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 

@@ -47,7 +47,6 @@ namespace Host.Scenes
             Walk.BuildFox(context.transform);
             ServerLevel.Part<PsychoTutorial>(context)
                 .Set("m_TutorialDonutSpawner", SceneKit.Make<PsychoDonutSpawner>("TutorialDonutSpawner", context.transform).Set("m_IsTutorialSpawner", true));
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 
