@@ -26,12 +26,12 @@ namespace Host.Scenes
             Arena(context.transform);
             ServerLevel.Part<HeavyGameState>(context).Set("m_RoundLayouts", Layouts(context.transform));
             Transform spawners = SceneKit.Make("Spawners", context.transform).transform;
-            ServerLevel.Players<HeavyPlayerManager, HeavyPlayer, HeavyAI>(context, false, Player, manager => manager
+            ServerLevel.Players<HeavyPlayerManager, HeavyPlayer, HeavyAI>(context, false, manager => manager
                 .Set("m_PlayerZonePrefab", Zone())
                 .Set("m_RoundSpecificPlayerSpawners", RoundCircles(spawners, "PlayerSpawns", 14f, 0.1f))
                 .Set("m_RoundSpecificPlayerZonesSpawners", RoundCircles(spawners, "ZoneSpawns", 20f, 0f))
                 .Set("m_RoundSpecificBallSpawners", new SpawnManager[] { ServerLevel.SpawnCircle(spawners, "BallSpawns0", 8f, 0.5f, 0f), ServerLevel.SpawnCircle(spawners, "BallSpawns1", 8f, 0.5f, 0.25f) })
-                .Set("m_PracticeBallSpawner", ServerLevel.SpawnCircle(spawners, "PracticeBallSpawns", 5f, 0.5f, 0.1f)));
+                .Set("m_PracticeBallSpawner", ServerLevel.SpawnCircle(spawners, "PracticeBallSpawns", 5f, 0.5f, 0.1f)), Player);
             ServerLevel.Part<HeavyServerSpecificAssets>(context)
                 .Set("BallPrefab", Ball<HeavyBall>("Ball"))
                 .Set("PracticeBallPrefab", Ball<Rigidbody>("PracticeBall").gameObject)
@@ -56,9 +56,7 @@ namespace Host.Scenes
         private static void Arena(Transform root)
         {
             Transform arena = SceneKit.Make("Arena", root).transform;
-            BoxCollider ground = SceneKit.Box("Ground", arena, new Vector3(0f, -0.5f, 0f), new Vector3(ArenaHalfSize * 2f, 1f, ArenaHalfSize * 2f));
-            ground.gameObject.layer = LayerMask.NameToLayer("GameplayGround");
-            ground.gameObject.tag = "Ground";
+            ServerLevel.Ground(arena, ArenaHalfSize * 2f, ArenaHalfSize * 2f);
             for (int side = 0; side < 4; side++)
             {
                 Vector3 normal = Quaternion.Euler(0f, 90f * side, 0f) * Vector3.forward;

@@ -18,8 +18,7 @@ namespace Host.Scenes
         {
             PsychoSceneContext context = ServerLevel.Root<PsychoSceneContext>("Psycho_server");
             ServerLevel.Part<PsychoNetworking>(context);
-            BoxCollider ground = SceneKit.Box("Ground", context.transform, new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 24f));
-            ground.gameObject.layer = LayerMask.NameToLayer("GameplayGround");
+            ServerLevel.Ground(context.transform, 40f, 24f);
             ServerLevel.Part<PsychoPrefabList>(context)
                 .Set("m_RegularDonutPrefab", Donut("RegularDonut", PsychoDonut.EDonutType.REGULAR))
                 .Set("m_TutorialDonutPrefab", Donut("TutorialDonut", PsychoDonut.EDonutType.REGULAR))
@@ -29,8 +28,8 @@ namespace Host.Scenes
             ServerLevel.Part<PsychoGameState>(context)
                 .Set("m_RoundCameraModule", ServerLevel.CameraModule<FixedCameraModule>("RoundCamera", context.transform))
                 .Set("m_DonutSpawner", SceneKit.Make<PsychoDonutSpawner>("DonutSpawner", context.transform));
-            ServerLevel.Players<PsychoPlayerManager, PsychoPlayer, PsychoAI>(context, false, Player, manager => manager
-                .Set("m_PlayerSpawnManager", ServerLevel.SpawnCircle(manager.transform, "PlayerSpawns", 16f, 0.1f, 0f)));
+            ServerLevel.Players<PsychoPlayerManager, PsychoPlayer, PsychoAI>(context, false, manager => manager
+                .Set("m_PlayerSpawnManager", ServerLevel.SpawnCircle(manager.transform, "PlayerSpawns", 16f, 0.1f, 0f)), Player);
             ServerLevel.Part<PsychoServerSpecificAssets>(context)
                 .Set("LancePrefab", Lance("Lance"))
                 .Set("SuperLancePrefab", Lance("SuperLance"));

@@ -31,15 +31,11 @@ namespace Host.Scenes
             return SceneKit.Make<T>(typeof(T).Name, root.transform).Fill();
         }
 
-        /// <summary>The player manager with its player and AI prefabs (templates holding the level's player and AI classes).</summary>
-        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null)
-            where TManager : Component where TPlayer : Component where TAI : Component
-        {
-            return Players<TManager, TPlayer, TAI>(root, canAddPlayers, null, setup);
-        }
-
-        /// <summary>As above; playerSetup sets the player prefab's own values before the rest are filled.</summary>
-        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TPlayer> playerSetup, System.Action<TManager> setup)
+        /// <summary>
+        /// The player manager with its player and AI prefabs (templates holding the level's player and AI classes);
+        /// playerSetup sets the player prefab's own values before the rest are filled.
+        /// </summary>
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, System.Action<TPlayer> playerSetup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
             TPlayer template = SceneKit.Template<TPlayer>();
@@ -62,6 +58,15 @@ namespace Host.Scenes
         {
             player.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
             player.GetComponent<CapsuleCollider>().center = new Vector3(0f, 0.9f, 0f);
+        }
+
+        /// <summary>The level's floor: a solid slab whose top is at height 0, on the gameplay ground layer.</summary>
+        public static BoxCollider Ground(Transform parent, float width, float depth)
+        {
+            BoxCollider ground = SceneKit.Box("Ground", parent, new Vector3(0f, -0.5f, 0f), new Vector3(width, 1f, depth));
+            ground.gameObject.layer = LayerMask.NameToLayer("GameplayGround");
+            ground.gameObject.tag = "Ground";
+            return ground;
         }
 
         /// <summary>Spawn points on a circle of the given diameter around the middle, at a height, facing the middle.</summary>
