@@ -38,7 +38,9 @@ namespace Host.Scenes
             Transform head = SceneKit.Make("head", fox.transform).transform;
             SceneKit.Make(Fox.LEFT_EYE_NAME, head);
             SceneKit.Make(Fox.RIGHT_EYE_NAME, head);
+            // The drama controller sits on the fox's animated body (its animator).
             FoxDramaController drama = SceneKit.Make<FoxDramaController>("FoxDrama", fox.transform);
+            drama.gameObject.AddComponent<Animator>();
             SceneKit.Make<LipSync>("LipSync", drama.transform).Fill();
             FoxAdditiveController additive = SceneKit.Make<FoxAdditiveController>("FoxAdditive", drama.transform);
             additive.Set("m_Animator", additive.gameObject.AddComponent<Animator>()).Fill();
