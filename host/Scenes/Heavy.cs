@@ -42,10 +42,10 @@ namespace Host.Scenes
             HeavyCameraController camera = SceneKit.Make<HeavyCameraController>("HeavyCameraController", context.transform);
             foreach (string module in new[] { "m_SingleBallMainModule", "m_MultipleBallsMainModule" })
             {
-                camera.Set(module, ServerLevel.CameraModule<RelativeTrackingCameraModule>(module.Substring(2), camera.transform));
+                camera.Set(module, Jog.Module<RelativeTrackingCameraModule>(module.Substring(2), camera.transform));
             }
-            camera.Set("m_FoxModule", ServerLevel.CameraModule<FixedCameraModule>("FoxModule", camera.transform))
-                .Set("m_IntroModule", ServerLevel.CameraModule<FixedCameraModule>("IntroModule", camera.transform))
+            camera.Set("m_FoxModule", Jog.Module<FixedCameraModule>("FoxModule", camera.transform))
+                .Set("m_IntroModule", Jog.Module<FixedCameraModule>("IntroModule", camera.transform))
                 .Fill();
             Walk.BuildFox(context.transform);
             ServerLevel.Part<HeavyTutorial>(context);

@@ -26,7 +26,7 @@ namespace Host.Scenes
                 .Set("m_ExplosiveDonutPrefab", Donut("ExplosiveDonut", PsychoDonut.EDonutType.EXPLOSIVE));
             ServerLevel.Part<PsychoPoolManager>(context);
             ServerLevel.Part<PsychoGameState>(context)
-                .Set("m_RoundCameraModule", ServerLevel.CameraModule<FixedCameraModule>("RoundCamera", context.transform))
+                .Set("m_RoundCameraModule", Jog.Module<FixedCameraModule>("RoundCamera", context.transform))
                 .Set("m_DonutSpawner", SceneKit.Make<PsychoDonutSpawner>("DonutSpawner", context.transform));
             ServerLevel.Players<PsychoPlayerManager, PsychoPlayer, PsychoAI>(context, false, manager => manager
                 .Set("m_PlayerSpawnManager", ServerLevel.SpawnCircle(manager.transform, "PlayerSpawns", 16f, 0.1f, 0f)), Player);
@@ -39,9 +39,9 @@ namespace Host.Scenes
                 .Set("m_ControlTutorial", new List<TutorialAnimationSetup> { Widgets.TutorialAnimation("Movement", true), Widgets.TutorialAnimation("SwingButton") })
                 .Set("m_SpecificTutorialAnimations", new List<TutorialAnimationSetup> { Widgets.TutorialAnimation("ExplosiveDonutPickedUp"), Widgets.TutorialAnimation("ValuableDonutPickedUp") });
             PsychoCameraController camera = SceneKit.Make<PsychoCameraController>("PsychoCameraController", context.transform);
-            camera.Set("m_FoxNearCamera", ServerLevel.CameraModule<FixedCameraModule>("FoxNearCamera", camera.transform))
-                .Set("m_FoxFarCamera", ServerLevel.CameraModule<FixedCameraModule>("FoxFarCamera", camera.transform))
-                .Set("m_EndCameraModule", ServerLevel.CameraModule<RelativeTrackingCameraModule>("EndCamera", camera.transform))
+            camera.Set("m_FoxNearCamera", Jog.Module<FixedCameraModule>("FoxNearCamera", camera.transform))
+                .Set("m_FoxFarCamera", Jog.Module<FixedCameraModule>("FoxFarCamera", camera.transform))
+                .Set("m_EndCameraModule", Jog.Module<RelativeTrackingCameraModule>("EndCamera", camera.transform))
                 .Fill();
             Walk.BuildFox(context.transform);
             ServerLevel.Part<PsychoTutorial>(context)
