@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Frantics;
 using Frantics.Avatars;
 using Frantics.Core;
@@ -38,7 +37,9 @@ namespace Host.Scenes
                 .Set("PowerStompPrefab", SceneKit.Prefab<HeavyPowerStomp>())
                 .Set("LongRangeStompPrefab", SceneKit.Prefab<HeavyLargeStomp>());
             ServerLevel.Part<HeavyPoolManager>(context);
-            ServerLevel.Ui<HeavyServerUI>(context).Setting.Set("m_ControlTutorial", new List<TutorialAnimationSetup> { Widgets.TutorialAnimation("Movement", true), Widgets.TutorialAnimation("Stomp") });
+            UIServerGeneric ui = ServerLevel.Ui<HeavyServerUI>(context);
+            ServerLevel.Tutorials(ui, "m_ControlTutorial", Widgets.TutorialAnimationItem(true), "Movement");
+            ServerLevel.ControlTutorials(ui, "Stomp");
             HeavyCameraController camera = SceneKit.Make<HeavyCameraController>("HeavyCameraController", context.transform);
             foreach (string module in new[] { "m_SingleBallMainModule", "m_MultipleBallsMainModule" })
             {
@@ -61,7 +62,7 @@ namespace Host.Scenes
             {
                 Vector3 normal = Quaternion.Euler(0f, 90f * side, 0f) * Vector3.forward;
                 float length = ArenaHalfSize * 2f + 2f;
-                BoxCollider wall = SceneKit.Box("Wall" + side, arena, normal * (ArenaHalfSize + 0.5f) + Vector3.up, side % 2 == 0 ? new Vector3(length, 2f, 1f) : new Vector3(1f, 2f, length));
+                BoxCollider wall = SceneKit.Box(SceneKit.Make("Wall" + side, arena), normal * (ArenaHalfSize + 0.5f) + Vector3.up, side % 2 == 0 ? new Vector3(length, 2f, 1f) : new Vector3(1f, 2f, length), false);
                 wall.gameObject.AddComponent<HeavyInvisibleWall>();
                 wall.gameObject.tag = "Wall";
             }
@@ -101,13 +102,11 @@ namespace Host.Scenes
         private static HeavyPlayerZone Zone()
         {
             HeavyPlayerZone zone = SceneKit.Template<HeavyPlayerZone>("PlayerZone");
-            BoxCollider goal = SceneKit.Box("Goal", zone.transform, Vector3.up, new Vector3(6f, 2f, 2f));
-            goal.isTrigger = true;
+            BoxCollider goal = SceneKit.Box(SceneKit.Make("Goal", zone.transform), Vector3.up, new Vector3(6f, 2f, 2f), true);
             goal.gameObject.AddComponent<HeavyGoal>();
             Animator gate = SceneKit.Make<Animator>("Gate", zone.transform);
             gate.gameObject.AddComponent<AnimTrigger>();
-            BoxCollider coins = SceneKit.Box("CoinDetector", zone.transform, Vector3.up, new Vector3(6f, 2f, 2f));
-            coins.isTrigger = true;
+            BoxCollider coins = SceneKit.Box(SceneKit.Make("CoinDetector", zone.transform), Vector3.up, new Vector3(6f, 2f, 2f), true);
             return zone.Set("m_GateAnimator", gate).Set("m_CoinDetector", coins).Fill();
         }
 
@@ -124,15 +123,11 @@ namespace Host.Scenes
         /// <summary>The player on skates (tinted in its colour), standing upright with its feet a little into its capsule.</summary>
         private static void Player(HeavyPlayer player)
         {
-            player.Set("m_StandardSkates", new HeavyPlayer.Skates { Left = Skate("LeftSkate"), Right = Skate("RightSkate") });
+            foreach (AvatarItemAttacher skate in player.GetComponentsInChildren<AvatarItemAttacher>(true))
+            {
+                skate.gameObject.AddComponent<PlayerColoredRenderer>();
+            }
             ServerLevel.Upright(player);
-        }
-
-        private static AvatarItemAttacher Skate(string name)
-        {
-            AvatarItemAttacher skate = SceneKit.Template<AvatarItemAttacher>(name);
-            skate.gameObject.AddComponent<PlayerColoredRenderer>();
-            return skate.Fill();
         }
 
         /// <summary>A ball prefab: a body with a sphere of radius 0.5 holding T (tinted in its player's colour).</summary>

@@ -106,6 +106,17 @@ namespace Host.Scenes
         }
 
         /// <summary>The TV's avatars and colour sets, and the avatar factory with one prefab per animal (with its head bone).</summary>
+        /// <summary>
+        /// A crown the player won: a body that the crown stacked above it joins (the stand-in has no
+        /// joints to hold a stack up, so the bodies are kinematic and stay where they are put).
+        /// </summary>
+        private static GameObject Crown(string name, params System.Type[] joint)
+        {
+            GameObject crown = Engine.CreatePrefab(name, joint);
+            crown.AddComponent<Rigidbody>().isKinematic = true;
+            return crown;
+        }
+
         private static void BuildAvatars(Transform core)
         {
             BuildDistributor(core);
@@ -115,7 +126,10 @@ namespace Host.Scenes
                 GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
                 // The skeleton's head bone, which the game looks up by name: the crowns the player won sit there, the fox's eyes follow it.
                 SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform).transform.localPosition = Vector3.up * 1.5f;
-                prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Fill();
+                prefabs[i] = prefab.AddComponent<PlayerAvatarView>()
+                    .Set("m_CrownPrefab", Crown("Crown"))
+                    .Set("m_PhysicsCrownPrefab", Crown("PhysicsCrown", typeof(FixedJoint)))
+                    .Fill();
             }
 
             var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Frantics.Avatars;
 using Frantics.Psycho;
 using Frantics.UIServer;
@@ -35,9 +34,10 @@ namespace Host.Scenes
                 .Set("SuperLancePrefab", Lance("SuperLance"));
             ServerLevel.Part<PsychoBoundsManager>(context);
             ServerLevel.Part<PsychoSlowMoManager>(context);
-            ServerLevel.Ui<PsychoServerUI>(context).Setting
-                .Set("m_ControlTutorial", new List<TutorialAnimationSetup> { Widgets.TutorialAnimation("Movement", true), Widgets.TutorialAnimation("SwingButton") })
-                .Set("m_SpecificTutorialAnimations", new List<TutorialAnimationSetup> { Widgets.TutorialAnimation("ExplosiveDonutPickedUp"), Widgets.TutorialAnimation("ValuableDonutPickedUp") });
+            UIServerGeneric ui = ServerLevel.Ui<PsychoServerUI>(context);
+            ServerLevel.Tutorials(ui, "m_ControlTutorial", Widgets.TutorialAnimationItem(true), "Movement");
+            ServerLevel.ControlTutorials(ui, "SwingButton");
+            ServerLevel.Tutorials(ui, "m_SpecificTutorialAnimations", Widgets.TutorialAnimationItem(), "ExplosiveDonutPickedUp", "ValuableDonutPickedUp");
             PsychoCameraController camera = SceneKit.Make<PsychoCameraController>("PsychoCameraController", context.transform);
             camera.Set("m_FoxNearCamera", Jog.Module<FixedCameraModule>("FoxNearCamera", camera.transform))
                 .Set("m_FoxFarCamera", Jog.Module<FixedCameraModule>("FoxFarCamera", camera.transform))
@@ -62,9 +62,7 @@ namespace Host.Scenes
         /// <summary>The player on its unicycle, whose seat (the attachment) takes the player's colour.</summary>
         private static void Player(PsychoPlayer player)
         {
-            Transform seat = SceneKit.Make("AttachmentParent", player.transform).transform;
-            SceneKit.Make<PlayerColoredRenderer>("Unicycle", seat);
-            player.Set("m_AttachmentParent", seat);
+            SceneKit.Make<PlayerColoredRenderer>("Unicycle", player.transform.Find("AttachmentParent"));
             ServerLevel.Upright(player);
         }
 

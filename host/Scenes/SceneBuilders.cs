@@ -14,6 +14,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Heavy"), Heavy.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Psycho"), Psycho.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Bike"), Bike.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Flap"), Flap.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("End"), End.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Hot"), Hot.BuildServer);
 
@@ -22,6 +24,9 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Heavy"), Heavy.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Psycho"), Psycho.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Hot"), Hot.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Bike"), Bike.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Flap"), Flap.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }

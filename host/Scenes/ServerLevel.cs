@@ -32,28 +32,47 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// The player manager with its player and AI prefabs (templates holding the level's player and AI classes);
-        /// playerSetup sets the player prefab's own values before the rest are filled.
+        /// The player manager with its player and AI prefabs (templates holding the level's player and
+        /// AI classes); playerSetup and aiSetup give the prefabs what their own fields don't.
         /// </summary>
-        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, System.Action<TPlayer> playerSetup = null)
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
+            System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            return Players<TManager, TPlayer>(root, canAddPlayers, setup, SceneKit.Prefab<TAI>().gameObject, playerSetup);
+            TAI ai = SceneKit.Prefab<TAI>();
+            aiSetup?.Invoke(ai);
+            return Players<TManager, TPlayer>(root, canAddPlayers, setup, ai.gameObject, playerSetup);
         }
 
         /// <summary>The player manager of a level without AI (no NPC prefab: the AI players stand as the level's players).</summary>
-        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null, System.Action<TPlayer> playerSetup = null)
+        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null,
+            System.Action<TPlayer> playerSetup = null)
             where TManager : Component where TPlayer : Component
         {
-            TPlayer template = SceneKit.Template<TPlayer>();
-            playerSetup?.Invoke(template);
-            GameObject player = template.Fill().gameObject;
+            TPlayer player = SceneKit.Prefab<TPlayer>();
+            playerSetup?.Invoke(player);
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", player)
+                .Set("m_PlayerPrefab", player.gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
             // Set after the fill: a level without AI keeps it empty.
             return manager.Fill().Set("m_NPCPrefab", ai);
+        }
+
+        /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
+        public static void ControlTutorials(UIServerGeneric ui, params string[] identifiers)
+        {
+            Tutorials(ui, "m_ControlTutorial", Widgets.TutorialAnimationItem(), identifiers);
+        }
+
+        /// <summary>Adds to one of the UI settings' lists of tutorial animations those of the identifiers, each shown by the item.</summary>
+        public static void Tutorials(UIServerGeneric ui, string list, UITutorialAnimationItem item, params string[] identifiers)
+        {
+            foreach (string identifier in identifiers)
+            {
+                SceneKit.AddEntry(ui.Setting, list).Set("Identifier", identifier).Set("AnimationItemPrefab", item)
+                    .Set("SpriteChangeList", new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>());
+            }
         }
 
         /// <summary>
@@ -69,7 +88,7 @@ namespace Host.Scenes
         /// <summary>The level's floor: a solid slab whose top is at height 0, on the gameplay ground layer.</summary>
         public static BoxCollider Ground(Transform parent, float width, float depth)
         {
-            BoxCollider ground = SceneKit.Box("Ground", parent, new Vector3(0f, -0.5f, 0f), new Vector3(width, 1f, depth));
+            BoxCollider ground = SceneKit.Box(SceneKit.Make("Ground", parent), new Vector3(0f, -0.5f, 0f), new Vector3(width, 1f, depth), false);
             ground.gameObject.layer = LayerMask.NameToLayer("GameplayGround");
             ground.gameObject.tag = "Ground";
             return ground;
@@ -97,6 +116,14 @@ namespace Host.Scenes
             TSpecific specific = go.AddComponent<TSpecific>();
             setup?.Invoke(specific);
             specific.Fill();
+            return go.AddComponent<UIServerGeneric>().Fill();
+        }
+
+        /// <summary>The TV's generic UI on a canvas, which finds the level's own UI where the scene holds it under the root.</summary>
+        public static UIServerGeneric Ui(Component root)
+        {
+            GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
+            go.AddComponent<Canvas>();
             return go.AddComponent<UIServerGeneric>().Fill();
         }
     }
