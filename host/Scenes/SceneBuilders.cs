@@ -12,6 +12,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), () => Cust.BuildServer(options));
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Heavy"), Heavy.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Psycho"), Psycho.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Bike"), Bike.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Flap"), Flap.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("End"), End.BuildServer);
@@ -21,6 +23,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.SCENE_SPLASH, () => InitScene.BuildSplash(options));
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), Cust.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Heavy"), Heavy.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Psycho"), Psycho.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Hot"), Hot.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Bike"), Bike.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Flap"), Flap.BuildClient);

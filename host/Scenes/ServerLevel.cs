@@ -62,18 +62,47 @@ namespace Host.Scenes
         /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
         public static void ControlTutorials(UIServerGeneric ui, params string[] identifiers)
         {
-            var item = Widgets.TutorialAnimationItem();
-            var setups = new System.Collections.Generic.List<TutorialAnimationSetup>();
+            Tutorials(ui, "m_ControlTutorial", Widgets.TutorialAnimationItem(), identifiers);
+        }
+
+        /// <summary>Adds to one of the UI settings' lists of tutorial animations those of the identifiers, each shown by the item.</summary>
+        public static void Tutorials(UIServerGeneric ui, string list, UITutorialAnimationItem item, params string[] identifiers)
+        {
             foreach (string identifier in identifiers)
             {
-                setups.Add(new TutorialAnimationSetup
-                {
-                    Identifier = identifier,
-                    AnimationItemPrefab = item,
-                    SpriteChangeList = new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>(),
-                });
+                SceneKit.AddEntry(ui.Setting, list).Set("Identifier", identifier).Set("AnimationItemPrefab", item)
+                    .Set("SpriteChangeList", new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>());
             }
-            ui.Setting.Set("m_ControlTutorial", setups);
+        }
+
+        /// <summary>
+        /// A player that the physics keeps upright, whose capsule reaches a little below its feet
+        /// (so that it stands just above the ground it rests on).
+        /// </summary>
+        public static void Upright(Component player)
+        {
+            player.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+            player.GetComponent<CapsuleCollider>().center = new Vector3(0f, 0.9f, 0f);
+        }
+
+        /// <summary>The level's floor: a solid slab whose top is at height 0, on the gameplay ground layer.</summary>
+        public static BoxCollider Ground(Transform parent, float width, float depth)
+        {
+            BoxCollider ground = SceneKit.Box(SceneKit.Make("Ground", parent), new Vector3(0f, -0.5f, 0f), new Vector3(width, 1f, depth), false);
+            ground.gameObject.layer = LayerMask.NameToLayer("GameplayGround");
+            ground.gameObject.tag = "Ground";
+            return ground;
+        }
+
+        /// <summary>Spawn points on a circle of the given diameter around the middle, at a height, facing the middle.</summary>
+        public static SpawnInCircle SpawnCircle(Transform parent, string name, float diameter, float height, float offset)
+        {
+            SpawnInCircle circle = SceneKit.Make<SpawnInCircle>(name, parent)
+                .Set("m_SpawnRadius", diameter)
+                .Set("m_Offset", offset)
+                .Set("b_UseSpawnerPosition", true);
+            circle.transform.position = new Vector3(0f, height, 0f);
+            return circle;
         }
 
         /// <summary>

@@ -86,20 +86,25 @@ namespace Host.Scenes
         /// <summary>
         /// A tutorial animation shown on the TV (the phone and its hint): its show state's clip tells,
         /// on the UI's own clock, that the phone's loop has started (at 1 s) and that it has played
-        /// once (at 2 s).
+        /// once (at 2 s); a tilt tutorial's clip first asks the phones to calibrate (and waits for them).
         /// </summary>
-        public static Frantics.UIServer.UITutorialAnimationItem TutorialAnimationItem()
+        public static Frantics.UIServer.UITutorialAnimationItem TutorialAnimationItem(bool calibrates = false)
         {
             var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>();
             Animator animator = item.GetComponent<Animator>();
             animator.SetBool("Show", false);
             animator.updateMode = AnimatorUpdateMode.UnscaledTime;
             var show = new AnimationClip { name = "Show" }.Set("m_Length", 2f);
-            show.events = new[]
+            var events = new System.Collections.Generic.List<AnimationEvent>
             {
                 new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
                 new AnimationEvent { functionName = "SetEnd", time = 2f },
             };
+            if (calibrates)
+            {
+                events.Insert(0, new AnimationEvent { functionName = "TriggerClientGyroCalibration", time = 0.5f });
+            }
+            show.events = events.ToArray();
             animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { show });
             item.gameObject.AddComponent<BoolTransition>().State = "Show";
             return item.Fill();
