@@ -1,6 +1,7 @@
 using Frantics.Boosts;
 using Frantics.Bouncy;
 using Frantics.PlayerComponents;
+using Frantics.UIServer;
 using GalvoNor.AI;
 using LansaRex.CameraSystem;
 using UnityEngine;
@@ -23,8 +24,10 @@ namespace Host.Scenes
             GameObject stage = Stage(context.transform);
             ServerLevel.Part<BouncyGameState>(context).Set("m_SpikesHolder", Spikes(stage.transform));
             ServerLevel.Players<BouncyPlayerManager, BouncyPlayer, BouncyAI>(context, false, Spawns, Player, AI);
-            ServerLevel.Ui<BouncyServerUI>(context, null, settings => ServerLevel.Tutorials(settings,
-                new[] { "MovementTutorial", "DropTutorial" }, new[] { "Dynamite" }, new string[0], "MovementTutorial"));
+            UIServerGeneric ui = ServerLevel.Ui<BouncyServerUI>(context);
+            ServerLevel.Tutorials(ui, "m_ControlTutorial", Widgets.TutorialAnimationItem(true), "MovementTutorial");
+            ServerLevel.ControlTutorials(ui, "DropTutorial");
+            ServerLevel.Tutorials(ui, "m_SpecificTutorialAnimations", Widgets.TutorialAnimationItem(), "Dynamite");
             StageManager(context, stage.transform);
             SceneKit.Make<BouncyDangerManager>("BouncyDangerManager", context.transform)
                 .Set("m_HeatSeekingMissilePrefab", Missile())
@@ -57,7 +60,7 @@ namespace Host.Scenes
         private static GameObject Stage(Transform root)
         {
             GameObject stage = SceneKit.Make("Stage", root);
-            Solid("Floor", stage.transform, new Vector3(0f, -0.5f, 0f), new Vector3(StageSize, 1f, StageSize)).gameObject.layer = LayerMask.NameToLayer("GameplayGround");
+            ServerLevel.Ground(stage.transform, StageSize, StageSize);
             Zone<BouncyOutOfBounds>("OutOfBounds", stage.transform, new Vector3(0f, -8f, 0f), new Vector3(StageSize * 6f, 4f, StageSize * 6f));
             return stage;
         }
@@ -87,7 +90,7 @@ namespace Host.Scenes
                 .transform.position = new Vector3(-StageSize / 2f + 1f, 2f, 0f);
             foreach (float x in new[] { -1f, 1f })
             {
-                Solid("Wall", stage, new Vector3(x * (StageSize / 2f + 0.25f), 0.25f, 0f), new Vector3(0.5f, 0.5f, StageSize)).gameObject.tag = "Wall";
+                SceneKit.Box(SceneKit.Make("Wall", stage), new Vector3(x * (StageSize / 2f + 0.25f), 0.25f, 0f), new Vector3(0.5f, 0.5f, StageSize), false).gameObject.tag = "Wall";
             }
             manager.Set("m_BallsContainer", balls).Set("m_BallSpawnersContainer", spawners).Fill();
         }
@@ -96,10 +99,7 @@ namespace Host.Scenes
         {
             foreach (string field in new[] { "m_Spawns4Players", "m_Spawns3Players" })
             {
-                SpawnInCircle spawns = SceneKit.Make<SpawnInCircle>(field.Substring(2), manager.transform)
-                    .Set("m_SpawnRadius", StageSize / 2f).Set("b_UseSpawnerPosition", true);
-                spawns.transform.position = Vector3.up * 3f;
-                manager.Set(field, spawns);
+                manager.Set(field, ServerLevel.SpawnCircle(manager.transform, field.Substring(2), StageSize / 2f, 3f, 0f));
             }
             for (int i = 0; i < 4; i++)
             {
@@ -122,8 +122,6 @@ namespace Host.Scenes
             ground.isTrigger = true;
             ground.center = Vector3.down * 0.6f;
             ground.radius = 0.4f;
-            player.Set("m_BallAnimator", SceneKit.Make<Animator>("Ball", go.transform))
-                .Set("m_BallRenderer", SceneKit.Make<MeshRenderer>("BallMesh", go.transform));
         }
 
         /// <summary>The AI tilts towards a rival on the stage's plane and presses the button every few seconds.</summary>
@@ -174,19 +172,9 @@ namespace Host.Scenes
             return dynamite.Fill().gameObject;
         }
 
-        private static BoxCollider Solid(string name, Transform parent, Vector3 centre, Vector3 size)
-        {
-            BoxCollider box = SceneKit.Make<BoxCollider>(name, parent);
-            box.transform.localPosition = centre;
-            box.size = size;
-            return box;
-        }
-
         private static T Zone<T>(string name, Transform parent, Vector3 centre, Vector3 size) where T : Component
         {
-            BoxCollider box = Solid(name, parent, centre, size);
-            box.isTrigger = true;
-            return box.gameObject.AddComponent<T>();
+            return SceneKit.Box(SceneKit.Make(name, parent), centre, size, true).gameObject.AddComponent<T>();
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Frantics.Chair;
 using Frantics.PlayerComponents;
+using Frantics.UIServer;
 using LansaRex.CameraSystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -38,8 +39,9 @@ namespace Host.Scenes
             ServerLevel.Part<ChairGameState>(context).Set("m_LevelManager", levels);
             ServerLevel.Players<ChairPlayerManager, ChairPlayer, ChairAI>(context, false,
                 manager => manager.Set("m_PlayerSpawnManager", list[0].WaitingPlayersSpawnManager), Player, AI);
-            ServerLevel.Ui<ChairServerUI>(context, null, settings => ServerLevel.Tutorials(settings,
-                new[] { "AimTutorial", "JumpButtonTutorial" }, new string[0], new[] { "MinePlacementTutorial" }));
+            UIServerGeneric ui = ServerLevel.Ui<ChairServerUI>(context);
+            ServerLevel.ControlTutorials(ui, "AimTutorial", "JumpButtonTutorial");
+            ServerLevel.Tutorials(ui, "m_TutorialAnimations", Widgets.TutorialAnimationItem(), "MinePlacementTutorial");
             Frantics.TheFox.Fox fox = ServerLevel.SwingFox(context);
             ChairCameraController camera = SceneKit.Make<ChairCameraController>("ChairCameraController", context.transform);
             camera.Set("m_StartModule", Jog.Module<FixedCameraModule>("StartModule", camera.transform))
@@ -134,6 +136,8 @@ namespace Host.Scenes
             body.radius = 0.5f;
             body.height = 1f;
             body.center = Vector3.up * 0.5f;
+            // The goal collider is a trigger on the chair itself, in place of the plain one the fill gave.
+            Object.DestroyImmediate(player.GoalCollider.gameObject);
             SphereCollider goal = go.AddComponent<SphereCollider>();
             goal.isTrigger = true;
             goal.radius = 0.1f;

@@ -54,7 +54,15 @@ namespace Host.Scenes
         /// </summary>
         public static void BuildClient(HostOptions options)
         {
-            MyNetworkManager.ServerAddress = options.ServerAddress;
+            if (MyNetworkManager.Instance != null)
+            {
+                // The splash screen of a self-test run brought the boot object along.
+                return;
+            }
+
+            // A phone has a front camera for the selfie.
+            Device.Cameras.Add(new WebCamDevice { name = "Front Camera", isFrontFacing = true });
+            MyNetworkManager.ServerAddress = options.SelfTest ? null : options.ServerAddress;
             MyNetworkManager.LocalPlayerName = options.Name;
 
             GameObject root = SceneKit.Root("Core");
@@ -72,6 +80,27 @@ namespace Host.Scenes
             PhoneHand.AddTo(core, options);
 
             root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The splash screen that a self-test run of the phone starts from: the phone's boot object
+        /// (kept across scene loads; no TV to connect to), the automated test's runner, which begins as a
+        /// phone with no TV and waits for the init scene; the loading overlay; and the splash's
+        /// controller, which loads the init scene.
+        /// </summary>
+        public static void BuildSplash(HostOptions options)
+        {
+            BuildClient(options);
+            GameObject camera = Engine.CreatePrefab("WebCamWidget");
+            SceneKit.Make<Frantics.Wrapper.WebCamWidget>("WebCam", camera.transform).Fill();
+            SceneKit.Make<ClientAITestRunner>("ClientAITestRunner").Set("WebCamWidgetPrefab", camera);
+            GameObject load = SceneKit.Root("PersistantLoadUI");
+            load.AddComponent<RectTransform>();
+            load.AddComponent<Canvas>();
+            load.AddComponent<CanvasGroup>();
+            load.AddComponent<PersistantLoadUI>().Fill();
+            load.SetActive(true);
+            SceneKit.Make<SplashScreenController>("SplashScreenController");
         }
 
         /// <summary>One loading definition (icon and menu picture left empty) per game the build holds, and the crown final.</summary>
@@ -106,6 +135,17 @@ namespace Host.Scenes
         }
 
         /// <summary>The TV's avatars and colour sets, and the avatar factory with one prefab per animal (with its head bone).</summary>
+        /// <summary>
+        /// A crown the player won: a body that the crown stacked above it joins (the stand-in has no
+        /// joints to hold a stack up, so the bodies are kinematic and stay where they are put).
+        /// </summary>
+        private static GameObject Crown(string name, params System.Type[] joint)
+        {
+            GameObject crown = Engine.CreatePrefab(name, joint);
+            crown.AddComponent<Rigidbody>().isKinematic = true;
+            return crown;
+        }
+
         private static void BuildAvatars(Transform core)
         {
             BuildDistributor(core);
@@ -115,7 +155,10 @@ namespace Host.Scenes
                 GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
                 // The skeleton's head bone, which the game looks up by name: the crowns the player won sit there, the fox's eyes follow it.
                 SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform).transform.localPosition = Vector3.up * 1.5f;
-                prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Fill();
+                prefabs[i] = prefab.AddComponent<PlayerAvatarView>()
+                    .Set("m_CrownPrefab", Crown("Crown"))
+                    .Set("m_PhysicsCrownPrefab", Crown("PhysicsCrown", typeof(FixedJoint)))
+                    .Fill();
             }
 
             var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);

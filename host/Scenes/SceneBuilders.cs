@@ -14,14 +14,24 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Bouncy"), Bouncy.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Chair"), Chair.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Heavy"), Heavy.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Psycho"), Psycho.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Bike"), Bike.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Flap"), Flap.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("End"), End.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Hot"), Hot.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
+            Engine.RegisterScene(EssentialSceneNames.SCENE_SPLASH, () => InitScene.BuildSplash(options));
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), Cust.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Bouncy"), Bouncy.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Chair"), Chair.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Heavy"), Heavy.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Psycho"), Psycho.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Hot"), Hot.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Bike"), Bike.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Flap"), Flap.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
 using Frantics.UIServer;
 using UnityEngine;
 using LansaRex.CameraSystem;
@@ -34,76 +32,107 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// The player manager with its player and AI prefabs (templates holding the level's player and AI classes);
-        /// player and ai set the prefabs' own values before the rest are filled.
+        /// The player manager with its player and AI prefabs (templates holding the level's player and
+        /// AI classes); playerSetup and aiSetup give the prefabs what their own fields don't.
         /// </summary>
         public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
-            System.Action<TPlayer> player = null, System.Action<TAI> ai = null)
+            System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            TAI aiPrefab = SceneKit.Template<TAI>();
-            ai?.Invoke(aiPrefab);
-            return Players<TManager, TPlayer>(root, canAddPlayers, setup, aiPrefab.Fill().gameObject, player);
+            TAI ai = SceneKit.Prefab<TAI>();
+            aiSetup?.Invoke(ai);
+            return Players<TManager, TPlayer>(root, canAddPlayers, setup, ai.gameObject, playerSetup);
         }
 
         /// <summary>The player manager of a level without AI (no NPC prefab: the AI players stand as the level's players).</summary>
         public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null,
-            System.Action<TPlayer> player = null)
+            System.Action<TPlayer> playerSetup = null)
             where TManager : Component where TPlayer : Component
         {
-            TPlayer playerPrefab = SceneKit.Template<TPlayer>();
-            player?.Invoke(playerPrefab);
+            TPlayer player = SceneKit.Prefab<TPlayer>();
+            playerSetup?.Invoke(player);
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", playerPrefab.Fill().gameObject)
+                .Set("m_PlayerPrefab", player.gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
             // Set after the fill: a level without AI keeps it empty.
             return manager.Fill().Set("m_NPCPrefab", ai);
         }
 
-        /// <summary>The fox who hosts the level from a swing (a trapeze just below the height where it talks), and the camera's view of it.</summary>
+        /// <summary>The fox who hosts the level from a swing (a trapeze just below the height where it talks).</summary>
         public static Frantics.TheFox.Fox SwingFox(Component root)
         {
             Walk.BuildFox(root.transform);
             Frantics.TheFox.Fox fox = root.GetComponentInChildren<Frantics.TheFox.Fox>(true);
-            fox.GetComponentInChildren<Frantics.TheFox.FoxDramaController>(true).gameObject.AddComponent<Animator>();
-            GameObject trapeze = SceneKit.Make("Trapez", fox.transform);
-            trapeze.transform.position = Vector3.up * 12f;
-            return fox.Set("m_UseSwing", true).Set("m_Trapez", trapeze);
+            return fox.Set("m_UseSwing", true).Set("m_Trapez", SceneKit.Point("Trapez", fox.transform, Vector3.up * 12f).gameObject);
+        }
+
+        /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
+        public static void ControlTutorials(UIServerGeneric ui, params string[] identifiers)
+        {
+            Tutorials(ui, "m_ControlTutorial", Widgets.TutorialAnimationItem(), identifiers);
+        }
+
+        /// <summary>Adds to one of the UI settings' lists of tutorial animations those of the identifiers, each shown by the item.</summary>
+        public static void Tutorials(UIServerGeneric ui, string list, UITutorialAnimationItem item, params string[] identifiers)
+        {
+            foreach (string identifier in identifiers)
+            {
+                SceneKit.AddEntry(ui.Setting, list).Set("Identifier", identifier).Set("AnimationItemPrefab", item)
+                    .Set("SpriteChangeList", new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>());
+            }
+        }
+
+        /// <summary>
+        /// A player that the physics keeps upright, whose capsule reaches a little below its feet
+        /// (so that it stands just above the ground it rests on).
+        /// </summary>
+        public static void Upright(Component player)
+        {
+            player.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+            player.GetComponent<CapsuleCollider>().center = new Vector3(0f, 0.9f, 0f);
+        }
+
+        /// <summary>The level's floor: a solid slab whose top is at height 0, on the gameplay ground layer.</summary>
+        public static BoxCollider Ground(Transform parent, float width, float depth)
+        {
+            BoxCollider ground = SceneKit.Box(SceneKit.Make("Ground", parent), new Vector3(0f, -0.5f, 0f), new Vector3(width, 1f, depth), false);
+            ground.gameObject.layer = LayerMask.NameToLayer("GameplayGround");
+            ground.gameObject.tag = "Ground";
+            return ground;
+        }
+
+        /// <summary>Spawn points on a circle of the given diameter around the middle, at a height, facing the middle.</summary>
+        public static SpawnInCircle SpawnCircle(Transform parent, string name, float diameter, float height, float offset)
+        {
+            SpawnInCircle circle = SceneKit.Make<SpawnInCircle>(name, parent)
+                .Set("m_SpawnRadius", diameter)
+                .Set("m_Offset", offset)
+                .Set("b_UseSpawnerPosition", true);
+            circle.transform.position = new Vector3(0f, height, 0f);
+            return circle;
         }
 
         /// <summary>
         /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
         /// that component's own references before the rest are filled.
         /// </summary>
-        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null, System.Action<UIServerSettings> settings = null)
-            where TSpecific : Component
+        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null) where TSpecific : Component
         {
             GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
             go.AddComponent<Canvas>();
             TSpecific specific = go.AddComponent<TSpecific>();
             setup?.Invoke(specific);
             specific.Fill();
-            UIServerGeneric generic = go.AddComponent<UIServerGeneric>();
-            if (settings != null)
-            {
-                UIServerSettings asset = ScriptableObject.CreateInstance<UIServerSettings>();
-                asset.name = root.gameObject.name + "_UIServerSettings";
-                settings(asset);
-                generic.Set("m_Setting", asset);
-            }
-            return generic.Fill();
+            return go.AddComponent<UIServerGeneric>().Fill();
         }
 
-        /// <summary>
-        /// The level's tutorial animations in its settings: the control ones (played while the players practise; the one
-        /// named calibrating has the phones calibrate their tilt), the specific ones and the others.
-        /// </summary>
-        public static void Tutorials(UIServerSettings settings, string[] control, string[] specific, string[] other, string calibrating = null)
+        /// <summary>The TV's generic UI on a canvas, which finds the level's own UI where the scene holds it under the root.</summary>
+        public static UIServerGeneric Ui(Component root)
         {
-            settings.Set("m_ControlTutorial", control.Select(id => Widgets.Tutorial(id, id == calibrating)).ToList())
-                .Set("m_SpecificTutorialAnimations", specific.Select(id => Widgets.Tutorial(id, false)).ToList())
-                .Set("m_TutorialAnimations", other.Select(id => Widgets.Tutorial(id, false)).ToList());
+            GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
+            go.AddComponent<Canvas>();
+            return go.AddComponent<UIServerGeneric>().Fill();
         }
     }
 }

@@ -59,36 +59,6 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// A tutorial animation shown on the TV: its item plays a placeholder clip (in real time, looping) whose
-        /// events mark where the phone's part starts looping (1 s) and the end of each run (3 s); one that teaches
-        /// the tilt first has the phones calibrate it (0.5 s, the first run waits for them).
-        /// </summary>
-        public static Frantics.UIServer.TutorialAnimationSetup Tutorial(string identifier, bool calibrates)
-        {
-            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>(identifier);
-            var clip = new AnimationClip { name = identifier, wrapMode = WrapMode.Loop };
-            var events = new System.Collections.Generic.List<AnimationEvent>
-            {
-                new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
-                new AnimationEvent { functionName = "SetEnd", time = 3f },
-            };
-            if (calibrates)
-            {
-                events.Insert(0, new AnimationEvent { functionName = "TriggerClientGyroCalibration", time = 0.5f });
-            }
-            clip.Set("m_Length", 3f).events = events.ToArray();
-            Animator animator = item.GetComponent<Animator>();
-            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
-            animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { clip });
-            return new Frantics.UIServer.TutorialAnimationSetup
-            {
-                Identifier = identifier,
-                AnimationItemPrefab = item.Fill(),
-                SpriteChangeList = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup.SpriteChange>(),
-            };
-        }
-
-        /// <summary>
         /// The hint banner, with one slide (appear below the screen edge, show, hide) that every hint position falls back to,
         /// its two title frames, whose first child is the backing tinted in the game's colour, and its two description
         /// panels (with a title, without), each shown with its text.
@@ -111,6 +81,33 @@ namespace Host.Scenes
             object slide = SceneKit.AddEntry(widget, "m_Animations");
             slide.Set("YAppear", -200f).Set("YVisible", 0f).Set("YHide", -200f);
             return widget;
+        }
+
+        /// <summary>
+        /// A tutorial animation shown on the TV (the phone and its hint): its show state's clip tells,
+        /// on the UI's own clock, that the phone's loop has started (at 1 s) and that it has played
+        /// once (at 2 s); a tilt tutorial's clip first asks the phones to calibrate (and waits for them).
+        /// </summary>
+        public static Frantics.UIServer.UITutorialAnimationItem TutorialAnimationItem(bool calibrates = false)
+        {
+            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>();
+            Animator animator = item.GetComponent<Animator>();
+            animator.SetBool("Show", false);
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            var show = new AnimationClip { name = "Show" }.Set("m_Length", 2f);
+            var events = new System.Collections.Generic.List<AnimationEvent>
+            {
+                new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
+                new AnimationEvent { functionName = "SetEnd", time = 2f },
+            };
+            if (calibrates)
+            {
+                events.Insert(0, new AnimationEvent { functionName = "TriggerClientGyroCalibration", time = 0.5f });
+            }
+            show.events = events.ToArray();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { show });
+            item.gameObject.AddComponent<BoolTransition>().State = "Show";
+            return item.Fill();
         }
 
         /// <summary>The phone's ready button: a button with a label and the glow that calls for a press.</summary>

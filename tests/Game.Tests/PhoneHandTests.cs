@@ -13,7 +13,7 @@ namespace Game.Tests
                 string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
                 using (HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 60 --realtime --hand --port " + port))
                 {
-                    // The hand accepts the notice that the phone has no camera, which takes a black selfie and tells the TV.
+                    // The hand takes the selfie, and the phone tells the TV.
                     tv.WaitFor("Cust: Phoney took the selfie");
                 }
             }
@@ -34,6 +34,17 @@ namespace Game.Tests
                     tv.WaitFor("Player added: Phoney \\(guid " + guid);
                 }
             }
+        }
+
+        [Fact]
+        public void TheSelfTestChecksTheDeviceInTheHandThenLoadsTheMinigames()
+        {
+            string log = HostRun.Run("client --selftest --hand --seconds 13");
+
+            Assert.Contains("Mockup client started", log);
+            Assert.Contains("RESULT_GYRO:GYRO_OK", log);
+            Assert.Contains("RESULT_ACCELEROMETER:ACCEL_OK", log);
+            Assert.Contains("SceneLoader: loading Bike_client", log);
         }
     }
 }

@@ -438,6 +438,19 @@ namespace Frantics.Bike
 
 			UpdateSpeed(rules, track, dt);
 
+			// The race camera follows the leader and zooms in over the round (the FOV killer curve):
+			// a rider further behind than the kill cam's margin (a lap fraction, narrowing with the
+			// field of view) drops out of the picture and is out.
+			if (SceneContext.GameState.CurrentState == GameStateBase.EGenericGameStates.ROUND)
+			{
+				float zoom = rules.CameraFOVKiller.Evaluate(SceneContext.GameState.CurrentStateTime) / rules.CameraFOVKiller.Evaluate(0f);
+				if (GetLapFractionBehindLeader(track) > rules.CameraDeadOffset * zoom)
+				{
+					Kill();
+					return;
+				}
+			}
+
 			// Where the track runs here and a little ahead, and how far the bike is from its
 			// middle, on the ground plane.
 			SplineResult centre = track.EvaluateSpline(m_LastTrackPercentage);

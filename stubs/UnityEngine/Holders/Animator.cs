@@ -4,7 +4,6 @@
 // the animator's time (scaled or unscaled as updateMode says, times speed, plus manual Update steps) over its clip's
 // length (1 s when the controller has no clip of the state's name). The events of the clip a state plays are called, as
 // the engine does after Update, on the scripts of the animator's object when its time passes theirs (UnityEngine.StandIn.Engine).
-// An animator starts in its controller's default state (here its first clip), entered when the animator is first used.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -188,11 +187,7 @@ namespace UnityEngine
 
         public AnimatorControllerParameter[] parameters
         {
-            get
-            {
-                EnterDefaultState();
-                return m_Parameters.ToArray();
-            }
+            get { return m_Parameters.ToArray(); }
         }
 
         public int parameterCount
@@ -202,7 +197,6 @@ namespace UnityEngine
 
         private void Set(int id, AnimatorControllerParameterType type, object value)
         {
-            EnterDefaultState();
             if (!m_Values.ContainsKey(id))
             {
                 m_Parameters.Add(new AnimatorControllerParameter { name = NameOf(id) ?? id.ToString(), type = type });
@@ -351,18 +345,6 @@ namespace UnityEngine
             if (clip != null && clip.events.Length > 0 && !s_WithEvents.Contains(this))
             {
                 s_WithEvents.Add(this);
-            }
-        }
-
-        private void EnterDefaultState()
-        {
-            if (!m_States.ContainsKey(0) && runtimeAnimatorController != null)
-            {
-                AnimationClip[] clips = runtimeAnimatorController.animationClips;
-                if (clips.Length > 0 && clips[0] != null)
-                {
-                    Enter(0, clips[0].name, 0, float.NegativeInfinity);
-                }
             }
         }
 
