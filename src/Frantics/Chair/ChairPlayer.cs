@@ -42,7 +42,7 @@ namespace Frantics.Chair
 		[SerializeField, Header("Launch")]
 		private float m_MaxLaunchSpeed = 10f;
 		/// <summary>
-		/// Below this horizontal speed a chair counts as standing still.
+		/// Below this speed a chair counts as standing still.
 		/// </summary>
 		[SerializeField]
 		private float m_StopSpeed = 0.2f;
@@ -118,9 +118,7 @@ namespace Frantics.Chair
 		{
 			get
 			{
-				Vector3 velocity = cachedRigidbody.velocity;
-				velocity.y = 0f;
-				return IsFalling || (!cachedRigidbody.isKinematic && velocity.magnitude > m_StopSpeed);
+				return IsFalling || (!cachedRigidbody.isKinematic && cachedRigidbody.velocity.magnitude > m_StopSpeed);
 			}
 		}
 
