@@ -12,10 +12,14 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), () => Cust.BuildServer(options));
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Ice"), Ice.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Chu"), Chu.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), Cust.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Ice"), Ice.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Chu"), Chu.BuildClient);
         }
     }
 }

@@ -44,6 +44,8 @@ namespace Host.Scenes
             { typeof(Frantics.PlayerComponents.ServerPlayer), new[] { typeof(Rigidbody), typeof(CapsuleCollider) } },
             { typeof(Frantics.Jog.JogPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
             { typeof(Frantics.Jog.JogAI), new[] { typeof(GalvoNor.AI.AISwipeMovement) } },
+            { typeof(Frantics.Ice.IcePlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
+            { typeof(Frantics.Chu.ChuAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
             { typeof(Frantics.SelScreenNavigator), new[] { typeof(Canvas) } },
             { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
             { typeof(Frantics.SelMessagePanel), new[] { typeof(CanvasGroup), typeof(UnityEngine.UI.Image) } },
@@ -60,6 +62,7 @@ namespace Host.Scenes
             { typeof(Frantics.UIButtonsAvailable), Widgets.ButtonsAvailable },
             { typeof(PlayerAvatarWidget), Widgets.AvatarWidget },
             { typeof(Frantics.UIServer.UIRoundScoreScreen), Widgets.RoundScoreScreen },
+            { typeof(Frantics.UI.DistanceIndicator), Widgets.DistanceIndicator },
         };
 
         /// <summary>Kinds that a scene links by hand (one screen to another): never made up, left empty when a builder does not set them.</summary>

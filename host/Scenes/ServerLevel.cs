@@ -46,17 +46,48 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
-        /// that component's own references before the rest are filled.
+        /// The body of the manager's player prefab, as the game's physics layers know it: tagged
+        /// and layered as a player, a capsule of the given height standing on its feet, kept
+        /// upright.
         /// </summary>
-        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null) where TSpecific : Component
+        public static void PlayerBody(Component manager, float height = 1.2f)
+        {
+            GameObject prefab = manager.Get<GameObject>("m_PlayerPrefab");
+            prefab.tag = "Player";
+            prefab.layer = LayerMask.NameToLayer("GamePlayer");
+            CapsuleCollider capsule = prefab.GetComponent<CapsuleCollider>();
+            capsule.height = height;
+            capsule.center = new Vector3(0f, height * 0.5f, 0f);
+            prefab.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+        }
+
+        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
+        public static T CameraModule<T>(string name, Transform parent) where T : BaseCameraModule
+        {
+            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
+        }
+
+        /// <summary>
+        /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
+        /// that component's own references before the rest are filled, and settings gives the
+        /// level's values of the settings asset (its tutorial animations).
+        /// </summary>
+        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null, System.Action<UIServerSettings> settings = null) where TSpecific : Component
         {
             GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
             go.AddComponent<Canvas>();
             TSpecific specific = go.AddComponent<TSpecific>();
             setup?.Invoke(specific);
             specific.Fill();
-            return go.AddComponent<UIServerGeneric>().Fill();
+            UIServerGeneric generic = go.AddComponent<UIServerGeneric>();
+            if (settings != null)
+            {
+                UIServerSettings asset = ScriptableObject.CreateInstance<UIServerSettings>();
+                asset.name = root.gameObject.name + "_UIServerSettings";
+                settings(asset);
+                generic.Set("m_Setting", asset);
+            }
+            return generic.Fill();
         }
     }
 }

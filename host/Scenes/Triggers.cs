@@ -53,10 +53,17 @@ namespace Host.Scenes
             m_Touching = touching;
         }
 
+        /// <summary>An object made inactive by an earlier callback of the same step gets no more messages.</summary>
         private static void Send(string message, Collider trigger, Collider other)
         {
-            Engine.SendMessage(trigger.gameObject, message, other);
-            Engine.SendMessage(other.gameObject, message, trigger);
+            if (trigger.gameObject.activeInHierarchy)
+            {
+                Engine.SendMessage(trigger.gameObject, message, other);
+            }
+            if (other.gameObject.activeInHierarchy)
+            {
+                Engine.SendMessage(other.gameObject, message, trigger);
+            }
         }
     }
 }

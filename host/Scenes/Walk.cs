@@ -32,7 +32,7 @@ namespace Host.Scenes
         }
 
         /// <summary>The fox who announces the next game: its drama controller with the lip sync, the additive animation layer and the tail.</summary>
-        public static void BuildFox(Transform root)
+        public static Fox BuildFox(Transform root)
         {
             Fox fox = SceneKit.Make<Fox>("Fox", root);
             Transform head = SceneKit.Make("head", fox.transform).transform;
@@ -45,7 +45,7 @@ namespace Host.Scenes
             drama.Set("m_FoxAnimator", additive.Anim)
                 .Set("m_FoxTail", SceneKit.Make<MeshRenderer>("FoxTail", drama.transform).gameObject)
                 .Fill();
-            fox.Set("m_FoxDramaController", drama).Fill();
+            return fox.Set("m_FoxDramaController", drama).Fill();
         }
     }
 }

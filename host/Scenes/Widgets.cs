@@ -58,13 +58,87 @@ namespace Host.Scenes
             return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Fill();
         }
 
-        /// <summary>The hint banner, with one slide (appear below the screen edge, show, hide) that every hint position falls back to.</summary>
+        /// <summary>
+        /// The hint banner, with one slide (appear below the screen edge, show, hide) that every
+        /// hint position falls back to; each title frame starts with its tinted image, and each
+        /// description text sits in a panel of its own.
+        /// </summary>
         public static UIServerMessageWidget MessageWidget()
         {
-            UIServerMessageWidget widget = SceneKit.Prefab<UIServerMessageWidget>();
+            UIServerMessageWidget widget = SceneKit.Template<UIServerMessageWidget>();
+            foreach (string frame in new[] { "m_TitleFrame", "m_TitleFrameBig" })
+            {
+                RectTransform title = SceneKit.Ui<RectTransform>(frame.Substring(2), widget.transform);
+                SceneKit.Ui<UnityEngine.UI.Image>("Image", title);
+                widget.Set(frame, title.gameObject);
+            }
+            foreach (string description in new[] { "m_DescriptionTextWithTitle", "m_DescriptionTextWithoutTitle" })
+            {
+                RectTransform panel = SceneKit.Ui<RectTransform>(description.Substring(2) + "Panel", widget.transform);
+                widget.Set(description, SceneKit.Ui<TMPro.TextMeshProUGUI>("Text", panel));
+            }
             object slide = SceneKit.AddEntry(widget, "m_Animations");
             slide.Set("YAppear", -200f).Set("YVisible", 0f).Set("YHide", -200f);
-            return widget;
+            return widget.Fill();
+        }
+
+        /// <summary>The distance gauge: its end icons are images, and so is the marker template (hidden) that each marker copies.</summary>
+        public static DistanceIndicator DistanceIndicator()
+        {
+            DistanceIndicator indicator = SceneKit.Template<DistanceIndicator>();
+            foreach (string icon in new[] { "m_TopIcon", "m_BottomIcon", "m_LeftIcon", "m_RightIcon" })
+            {
+                indicator.Set(icon, SceneKit.Ui<UnityEngine.UI.Image>(icon.Substring(2), indicator.transform).GetComponent<RectTransform>());
+            }
+            GameObject marker = SceneKit.Ui<UnityEngine.UI.Image>("Marker", indicator.transform).gameObject;
+            marker.SetActive(false);
+            return indicator.Set("m_MarkerTemplate", marker).Fill();
+        }
+
+        /// <summary>
+        /// A tutorial animation of the TV: its item is an animator playing a clip that calls the
+        /// given functions of the item one second apart, then SetEnd (the end of the loop).
+        /// </summary>
+        public static Frantics.UIServer.TutorialAnimationSetup TutorialAnimation(string identifier, params string[] events)
+        {
+            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>(identifier);
+            Animator animator = item.GetComponent<Animator>() ?? item.gameObject.AddComponent<Animator>();
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            item.gameObject.AddComponent<AnimationEvents>();
+            var clip = new AnimationClip { name = identifier };
+            var clipEvents = new AnimationEvent[events.Length + 1];
+            for (int i = 0; i <= events.Length; i++)
+            {
+                clipEvents[i] = new AnimationEvent { functionName = i < events.Length ? events[i] : "SetEnd", time = i + 1f };
+            }
+            clip.events = clipEvents;
+            var controller = new RuntimeAnimatorController { name = identifier };
+            animator.runtimeAnimatorController = controller.Set("m_AnimationClips", new[] { clip.Set("m_Length", events.Length + 1f) });
+            return new Frantics.UIServer.TutorialAnimationSetup
+            {
+                Identifier = identifier,
+                AnimationItemPrefab = item.Fill(),
+                HeaderText = identifier,
+                MessageText = identifier,
+                SpriteChangeList = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup.SpriteChange>(),
+            };
+        }
+
+        /// <summary>
+        /// A tilt-and-button game's tutorial animations: how to win, the tilt lesson (which asks
+        /// the phones to calibrate), the button lesson (whose phone part loops), and the game's
+        /// specific ones.
+        /// </summary>
+        public static void ControlTutorials(Frantics.UIServer.UIServerSettings settings, string tilt, string button, params string[] specific)
+        {
+            var controls = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup>
+            {
+                TutorialAnimation(tilt, "TriggerClientGyroCalibration"),
+                TutorialAnimation(button, "TriggerPhoneAnimationStartLoop"),
+            };
+            settings.Set("m_HowToWinTutorial", TutorialAnimation("HowToWin"))
+                .Set("m_ControlTutorial", controls)
+                .Set("m_SpecificTutorialAnimations", System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(specific, name => TutorialAnimation(name))));
         }
 
         /// <summary>The phone's ready button: a button with a label and the glow that calls for a press.</summary>

@@ -81,7 +81,7 @@ namespace Frantics.Ice
             // the jump lesson.
             for (int i = 0; i < IceSceneContext.PlayerManager.PlayerCount; i++)
             {
-                IceSceneContext.PlayerManager.Players[i].AllowStacking = false;
+                ((IcePlayer)IceSceneContext.PlayerManager.Players[i]).AllowStacking = false;
             }
 
             yield return PlayControlAnimation("MoveTutorial");

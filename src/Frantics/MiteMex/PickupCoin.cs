@@ -133,7 +133,9 @@ namespace Frantics.MiteMex
 
         public void DestroyCoin()
         {
-            Collider col = GetComponentInChildren<Collider>();
+            // Collected deactivates the coin before destroying it, so its collider is looked up
+            // among inactive objects too.
+            Collider col = GetComponentInChildren<Collider>(true);
             col.enabled = false;
             GameObject gameObjectToDestroy = m_ObjectToDestroy != null ? m_ObjectToDestroy : gameObject;
             if(gameObjectToDestroy == null)

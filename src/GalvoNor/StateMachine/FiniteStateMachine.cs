@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace GalvoNor
 {
@@ -8,8 +9,8 @@ namespace GalvoNor
 	/// A behaviour that is in one of the states it created. States are keyed by the raw integer
 	/// value of their enum id, so a state can be asked for with a value of another enum type (or a
 	/// byte-based enum from the network) that has the same number.
-	/// Changing to the current state re-enters it (exit, then enter). Changing state does not stop
-	/// a coroutine started by an enter handler; the state's own exit handler has to do that.
+	/// Changing to the current state re-enters it (exit, then enter). A coroutine state's enter
+	/// coroutine belongs to the state: it is stopped when the state is left or entered again.
 	/// </summary>
 	public class FiniteStateMachine : BaseGameObject
 	{
@@ -17,6 +18,8 @@ namespace GalvoNor
 
 		private readonly Dictionary<int, FSMState> m_States = new Dictionary<int, FSMState>();
 		private FSMState m_CurrentState;
+		private Coroutine m_StateCoroutine;
+		private int m_StateChanges;
 
 		#endregion // Variables
 
@@ -96,7 +99,16 @@ namespace GalvoNor
 			FSMState.OnEnterState enter = null;
 			if (onEnter != null)
 			{
-				enter = fromState => StartCoroutine(onEnter(fromState));
+				enter = fromState =>
+				{
+					int changes = m_StateChanges;
+					Coroutine coroutine = StartCoroutine(onEnter(fromState));
+					// Kept only while the state it was started for is still the current one.
+					if (changes == m_StateChanges)
+					{
+						m_StateCoroutine = coroutine;
+					}
+				};
 			}
 			return CreateState(name, onUpdate, enter, onExit);
 		}
@@ -165,6 +177,12 @@ namespace GalvoNor
 		private void EnterState(FSMState nextState)
 		{
 			FSMState previousState = m_CurrentState;
+			m_StateChanges++;
+			if (m_StateCoroutine != null)
+			{
+				StopCoroutine(m_StateCoroutine);
+				m_StateCoroutine = null;
+			}
 			if (previousState != null && previousState.onExitState != null)
 			{
 				previousState.onExitState(nextState);
