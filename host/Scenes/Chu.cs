@@ -72,7 +72,7 @@ namespace Host.Scenes
 
             ChuPlayerManager players = ServerLevel.Players<ChuPlayerManager, ChuPlayer, ChuAI>(context, false);
             ServerLevel.PlayerBody(players);
-            players.Get<GameObject>("m_NPCPrefab").GetComponent<ChuAI>().Set("m_TimeToNextPositionRange", new Vector2(1f, 3f)).Set("m_Target", null);
+            players.Get<GameObject>("m_NPCPrefab").GetComponent<ChuAI>().Set("m_TimeToNextPositionRange", new Vector2(1f, 3f)).Empty("m_Target");
 
             ServerLevel.Ui<ChuServerUI>(context,
                 ui => ui.Set("m_GroundWarningContainer", GroundWarning(ui.transform)),
@@ -91,7 +91,6 @@ namespace Host.Scenes
             BoxCollider mattress = SceneKit.Make<BoxCollider>("Mattress", level);
             mattress.gameObject.AddComponent<ChuMattress>();
             SceneKit.Make<ChuTutorial>("ChuTutorial", context.transform).Set("m_Mattress", mattress.gameObject).Fill();
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 

@@ -37,8 +37,9 @@ namespace Host.Scenes
             SpawnRandomPosInsideRadius coinSpawner = SceneKit.Make<SpawnRandomPosInsideRadius>("CoinSpawner", coinPoint)
                 .Set("m_SpawnRadius", StageRadii[0]).Set("b_UseSpawnerPosition", true);
 
-            Walk.BuildFox(context.transform);
-            Transform fox = context.GetComponentInChildren<Frantics.TheFox.Fox>(true).transform;
+            Frantics.TheFox.Fox foxHost = Walk.BuildFox(context.transform);
+            foxHost.FoxDramaController.gameObject.AddComponent<Animator>();
+            Transform fox = foxHost.transform;
             fox.position = new Vector3(0f, PlateauHeight + 4f, -12f);
             Transform hand = SceneKit.Make("FoxHand", fox).transform;
             hand.localPosition = new Vector3(0.5f, 2f, 0f);
@@ -68,7 +69,7 @@ namespace Host.Scenes
             players.Get<GameObject>("m_NPCPrefab").GetComponent<IceAI>()
                 .Set("m_TimeToNextPosition", new Vector2(1f, 3f))
                 .Set("m_JumpCooldown", new Vector2(2f, 6f))
-                .Set("m_Target", null);
+                .Empty("m_Target");
 
             ServerLevel.Ui<IceServerUI>(context, null, settings => Widgets.ControlTutorials(settings, "MoveTutorial", "JumpTutorial"));
             IceCameraController cameraController = SceneKit.Make<IceCameraController>("IceCameraController", context.transform)
@@ -79,7 +80,6 @@ namespace Host.Scenes
             }
             cameraController.Fill();
             ServerLevel.Part<IceTutorial>(context);
-            Triggers.AddTo(context.transform);
             context.gameObject.SetActive(true);
         }
 

@@ -59,27 +59,28 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// The hint banner, with one slide (appear below the screen edge, show, hide) that every
-        /// hint position falls back to; each title frame starts with its tinted image, and each
-        /// description text sits in a panel of its own.
+        /// The hint banner, with one slide (appear below the screen edge, show, hide) that every hint position falls back to,
+        /// its two title frames, whose first child is the backing tinted in the game's colour, and its two description
+        /// panels (with a title, without), each shown with its text.
         /// </summary>
         public static UIServerMessageWidget MessageWidget()
         {
             UIServerMessageWidget widget = SceneKit.Template<UIServerMessageWidget>();
             foreach (string frame in new[] { "m_TitleFrame", "m_TitleFrameBig" })
             {
-                RectTransform title = SceneKit.Ui<RectTransform>(frame.Substring(2), widget.transform);
-                SceneKit.Ui<UnityEngine.UI.Image>("Image", title);
-                widget.Set(frame, title.gameObject);
+                GameObject go = SceneKit.Make(frame.Substring(2), widget.transform);
+                SceneKit.Ui<UnityEngine.UI.Image>("Backing", go.transform);
+                widget.Set(frame, go);
             }
-            foreach (string description in new[] { "m_DescriptionTextWithTitle", "m_DescriptionTextWithoutTitle" })
+            foreach (string text in new[] { "m_DescriptionTextWithTitle", "m_DescriptionTextWithoutTitle" })
             {
-                RectTransform panel = SceneKit.Ui<RectTransform>(description.Substring(2) + "Panel", widget.transform);
-                widget.Set(description, SceneKit.Ui<TMPro.TextMeshProUGUI>("Text", panel));
+                Transform panel = SceneKit.Make(text.Substring(2) + "Panel", widget.transform).transform;
+                widget.Set(text, SceneKit.Ui<TMPro.TextMeshProUGUI>("Text", panel));
             }
+            widget.Fill();
             object slide = SceneKit.AddEntry(widget, "m_Animations");
             slide.Set("YAppear", -200f).Set("YVisible", 0f).Set("YHide", -200f);
-            return widget.Fill();
+            return widget;
         }
 
         /// <summary>The distance gauge: its end icons are images, and so is the marker template (hidden) that each marker copies.</summary>
@@ -96,15 +97,15 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// A tutorial animation of the TV: its item is an animator playing a clip that calls the
-        /// given functions of the item one second apart, then SetEnd (the end of the loop).
+        /// A tutorial animation of the TV: its item's animator plays (in real time) a clip whose
+        /// events call the given functions of the item one second apart, then SetEnd (the end of
+        /// the run).
         /// </summary>
         public static Frantics.UIServer.TutorialAnimationSetup TutorialAnimation(string identifier, params string[] events)
         {
             var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>(identifier);
             Animator animator = item.GetComponent<Animator>() ?? item.gameObject.AddComponent<Animator>();
             animator.updateMode = AnimatorUpdateMode.UnscaledTime;
-            item.gameObject.AddComponent<AnimationEvents>();
             var clip = new AnimationClip { name = identifier };
             var clipEvents = new AnimationEvent[events.Length + 1];
             for (int i = 0; i <= events.Length; i++)
