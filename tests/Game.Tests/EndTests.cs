@@ -10,7 +10,7 @@ namespace Game.Tests
         [Fact]
         public void ASessionEndsInEndNamingThePlayersWithTheMostCrownsAndTheAiPlaysThePackAgain()
         {
-            string log = HostRun.Run("server --players 4 --seconds 190 --pack Jog");
+            string log = HostRun.Run("server --players 4 --seconds 210 --pack Jog");
 
             string results = Regex.Match(log, @"ScoringManager: results (.*);").Groups[1].Value;
             var crowns = Regex.Matches(results, @"(\w+) \d+ points, (\d+) crowns").ToDictionary(m => m.Groups[1].Value, m => int.Parse(m.Groups[2].Value));

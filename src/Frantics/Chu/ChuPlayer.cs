@@ -517,7 +517,7 @@ namespace Frantics.Chu
         {
             if (IsAlive)
             {
-                D.GameLog("Chu: " + AvatarInfo.name + " was blown up");
+                D.GameLog("Chu: " + PlayerData.PlayerName + " was blown up");
                 Kill();
                 ChangeState(EPlayerState.DEAD);
             }
@@ -554,7 +554,7 @@ namespace Frantics.Chu
             }
             ChangeState(EPlayerState.LANDED);
 
-            D.GameLog("Chu: " + AvatarInfo.name + (safe ? " landed safely at x " : " crashed at x ") + cachedTransform.localPosition.x.ToString("0.00")
+            D.GameLog("Chu: " + PlayerData.PlayerName + (safe ? " landed safely at x " : " crashed at x ") + cachedTransform.localPosition.x.ToString("0.00")
                 + (float.IsNaN(m_DesiredPos) ? "" : " (landing slot " + m_DesiredPos.ToString("0.00") + ")"));
 
             if (safe)

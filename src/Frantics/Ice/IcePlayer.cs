@@ -308,7 +308,7 @@ namespace Frantics.Ice
             cachedTransform.position = other.cachedTransform.position + Vector3.up * m_StackHeight;
 
             AudioHelper.PlayAudio(AudioList.Sounds.ICE_MAKE_STACK);
-            D.GameLog("Ice: " + AvatarInfo.name + " stacked on " + other.AvatarInfo.name);
+            D.GameLog("Ice: " + PlayerData.PlayerName + " stacked on " + other.PlayerData.PlayerName);
         }
 
         /// <summary>

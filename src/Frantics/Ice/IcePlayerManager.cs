@@ -145,7 +145,7 @@ namespace Frantics.Ice
             {
                 if (player.cachedTransform.position.y < m_FallHeight)
                 {
-                    D.GameLog("Ice: " + player.AvatarInfo.name + " fell off the mountain");
+                    D.GameLog("Ice: " + player.PlayerData.PlayerName + " fell off the mountain");
                     player.Fall();
                 }
             }
@@ -210,7 +210,7 @@ namespace Frantics.Ice
 
             List<IcePlayer> alive = Players.Cast<IcePlayer>().Where(p => p.IsAlive).ToList();
             D.GameLog("Ice: round " + SceneContext.GameState.CurrentRound + " over (" + reason + "), on the mountain: "
-                + (alive.Count == 0 ? "nobody" : string.Join(", ", alive.Select(p => p.AvatarInfo.name).ToArray())));
+                + (alive.Count == 0 ? "nobody" : string.Join(", ", alive.Select(p => p.PlayerData.PlayerName).ToArray())));
 
             foreach (IcePlayer player in alive)
             {
