@@ -12,7 +12,8 @@ namespace Host
     /// <summary>
     /// The host's hand on the pad in the lobby: once the selection screens show, it presses the
     /// buttons a player would press to play the games of `--pack` (select the item, then submit it):
-    /// a quick game for one name, a new custom pack for several. Runs once per program run.
+    /// the fox's pick for a fox pick's id, a quick game for one name, a new custom pack for several.
+    /// Runs once per program run.
     /// </summary>
     public class PackChooser : MonoBehaviour
     {
@@ -50,7 +51,12 @@ namespace Host
             var flow = Screen<SelFlowTypeController>();
             yield return Shown(flow);
 
-            if (m_Games.Count == 1)
+            if (m_Games.Count == 1 && IsFoxPick(m_Games[0]))
+            {
+                // The game deals the fox picks out itself (the least played first), as it does for a player.
+                Press(Item<SelMenuButton>(flow, "fox"), "fox pick (" + m_Games[0] + " asked for)");
+            }
+            else if (m_Games.Count == 1)
             {
                 yield return QuickGame(flow, m_Games[0]);
             }
@@ -108,6 +114,13 @@ namespace Host
             var options = Screen<SelCustomOptionsController>();
             yield return Shown(options);
             Press(options.FindDefaultSelectable().GetComponent<Component>(), "play");
+        }
+
+        /// <summary>Whether the name is a fox pick's id: a pack of the fox's picks in Rules/Packs.</summary>
+        private static bool IsFoxPick(string name)
+        {
+            GameSelection pack = Resources.Load<GameSelection>("Rules/Packs/" + name);
+            return pack != null && pack.Mode == GameSelection.GameMode.FOX_PICKS && pack.FoxPicksID == name;
         }
 
         private T Screen<T>() where T : SelBaseScreenController
