@@ -81,11 +81,11 @@ namespace Host.Scenes
             ChuCameraController cameraController = SceneKit.Make<ChuCameraController>("ChuCameraController", context.transform);
             foreach (string module in new[] { "m_MainCameraModule", "m_MainCameraModuleWide", "m_RoundEndTrackingModule" })
             {
-                cameraController.Set(module, ServerLevel.CameraModule<RelativeTrackingCameraModule>(module.Substring(2), cameraController.transform));
+                cameraController.Set(module, Jog.Module<RelativeTrackingCameraModule>(module.Substring(2), cameraController.transform));
             }
             foreach (string module in new[] { "m_StartupCamera", "m_RoundEndModule" })
             {
-                cameraController.Set(module, ServerLevel.CameraModule<FixedCameraModule>(module.Substring(2), cameraController.transform));
+                cameraController.Set(module, Jog.Module<FixedCameraModule>(module.Substring(2), cameraController.transform));
             }
             cameraController.Fill();
             BoxCollider mattress = SceneKit.Make<BoxCollider>("Mattress", level);

@@ -37,9 +37,7 @@ namespace Host.Scenes
             SpawnRandomPosInsideRadius coinSpawner = SceneKit.Make<SpawnRandomPosInsideRadius>("CoinSpawner", coinPoint)
                 .Set("m_SpawnRadius", StageRadii[0]).Set("b_UseSpawnerPosition", true);
 
-            Frantics.TheFox.Fox foxHost = Walk.BuildFox(context.transform);
-            foxHost.FoxDramaController.gameObject.AddComponent<Animator>();
-            Transform fox = foxHost.transform;
+            Transform fox = Walk.BuildFox(context.transform).transform;
             fox.position = new Vector3(0f, PlateauHeight + 4f, -12f);
             Transform hand = SceneKit.Make("FoxHand", fox).transform;
             hand.localPosition = new Vector3(0.5f, 2f, 0f);
@@ -73,10 +71,10 @@ namespace Host.Scenes
 
             ServerLevel.Ui<IceServerUI>(context, null, settings => Widgets.ControlTutorials(settings, "MoveTutorial", "JumpTutorial"));
             IceCameraController cameraController = SceneKit.Make<IceCameraController>("IceCameraController", context.transform)
-                .Set("m_IntroFoxModule", ServerLevel.CameraModule<FixedCameraModule>("IntroFoxModule", context.transform));
+                .Set("m_IntroFoxModule", Jog.Module<FixedCameraModule>("IntroFoxModule", context.transform));
             foreach (string module in new[] { "m_TrackingModule", "m_CoinModule" })
             {
-                cameraController.Set(module, ServerLevel.CameraModule<RelativeTrackingCameraModule>(module.Substring(2), cameraController.transform));
+                cameraController.Set(module, Jog.Module<RelativeTrackingCameraModule>(module.Substring(2), cameraController.transform));
             }
             cameraController.Fill();
             ServerLevel.Part<IceTutorial>(context);

@@ -67,12 +67,6 @@ namespace Host.Scenes
             prefab.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
         }
 
-        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
-        public static T CameraModule<T>(string name, Transform parent) where T : BaseCameraModule
-        {
-            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
-        }
-
         /// <summary>
         /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
         /// that component's own references before the rest are filled, and settings gives the

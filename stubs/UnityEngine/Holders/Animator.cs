@@ -2,9 +2,9 @@
 // AnimatorControllerParameter, StateMachineBehaviour): a holder that keeps its parameters and, per layer, the state last
 // played. Nothing is simulated: no transitions run, triggers stay set until reset. A state's normalized time grows with
 // the animator's time (scaled or unscaled as updateMode says, times speed, plus manual Update steps) over its clip's
-// length (1 s when the controller has no clip of the state's name). An animator whose controller has clips starts in
-// the first one (its default state); the events of the base layer's clip are sent to the animator's object as its time
-// passes them (Engine.Step), each loop again for a looping clip.
+// length (1 s when the controller has no clip of the state's name); an animator starts in its controller's first clip when
+// its object becomes active. The events of the clip a state plays are called, as the engine does after Update, on the
+// scripts of the animator's object when its time passes theirs (UnityEngine.StandIn.Engine).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -110,7 +110,11 @@ namespace UnityEngine
             public int ShortNameHash;
             public double StartClock;
             public float StartNormalized;
+            public float EventsCalledTo;
         }
+
+        // The animators whose current states play clips with events.
+        private static readonly List<Animator> s_WithEvents = new List<Animator>();
 
         private List<string> m_LayerNames = new List<string> { BaseLayer };
         private List<float> m_LayerWeights = new List<float> { 1f };
@@ -336,7 +340,61 @@ namespace UnityEngine
             }
             state.StartClock = Clock;
             state.StartNormalized = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            state.EventsCalledTo = state.StartNormalized - 1e-6f;
             m_States[layer] = state;
+            AnimationClip clip = ClipOf(state);
+            if (clip != null && clip.events.Length > 0 && !s_WithEvents.Contains(this))
+            {
+                s_WithEvents.Add(this);
+            }
+        }
+
+        /// <summary>When its object becomes active, an animator whose base layer plays nothing starts in its controller's default state (its first clip).</summary>
+        internal void EnterDefaultState()
+        {
+            AnimationClip[] clips = runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0];
+            if (!m_States.ContainsKey(0) && clips.Length > 0 && clips[0] != null)
+            {
+                Enter(0, clips[0].name, 0, float.NegativeInfinity);
+            }
+        }
+
+        /// <summary>Called by the engine loop after Update: each animation event whose time the playing states passed since the last call.</summary>
+        internal static void CallEvents()
+        {
+            s_WithEvents.RemoveAll(a => a == null);
+            foreach (Animator animator in s_WithEvents.ToArray())
+            {
+                if (animator.isActiveAndEnabled)
+                {
+                    animator.CallOwnEvents();
+                }
+            }
+        }
+
+        private void CallOwnEvents()
+        {
+            foreach (KeyValuePair<int, LayerState> pair in new List<KeyValuePair<int, LayerState>>(m_States))
+            {
+                LayerState state = pair.Value;
+                AnimationClip clip = ClipOf(state);
+                float from = state.EventsCalledTo;
+                float to = NormalizedTime(pair.Key, state);
+                state.EventsCalledTo = to;
+                foreach (AnimationEvent e in clip != null ? clip.events : new AnimationEvent[0])
+                {
+                    // Once per pass of the clip over the event's time; a clip that does not loop passes once.
+                    float at = e.time / StateLength(state);
+                    int last = clip.isLooping ? (int)Math.Floor(to - at) : Math.Min(0, (int)Math.Floor(to - at));
+                    for (int pass = Math.Max(0, (int)Math.Floor(from - at) + 1); pass <= last; pass++)
+                    {
+                        foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
+                        {
+                            StandIn.Messages.Call(script, e.functionName);
+                        }
+                    }
+                }
+            }
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -407,59 +465,6 @@ namespace UnityEngine
                 return new AnimatorClipInfo[0];
             }
             return new[] { new AnimatorClipInfo { m_Clip = ClipOf(state), m_Weight = 1f } };
-        }
-
-        #endregion
-
-        #region Events
-
-        private LayerState m_EventsState;
-        private double m_EventsFiredUntil;
-
-        /// <summary>Sends the events of the base layer's clip that its time has passed since the last call.</summary>
-        internal void FireEvents()
-        {
-            if (!isActiveAndEnabled || runtimeAnimatorController == null)
-            {
-                return;
-            }
-            LayerState state;
-            if (!m_States.TryGetValue(0, out state))
-            {
-                AnimationClip[] clips = runtimeAnimatorController.animationClips;
-                if (clips.Length == 0 || clips[0] == null)
-                {
-                    return;
-                }
-                Enter(0, clips[0].name, 0, float.NegativeInfinity);
-                state = m_States[0];
-            }
-            AnimationClip clip = ClipOf(state);
-            float length = StateLength(state);
-            if (state != m_EventsState)
-            {
-                m_EventsState = state;
-                m_EventsFiredUntil = state.StartNormalized * length - 1e-6;
-            }
-            double now = NormalizedTime(0, state) * (double)length;
-            if (!clip.isLooping)
-            {
-                now = Math.Min(now, length);
-            }
-            AnimationEvent[] events = clip.events;
-            long lastLoop = clip.isLooping ? (long)Math.Floor(now / length) : 0;
-            for (long loop = (long)Math.Floor(Math.Max(m_EventsFiredUntil, 0) / length); loop <= lastLoop && events.Length > 0; loop++)
-            {
-                foreach (AnimationEvent e in events)
-                {
-                    double at = loop * (double)length + e.time;
-                    if (at > m_EventsFiredUntil && at <= now)
-                    {
-                        StandIn.Engine.SendMessage(gameObject, e.functionName, e.stringParameter);
-                    }
-                }
-            }
-            m_EventsFiredUntil = now;
         }
 
         #endregion

@@ -237,6 +237,10 @@ namespace UnityEngine.StandIn
 
         private static void ActivateComponent(Component c)
         {
+            if (c is Animator animator)
+            {
+                animator.EnterDefaultState();
+            }
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb == null)
             {
