@@ -47,6 +47,8 @@ namespace Host
         {
             // The lobby's everybody-ready button fills after 2.5 s of holding.
             { "Cust", new LevelHand { HoldSeconds = 3f } },
+            // The chute opens once the button has been held for the pull duration (ChuRules, 1.5 s).
+            { "Chu", new LevelHand { HoldSeconds = 2f } },
         };
 
         private static readonly LevelHand s_Default = new LevelHand();

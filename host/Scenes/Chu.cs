@@ -101,7 +101,7 @@ namespace Host.Scenes
             ClientLevel.Part<ChuNetworking>(context);
             ClientLevel.Part<ChuClientManager>(context);
             PressButton button = SceneKit.Template<PressButton>("ChuteButton");
-            button.gameObject.AddComponent<ButtonFillController>();
+            button.gameObject.AddComponent<ButtonFillController>().Fill();
             ClientLevel.Ui(context, ClientLevel.Specific<ChuClientUI>(ui => ui.Set("m_ButtonPrefab", button.Fill())));
             context.gameObject.SetActive(true);
         }

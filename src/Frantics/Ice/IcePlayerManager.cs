@@ -15,8 +15,6 @@ namespace Frantics.Ice
     /// </summary>
     public class IcePlayerManager : ServerPlayerManager, IIceSceneContextInjector
     {
-        private const byte JumpButtonId = 1;
-
         /// <summary>
         /// A player below this height has dropped off the mountain.
         /// </summary>
@@ -94,7 +92,7 @@ namespace Frantics.Ice
         private void OnButtonDownMessage(IceButtonDownMessageEvent e)
         {
             IcePlayer player = GetPlayerFromGuid(e.PlayerGuid) as IcePlayer;
-            if (!m_ControllsAreDisabled && player != null && e.Message.ButtonId == JumpButtonId)
+            if (!m_ControllsAreDisabled && player != null)
             {
                 player.Jump();
             }
