@@ -109,12 +109,19 @@ namespace Host.Scenes
         {
             BuildDistributor(core);
             var prefabs = new PlayerAvatarView[s_Animals.Length];
+            // A crown on the head, and the crowns stacked on it (each hangs by a joint from the one below); they stay where
+            // they are put, as nothing here simulates joints.
+            GameObject crown = Engine.CreatePrefab("Crown");
+            crown.AddComponent<Rigidbody>().isKinematic = true;
+            GameObject physicsCrown = Engine.CreatePrefab("PhysicsCrown");
+            physicsCrown.AddComponent<Rigidbody>().isKinematic = true;
+            physicsCrown.AddComponent<FixedJoint>();
             for (int i = 0; i < prefabs.Length; i++)
             {
                 GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
                 // The skeleton's head bone, which the game looks up by name: the crowns the player won sit there, the fox's eyes follow it.
                 SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform).transform.localPosition = Vector3.up * 1.5f;
-                prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Fill();
+                prefabs[i] = prefab.AddComponent<PlayerAvatarView>().Set("m_CrownPrefab", crown).Set("m_PhysicsCrownPrefab", physicsCrown).Fill();
             }
 
             var prefabList = ScriptableObject.CreateInstance<AvatarPrefabList>().Set("m_avatarPrefabs", prefabs);
