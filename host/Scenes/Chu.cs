@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Frantics.Chu;
 using Frantics.TheFox;
 using Frantics.UI;
+using Frantics.UIServer;
 using LansaRex.CameraSystem;
 using UnityEngine;
 
@@ -70,13 +71,14 @@ namespace Host.Scenes
                 .Set("m_FoxAtGround", foxAtGround)
                 .Fill();
 
-            ChuPlayerManager players = ServerLevel.Players<ChuPlayerManager, ChuPlayer, ChuAI>(context, false);
-            ServerLevel.PlayerBody(players);
-            players.Get<GameObject>("m_NPCPrefab").GetComponent<ChuAI>().Set("m_TimeToNextPositionRange", new Vector2(1f, 3f)).Empty("m_Target");
+            ServerLevel.Players<ChuPlayerManager, ChuPlayer, ChuAI>(context, false, null,
+                player => ServerLevel.PlayerBody(player),
+                ai => ai.Set("m_TimeToNextPositionRange", new Vector2(1f, 3f)).Empty("m_Target"));
 
-            ServerLevel.Ui<ChuServerUI>(context,
-                ui => ui.Set("m_GroundWarningContainer", GroundWarning(ui.transform)),
-                settings => Widgets.ControlTutorials(settings, "MoveTutorial", "DeployTutorial", "DynamiteTutorial"));
+            UIServerGeneric ui = ServerLevel.Ui<ChuServerUI>(context, chuUi => chuUi.Set("m_GroundWarningContainer", GroundWarning(chuUi.transform)));
+            ServerLevel.ControlTutorials(ui, "MoveTutorial", "DeployTutorial");
+            ServerLevel.TiltTutorial(ui, "MoveTutorial");
+            ServerLevel.SpecificTutorials(ui, "DynamiteTutorial");
             ServerLevel.Part<ChuServerSpecificAssets>(context);
             ChuCameraController cameraController = SceneKit.Make<ChuCameraController>("ChuCameraController", context.transform);
             foreach (string module in new[] { "m_MainCameraModule", "m_MainCameraModuleWide", "m_RoundEndTrackingModule" })

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Frantics.Ice;
 using Frantics.MiteMex;
 using Frantics.Spawners;
+using Frantics.UIServer;
 using LansaRex.CameraSystem;
 using UnityEngine;
 
@@ -60,16 +61,14 @@ namespace Host.Scenes
             Transform spawns = SceneKit.Make<SpawnInCircle>("PlayerSpawns", mountain)
                 .Set("m_SpawnRadius", StageRadii[0] * 0.5f).Set("m_SpawnPositionRadius", 1f).Set("b_UseSpawnerPosition", true).transform;
             spawns.position = new Vector3(0f, PlateauHeight + 0.05f, 0f);
-            IcePlayerManager players = ServerLevel.Players<IcePlayerManager, IcePlayer, IceAI>(context, false, manager => manager
-                .Set("m_PlayerSpawnManager", spawns.GetComponent<SpawnInCircle>())
-                .Set("m_FallHeight", PlateauHeight - 6f));
-            ServerLevel.PlayerBody(players);
-            players.Get<GameObject>("m_NPCPrefab").GetComponent<IceAI>()
-                .Set("m_TimeToNextPosition", new Vector2(1f, 3f))
-                .Set("m_JumpCooldown", new Vector2(2f, 6f))
-                .Empty("m_Target");
+            ServerLevel.Players<IcePlayerManager, IcePlayer, IceAI>(context, false,
+                manager => manager.Set("m_PlayerSpawnManager", spawns.GetComponent<SpawnInCircle>()).Set("m_FallHeight", PlateauHeight - 6f),
+                player => ServerLevel.PlayerBody(player),
+                ai => ai.Set("m_TimeToNextPosition", new Vector2(1f, 3f)).Set("m_JumpCooldown", new Vector2(2f, 6f)).Empty("m_Target"));
 
-            ServerLevel.Ui<IceServerUI>(context, null, settings => Widgets.ControlTutorials(settings, "MoveTutorial", "JumpTutorial"));
+            UIServerGeneric ui = ServerLevel.Ui<IceServerUI>(context);
+            ServerLevel.ControlTutorials(ui, "MoveTutorial", "JumpTutorial");
+            ServerLevel.TiltTutorial(ui, "MoveTutorial");
             IceCameraController cameraController = SceneKit.Make<IceCameraController>("IceCameraController", context.transform)
                 .Set("m_IntroFoxModule", Jog.Module<FixedCameraModule>("IntroFoxModule", context.transform));
             foreach (string module in new[] { "m_TrackingModule", "m_CoinModule" })

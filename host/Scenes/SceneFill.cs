@@ -46,6 +46,7 @@ namespace Host.Scenes
             { typeof(Frantics.Jog.JogAI), new[] { typeof(GalvoNor.AI.AISwipeMovement) } },
             { typeof(Frantics.Ice.IcePlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
             { typeof(Frantics.Chu.ChuAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
+            { typeof(Frantics.Flap.FlapAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerGuardArea) } },
             { typeof(Frantics.SelScreenNavigator), new[] { typeof(Canvas) } },
             { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
             { typeof(Frantics.SelMessagePanel), new[] { typeof(CanvasGroup), typeof(UnityEngine.UI.Image) } },

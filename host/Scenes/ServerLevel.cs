@@ -31,34 +31,76 @@ namespace Host.Scenes
             return SceneKit.Make<T>(typeof(T).Name, root.transform).Fill();
         }
 
-        /// <summary>The player manager with its player and AI prefabs (templates holding the level's player and AI classes).</summary>
-        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null)
+        /// <summary>
+        /// The player manager with its player and AI prefabs (templates holding the level's player and
+        /// AI classes); playerSetup and aiSetup give the prefabs what their own fields don't.
+        /// </summary>
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
+            System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            return Players<TManager, TPlayer>(root, canAddPlayers, setup, SceneKit.Prefab<TAI>().gameObject);
+            TAI ai = SceneKit.Prefab<TAI>();
+            aiSetup?.Invoke(ai);
+            return Players<TManager, TPlayer>(root, canAddPlayers, setup, ai.gameObject, playerSetup);
         }
 
         /// <summary>The player manager of a level without AI (no NPC prefab: the AI players stand as the level's players).</summary>
-        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null)
+        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null,
+            System.Action<TPlayer> playerSetup = null)
             where TManager : Component where TPlayer : Component
         {
-            GameObject player = SceneKit.Prefab<TPlayer>().gameObject;
+            TPlayer player = SceneKit.Prefab<TPlayer>();
+            playerSetup?.Invoke(player);
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", player)
+                .Set("m_PlayerPrefab", player.gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
             // Set after the fill: a level without AI keeps it empty.
             return manager.Fill().Set("m_NPCPrefab", ai);
         }
 
-        /// <summary>
-        /// The body of the manager's player prefab, as the game's physics layers know it: tagged
-        /// and layered as a player, a capsule of the given height standing on its feet, kept
-        /// upright.
-        /// </summary>
-        public static void PlayerBody(Component manager, float height = 1.2f)
+        /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
+        public static void ControlTutorials(UIServerGeneric ui, params string[] identifiers)
         {
-            GameObject prefab = manager.Get<GameObject>("m_PlayerPrefab");
+            ui.Setting.Set("m_ControlTutorial", TutorialSetups(identifiers));
+        }
+
+        /// <summary>The level's specific tutorial animations (shown when something particular happens), by their identifiers.</summary>
+        public static void SpecificTutorials(UIServerGeneric ui, params string[] identifiers)
+        {
+            ui.Setting.Set("m_SpecificTutorialAnimations", TutorialSetups(identifiers));
+        }
+
+        /// <summary>A control tutorial that teaches tilting: its animation first has the phones calibrate their tilt.</summary>
+        public static void TiltTutorial(UIServerGeneric ui, string identifier)
+        {
+            ui.Setting.Get<System.Collections.Generic.List<TutorialAnimationSetup>>("m_ControlTutorial")
+                .Find(s => s.Identifier == identifier).AnimationItemPrefab = Widgets.TiltTutorialAnimationItem();
+        }
+
+        private static System.Collections.Generic.List<TutorialAnimationSetup> TutorialSetups(string[] identifiers)
+        {
+            var item = Widgets.TutorialAnimationItem();
+            var setups = new System.Collections.Generic.List<TutorialAnimationSetup>();
+            foreach (string identifier in identifiers)
+            {
+                setups.Add(new TutorialAnimationSetup
+                {
+                    Identifier = identifier,
+                    AnimationItemPrefab = item,
+                    SpriteChangeList = new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>(),
+                });
+            }
+            return setups;
+        }
+
+        /// <summary>
+        /// The body of a player prefab, as the game's physics layers know it: tagged and layered as
+        /// a player, a capsule of the given height standing on its feet, kept upright.
+        /// </summary>
+        public static void PlayerBody(Component player, float height = 1.2f)
+        {
+            GameObject prefab = player.gameObject;
             prefab.tag = "Player";
             prefab.layer = LayerMask.NameToLayer("GamePlayer");
             CapsuleCollider capsule = prefab.GetComponent<CapsuleCollider>();
@@ -69,25 +111,24 @@ namespace Host.Scenes
 
         /// <summary>
         /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
-        /// that component's own references before the rest are filled, and settings gives the
-        /// level's values of the settings asset (its tutorial animations).
+        /// that component's own references before the rest are filled.
         /// </summary>
-        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null, System.Action<UIServerSettings> settings = null) where TSpecific : Component
+        public static UIServerGeneric Ui<TSpecific>(Component root, System.Action<TSpecific> setup = null) where TSpecific : Component
         {
             GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
             go.AddComponent<Canvas>();
             TSpecific specific = go.AddComponent<TSpecific>();
             setup?.Invoke(specific);
             specific.Fill();
-            UIServerGeneric generic = go.AddComponent<UIServerGeneric>();
-            if (settings != null)
-            {
-                UIServerSettings asset = ScriptableObject.CreateInstance<UIServerSettings>();
-                asset.name = root.gameObject.name + "_UIServerSettings";
-                settings(asset);
-                generic.Set("m_Setting", asset);
-            }
-            return generic.Fill();
+            return go.AddComponent<UIServerGeneric>().Fill();
+        }
+
+        /// <summary>The TV's generic UI on a canvas, which finds the level's own UI where the scene holds it under the root.</summary>
+        public static UIServerGeneric Ui(Component root)
+        {
+            GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
+            go.AddComponent<Canvas>();
+            return go.AddComponent<UIServerGeneric>().Fill();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections;
 using Frantics;
 using Frantics.UI;
@@ -83,6 +84,42 @@ namespace Host.Scenes
             return widget;
         }
 
+        /// <summary>
+        /// A tutorial animation shown on the TV (the phone and its hint): its show state's clip tells,
+        /// on the UI's own clock, that the phone's loop has started (at 1 s) and that it has played
+        /// once (at 2 s).
+        /// </summary>
+        public static Frantics.UIServer.UITutorialAnimationItem TutorialAnimationItem()
+        {
+            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>();
+            Animator animator = item.GetComponent<Animator>();
+            animator.SetBool("Show", false);
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            var show = new AnimationClip { name = "Show" }.Set("m_Length", 2f);
+            show.events = new[]
+            {
+                new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
+                new AnimationEvent { functionName = "SetEnd", time = 2f },
+            };
+            animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { show });
+            item.gameObject.AddComponent<BoolTransition>().State = "Show";
+            return item.Fill();
+        }
+
+        /// <summary>
+        /// The tutorial animation of a tilt lesson: as TutorialAnimationItem, and first (at 0.5 s) it asks
+        /// the phones to calibrate their tilt, waiting until they have.
+        /// </summary>
+        public static Frantics.UIServer.UITutorialAnimationItem TiltTutorialAnimationItem()
+        {
+            var item = TutorialAnimationItem();
+            AnimationClip show = item.GetComponent<Animator>().runtimeAnimatorController.animationClips[0];
+            var events = new List<AnimationEvent> { new AnimationEvent { functionName = "TriggerClientGyroCalibration", time = 0.5f } };
+            events.AddRange(show.events);
+            show.events = events.ToArray();
+            return item;
+        }
+
         /// <summary>The distance gauge: its end icons are images, and so is the marker template (hidden) that each marker copies.</summary>
         public static DistanceIndicator DistanceIndicator()
         {
@@ -94,52 +131,6 @@ namespace Host.Scenes
             GameObject marker = SceneKit.Ui<UnityEngine.UI.Image>("Marker", indicator.transform).gameObject;
             marker.SetActive(false);
             return indicator.Set("m_MarkerTemplate", marker).Fill();
-        }
-
-        /// <summary>
-        /// A tutorial animation of the TV: its item's animator plays (in real time) a clip whose
-        /// events call the given functions of the item one second apart, then SetEnd (the end of
-        /// the run).
-        /// </summary>
-        public static Frantics.UIServer.TutorialAnimationSetup TutorialAnimation(string identifier, params string[] events)
-        {
-            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>(identifier);
-            Animator animator = item.GetComponent<Animator>() ?? item.gameObject.AddComponent<Animator>();
-            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
-            var clip = new AnimationClip { name = identifier };
-            var clipEvents = new AnimationEvent[events.Length + 1];
-            for (int i = 0; i <= events.Length; i++)
-            {
-                clipEvents[i] = new AnimationEvent { functionName = i < events.Length ? events[i] : "SetEnd", time = i + 1f };
-            }
-            clip.events = clipEvents;
-            var controller = new RuntimeAnimatorController { name = identifier };
-            animator.runtimeAnimatorController = controller.Set("m_AnimationClips", new[] { clip.Set("m_Length", events.Length + 1f) });
-            return new Frantics.UIServer.TutorialAnimationSetup
-            {
-                Identifier = identifier,
-                AnimationItemPrefab = item.Fill(),
-                HeaderText = identifier,
-                MessageText = identifier,
-                SpriteChangeList = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup.SpriteChange>(),
-            };
-        }
-
-        /// <summary>
-        /// A tilt-and-button game's tutorial animations: how to win, the tilt lesson (which asks
-        /// the phones to calibrate), the button lesson (whose phone part loops), and the game's
-        /// specific ones.
-        /// </summary>
-        public static void ControlTutorials(Frantics.UIServer.UIServerSettings settings, string tilt, string button, params string[] specific)
-        {
-            var controls = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup>
-            {
-                TutorialAnimation(tilt, "TriggerClientGyroCalibration"),
-                TutorialAnimation(button, "TriggerPhoneAnimationStartLoop"),
-            };
-            settings.Set("m_HowToWinTutorial", TutorialAnimation("HowToWin"))
-                .Set("m_ControlTutorial", controls)
-                .Set("m_SpecificTutorialAnimations", System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(specific, name => TutorialAnimation(name))));
         }
 
         /// <summary>The phone's ready button: a button with a label and the glow that calls for a press.</summary>
@@ -159,15 +150,6 @@ namespace Host.Scenes
             WalkTextBubble bubble = SceneKit.Template<WalkTextBubble>("TextBubble");
             SceneKit.Make("Text", bubble.transform).AddComponent<TMPro.TextMeshProUGUI>();
             return bubble.Fill();
-        }
-
-        /// <summary>The phone's settings panel: its leave-game page fades with a canvas group of its own.</summary>
-        public static ClientSettingsPanel SettingsPanel()
-        {
-            ClientSettingsPanel panel = SceneKit.Template<ClientSettingsPanel>("SettingsPanel");
-            CanvasGroup leave = SceneKit.Ui<CanvasGroup>("LeaveGamePanel", panel.transform);
-            SceneKit.Make("Text", leave.transform).AddComponent<TMPro.TextMeshProUGUI>();
-            return panel.Set("m_LeaveGamePanel", leave.GetComponent<RectTransform>()).Fill();
         }
     }
 }

@@ -2,9 +2,8 @@
 // AnimatorControllerParameter, StateMachineBehaviour): a holder that keeps its parameters and, per layer, the state last
 // played. Nothing is simulated: no transitions run, triggers stay set until reset. A state's normalized time grows with
 // the animator's time (scaled or unscaled as updateMode says, times speed, plus manual Update steps) over its clip's
-// length (1 s when the controller has no clip of the state's name); an animator starts in its controller's first clip when
-// its object becomes active. The events of the clip a state plays are called, as the engine does after Update, on the
-// scripts of the animator's object when its time passes theirs (UnityEngine.StandIn.Engine).
+// length (1 s when the controller has no clip of the state's name). The events of the clip a state plays are called, as
+// the engine does after Update, on the scripts of the animator's object when its time passes theirs (UnityEngine.StandIn.Engine).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -346,16 +345,6 @@ namespace UnityEngine
             if (clip != null && clip.events.Length > 0 && !s_WithEvents.Contains(this))
             {
                 s_WithEvents.Add(this);
-            }
-        }
-
-        /// <summary>When its object becomes active, an animator whose base layer plays nothing starts in its controller's default state (its first clip).</summary>
-        internal void EnterDefaultState()
-        {
-            AnimationClip[] clips = runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : new AnimationClip[0];
-            if (!m_States.ContainsKey(0) && clips.Length > 0 && clips[0] != null)
-            {
-                Enter(0, clips[0].name, 0, float.NegativeInfinity);
             }
         }
 
