@@ -48,6 +48,8 @@ namespace Host
         {
             // The lobby's everybody-ready button fills after 2.5 s of holding.
             { "Cust", new LevelHand { HoldSeconds = 3f } },
+            // The chute opens once the button has been held for the pull duration (ChuRules, 1.5 s).
+            { "Chu", new LevelHand { HoldSeconds = 2f } },
             // Hot's speeder drives the vehicle only while it is held.
             { "Hot", new LevelHand { HoldSeconds = 3f } },
             // The bike rides while the action button is held and slows down once it is let go.

@@ -17,6 +17,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Bike"), Bike.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Flap"), Flap.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("End"), End.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Ice"), Ice.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Chu"), Chu.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Hot"), Hot.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
@@ -29,6 +31,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Bike"), Bike.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Flap"), Flap.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Ice"), Ice.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Chu"), Chu.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }
     }

@@ -106,6 +106,21 @@ namespace Host.Scenes
         }
 
         /// <summary>
+        /// The body of a player prefab, as the game's physics layers know it: tagged and layered as
+        /// a player, a capsule of the given height standing on its feet, kept upright.
+        /// </summary>
+        public static void PlayerBody(Component player, float height = 1.2f)
+        {
+            GameObject prefab = player.gameObject;
+            prefab.tag = "Player";
+            prefab.layer = LayerMask.NameToLayer("GamePlayer");
+            CapsuleCollider capsule = prefab.GetComponent<CapsuleCollider>();
+            capsule.height = height;
+            capsule.center = new Vector3(0f, height * 0.5f, 0f);
+            prefab.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+        }
+
+        /// <summary>
         /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
         /// that component's own references before the rest are filled.
         /// </summary>
