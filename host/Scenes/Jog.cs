@@ -34,9 +34,9 @@ namespace Host.Scenes
             JogCameraController camera = SceneKit.Make<JogCameraController>("JogCameraController", context.transform);
             foreach (string module in new[] { "m_IntroFoxNearModule", "m_IntroFoxFarModule", "m_GameCamera" })
             {
-                camera.Set(module, Module<RelativeTrackingCameraModule>(module.Substring(2), camera.transform));
+                camera.Set(module, ServerLevel.CameraModule<RelativeTrackingCameraModule>(module.Substring(2), camera.transform));
             }
-            FadeOverlayAdditiveModule fade = Module<FadeOverlayAdditiveModule>("FadeModule", camera.transform);
+            FadeOverlayAdditiveModule fade = ServerLevel.CameraModule<FadeOverlayAdditiveModule>("FadeModule", camera.transform);
             SceneKit.Make<Canvas>("FadeCanvas", fade.transform).gameObject.AddComponent<UnityEngine.UI.Image>();
             camera.Set("m_FadeModule", fade).Set("m_FollowObject", SceneKit.Make("FollowObject", frame.transform)).Fill();
             Walk.BuildFox(context.transform);
@@ -44,12 +44,6 @@ namespace Host.Scenes
             ServerLevel.Part<JogServerSpecificAssets>(context);
             ServerLevel.Part<JogTutorialManager>(context);
             context.gameObject.SetActive(true);
-        }
-
-        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
-        private static T Module<T>(string name, Transform parent) where T : BaseCameraModule
-        {
-            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
         }
 
         /// <summary>Six lanes side by side, one unit apart, each with the point its player stands on.</summary>

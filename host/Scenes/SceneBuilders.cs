@@ -12,6 +12,7 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), () => Cust.BuildServer(options));
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Kings"), Kings.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), Cust.BuildClient);

@@ -35,7 +35,16 @@ namespace Host.Scenes
         public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            GameObject player = SceneKit.Prefab<TPlayer>().gameObject;
+            return Players<TManager, TPlayer, TAI>(root, canAddPlayers, null, setup);
+        }
+
+        /// <summary>As above; playerSetup sets the player prefab's own values before the rest are filled.</summary>
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TPlayer> playerSetup, System.Action<TManager> setup)
+            where TManager : Component where TPlayer : Component where TAI : Component
+        {
+            TPlayer template = SceneKit.Template<TPlayer>();
+            playerSetup?.Invoke(template);
+            GameObject player = template.Fill().gameObject;
             GameObject ai = SceneKit.Prefab<TAI>().gameObject;
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
                 .Set("m_PlayerPrefab", player)
@@ -43,6 +52,33 @@ namespace Host.Scenes
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
             return manager.Fill();
+        }
+
+        /// <summary>
+        /// A player that the physics keeps upright, whose capsule reaches a little below its feet
+        /// (so that it stands just above the ground it rests on).
+        /// </summary>
+        public static void Upright(Component player)
+        {
+            player.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
+            player.GetComponent<CapsuleCollider>().center = new Vector3(0f, 0.9f, 0f);
+        }
+
+        /// <summary>Spawn points on a circle of the given diameter around the middle, at a height, facing the middle.</summary>
+        public static SpawnInCircle SpawnCircle(Transform parent, string name, float diameter, float height, float offset)
+        {
+            SpawnInCircle circle = SceneKit.Make<SpawnInCircle>(name, parent)
+                .Set("m_SpawnRadius", diameter)
+                .Set("m_Offset", offset)
+                .Set("b_UseSpawnerPosition", true);
+            circle.transform.position = new Vector3(0f, height, 0f);
+            return circle;
+        }
+
+        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
+        public static T CameraModule<T>(string name, Transform parent) where T : BaseCameraModule
+        {
+            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
         }
 
         /// <summary>

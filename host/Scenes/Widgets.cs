@@ -67,6 +67,29 @@ namespace Host.Scenes
             return widget;
         }
 
+        /// <summary>
+        /// A tutorial animation of the level, shown by an item whose clip reaches the phone's loop
+        /// after a second and ends after two; a movement tutorial first asks the phones to
+        /// calibrate their tilt (the clip waits for them).
+        /// </summary>
+        public static Frantics.UIServer.TutorialAnimationSetup TutorialAnimation(string identifier, bool calibrates = false)
+        {
+            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>(identifier + "Animation");
+            // The item's controller has the "Show" parameter that starts its clip.
+            item.GetComponent<Animator>().SetBool("Show", false);
+            TutorialClip clip = item.gameObject.AddComponent<TutorialClip>();
+            clip.Functions = calibrates
+                ? new[] { "TriggerClientGyroCalibration", "TriggerPhoneAnimationStartLoop", "SetEnd" }
+                : new[] { "TriggerPhoneAnimationStartLoop", "SetEnd" };
+            clip.Times = calibrates ? new[] { 0.5f, 1f, 2f } : new[] { 1f, 2f };
+            return new Frantics.UIServer.TutorialAnimationSetup
+            {
+                Identifier = identifier,
+                AnimationItemPrefab = item.Fill(),
+                SpriteChangeList = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup.SpriteChange>(),
+            };
+        }
+
         /// <summary>The phone's ready button: a button with a label and the glow that calls for a press.</summary>
         public static UnityEngine.UI.Button ReadyButton()
         {

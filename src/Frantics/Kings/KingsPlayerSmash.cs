@@ -87,8 +87,8 @@ namespace Frantics.Kings {
 
 		void EnableClubCollision(bool enabled) {
 			// Assumes the club object has at least one Collider in its children; with none, this
-			// throws.
-			Collider bikeColl = ((KingsPlayer)(m_ServerPlayer)).JugglingClub.GetComponentInChildren<Collider>();
+			// throws. The club may be hidden (the tutorial hides it), so inactive ones count.
+			Collider bikeColl = ((KingsPlayer)(m_ServerPlayer)).JugglingClub.GetComponentInChildren<Collider>(true);
 			bikeColl.enabled = enabled;
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in for the engine's 3D joints (UnityEngine: Joint, FixedJoint, HingeJoint, SpringJoint, JointMotor, JointSpring,
-// JointLimits): holders of their settings; nothing is simulated.
+// JointLimits): holders of their settings. The one piece simulated: a joint with no connected body holds its body to the
+// world (Rigidbody.Integrate and the physics step treat it as kinematic); nothing else.
 namespace UnityEngine
 {
     public struct JointMotor

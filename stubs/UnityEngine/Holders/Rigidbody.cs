@@ -1,8 +1,10 @@
-// Stand-in for the engine's Rigidbody (UnityEngine). Forces change the kept velocity at once as the force mode says
-// (Force/Acceleration over one fixed step, Impulse/VelocityChange immediately; the mass divides Force and Impulse);
+// Stand-in for the engine's Rigidbody (UnityEngine). Forces change the velocity as the force mode says (Force/Acceleration
+// over one fixed step, Impulse/VelocityChange at once; the mass divides Force and Impulse); as in the engine, the linear
+// ones are kept until the next physics step adds them, so setting the velocity meanwhile does not cancel them;
 // position and rotation are the transform's. Each physics step (Simulation) a body that is not kinematic integrates:
 // gravity if useGravity, drag and angular drag, the constraints, then it moves by its velocity and turns by its angular
-// velocity; MovePosition/MoveRotation take effect at that step (a kinematic body moves only so).
+// velocity; MovePosition/MoveRotation take effect at that step (a kinematic body moves only so). A joint on the body's object
+// with no connected body holds it to the world: it stays where it is and is not pushed, as a kinematic body.
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -48,6 +50,8 @@ namespace UnityEngine
     public class Rigidbody : Component, ISimulatedBody
     {
         private Vector3 m_Velocity;
+        // The velocity change of the forces added since the last physics step.
+        private Vector3 m_PendingVelocity;
         private Vector3 m_AngularVelocity;
         private float m_Mass = 1f;
         private bool m_Sleeping;
@@ -166,7 +170,7 @@ namespace UnityEngine
                 return;
             }
             m_Sleeping = false;
-            m_Velocity += Mask(VelocityChange(force, mode), constraints,
+            m_PendingVelocity += Mask(VelocityChange(force, mode), constraints,
                 RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
         }
 
@@ -258,9 +262,9 @@ namespace UnityEngine
                 transform.rotation = m_TurnTo;
             }
             m_HasMoveTo = m_HasTurnTo = false;
-            if (!isKinematic)
+            if (!isKinematic && !HeldToWorld)
             {
-                Vector3 velocity = useGravity ? m_Velocity + Physics.gravity * dt : m_Velocity;
+                Vector3 velocity = m_Velocity + m_PendingVelocity + (useGravity ? Physics.gravity * dt : Vector3.zero);
                 m_Velocity = Mask(velocity / (1f + drag * dt), constraints,
                     RigidbodyConstraints.FreezePositionX, RigidbodyConstraints.FreezePositionY, RigidbodyConstraints.FreezePositionZ);
                 angularVelocity = Mask(m_AngularVelocity / (1f + angularDrag * dt), constraints,
@@ -271,12 +275,23 @@ namespace UnityEngine
                     transform.rotation = Quaternion.AngleAxis(m_AngularVelocity.magnitude * dt * Mathf.Rad2Deg, m_AngularVelocity.normalized) * transform.rotation;
                 }
             }
+            m_PendingVelocity = Vector3.zero;
             m_Moved = transform.position - start;
+        }
+
+        /// <summary>A joint with no connected body holds the body to the world.</summary>
+        private bool HeldToWorld
+        {
+            get
+            {
+                Joint joint = GetComponent<Joint>();
+                return joint != null && joint.connectedBody == null;
+            }
         }
 
         bool ISimulatedBody.Moves
         {
-            get { return !isKinematic; }
+            get { return !isKinematic && !HeldToWorld; }
         }
 
         Vector3 ISimulatedBody.Velocity
