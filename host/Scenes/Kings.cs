@@ -36,8 +36,8 @@ namespace Host.Scenes
             }
             ServerLevel.Part<KingsGameState>(context);
             ServerLevel.Players<KingsPlayerManager, KingsPlayer, KingsAI>(context, false,
-                player => player.Set("m_JugglingClub", Club(player.transform)),
-                manager => manager.Set("m_Cannons", cannons.ToArray()).Set("m_PlayerSpawnManager", Spawns(manager.transform)));
+                manager => manager.Set("m_Cannons", cannons.ToArray()).Set("m_PlayerSpawnManager", Spawns(manager.transform)),
+                player => player.Set("m_JugglingClub", Club(player.transform)));
             ServerLevel.Ui<UIServerGameSpecific>(context).Setting.Set("m_ControlTutorial", new List<TutorialAnimationSetup>
             {
                 Widgets.TutorialAnimation("Movement", true), Widgets.TutorialAnimation("HitTutorial"), Widgets.TutorialAnimation("ShootTutorial"),
@@ -57,7 +57,7 @@ namespace Host.Scenes
         /// <summary>The floor and the walls (ground the players land on) and the box they must stay inside.</summary>
         private static void Ground(Transform root)
         {
-            Solid("Floor", root, new Vector3(0f, -0.5f, 0f), new Vector3(30f, 1f, 4f));
+            ServerLevel.Ground(root, 30f, 4f);
             Solid("WallLeft", root, new Vector3(-14.5f, 20f, 0f), new Vector3(1f, 42f, 4f));
             Solid("WallRight", root, new Vector3(14.5f, 20f, 0f), new Vector3(1f, 42f, 4f));
             BoxCollider safe = SceneKit.Make<BoxCollider>("SafeTrigger", root);
@@ -159,7 +159,6 @@ namespace Host.Scenes
                 .Set("m_WinPOI", meter.transform);
             Walk.BuildFox(context.transform);
             Frantics.TheFox.Fox fox = context.GetComponentInChildren<Frantics.TheFox.Fox>(true);
-            fox.GetComponentInChildren<Frantics.TheFox.FoxDramaController>(true).gameObject.AddComponent<Animator>();
             GameObject trapez = SceneKit.Make("Trapez", fox.transform);
             trapez.transform.position = new Vector3(0f, 12f, 0f);
             fox.Set("m_UseSwing", true).Set("m_Trapez", trapez);
