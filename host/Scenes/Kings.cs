@@ -54,6 +54,16 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
+        /// <summary>Kings_client: the phone's launcher aims and fires its cannon, its tilt steers, its button swings the club.</summary>
+        public static void BuildClient()
+        {
+            KingsClientSceneContext context = ClientLevel.Root<KingsClientSceneContext>("Kings_client");
+            ClientLevel.Part<KingsNetworking>(context);
+            ClientLevel.Part<KingsClientManager>(context);
+            ClientLevel.Ui(context);
+            context.gameObject.SetActive(true);
+        }
+
         /// <summary>The floor and the walls (ground the players land on) and the box they must stay inside.</summary>
         private static void Ground(Transform root)
         {

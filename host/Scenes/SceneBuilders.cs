@@ -13,6 +13,7 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Kings"), Kings.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Lock"), Lock.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("End"), End.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Hot"), Hot.BuildServer);
 
@@ -20,6 +21,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), Cust.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Kings"), Kings.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Lock"), Lock.BuildClient);
         }
     }
 }

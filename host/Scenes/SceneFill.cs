@@ -46,6 +46,8 @@ namespace Host.Scenes
             { typeof(Frantics.Jog.JogAI), new[] { typeof(GalvoNor.AI.AISwipeMovement) } },
             { typeof(Frantics.Kings.KingsPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController), typeof(Frantics.Kings.KingsPlayerSmash), typeof(Frantics.Kings.KingsPlayerAirControl) } },
             { typeof(Frantics.Kings.KingsAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
+            { typeof(Frantics.Lock.LockPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
+            { typeof(Frantics.Lock.LockAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
             { typeof(Frantics.SelScreenNavigator), new[] { typeof(Canvas) } },
             { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
             { typeof(Frantics.SelMessagePanel), new[] { typeof(CanvasGroup), typeof(UnityEngine.UI.Image) } },

@@ -141,6 +141,7 @@ namespace Frantics.Lock
             cachedRigidbody.velocity = Vector3.up * LockRules.Instance.DeathForceMultiplier;
             TimeManager.Instance.StartSlowMo(LockRules.Instance.DeathSlowMoTimeScale, LockRules.Instance.DeathSlowMoDuration);
 
+            D.GameLog("LockPlayer: " + PlayerData.PlayerName + " killed by a bomb, " + SceneContext.PlayerManager.AlivePlayers.Count + " left");
             KNEvents.Instance.Raise(new Lock_PlayerKilled { PlayerGuid = Guid });
         }
         #endregion
@@ -162,7 +163,10 @@ namespace Frantics.Lock
         /// </summary>
         public bool PickupBomb(LockBomb bomb)
         {
-            if (m_CarriedBombs.Contains(bomb) || !bomb.CanBePickedUp())
+            // Bombs are taken only while the game is played (its round or the practice), not once a round is over.
+            FSMState gameState = LockSceneContext.GameState.CurrentState;
+            bool inPlay = gameState == GameStateBase.EGenericGameStates.ROUND || gameState == GameStateBase.EGenericGameStates.PRACTICE;
+            if (!inPlay || m_CarriedBombs.Contains(bomb) || !bomb.CanBePickedUp())
             {
                 return false;
             }
