@@ -46,6 +46,16 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
+        /// <summary>Jog_client: the phone's swipe area (lanes left and right, jump up, slide down) and the generic screens.</summary>
+        public static void BuildClient()
+        {
+            JogClientSceneContext context = ClientLevel.Root<JogClientSceneContext>("Jog_client");
+            ClientLevel.Part<JogNetworking>(context);
+            ClientLevel.Part<JogClientManager>(context);
+            ClientLevel.Ui(context, ClientLevel.Specific<JogClientUI>());
+            context.gameObject.SetActive(true);
+        }
+
         /// <summary>Six lanes side by side, one unit apart, each with the point its player stands on.</summary>
         private static JogLaneManager LaneManager(Transform frame)
         {

@@ -23,6 +23,7 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Kings"), Kings.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Lock"), Lock.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }
     }
 }
