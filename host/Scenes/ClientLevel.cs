@@ -92,6 +92,7 @@ namespace Host.Scenes
                 .Set("m_ReadyButtonPrefab", Widgets.ReadyButton())
                 .Set("m_SettingsPanelPrefab", ClientSettings.Panel())
                 .Set("m_ActionSwipePrefab", SwipeArea())
+                .Set("m_ActionLauncherPrefab", Launcher())
                 .Set("m_WiFiDisconnectionPanelPrefab", WiFiNotice())
                 .Fill();
         }
@@ -139,6 +140,20 @@ namespace Host.Scenes
                 markers[i] = SceneKit.Make("Direction" + i, swipe.transform);
             }
             return swipe.Set("m_SwipeDirectionImages", markers).Fill();
+        }
+
+        /// <summary>
+        /// The launcher: an image taking the touches, whose press starts the pull (the launcher follows the finger
+        /// from there and lets go when it lifts), and the dotted arc that a full pull reaches.
+        /// </summary>
+        private static ClientSwipeLauncher Launcher()
+        {
+            ClientSwipeLauncher launcher = SceneKit.Template<ClientSwipeLauncher>("ActionLauncher");
+            launcher.gameObject.AddComponent<Image>();
+            Trigger(launcher.gameObject.AddComponent<EventTrigger>(), EventTriggerType.PointerDown, launcher.StartSwipe);
+            Image reach = SceneKit.Ui<Image>("PartialDottedCircle", launcher.transform);
+            reach.rectTransform.sizeDelta = new Vector2(600f, 600f);
+            return launcher.Set("m_PartialDottedCircle", reach).Fill();
         }
 
         /// <summary>An entry of the trigger that calls the method when the event reaches it.</summary>

@@ -37,7 +37,7 @@ namespace Host.Scenes
             ServerLevel.Part<KingsGameState>(context);
             ServerLevel.Players<KingsPlayerManager, KingsPlayer, KingsAI>(context, false,
                 manager => manager.Set("m_Cannons", cannons.ToArray()).Set("m_PlayerSpawnManager", Spawns(manager.transform)),
-                player => player.Set("m_JugglingClub", Club(player.transform)));
+                Player);
             ServerLevel.Ui<UIServerGameSpecific>(context).Setting.Set("m_ControlTutorial", new List<TutorialAnimationSetup>
             {
                 Widgets.TutorialAnimation("Movement", true), Widgets.TutorialAnimation("HitTutorial"), Widgets.TutorialAnimation("ShootTutorial"),
@@ -68,13 +68,13 @@ namespace Host.Scenes
         private static void Ground(Transform root)
         {
             ServerLevel.Ground(root, 30f, 4f);
-            Solid("WallLeft", root, new Vector3(-14.5f, 20f, 0f), new Vector3(1f, 42f, 4f));
-            Solid("WallRight", root, new Vector3(14.5f, 20f, 0f), new Vector3(1f, 42f, 4f));
+            Solid("WallLeft", root, new Vector3(-14.5f, 30f, 0f), new Vector3(1f, 62f, 4f));
+            Solid("WallRight", root, new Vector3(14.5f, 30f, 0f), new Vector3(1f, 62f, 4f));
             BoxCollider safe = SceneKit.Make<BoxCollider>("SafeTrigger", root);
             safe.gameObject.AddComponent<KingsSafeTrigger>();
             safe.isTrigger = true;
-            safe.center = new Vector3(0f, 20f, 0f);
-            safe.size = new Vector3(30f, 46f, 10f);
+            safe.center = new Vector3(0f, 31f, 0f);
+            safe.size = new Vector3(30f, 68f, 10f);
         }
 
         private static BoxCollider Solid(string name, Transform parent, Vector3 position, Vector3 size)
@@ -143,6 +143,15 @@ namespace Host.Scenes
             SpawnInLine spawns = SceneKit.Make<SpawnInLine>("PlayerSpawns", parent);
             spawns.transform.position = new Vector3(-6f, 0f, 0f);
             return spawns.Set("m_LineLength", 12f);
+        }
+
+        /// <summary>A player whose capsule (a unit high, on its feet, as outside a cannon) holds its juggling club.</summary>
+        private static void Player(KingsPlayer player)
+        {
+            CapsuleCollider capsule = player.GetComponent<CapsuleCollider>();
+            capsule.height = 1f;
+            capsule.center = new Vector3(0f, 0.5f, 0f);
+            player.Set("m_JugglingClub", Club(player.transform));
         }
 
         /// <summary>The juggling club in the right hand: its hitting collider, tagged to hurt.</summary>

@@ -216,6 +216,7 @@ namespace Frantics.Lock
             m_LastDeployTimeStamp = Time.time;
             m_LastDeployedBomb = bomb;
 
+            D.GameLog("LockPlayer: " + PlayerData.PlayerName + (LockRules.Instance.PlayersThrowBombs ? " throws" : " places") + " a bomb");
             Vector3 forward = cachedTransform.forward;
             forward.y = 0f;
             forward.Normalize();
