@@ -186,12 +186,12 @@ namespace Frantics.Lock
             m_AvailableBombs = Mathf.Min(m_AvailableBombs + 1, LockRules.Instance.MaxBombCount);
         }
 
-        /// <summary>Drops every carried bomb unarmed.</summary>
+        /// <summary>Drops every carried bomb unarmed (not one that is blowing up in the player's hands).</summary>
         public void DefuseCarriedBombs()
         {
             List<LockBomb> bombs = new List<LockBomb>(m_CarriedBombs);
             m_CarriedBombs.Clear();
-            bombs.ForEach(b => b.Defuse());
+            bombs.FindAll(b => b.IsInState(LockBomb.EBombState.HELD)).ForEach(b => b.Defuse());
         }
 
         /// <summary>Puts every carried bomb away (back to its pool).</summary>
