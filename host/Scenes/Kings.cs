@@ -15,7 +15,7 @@ namespace Host.Scenes
     public static class Kings
     {
         private const float HillHeight = 4f;
-        private const float HillWidth = 6f;
+        private const float HillWidth = 5f;
         private static readonly float[] s_CannonX = { -7f, 7f, -10f, 10f, -12f, 12f };
 
         public static void BuildServer()
@@ -38,10 +38,7 @@ namespace Host.Scenes
             ServerLevel.Players<KingsPlayerManager, KingsPlayer, KingsAI>(context, false,
                 manager => manager.Set("m_Cannons", cannons.ToArray()).Set("m_PlayerSpawnManager", Spawns(manager.transform)),
                 Player);
-            ServerLevel.Ui<UIServerGameSpecific>(context).Setting.Set("m_ControlTutorial", new List<TutorialAnimationSetup>
-            {
-                Widgets.TutorialAnimation("Movement", true), Widgets.TutorialAnimation("HitTutorial"), Widgets.TutorialAnimation("ShootTutorial"),
-            });
+            ServerLevel.ControlTutorials(ServerLevel.Ui<UIServerGameSpecific>(context), "Movement", "HitTutorial", "ShootTutorial");
             Camera(context, meter);
             var lights = new Light[s_CannonX.Length];
             KingsLightsController lightsController = SceneKit.Make<KingsLightsController>("LightsController", context.transform);
@@ -172,9 +169,9 @@ namespace Host.Scenes
         {
             KingsCameraController camera = SceneKit.Make<KingsCameraController>("KingsCameraController", context.transform);
             camera.Set("m_WinMeterPIO", meter.gameObject)
-                .Set("m_GameplayCamera", ServerLevel.CameraModule<RelativeTrackingCameraModule>("GameplayCamera", camera.transform))
-                .Set("m_FoxIntroCameraModule", ServerLevel.CameraModule<FixedCameraModule>("FoxIntroCamera", camera.transform))
-                .Set("m_WinCameraModule", ServerLevel.CameraModule<FixedCameraModule>("WinCamera", camera.transform))
+                .Set("m_GameplayCamera", Jog.Module<RelativeTrackingCameraModule>("GameplayCamera", camera.transform))
+                .Set("m_FoxIntroCameraModule", Jog.Module<FixedCameraModule>("FoxIntroCamera", camera.transform))
+                .Set("m_WinCameraModule", Jog.Module<FixedCameraModule>("WinCamera", camera.transform))
                 .Set("m_WinPOI", meter.transform);
             Walk.BuildFox(context.transform);
             Frantics.TheFox.Fox fox = context.GetComponentInChildren<Frantics.TheFox.Fox>(true);

@@ -40,13 +40,13 @@ namespace Host.Scenes
                 manager => manager.Set("m_PlayerSpawnManager", ServerLevel.SpawnCircle(manager.transform, "PlayerSpawns", 8f, 0.1f, 0f)),
                 Ai(), Player);
             ServerLevel.Part<LockServerSpecificAssets>(context);
-            ServerLevel.Ui<LockServerUI>(context).Setting
-                .Set("m_ControlTutorial", new List<TutorialAnimationSetup> { Widgets.TutorialAnimation("Movement", true), Widgets.TutorialAnimation("ThrowBomb") })
-                .Set("m_SpecificTutorialAnimations", new List<TutorialAnimationSetup> { Widgets.TutorialAnimation("MergeBomb") });
+            UIServerGeneric ui = ServerLevel.Ui<LockServerUI>(context);
+            ServerLevel.ControlTutorials(ui, "Movement", "ThrowBomb");
+            ServerLevel.Tutorials(ui, "m_SpecificTutorialAnimations", "MergeBomb");
             LockCameraController camera = SceneKit.Make<LockCameraController>("LockCameraController", context.transform);
             foreach (string module in new[] { "m_FoxNearCamera", "m_FoxFarCamera", "m_GameCamera" })
             {
-                camera.Set(module, ServerLevel.CameraModule<FixedCameraModule>(module.Substring(2), camera.transform));
+                camera.Set(module, Jog.Module<FixedCameraModule>(module.Substring(2), camera.transform));
             }
             camera.Fill();
             LockAIManager ai = SceneKit.Make<LockAIManager>("LockAIManager", context.transform);

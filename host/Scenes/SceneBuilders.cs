@@ -14,12 +14,17 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Kings"), Kings.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Lock"), Lock.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Bike"), Bike.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Flap"), Flap.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("End"), End.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Hot"), Hot.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), Cust.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Hot"), Hot.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Bike"), Bike.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Flap"), Flap.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Kings"), Kings.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Lock"), Lock.BuildClient);

@@ -32,24 +32,28 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// The player manager with its player and AI prefabs (templates holding the level's player and AI classes);
-        /// playerSetup sets the player prefab's own values before the rest are filled.
+        /// The player manager with its player and AI prefabs (templates holding the level's player and
+        /// AI classes); playerSetup (before the player's references are filled) and aiSetup give the prefabs what their own fields don't.
         /// </summary>
-        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, System.Action<TPlayer> playerSetup = null)
+        public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
+            System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
             where TManager : Component where TPlayer : Component where TAI : Component
         {
-            return Players<TManager, TPlayer>(root, canAddPlayers, setup, SceneKit.Prefab<TAI>().gameObject, playerSetup);
+            TAI ai = SceneKit.Prefab<TAI>();
+            aiSetup?.Invoke(ai);
+            return Players<TManager, TPlayer>(root, canAddPlayers, setup, ai.gameObject, playerSetup);
         }
 
         /// <summary>The player manager of a level without AI (no NPC prefab: the AI players stand as the level's players).</summary>
-        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null, System.Action<TPlayer> playerSetup = null)
+        public static TManager Players<TManager, TPlayer>(Component root, bool canAddPlayers, System.Action<TManager> setup = null, GameObject ai = null,
+            System.Action<TPlayer> playerSetup = null)
             where TManager : Component where TPlayer : Component
         {
-            TPlayer template = SceneKit.Template<TPlayer>();
-            playerSetup?.Invoke(template);
-            GameObject player = template.Fill().gameObject;
+            TPlayer player = SceneKit.Template<TPlayer>();
+            playerSetup?.Invoke(player);
+            player.Fill();
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
-                .Set("m_PlayerPrefab", player)
+                .Set("m_PlayerPrefab", player.gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);
             setup?.Invoke(manager);
             // Set after the fill: a level without AI keeps it empty.
@@ -86,10 +90,27 @@ namespace Host.Scenes
             return circle;
         }
 
-        /// <summary>A camera module set up in the scene (marked initialised there), its references filled.</summary>
-        public static T CameraModule<T>(string name, Transform parent) where T : BaseCameraModule
+        /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
+        public static void ControlTutorials(UIServerGeneric ui, params string[] identifiers)
         {
-            return SceneKit.Make<T>(name, parent).Set("b_InitialisedInInspector", true).Fill();
+            Tutorials(ui, "m_ControlTutorial", identifiers);
+        }
+
+        /// <summary>The tutorial animations of a list of the UI's settings (control, specific), by their identifiers.</summary>
+        public static void Tutorials(UIServerGeneric ui, string list, params string[] identifiers)
+        {
+            var item = Widgets.TutorialAnimationItem();
+            var setups = new System.Collections.Generic.List<TutorialAnimationSetup>();
+            foreach (string identifier in identifiers)
+            {
+                setups.Add(new TutorialAnimationSetup
+                {
+                    Identifier = identifier,
+                    AnimationItemPrefab = item,
+                    SpriteChangeList = new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>(),
+                });
+            }
+            ui.Setting.Set(list, setups);
         }
 
         /// <summary>
@@ -103,6 +124,14 @@ namespace Host.Scenes
             TSpecific specific = go.AddComponent<TSpecific>();
             setup?.Invoke(specific);
             specific.Fill();
+            return go.AddComponent<UIServerGeneric>().Fill();
+        }
+
+        /// <summary>The TV's generic UI on a canvas, which finds the level's own UI where the scene holds it under the root.</summary>
+        public static UIServerGeneric Ui(Component root)
+        {
+            GameObject go = SceneKit.Make("UIServerGeneric", root.transform);
+            go.AddComponent<Canvas>();
             return go.AddComponent<UIServerGeneric>().Fill();
         }
     }

@@ -84,26 +84,25 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// A tutorial animation of the level, shown by an item whose clip reaches the phone's loop
-        /// after a second and ends after two; a movement tutorial first asks the phones to
-        /// calibrate their tilt (the clip waits for them).
+        /// A tutorial animation shown on the TV (the phone and its hint): its show state's clip tells,
+        /// on the UI's own clock, that the phone's loop has started (at 1 s) and that it has played
+        /// once (at 2 s).
         /// </summary>
-        public static Frantics.UIServer.TutorialAnimationSetup TutorialAnimation(string identifier, bool calibrates = false)
+        public static Frantics.UIServer.UITutorialAnimationItem TutorialAnimationItem()
         {
-            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>(identifier + "Animation");
-            // The item's controller has the "Show" parameter that starts its clip.
-            item.GetComponent<Animator>().SetBool("Show", false);
-            TutorialClip clip = item.gameObject.AddComponent<TutorialClip>();
-            clip.Functions = calibrates
-                ? new[] { "TriggerClientGyroCalibration", "TriggerPhoneAnimationStartLoop", "SetEnd" }
-                : new[] { "TriggerPhoneAnimationStartLoop", "SetEnd" };
-            clip.Times = calibrates ? new[] { 0.5f, 1f, 2f } : new[] { 1f, 2f };
-            return new Frantics.UIServer.TutorialAnimationSetup
+            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>();
+            Animator animator = item.GetComponent<Animator>();
+            animator.SetBool("Show", false);
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            var show = new AnimationClip { name = "Show" }.Set("m_Length", 2f);
+            show.events = new[]
             {
-                Identifier = identifier,
-                AnimationItemPrefab = item.Fill(),
-                SpriteChangeList = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup.SpriteChange>(),
+                new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
+                new AnimationEvent { functionName = "SetEnd", time = 2f },
             };
+            animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { show });
+            item.gameObject.AddComponent<BoolTransition>().State = "Show";
+            return item.Fill();
         }
 
         /// <summary>The phone's ready button: a button with a label and the glow that calls for a press.</summary>

@@ -69,7 +69,11 @@ namespace Frantics.Bike
             yield return new WaitForSeconds(0.2f);
             BikeSceneContext.SpecificCameraController.SetRaceCamera(-1);
             yield return new WaitForSeconds(1);
-            yield return SceneContext.Tutorial.PlayHowToWinTutorialAnimation();
+            // The how-to-win animation plays only in the tutorial, where the tutorial is enabled.
+            if (SceneContext.Config.IsTutorial)
+            {
+                yield return SceneContext.Tutorial.PlayHowToWinTutorialAnimation();
+            }
 
             //initial camera position and rotation
 			BikeSceneContext.SpecificCameraController.SetRaceCamera();
