@@ -59,9 +59,10 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
-        /// <summary>The player on its unicycle, whose seat (the attachment) takes the player's colour.</summary>
+        /// <summary>The player (its references filled) on its unicycle, whose seat (the attachment) takes the player's colour.</summary>
         private static void Player(PsychoPlayer player)
         {
+            player.Fill();
             SceneKit.Make<PlayerColoredRenderer>("Unicycle", player.transform.Find("AttachmentParent"));
             ServerLevel.Upright(player);
         }

@@ -14,6 +14,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Heavy"), Heavy.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Psycho"), Psycho.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Kings"), Kings.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Lock"), Lock.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Bike"), Bike.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Flap"), Flap.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("End"), End.BuildServer);
@@ -33,6 +35,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Ice"), Ice.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Chu"), Chu.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Kings"), Kings.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Lock"), Lock.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }
     }

@@ -33,7 +33,7 @@ namespace Host.Scenes
 
         /// <summary>
         /// The player manager with its player and AI prefabs (templates holding the level's player and
-        /// AI classes); playerSetup and aiSetup give the prefabs what their own fields don't.
+        /// AI classes); playerSetup (before the player's references are filled) and aiSetup give the prefabs what their own fields don't.
         /// </summary>
         public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
             System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
@@ -49,8 +49,9 @@ namespace Host.Scenes
             System.Action<TPlayer> playerSetup = null)
             where TManager : Component where TPlayer : Component
         {
-            TPlayer player = SceneKit.Prefab<TPlayer>();
+            TPlayer player = SceneKit.Template<TPlayer>();
             playerSetup?.Invoke(player);
+            player.Fill();
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
                 .Set("m_PlayerPrefab", player.gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);

@@ -232,11 +232,11 @@ namespace Frantics.PlayerComponents
         {
             base.OnDestroy();
 
-            // This goes through the lazy getter, so it can still query the scene UI while the
-            // object is being destroyed.
-            if (AvatarWidget != null)
+            // The widget this player holds goes with it; the scene UI is not asked again, as it may
+            // already be gone when the whole scene is unloaded.
+            if (m_AvatarWidget != null)
             {
-                Destroy(AvatarWidget.gameObject);
+                Destroy(m_AvatarWidget.gameObject);
             }
 
             if (m_AimingArrow != null)
