@@ -136,8 +136,6 @@ namespace Host.Scenes
             body.radius = 0.5f;
             body.height = 1f;
             body.center = Vector3.up * 0.5f;
-            // The goal collider is a trigger on the chair itself, in place of the plain one the fill gave.
-            Object.DestroyImmediate(player.GoalCollider.gameObject);
             SphereCollider goal = go.AddComponent<SphereCollider>();
             goal.isTrigger = true;
             goal.radius = 0.1f;

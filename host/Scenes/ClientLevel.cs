@@ -143,17 +143,17 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// The launcher: its start image, whose trigger starts the pull when a finger goes down on it, and the dotted
-        /// circle whose far edge, 1200 pixels off, is a full pull.
+        /// The launcher: an image taking the touches, whose press starts the pull (the launcher follows the finger
+        /// from there and lets go when it lifts), and the dotted arc that a full pull reaches.
         /// </summary>
         private static ClientSwipeLauncher Launcher()
         {
             ClientSwipeLauncher launcher = SceneKit.Template<ClientSwipeLauncher>("ActionLauncher");
-            Image start = SceneKit.Ui<Image>("StartImage", launcher.transform);
-            Trigger(start.gameObject.AddComponent<EventTrigger>(), EventTriggerType.PointerDown, launcher.StartSwipe);
-            Image circle = SceneKit.Ui<Image>("PartialDottedCircle", launcher.transform);
-            circle.rectTransform.sizeDelta = new Vector2(1200f, 1200f);
-            return launcher.Set("m_StartImage", start).Set("m_PartialDottedCircle", circle).Fill();
+            launcher.gameObject.AddComponent<Image>();
+            Trigger(launcher.gameObject.AddComponent<EventTrigger>(), EventTriggerType.PointerDown, launcher.StartSwipe);
+            Image reach = SceneKit.Ui<Image>("PartialDottedCircle", launcher.transform);
+            reach.rectTransform.sizeDelta = new Vector2(600f, 600f);
+            return launcher.Set("m_PartialDottedCircle", reach).Fill();
         }
 
         /// <summary>An entry of the trigger that calls the method when the event reaches it.</summary>

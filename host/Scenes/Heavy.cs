@@ -120,9 +120,10 @@ namespace Host.Scenes
             context.gameObject.SetActive(true);
         }
 
-        /// <summary>The player on skates (tinted in its colour), standing upright with its feet a little into its capsule.</summary>
+        /// <summary>The player (its references filled) on skates (tinted in its colour), standing upright with its feet a little into its capsule.</summary>
         private static void Player(HeavyPlayer player)
         {
+            player.Fill();
             foreach (AvatarItemAttacher skate in player.GetComponentsInChildren<AvatarItemAttacher>(true))
             {
                 skate.gameObject.AddComponent<PlayerColoredRenderer>();

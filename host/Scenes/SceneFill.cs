@@ -48,6 +48,12 @@ namespace Host.Scenes
             { typeof(Frantics.Heavy.HeavyAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget), typeof(GalvoNor.AI.AISteerGuardArea) } },
             { typeof(Frantics.Psycho.PsychoPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
             { typeof(Frantics.Psycho.PsychoAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
+            { typeof(Frantics.Ice.IcePlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
+            { typeof(Frantics.Chu.ChuAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
+            { typeof(Frantics.Kings.KingsPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController), typeof(Frantics.Kings.KingsPlayerSmash), typeof(Frantics.Kings.KingsPlayerAirControl) } },
+            { typeof(Frantics.Kings.KingsAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
+            { typeof(Frantics.Lock.LockPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
+            { typeof(Frantics.Lock.LockAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
             { typeof(Frantics.Flap.FlapAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerGuardArea) } },
             { typeof(Frantics.SelScreenNavigator), new[] { typeof(Canvas) } },
             { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
@@ -67,6 +73,7 @@ namespace Host.Scenes
             { typeof(Frantics.UIButtonsAvailable), Widgets.ButtonsAvailable },
             { typeof(PlayerAvatarWidget), Widgets.AvatarWidget },
             { typeof(Frantics.UIServer.UIRoundScoreScreen), Widgets.RoundScoreScreen },
+            { typeof(Frantics.UI.DistanceIndicator), Widgets.DistanceIndicator },
         };
 
         /// <summary>Prefabs held as plain objects whose copies the code expects to hold a component: made by their own builder, by field name.</summary>

@@ -33,7 +33,7 @@ namespace Host.Scenes
 
         /// <summary>
         /// The player manager with its player and AI prefabs (templates holding the level's player and
-        /// AI classes); playerSetup and aiSetup give the prefabs what their own fields don't.
+        /// AI classes); playerSetup (before the player's references are filled) and aiSetup give the prefabs what their own fields don't.
         /// </summary>
         public static TManager Players<TManager, TPlayer, TAI>(Component root, bool canAddPlayers, System.Action<TManager> setup = null,
             System.Action<TPlayer> playerSetup = null, System.Action<TAI> aiSetup = null)
@@ -49,8 +49,9 @@ namespace Host.Scenes
             System.Action<TPlayer> playerSetup = null)
             where TManager : Component where TPlayer : Component
         {
-            TPlayer player = SceneKit.Prefab<TPlayer>();
+            TPlayer player = SceneKit.Template<TPlayer>();
             playerSetup?.Invoke(player);
+            player.Fill();
             TManager manager = SceneKit.Make<TManager>(typeof(TManager).Name, root.transform)
                 .Set("m_PlayerPrefab", player.gameObject)
                 .Set("m_CanAddPlayers", canAddPlayers);
@@ -111,6 +112,21 @@ namespace Host.Scenes
                 .Set("b_UseSpawnerPosition", true);
             circle.transform.position = new Vector3(0f, height, 0f);
             return circle;
+        }
+
+        /// <summary>
+        /// The body of a player prefab, as the game's physics layers know it: tagged and layered as
+        /// a player, a capsule of the given height standing on its feet, kept upright.
+        /// </summary>
+        public static void PlayerBody(Component player, float height = 1.2f)
+        {
+            GameObject prefab = player.gameObject;
+            prefab.tag = "Player";
+            prefab.layer = LayerMask.NameToLayer("GamePlayer");
+            CapsuleCollider capsule = prefab.GetComponent<CapsuleCollider>();
+            capsule.height = height;
+            capsule.center = new Vector3(0f, height * 0.5f, 0f);
+            prefab.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
         }
 
         /// <summary>

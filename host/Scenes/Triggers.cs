@@ -110,6 +110,11 @@ namespace Host.Scenes
 
         private static void Send(Component receiver, string message, object argument)
         {
+            // An object made inactive by an earlier message of the same step gets no more.
+            if (receiver == null || !receiver.gameObject.activeInHierarchy)
+            {
+                return;
+            }
             Engine.SendMessage(receiver.gameObject, message, argument);
             Component body = Body(receiver);
             if (body != null && body.gameObject != receiver.gameObject)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections;
 using Frantics;
 using Frantics.UI;
@@ -108,6 +109,19 @@ namespace Host.Scenes
             animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { show });
             item.gameObject.AddComponent<BoolTransition>().State = "Show";
             return item.Fill();
+        }
+
+        /// <summary>The distance gauge: its end icons are images, and so is the marker template (hidden) that each marker copies.</summary>
+        public static DistanceIndicator DistanceIndicator()
+        {
+            DistanceIndicator indicator = SceneKit.Template<DistanceIndicator>();
+            foreach (string icon in new[] { "m_TopIcon", "m_BottomIcon", "m_LeftIcon", "m_RightIcon" })
+            {
+                indicator.Set(icon, SceneKit.Ui<UnityEngine.UI.Image>(icon.Substring(2), indicator.transform).GetComponent<RectTransform>());
+            }
+            GameObject marker = SceneKit.Ui<UnityEngine.UI.Image>("Marker", indicator.transform).gameObject;
+            marker.SetActive(false);
+            return indicator.Set("m_MarkerTemplate", marker).Fill();
         }
 
         /// <summary>The phone's ready button: a button with a label and the glow that calls for a press.</summary>

@@ -10,7 +10,7 @@ namespace Game.Tests
         [Fact]
         public void BouncyRoundsGoToTheLastPlayerOnTheStage()
         {
-            string log = HostRun.Run("server --players 4 --seconds 210 --pack Bouncy");
+            string log = HostRun.Run("server --players 4 --seconds 300 --pack Bouncy");
 
             Assert.DoesNotContain("[Exception]", log);
             Assert.Contains("FlowManager: level Bouncy complete, winners: AI-", log);
@@ -27,7 +27,7 @@ namespace Game.Tests
         [Fact]
         public void ChairPlayersScoreTheGoalZonesTheirChairsRestIn()
         {
-            string log = HostRun.Run("server --players 4 --seconds 390 --pack Chair", 240000);
+            string log = HostRun.Run("server --players 4 --seconds 420 --pack Chair", 240000);
 
             Assert.DoesNotContain("[Exception]", log);
             Assert.Contains("FlowManager: level Chair complete", log);

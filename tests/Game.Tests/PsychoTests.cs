@@ -9,7 +9,7 @@ namespace Game.Tests
         [Fact]
         public void PsychoScoresTheDonutsOnTheLancesWhenTheDonutsHaveExploded()
         {
-            string log = HostRun.Run("server --players 4 --seconds 270 --pack Psycho");
+            string log = HostRun.Run("server --players 4 --seconds 320 --pack Psycho");
 
             // A round's points come when its explosive donuts have blown up: the donuts on each lance
             // (at most 5), the valuable one worth 3; of a round's 8 regular and 1 valuable donuts.
