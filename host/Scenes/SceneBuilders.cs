@@ -14,11 +14,15 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Jog"), Jog.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("End"), End.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Hot"), Hot.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Rocket"), Rocket.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Trappy"), Trappy.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_CUSTOMIZATION), Cust.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_WRAPPER), Walk.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Rocket"), Rocket.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Trappy"), Trappy.BuildClient);
         }
     }
 }

@@ -44,6 +44,7 @@ namespace Host.Scenes
             { typeof(Frantics.PlayerComponents.ServerPlayer), new[] { typeof(Rigidbody), typeof(CapsuleCollider) } },
             { typeof(Frantics.Jog.JogPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
             { typeof(Frantics.Jog.JogAI), new[] { typeof(GalvoNor.AI.AISwipeMovement) } },
+            { typeof(Frantics.Trappy.TrappyAI), new[] { typeof(GalvoNor.AI.AISwipeMovement) } },
             { typeof(Frantics.SelScreenNavigator), new[] { typeof(Canvas) } },
             { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
             { typeof(Frantics.SelMessagePanel), new[] { typeof(CanvasGroup), typeof(UnityEngine.UI.Image) } },

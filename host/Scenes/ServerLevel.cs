@@ -51,6 +51,40 @@ namespace Host.Scenes
             return manager.Fill().Set("m_NPCPrefab", ai);
         }
 
+        /// <summary>The tutorial animations of the level's controls in the UI's settings, by their identifiers.</summary>
+        public static void ControlTutorials(UIServerGeneric ui, params string[] identifiers)
+        {
+            ui.Setting.Set("m_ControlTutorial", TutorialSetups(identifiers));
+        }
+
+        /// <summary>The level's own tutorial animations (its rules, its items) in the UI's settings, by their identifiers.</summary>
+        public static void SpecificTutorials(UIServerGeneric ui, params string[] identifiers)
+        {
+            ui.Setting.Set("m_SpecificTutorialAnimations", TutorialSetups(identifiers));
+        }
+
+        /// <summary>The sabotage tutorial, shown the first time a player is down in a level that has sabotages.</summary>
+        public static void SabotageTutorial(UIServerGeneric ui)
+        {
+            ui.Setting.Set("m_SabotageTutorial", TutorialSetups("Sabotage")[0]);
+        }
+
+        private static System.Collections.Generic.List<TutorialAnimationSetup> TutorialSetups(params string[] identifiers)
+        {
+            var item = Widgets.TutorialAnimationItem();
+            var setups = new System.Collections.Generic.List<TutorialAnimationSetup>();
+            foreach (string identifier in identifiers)
+            {
+                setups.Add(new TutorialAnimationSetup
+                {
+                    Identifier = identifier,
+                    AnimationItemPrefab = item,
+                    SpriteChangeList = new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>(),
+                });
+            }
+            return setups;
+        }
+
         /// <summary>
         /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
         /// that component's own references before the rest are filled.

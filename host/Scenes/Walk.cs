@@ -34,7 +34,13 @@ namespace Host.Scenes
         /// <summary>The fox who announces the next game: its drama controller with the lip sync, the additive animation layer and the tail.</summary>
         public static void BuildFox(Transform root)
         {
-            Fox fox = SceneKit.Make<Fox>("Fox", root);
+            BuildFox<Fox>(root);
+        }
+
+        /// <summary>The same fox holding the level's own kind of fox (its intro).</summary>
+        public static T BuildFox<T>(Transform root) where T : Fox
+        {
+            T fox = SceneKit.Make<T>("Fox", root);
             Transform head = SceneKit.Make("head", fox.transform).transform;
             SceneKit.Make(Fox.LEFT_EYE_NAME, head);
             SceneKit.Make(Fox.RIGHT_EYE_NAME, head);
@@ -45,7 +51,7 @@ namespace Host.Scenes
             drama.Set("m_FoxAnimator", additive.Anim)
                 .Set("m_FoxTail", SceneKit.Make<MeshRenderer>("FoxTail", drama.transform).gameObject)
                 .Fill();
-            fox.Set("m_FoxDramaController", drama).Set("m_FoxAnimator", additive.Anim).Fill();
+            return fox.Set("m_FoxDramaController", drama).Set("m_FoxAnimator", additive.Anim).Fill();
         }
     }
 }

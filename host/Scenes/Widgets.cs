@@ -83,6 +83,29 @@ namespace Host.Scenes
             return widget;
         }
 
+        /// <summary>
+        /// A tutorial animation shown on the TV (the phone and its hint): its show state's clip tells,
+        /// on the UI's own clock, that the phone's loop has started (at 1 s) and that it has played
+        /// once (at 2 s).
+        /// </summary>
+        public static Frantics.UIServer.UITutorialAnimationItem TutorialAnimationItem()
+        {
+            var item = SceneKit.Template<Frantics.UIServer.UITutorialAnimationItem>();
+            Animator animator = item.GetComponent<Animator>();
+            animator.SetBool("Show", false);
+            animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            var clip = new AnimationClip { name = "Show" };
+            clip.events = new[]
+            {
+                new AnimationEvent { functionName = "TriggerPhoneAnimationStartLoop", time = 1f },
+                new AnimationEvent { functionName = "SetEnd", time = 2f },
+            };
+            StateClip show = item.gameObject.AddComponent<StateClip>();
+            show.Parameter = "Show";
+            show.Clip = clip;
+            return item.Fill();
+        }
+
         /// <summary>The phone's ready button: a button with a label and the glow that calls for a press.</summary>
         public static UnityEngine.UI.Button ReadyButton()
         {

@@ -395,10 +395,10 @@ namespace Frantics.Trappy
         /// </summary>
         private bool IsMovementAllowed( Vector2 offset )
         {
-            if( offset.x > 0 && ( Player.BaseClientState.SwipeEnabledDirections & UI.SwipeOptions.SWIPE_RIGHT ) == 0 ||
-                    offset.x < 0 && ( Player.BaseClientState.SwipeEnabledDirections & UI.SwipeOptions.SWIPE_LEFT ) == 0 ||
-                    offset.y > 0 && ( Player.BaseClientState.SwipeEnabledDirections & UI.SwipeOptions.SWIPE_UP ) == 0 ||
-                    offset.y < 0 && ( Player.BaseClientState.SwipeEnabledDirections & UI.SwipeOptions.SWIPE_DOWN ) == 0 )
+            if( offset.x > 0 && ( Player.BaseClientState.SwipeEnabledDirections & Common.GenericSwipeInput.SwipeDirections.Right ) == 0 ||
+                    offset.x < 0 && ( Player.BaseClientState.SwipeEnabledDirections & Common.GenericSwipeInput.SwipeDirections.Left ) == 0 ||
+                    offset.y > 0 && ( Player.BaseClientState.SwipeEnabledDirections & Common.GenericSwipeInput.SwipeDirections.Up ) == 0 ||
+                    offset.y < 0 && ( Player.BaseClientState.SwipeEnabledDirections & Common.GenericSwipeInput.SwipeDirections.Down ) == 0 )
             {
                 return false;
             }

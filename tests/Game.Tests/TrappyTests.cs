@@ -1,0 +1,35 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Trappy (issue 22): the mines hidden before the round, the blasts and the survivors, to the level's result.</summary>
+    public class TrappyTests
+    {
+        [Fact]
+        public void EveryPlayerHidesAMineAndABlastScoresTheMinesOwner()
+        {
+            string log = HostRun.Run("server --players 4 --seconds 125 --pack Trappy");
+
+            string placing = log.Substring(0, log.IndexOf("OnExitPlaceTrapsState - toState: ROUND"));
+            Assert.Equal(4, Regex.Matches(placing, @"Place trap received from player (AI-\d)").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count());
+            string[] names = Regex.Matches(log, @"avatar widget for (\w+)").Cast<Match>().Take(4).Select(m => m.Groups[1].Value).ToArray();
+            var points = new int[4];
+            foreach (Match blast in Regex.Matches(log, @"Player (\d) stepped on player (\d)'s mine.*\n(.*)"))
+            {
+                int owner = int.Parse(blast.Groups[2].Value);
+                if (owner != int.Parse(blast.Groups[1].Value))
+                {
+                    points[owner]++;
+                    Assert.StartsWith("[Log] [Game] ScoringManager: " + names[owner] + " has", blast.Groups[3].Value);
+                }
+            }
+            Assert.Contains("survived the round", log);
+            string results = Regex.Match(log, @"ScoringManager: results (.*);").Groups[1].Value;
+            Assert.Equal(points, Regex.Matches(results, @"(\d+) points").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)));
+            Assert.Matches(@"FlowManager: level Trappy complete", log);
+            Assert.DoesNotContain("[Exception]", log);
+        }
+    }
+}
