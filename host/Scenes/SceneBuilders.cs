@@ -23,6 +23,7 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("End"), End.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Rocket"), Rocket.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Trappy"), Trappy.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }
     }
 }

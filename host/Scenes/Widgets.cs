@@ -117,13 +117,12 @@ namespace Host.Scenes
             return button.Fill();
         }
 
-        /// <summary>The phone's settings panel: its leave-game page fades with a canvas group of its own.</summary>
-        public static ClientSettingsPanel SettingsPanel()
+        /// <summary>A speech bubble of the phone's dialogue: its image and, under it, its text.</summary>
+        public static WalkTextBubble TextBubble()
         {
-            ClientSettingsPanel panel = SceneKit.Template<ClientSettingsPanel>("SettingsPanel");
-            CanvasGroup leave = SceneKit.Ui<CanvasGroup>("LeaveGamePanel", panel.transform);
-            SceneKit.Make("Text", leave.transform).AddComponent<TMPro.TextMeshProUGUI>();
-            return panel.Set("m_LeaveGamePanel", leave.GetComponent<RectTransform>()).Fill();
+            WalkTextBubble bubble = SceneKit.Template<WalkTextBubble>("TextBubble");
+            SceneKit.Make("Text", bubble.transform).AddComponent<TMPro.TextMeshProUGUI>();
+            return bubble.Fill();
         }
     }
 }
