@@ -48,6 +48,8 @@ namespace Host
         {
             // The lobby's everybody-ready button fills after 2.5 s of holding.
             { "Cust", new LevelHand { HoldSeconds = 3f } },
+            // Rocket's boosters push while the action button is held.
+            { "Rocket", new LevelHand { HoldSeconds = 1.5f } },
         };
 
         private static readonly LevelHand s_Default = new LevelHand();

@@ -92,6 +92,7 @@ namespace Host.Scenes
                 .Set("m_ReadyButtonPrefab", Widgets.ReadyButton())
                 .Set("m_SettingsPanelPrefab", ClientSettings.Panel())
                 .Set("m_ActionSwipePrefab", SwipeArea())
+                .Set("m_PlayerChoicePrefab", PlayerChoice())
                 .Set("m_WiFiDisconnectionPanelPrefab", WiFiNotice())
                 .Fill();
         }
@@ -139,6 +140,28 @@ namespace Host.Scenes
                 markers[i] = SceneKit.Make("Direction" + i, swipe.transform);
             }
             return swipe.Set("m_SwipeDirectionImages", markers).Fill();
+        }
+
+        /// <summary>
+        /// The choice of a player (to give to, to sabotage): a button per player (its avatar and
+        /// name; its animator marks the chosen one), and in each layout the panel the buttons go in,
+        /// the pointer and the accept button that games without sabotages use.
+        /// </summary>
+        private static PlayerChoiceUI PlayerChoice()
+        {
+            PlayerChoiceUI choice = SceneKit.Template<PlayerChoiceUI>("PlayerChoice");
+            TargetAvatarButton target = SceneKit.Template<TargetAvatarButton>("TargetButton");
+            target.gameObject.AddComponent<Image>();
+            target.gameObject.AddComponent<Animator>();
+            target.UIButton.onClick.AddPersistentListener(target.OnClick);
+            foreach (string layout in new[] { "m_WithAcceptUI", "m_WithoutAcceptUI" })
+            {
+                GameObject container = SceneKit.Ui<RectTransform>(layout.Substring(2), choice.transform).gameObject;
+                Button accept = Button("AcceptButton", container.transform, choice.ClickedAcceptButton);
+                typeof(PlayerChoiceUI).GetField(layout, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(choice)
+                    .Set("Container", container).Set("AcceptButton", accept).Set("AcceptButtonText", accept.GetComponentInChildren<TMPro.TMP_Text>());
+            }
+            return choice.Set("m_TargetButtonPrefab", target.Fill()).Fill();
         }
 
         /// <summary>An entry of the trigger that calls the method when the event reaches it.</summary>

@@ -15,7 +15,7 @@ namespace Host.Scenes
     {
         private static readonly Vector2Int[] s_SpawnPoints = { new Vector2Int(1, 0), new Vector2Int(3, 0), new Vector2Int(5, 0), new Vector2Int(7, 0) };
         private static readonly Vector2Int[] s_Obstacles = { new Vector2Int(2, 4), new Vector2Int(6, 5) };
-        private static readonly Vector2Int[][] s_SpikeLayouts = { new[] { new Vector2Int(4, 3), new Vector2Int(1, 6) }, new[] { new Vector2Int(5, 4), new Vector2Int(7, 7) } };
+        private static readonly Vector2Int[][] s_SpikeLayouts = { new[] { new Vector2Int(4, 3), new Vector2Int(1, 6) }, new[] { new Vector2Int(3, 4), new Vector2Int(7, 7) } };
 
         public static void BuildServer()
         {
@@ -58,10 +58,28 @@ namespace Host.Scenes
             TrappyClientSceneContext context = ClientLevel.Root<TrappyClientSceneContext>("Trappy_client");
             ClientLevel.Part<TrappyNetworking>(context);
             ClientLevel.Part<TrappyClientManager>(context);
-            TrappyClientUI specific = ClientLevel.Specific<TrappyClientUI>(ui => ui.Set("m_FieldsUI", SceneKit.Ui<TrappyFieldsClientUI>("FieldsUI", ui.transform).Fill()));
-            specific.GetComponentInChildren<TrappyFieldsClientUI>(true).gameObject.SetActive(false);
-            ClientLevel.Ui(context, specific);
+            ClientLevel.Ui(context, ClientLevel.Specific<TrappyClientUI>(ui => ui.Set("m_FieldsUI", Minimap(ui.transform))));
             context.gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// The phone's minimap to hide the mine on, shown while the mines are placed: a touch area
+        /// over the grid's picture (columns 2 to 8 drawn, 136 units a cell, from 35, 425 of the
+        /// picture), which sits so that the area's centre is over the middle of the grid; the
+        /// confirm button a tap on a free cell brings up.
+        /// </summary>
+        private static TrappyFieldsClientUI Minimap(Transform parent)
+        {
+            TrappyFieldsClientUI minimap = SceneKit.Ui<TrappyFieldsClientUI>("FieldsUI", parent);
+            minimap.gameObject.AddComponent<UnityEngine.UI.Image>();
+            UnityEngine.UI.Image picture = SceneKit.Ui<UnityEngine.UI.Image>("FieldsImage", minimap.transform);
+            picture.rectTransform.localPosition = -new Vector3(35f + 136f * 3.5f, 425f + 136f * 4.5f, 0f);
+            UnityEngine.UI.Button confirm = SceneKit.Template<UnityEngine.UI.Button>("MinimapConfirmButton");
+            confirm.gameObject.AddComponent<UnityEngine.UI.Image>();
+            SceneKit.Make("Text", confirm.transform).AddComponent<TMPro.TextMeshProUGUI>();
+            minimap.Set("m_FieldsImage", picture).Set("m_MinimapConfirmButtonPrefab", confirm.Fill()).Fill();
+            minimap.gameObject.SetActive(false);
+            return minimap;
         }
 
         /// <summary>

@@ -62,6 +62,7 @@ namespace Frantics.Rocket
 
 		private Rigidbody	m_Body;
 		private float		m_DefaultMass = -1f;
+		private bool		m_IsFiring;
 
 		private List<RocketBooster>		m_BoostersLeft = new List<RocketBooster>();
 		private List<RocketBooster>		m_BoostersRight = new List<RocketBooster>();
@@ -209,6 +210,12 @@ namespace Frantics.Rocket
 		/// </summary>
 		public void UpdateEngine(bool isLeftDown, bool isRightDown, bool canSteer, float rotationInput)
 		{
+			bool firing = (isLeftDown || isRightDown) && canSteer;
+			if (firing && !m_IsFiring)
+			{
+				D.GameLog("Player " + Player.PlayerID + "'s boosters fire (tilt " + rotationInput + ")");
+			}
+			m_IsFiring = firing;
 			Fire(m_BoostersLeft, isLeftDown && canSteer);
 			Fire(m_BoostersRight, isRightDown && canSteer);
 

@@ -206,6 +206,7 @@ namespace Frantics.Trappy
 
 		private void MoveTo(Vector2Int target, Vector2 facing)
 		{
+			D.GameLog("Player " + PlayerID + " moves to " + target);
 			Trappy.FieldsManager.RefreshPlayerPosition(Guid, m_FieldPosition, target);
 			m_FieldPosition = target;
 			m_IsMoving = true;
@@ -319,6 +320,11 @@ namespace Frantics.Trappy
 		/// </summary>
 		private void OnPlaceTrapEnter(FSMState fromState)
 		{
+			// Entered again while placing (the round's intro asks twice): the phone keeps its minimap.
+			if (fromState != null && EPlayerState.PLACE_TRAP.Equals(fromState.name))
+			{
+				return;
+			}
 			TrappyFieldsManager fields = Trappy.FieldsManager;
 			TrappyClientState state = ClientState;
 			state.FieldsSizeX = (byte)TrappyFieldsManager.FieldsSize.x;
