@@ -216,9 +216,7 @@ namespace Host.Scenes
         private static RocketFinish Finish(Transform vacuum)
         {
             RocketFinish finish = SceneKit.Make<RocketFinish>("Finish", vacuum);
-            BoxCollider line = finish.gameObject.AddComponent<BoxCollider>();
-            line.isTrigger = true;
-            line.size = new Vector3(16f, 2f, 6f);
+            SceneKit.Box(finish.gameObject, vacuum.position, new Vector3(16f, 2f, 6f), true);
             return finish.Set("m_LightBulbControl", Bulbs(finish.transform)).Fill();
         }
 
@@ -237,8 +235,7 @@ namespace Host.Scenes
         {
             Rigidbody lava = SceneKit.Make<Rigidbody>("Lava", root);
             lava.isKinematic = true;
-            lava.transform.position = new Vector3(0f, -6f, 0f);
-            lava.gameObject.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 6f);
+            SceneKit.Box(lava.gameObject, new Vector3(0f, -6f, 0f), new Vector3(20f, 1f, 6f), false);
             SceneKit.Make<RocketLavaManager>("RocketLavaManager", root).Set("m_LavaBody", lava).Fill();
         }
 
@@ -254,8 +251,7 @@ namespace Host.Scenes
                 for (int i = 0; i < obstacles[round].Length; i++)
                 {
                     RocketStunObject block = SceneKit.Make<RocketStunObject>("StunBlock" + i, layout.transform).Set("m_PlayerPushForce", 6f);
-                    block.transform.position = obstacles[round][i];
-                    block.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1f, 2f);
+                    SceneKit.Box(block.gameObject, obstacles[round][i], new Vector3(1.5f, 1f, 2f), false);
                 }
                 rounds.Add(layout);
             }
@@ -286,10 +282,7 @@ namespace Host.Scenes
         {
             RocketTutorial tutorial = SceneKit.Make<RocketTutorial>("RocketTutorial", root);
             RocketTutorialTrigger trigger = SceneKit.Make<RocketTutorialTrigger>("PracticeTrigger", tutorial.transform);
-            trigger.transform.position = s_PracticeStart + new Vector3(0f, 9f, 0f);
-            BoxCollider box = trigger.gameObject.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = new Vector3(16f, 1f, 6f);
+            SceneKit.Box(trigger.gameObject, s_PracticeStart + new Vector3(0f, 9f, 0f), new Vector3(16f, 1f, 6f), true);
             trigger.gameObject.SetActive(false);
             tutorial.Set("m_Spawn", SceneKit.Points("Spawn", tutorial.transform, 4, s_PracticeStart + new Vector3(-4.5f, 0f, 0f), new Vector3(3f, 0f, 0f)))
                 .Set("m_Trigger", trigger)

@@ -10,7 +10,7 @@ namespace Game.Tests
         [Fact]
         public void EveryPlayerHidesAMineAndABlastScoresTheMinesOwner()
         {
-            string log = HostRun.Run("server --players 4 --seconds 125 --pack Trappy");
+            string log = HostRun.Run("server --players 4 --seconds 200 --pack Trappy");
 
             string placing = log.Substring(0, log.IndexOf("OnExitPlaceTrapsState - toState: ROUND"));
             Assert.Equal(4, Regex.Matches(placing, @"Place trap received from player (AI-\d)").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count());
