@@ -8,7 +8,7 @@ namespace Game.Tests
     public class TrappyTests
     {
         [Fact]
-        public void EveryPlayerHidesAMineAndABlastScoresTheMinesOwner()
+        public void EveryPlayerHidesAMineAndTheBlastsAndTheFlagScore()
         {
             string log = HostRun.Run("server --players 4 --seconds 200 --pack Trappy");
 
@@ -24,6 +24,12 @@ namespace Game.Tests
                     points[owner]++;
                     Assert.StartsWith("[Log] [Game] ScoringManager: " + names[owner] + " has", blast.Groups[3].Value);
                 }
+            }
+            // The flag holder at the time limit scores the balloon's points, unless it already won the round.
+            foreach (Match flag in Regex.Matches(log, @"Player (\d) survived the round with the flag(?:\n.*){0,3}?\n.*ScoringManager: (\w+) has"))
+            {
+                int holder = int.Parse(flag.Groups[1].Value);
+                points[holder] += flag.Groups[2].Value == names[holder] ? 5 : 0;
             }
             Assert.Contains("survived the round", log);
             string results = Regex.Match(log, @"ScoringManager: results (.*);").Groups[1].Value;
