@@ -54,6 +54,8 @@ namespace Host
             { "Hot", new LevelHand { HoldSeconds = 3f } },
             // The bike rides while the action button is held and slows down once it is let go.
             { "Bike", new LevelHand { HoldSeconds = 2f } },
+            // Rocket's boosters push while the action button is held.
+            { "Rocket", new LevelHand { HoldSeconds = 1.5f } },
         };
 
         private static readonly LevelHand s_Default = new LevelHand();

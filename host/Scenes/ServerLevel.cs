@@ -121,6 +121,17 @@ namespace Host.Scenes
             prefab.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
         }
 
+        /// <summary>The sabotage tutorial, shown the first time a player is down in a level that has sabotages.</summary>
+        public static void SabotageTutorial(UIServerGeneric ui)
+        {
+            ui.Setting.Set("m_SabotageTutorial", new TutorialAnimationSetup
+            {
+                Identifier = "Sabotage",
+                AnimationItemPrefab = Widgets.TutorialAnimationItem(),
+                SpriteChangeList = new System.Collections.Generic.List<TutorialAnimationSetup.SpriteChange>(),
+            });
+        }
+
         /// <summary>
         /// The TV's generic UI on a canvas, with the level's own UI component beside it; setup sets
         /// that component's own references before the rest are filled.
