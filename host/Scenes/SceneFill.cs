@@ -54,6 +54,7 @@ namespace Host.Scenes
             { typeof(Frantics.Kings.KingsAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
             { typeof(Frantics.Lock.LockPlayer), new[] { typeof(Frantics.PlayerComponents.PlayerMovementController) } },
             { typeof(Frantics.Lock.LockAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerToTarget) } },
+            { typeof(Frantics.Trappy.TrappyAI), new[] { typeof(GalvoNor.AI.AISwipeMovement) } },
             { typeof(Frantics.Flap.FlapAI), new[] { typeof(GalvoNor.AI.AIGyroMovement), typeof(GalvoNor.AI.AISteerGuardArea) } },
             { typeof(Frantics.SelScreenNavigator), new[] { typeof(Canvas) } },
             { typeof(Frantics.SelBaseScreenController), new[] { typeof(CanvasGroup) } },
