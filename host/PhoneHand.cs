@@ -48,8 +48,8 @@ namespace Host
         {
             // The lobby's everybody-ready button fills after 2.5 s of holding.
             { "Cust", new LevelHand { HoldSeconds = 3f } },
-            // A chair is launched by pulling the launcher back, away from where it should go: up the table, half a swipe.
-            { "Chair", new LevelHand { Swipes = new[] { new Vector2(0f, -0.5f), new Vector2(-0.15f, -0.5f), new Vector2(0.15f, -0.5f) } } },
+            // A chair is launched by pulling the launcher back, away from where it should go: up the table.
+            { "Chair", new LevelHand { Swipes = new[] { Vector2.down, new Vector2(-0.3f, -1f), new Vector2(0.3f, -1f) } } },
             // The chute opens once the button has been held for the pull duration (ChuRules, 1.5 s).
             { "Chu", new LevelHand { HoldSeconds = 2f } },
             // Hot's speeder drives the vehicle only while it is held.

@@ -154,7 +154,8 @@ namespace Host.Scenes
             Trigger(launcher.gameObject.AddComponent<EventTrigger>(), EventTriggerType.PointerDown, launcher.StartSwipe);
             Image reach = SceneKit.Ui<Image>("PartialDottedCircle", launcher.transform);
             reach.rectTransform.sizeDelta = new Vector2(600f, 600f);
-            return launcher.Set("m_PartialDottedCircle", reach).Fill();
+            // Placed where the settings place it by default, so that placing it again leaves the start image where it is.
+            return launcher.Set("m_PartialDottedCircle", reach).Set("m_LauncherPosition", ClientSwipeLauncher.LauncherPositionEnum.BOTTOM).Fill();
         }
 
         /// <summary>
