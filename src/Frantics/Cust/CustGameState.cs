@@ -210,6 +210,8 @@ namespace Frantics.Cust
         private IEnumerator OnEnterStartSession(FSMState fromState)
         {
             m_IsSessionStarting = true;
+            // The players are the ones who are ready now: a phone joining meanwhile would enter the session without an avatar.
+            MyNetworkManager.Instance.SignInPlayersEnabled = false;
 
             D.GameLog("Cust: everybody is ready, starting the session with " + m_PlayerManager.PlayerCount + " players");
 

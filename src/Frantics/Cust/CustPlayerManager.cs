@@ -264,10 +264,17 @@ namespace Frantics.Cust
             player.Box.SetFalling();
         }
 
+        /// <summary>
+        /// Only a change of step is set: the state compares its boxed UI state by reference, so
+        /// setting the same step again sends it again and the phone restarts that step's screens.
+        /// </summary>
         private void SetClientState(CustPlayer player)
         {
             System.Enum state = IsPlayerFinished(player) ? (System.Enum)CustUIClientStates.FINISHED : CustUIClientStates.CUSTOMIZE_AVATAR;
-            UpdateClientState(player.Guid, state);
+            if (!Equals(player.ClientState.UIState, state))
+            {
+                UpdateClientState(player.Guid, state);
+            }
         }
 
         private void OnPhotoTaken(PhotoTakenEvent e)
