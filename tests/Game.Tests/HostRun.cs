@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 
 namespace Game.Tests
 {
@@ -45,12 +46,13 @@ namespace Game.Tests
         private readonly Process m_Process;
         private readonly BlockingCollection<string> m_Lines = new BlockingCollection<string>();
         private readonly ConcurrentQueue<string> m_Seen = new ConcurrentQueue<string>();
+        private int m_OpenStreams = 2;
 
         private HostProcess(string arguments)
         {
             m_Process = new Process { StartInfo = HostRun.StartInfo(arguments) };
-            m_Process.OutputDataReceived += (s, e) => { if (e.Data != null) m_Lines.Add(e.Data); };
-            m_Process.ErrorDataReceived += (s, e) => { if (e.Data != null) m_Lines.Add(e.Data); };
+            m_Process.OutputDataReceived += (s, e) => Receive(e.Data);
+            m_Process.ErrorDataReceived += (s, e) => Receive(e.Data);
             m_Process.Start();
             m_Process.BeginOutputReadLine();
             m_Process.BeginErrorReadLine();
@@ -61,12 +63,14 @@ namespace Game.Tests
             return new HostProcess(arguments);
         }
 
-        /// <summary>Waits for the first line (from now on) that matches the pattern.</summary>
-        public Match WaitFor(string pattern, int timeoutMs = 60000)
+        /// <summary>
+        /// Waits for the first line (from now on) that matches the pattern. The wait lasts as long as
+        /// the program runs: it ends after its --seconds of the game's time, however slowly the machine runs it.
+        /// </summary>
+        public Match WaitFor(string pattern)
         {
             var regex = new Regex(pattern);
-            var clock = Stopwatch.StartNew();
-            while (m_Lines.TryTake(out string line, Math.Max(0, timeoutMs - (int)clock.ElapsedMilliseconds)))
+            foreach (string line in m_Lines.GetConsumingEnumerable())
             {
                 m_Seen.Enqueue(line);
                 Match match = regex.Match(line);
@@ -75,8 +79,21 @@ namespace Game.Tests
                     return match;
                 }
             }
-            throw new TimeoutException("no line matching '" + pattern + "' within " + timeoutMs + " ms; the last lines:\n"
+            throw new TimeoutException("the program stopped with no line matching '" + pattern + "'; the last lines:\n"
                 + string.Join("\n", m_Seen.ToArray().Skip(Math.Max(0, m_Seen.Count - 40))));
+        }
+
+        /// <summary>A line of the output or of the errors; null once one of them has ended, and the program has stopped when both have.</summary>
+        private void Receive(string line)
+        {
+            if (line != null)
+            {
+                m_Lines.Add(line);
+            }
+            else if (Interlocked.Decrement(ref m_OpenStreams) == 0)
+            {
+                m_Lines.CompleteAdding();
+            }
         }
 
         public void Dispose()
