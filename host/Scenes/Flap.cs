@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Frantics.Core;
 using Frantics.Flap;
+using Frantics.Triggers;
 using LansaRex.CameraSystem;
 using UnityEngine;
 
@@ -126,6 +127,7 @@ namespace Host.Scenes
             // Two pillars to fly past, one from the ground and one from the sky.
             SceneKit.Box(SceneKit.Make<FlapDeathBox>("LowPillar", parent).gameObject, new Vector3(-22f, -5f, 0f), new Vector3(2f, 10f, 4f), false);
             SceneKit.Box(SceneKit.Make<FlapDeathBox>("HighPillar", parent).gameObject, new Vector3(-42f, 14f, 0f), new Vector3(2f, 10f, 4f), false);
+            Trap(parent, -30f);
 
             GameObject respawners = SceneKit.Make("Respawners", parent);
             for (int i = 1; i <= 3; i++)
@@ -153,6 +155,27 @@ namespace Host.Scenes
                 .Set("m_SpawnManager", Points("PlayerSpawns", parent, 4, new Vector3(0f, 0.5f, 0f)))
                 .Set("m_AITargetParent", Points("AITargets", parent, 4, new Vector3(0f, 4f, 0f)).transform)
                 .Fill();
+        }
+
+        /// <summary>
+        /// A chestnut trap between the pillars: the column that the players fly through (a trigger
+        /// condition) sets off its actions, the trap's activator, which credits the player with the
+        /// chestnuts in its box, and the breaking of the joints that the chestnuts hang from.
+        /// </summary>
+        private static void Trap(Transform parent, float x)
+        {
+            BaseCondition column = SceneKit.Make<BaseCondition>("TrapTrigger", parent);
+            SceneKit.Box(column.gameObject, new Vector3(x, 6f, 0f), new Vector3(2f, 12f, 4f), true);
+            FlapTrapActivator trap = SceneKit.Make<FlapTrapActivator>("Trap", parent);
+            var actions = new List<BaseAction> { trap.Set("trigger", SceneKit.Box(trap.gameObject, new Vector3(x, 13f, 0f), new Vector3(6f, 2f, 4f), true)) };
+            for (int i = -1; i <= 1; i++)
+            {
+                FlapStunObject chestnut = SceneKit.Make<FlapStunObject>("Chestnut", trap.transform).Set("m_SpeedThreshold", 2f);
+                SceneKit.Box(chestnut.gameObject, new Vector3(x + 2f * i, 13f, 0f), Vector3.one * 0.8f, false);
+                chestnut.gameObject.AddComponent<Rigidbody>();
+                actions.Add(SceneKit.Make<BreakJointAction>("BreakJoint", trap.transform).Set("joint", chestnut.gameObject.AddComponent<FixedJoint>()));
+            }
+            column.actions = actions.ToArray();
         }
 
         /// <summary>A spawner handing out its child points: count points a unit apart along x, centred on at.</summary>
