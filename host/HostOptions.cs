@@ -5,7 +5,7 @@ using System.Globalization;
 namespace Host
 {
     /// <summary>
-    /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B]` or
+    /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B] [--development] [--press KEY[@Level]]` or
     /// `client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [ACTS]] [--selftest]`; either side may add `--realtime`,
     /// which paces the frames to the clock (each frame takes at least Engine.FrameStep of real time),
     /// so that a TV and a phone in two processes keep step, and `--port P`, the port the TV listens on
@@ -25,6 +25,12 @@ namespace Host
         /// <summary>The phone runs its automated self-test (FlowConfig.AutomatedClientTest), with no TV.</summary>
         public bool SelfTest = false;
 
+        /// <summary>A development build (RuntimeBuildSettings.IsDevelopment): the debug tools answer their keys.</summary>
+        public bool Development = false;
+
+        /// <summary>The keys the host presses on the TV's keyboard (KeyPresser), each KEY or KEY@Level.</summary>
+        public List<string> Press = new List<string>();
+
         /// <summary>What the phone's hand does (PhoneHand.Acts); empty: no hand, nothing on the phone is pressed.</summary>
         public List<string> Hand = new List<string>();
 
@@ -33,7 +39,7 @@ namespace Host
             var options = new HostOptions();
             if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
             {
-                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]");
+                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--development] [--press KEY[@Level],...] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]");
             }
             options.IsServer = args[0] == "server";
             for (int i = 1; i < args.Length; i++)
@@ -48,6 +54,8 @@ namespace Host
                     case "--name": options.Name = value; i++; break;
                     case "--realtime": options.Realtime = true; break;
                     case "--selftest": options.SelfTest = true; break;
+                    case "--development": options.Development = true; break;
+                    case "--press": options.Press.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
                     case "--port": options.Port = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
                     case "--hand":
                         bool hasActs = value != null && !value.StartsWith("--", StringComparison.Ordinal);

@@ -49,6 +49,11 @@ namespace Host
             }
             Console.WriteLine("[Host] " + (options.IsServer ? "TV (server)" : "phone (client)") + " starting");
 
+            if (options.Development)
+            {
+                // A development build: its build settings say so.
+                LansaRex.Build.RuntimeBuildSettings.RuntimeInstance.IsDevelopment = true;
+            }
             Scenes.SceneBuilders.RegisterAll(options);
             Scenes.Triggers.Install();
             string init = Frantics.EssentialSceneNames.SCENE_INIT;

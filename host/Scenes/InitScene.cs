@@ -44,8 +44,30 @@ namespace Host.Scenes
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             SceneKit.Make<FlowManager>("FlowManager", core);
+            KeyPresser.AddTo(core, options.Press);
 
             root.SetActive(true);
+            BuildDebugTools();
+        }
+
+        /// <summary>
+        /// The init scene's debug tools, on an object of their own that they keep across scene loads: the
+        /// keyboard's debug controls with their HUD (its camera, the build and frame texts, the frame-time
+        /// chart), the rules' tweak menu and the memory reporter. They answer as the build settings allow.
+        /// </summary>
+        private static void BuildDebugTools()
+        {
+            GameObject tools = SceneKit.Root("DebugControls");
+            GameObject hud = SceneKit.Make("DebugHUD", tools.transform);
+            SceneKit.Make<GalvoNor.Profiling.FrameTimeChart>("FrameTimeChart", hud.transform);
+            tools.AddComponent<DebugControls>()
+                .Set("m_DebugUICamere", SceneKit.Make<Camera>("DebugUICamera", tools.transform))
+                .Set("m_DebugText", SceneKit.Ui<UnityEngine.UI.Text>("DebugText", hud.transform))
+                .Set("m_FpsText", SceneKit.Ui<UnityEngine.UI.Text>("FpsText", hud.transform))
+                .Set("m_HUDObjects", new[] { hud });
+            tools.AddComponent<FranticsDebugMenu>().Set("debugMenuPrefab", SceneKit.Prefab<DebugMenu>());
+            tools.AddComponent<DebugObjectUsage>();
+            tools.SetActive(true);
         }
 
         /// <summary>

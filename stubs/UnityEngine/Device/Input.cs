@@ -1,4 +1,4 @@
-// Stand-in for the engine's Input (UnityEngine): the pad's buttons that the host's hand presses (Engine.PressKey) go down
+// Stand-in for the engine's Input (UnityEngine): the pad's buttons and the keyboard's keys that the host's hand presses (Engine.PressKey) go down
 // for one frame; the fingers on the screen and the way the phone is held come from the stand-in device
 // (UnityEngine.StandIn.Device), which the host's hand moves. Untouched, nothing is pressed, no finger is on the screen and
 // the phone rests upright (gravity (0,-1,0)).
@@ -39,7 +39,8 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        /// <summary>A key is down under its name, as the engine names keys ("f9" for KeyCode.F9).</summary>
+        public static bool GetKeyDown(KeyCode key) { return GetKeyDown(key.ToString().ToLowerInvariant()); }
         public static bool GetKeyDown(string name) { return s_Down.Contains(name); }
 
         public static bool GetMouseButtonDown(int button) { return false; }
