@@ -321,7 +321,7 @@ namespace Host.Scenes
 
         #region Camera and tutorial
 
-        /// <summary>The camera with its shots: the platform, the race (tracking the drivers), the start line and the tutorial drive (animated), the results, the fox.</summary>
+        /// <summary>The camera with its shots: the platform, the race (tracking the drivers), the start line and the tutorial drive (animated), the results, the fox; and its idle sway.</summary>
         private static void Camera(Transform root)
         {
             HotCameraController camera = SceneKit.Make<HotCameraController>("HotCameraController", root);
@@ -336,6 +336,8 @@ namespace Host.Scenes
                 SceneKit.Make("Target", animated.transform);
                 camera.Set(module, animated);
             }
+            // The idle sway over every shot is the start's additive module (the controller's EnableIdleMovement).
+            camera.Set("m_StartAdditiveModule", Jog.Module<IdleMovementCameraModule>("IdleMovement", camera.transform));
             camera.Set("m_RaceModule", Jog.Module<RelativeTrackingCameraModule>("RaceModule", camera.transform)).Fill();
         }
 
