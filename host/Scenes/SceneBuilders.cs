@@ -22,6 +22,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Ice"), Ice.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Chu"), Chu.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Hot"), Hot.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Rocket"), Rocket.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Trappy"), Trappy.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
             Engine.RegisterScene(EssentialSceneNames.SCENE_SPLASH, () => InitScene.BuildSplash(options));
@@ -37,6 +39,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Chu"), Chu.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Kings"), Kings.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Lock"), Lock.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Rocket"), Rocket.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Trappy"), Trappy.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
         }
     }
