@@ -10,12 +10,12 @@ namespace Game.Tests
     /// <summary>Boots the TV program in this process, as `host server` does, and runs its first frame.</summary>
     public static class TvBoot
     {
-        public static void Start(int players = 4)
+        public static void Start(int players = 4, string pack = null)
         {
             // The TV takes phones of this process only: no port is opened, so a host running beside the tests does not clash.
             NetworkServer.dontListen = true;
             Engine.Reset();
-            Program.Boot(HostOptions.Parse(new[] { "server", "--players", players.ToString() }));
+            Program.Boot(HostOptions.Parse(pack == null ? new[] { "server", "--players", players.ToString() } : new[] { "server", "--players", players.ToString(), "--pack", pack }));
             Engine.Step();
         }
 
