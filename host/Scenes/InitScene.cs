@@ -33,7 +33,7 @@ namespace Host.Scenes
             Transform core = root.transform;
 
             SceneKit.Make<TimeManager>("TimeManager", core);
-            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core);
+            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core).Fill();
             BuildAvatars(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<ScoringManager>("ScoringManager", core);
@@ -45,6 +45,7 @@ namespace Host.Scenes
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             SceneKit.Make<FlowManager>("FlowManager", core);
             KeyPresser.AddTo(core, options.Press);
+            TvScreen.AddTo(core);
 
             root.SetActive(true);
             BuildDebugTools();
@@ -206,15 +207,16 @@ namespace Host.Scenes
         }
 
         /// <summary>
-        /// The page-turn cover shown between levels. Its animator stays on an inactive object: the
-        /// stand-in's animator plays no states, and the cover's waits end when its object is inactive.
+        /// The page-turn cover shown between levels. Its animator's controller turns the page to the
+        /// cover state on "Transition" and back to the idle state on "EndTransition".
         /// </summary>
         private static void BuildTransitionCover(Transform core)
         {
             TransitionCover cover = SceneKit.Make<TransitionCover>("TransitionCover", core);
             TransitionBasicAnimation animation = SceneKit.Make<TransitionBasicAnimation>("TransitionAnimation", cover.transform);
             Animator animator = SceneKit.Make<Animator>("TransitionAnimator", animation.transform);
-            animator.gameObject.SetActive(false);
+            animator.gameObject.AddComponent<TriggerTransition>().Set("Trigger", "Transition").Set("State", "Cover");
+            animator.gameObject.AddComponent<TriggerTransition>().Set("Trigger", "EndTransition").Set("State", "Idle");
             animation.Set("m_TransitionAnimator", animator).Set("m_CoverStateName", "Cover").Set("m_EndStateName", "Idle").Fill();
             cover.Set("m_TransitionAnimation", animation);
             UIServerInstructionView instructions = SceneKit.Ui<UIServerInstructionView>("Instructions", cover.transform)

@@ -75,6 +75,7 @@ namespace Host.Scenes
             { typeof(PlayerAvatarWidget), Widgets.AvatarWidget },
             { typeof(Frantics.UIServer.UIRoundScoreScreen), Widgets.RoundScoreScreen },
             { typeof(Frantics.UI.DistanceIndicator), Widgets.DistanceIndicator },
+            { typeof(Frantics.UI.CountdownUI), Widgets.Countdown },
         };
 
         /// <summary>Prefabs held as plain objects whose copies the code expects to hold a component: made by their own builder, by field name.</summary>
@@ -84,6 +85,12 @@ namespace Host.Scenes
             { "m_FoxTipPrefab", Widgets.TextBubble },
             { "m_AnimalResponsePrefab", Widgets.TextBubble },
             { "m_DialogueViewPrefab", () => SceneKit.Prefab<Frantics.UI.WalkDialogue>("DialogueView") },
+        };
+
+        /// <summary>Assets the project holds once, which the references of every scene share: the audio mixer.</summary>
+        private static readonly Dictionary<Type, Object> s_Shared = new Dictionary<Type, Object>
+        {
+            { typeof(UnityEngine.Audio.AudioMixer), new UnityEngine.Audio.AudioMixer { name = "AudioMixer" } },
         };
 
         /// <summary>Kinds that a scene links by hand (one screen to another): never made up, left empty when a builder does not set them.</summary>
@@ -208,6 +215,10 @@ namespace Host.Scenes
             if (building.Contains(type) || type.IsAbstract || type.IsInterface || s_Linked.Any(t => t.IsAssignableFrom(type)))
             {
                 return null;
+            }
+            if (s_Shared.TryGetValue(type, out Object shared))
+            {
+                return shared;
             }
             if (type == typeof(GameObject) && s_NamedTemplates.TryGetValue(fieldName, out Func<Component> named))
             {

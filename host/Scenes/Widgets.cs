@@ -111,6 +111,12 @@ namespace Host.Scenes
             return item.Fill();
         }
 
+        /// <summary>The 3-2-1-go countdown of the round intros, which sounds its seconds.</summary>
+        public static CountdownUI Countdown()
+        {
+            return SceneKit.Template<CountdownUI>().Set("b_PlayCountdownSound", true).Fill();
+        }
+
         /// <summary>The distance gauge: its end icons are images, and so is the marker template (hidden) that each marker copies.</summary>
         public static DistanceIndicator DistanceIndicator()
         {

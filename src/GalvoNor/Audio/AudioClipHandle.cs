@@ -156,7 +156,7 @@ namespace GalvoNor.Audio
 				m_Volume = value;
 				if (m_Voice != null)
 				{
-					m_Voice.volume = value;
+					m_Voice.volume = value * m_Manager.GroupVolume(this);
 				}
 			}
 		}
@@ -315,8 +315,8 @@ namespace GalvoNor.Audio
 		}
 
 		/// <summary>
-		/// Called each frame by the manager while the handle holds a voice: follows the target and
-		/// gives the voice back once the clip has ended.
+		/// Called each frame by the manager while the handle holds a voice: follows the target, sounds
+		/// at the volume of its mixer group, and gives the voice back once the clip has ended.
 		/// </summary>
 		internal void Tick()
 		{
@@ -329,6 +329,7 @@ namespace GalvoNor.Audio
 			{
 				m_Voice.transform.position = m_Config.Target.position;
 			}
+			m_Voice.volume = m_Volume * m_Manager.GroupVolume(this);
 
 			if (!IsPlaying && !IsPaused)
 			{
@@ -352,7 +353,7 @@ namespace GalvoNor.Audio
 				m_Voice = m_Manager.TakeVoice(this, m_Clip);
 				m_Voice.loop = m_Loop;
 				m_Voice.pitch = m_Pitch;
-				m_Voice.volume = m_Volume;
+				m_Voice.volume = m_Volume * m_Manager.GroupVolume(this);
 			}
 			return m_Voice != null;
 		}

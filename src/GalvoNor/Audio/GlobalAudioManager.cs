@@ -12,7 +12,8 @@ namespace GalvoNor.Audio
 	/// SetMixerParameter sets a mixer value. It also plays the music and ambience of
 	/// ChangeMusicEvent / ChangeAmbientEvent through the same path, one of each at a time. Handles
 	/// sound through voices (AudioSources on children of this object) that are reused once a
-	/// sound has ended; no sound is made.
+	/// sound has ended; no sound is made. Each voice sounds through its group of the mixer (the
+	/// music, the voice lines, the other sounds) at the volume that group's parameter sets.
 	/// </summary>
 	public class GlobalAudioManager : BaseGameObject
 	{
@@ -56,6 +57,11 @@ namespace GalvoNor.Audio
 		#endregion // Types
 
 		#region Variables
+
+		// The mixer's volume parameters (in decibels) of its music, voice and effects groups.
+		private const string MUSIC_VOLUME_PARAM = "Menu_Music";
+		private const string VO_VOLUME_PARAM = "Menu_VO";
+		private const string SFX_VOLUME_PARAM = "Menu_SFX";
 
 		[SerializeField] private AudioMixer m_AudioMixer = null;
 
@@ -269,6 +275,24 @@ namespace GalvoNor.Audio
 
 			m_SoundingHandles.Add(handle);
 			return voice;
+		}
+
+		/// <summary>
+		/// The linear volume of the mixer group a handle sounds through: the music, the voice lines
+		/// (an _INS_ or _FOX_ part in the sound id), or the other sounds; full without a mixer.
+		/// </summary>
+		internal float GroupVolume(AudioClipHandle handle)
+		{
+			string soundID = handle.Config.SoundID ?? string.Empty;
+			string param = handle == m_MusicHandle ? MUSIC_VOLUME_PARAM
+				: soundID.Contains("_INS_") || soundID.Contains("_FOX_") ? VO_VOLUME_PARAM : SFX_VOLUME_PARAM;
+
+			float decibels;
+			if (m_AudioMixer == null || !m_AudioMixer.GetFloat(param, out decibels))
+			{
+				return 1f;
+			}
+			return Mathf.Pow(10f, decibels / 20f);
 		}
 
 		internal void GiveBackVoice(AudioClipHandle handle, AudioSource voice)
