@@ -1,43 +1,34 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace Host
 {
     /// <summary>
-    /// The TV's screen, as text: what the engine would draw of the UI's texts. A few times a second it
-    /// prints each text that shows (its object active, the text not empty) and has changed since it was
+    /// The TV's screen, as text: what the engine would draw of the UI's texts. Each frame it prints each
+    /// text that the UI rebuilt, shows (its object active, the text not empty) and has changed since it was
     /// last printed, named after the screen part that holds it: "[TV] UIServerGameTimer: 0:59".
     /// </summary>
-    public class TvScreen : MonoBehaviour
+    public static class TvScreen
     {
-        private const float Interval = 0.2f;
+        private static readonly Dictionary<Component, string> s_Shown = new Dictionary<Component, string>();
 
-        private readonly Dictionary<Component, string> m_Shown = new Dictionary<Component, string>();
-        private float m_Next;
-
-        /// <summary>Puts the screen on the boot object, which stays across scene loads.</summary>
-        public static void AddTo(Transform core)
+        public static void Install()
         {
-            core.gameObject.AddComponent<TvScreen>();
+            Engine.GraphicsRebuilt = Show;
         }
 
-        private void LateUpdate()
+        private static void Show(UnityEngine.UI.Graphic[] rebuilt)
         {
-            if (Time.unscaledTime < m_Next)
-            {
-                return;
-            }
-            m_Next = Time.unscaledTime + Interval;
-
-            foreach (UnityEngine.UI.Graphic graphic in FindObjectsOfType<UnityEngine.UI.Graphic>())
+            foreach (UnityEngine.UI.Graphic graphic in rebuilt)
             {
                 string text = graphic is TMPro.TMP_Text tmp ? tmp.text : graphic is UnityEngine.UI.Text label ? label.text : null;
-                if (string.IsNullOrEmpty(text) || !graphic.isActiveAndEnabled || (m_Shown.TryGetValue(graphic, out string shown) && shown == text))
+                if (graphic == null || string.IsNullOrEmpty(text) || !graphic.isActiveAndEnabled || (s_Shown.TryGetValue(graphic, out string shown) && shown == text))
                 {
                     continue;
                 }
-                m_Shown[graphic] = text;
+                s_Shown[graphic] = text;
                 Console.WriteLine("[TV] " + Part(graphic.transform) + ": " + text);
             }
         }

@@ -41,11 +41,12 @@ namespace Host.Scenes
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
             SceneKit.Ui<UIServerAnnouncement>("UIServerAnnouncement", core).Fill();
+            BuildSubtitles(core);
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             SceneKit.Make<FlowManager>("FlowManager", core);
             KeyPresser.AddTo(core, options.Press);
-            TvScreen.AddTo(core);
+            TvScreen.Install();
 
             root.SetActive(true);
             BuildDebugTools();
@@ -204,6 +205,14 @@ namespace Host.Scenes
             SceneKit.Make<BoostItemFactory>("BoostItemFactory", core)
                 .Set("m_BoostItemPrefabs", ScriptableObject.CreateInstance<BoostPrefabList>().Set("m_BoostPrefabs", prefabs))
                 .Fill();
+        }
+
+        /// <summary>The subtitles of the voice lines: their line's text in the content the subtitles show and hide.</summary>
+        private static void BuildSubtitles(Transform core)
+        {
+            UISubtitles subtitles = SceneKit.Ui<UISubtitles>("UISubtitles", core);
+            GameObject content = SceneKit.Make("SubtitleContent", subtitles.transform);
+            subtitles.Set("m_SubtitleContent", content).Set("m_SubtitlesText", SceneKit.Ui<TMPro.TextMeshProUGUI>("Text", content.transform)).Fill();
         }
 
         /// <summary>

@@ -34,7 +34,15 @@ namespace TMPro
         public virtual string text
         {
             get { return m_text; }
-            set { m_text = value ?? string.Empty; }
+            set
+            {
+                string text = value ?? string.Empty;
+                if (text != m_text)
+                {
+                    m_text = text;
+                    SetVerticesDirty();
+                }
+            }
         }
 
         public TMP_FontAsset font

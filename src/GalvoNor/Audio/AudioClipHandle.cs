@@ -223,6 +223,7 @@ namespace GalvoNor.Audio
 			if (TakeVoice())
 			{
 				m_Voice.PlayDelayed(delay);
+				m_Manager.StartSubtitles(this);
 			}
 		}
 
@@ -239,6 +240,7 @@ namespace GalvoNor.Audio
 			if (m_Voice != null)
 			{
 				m_Voice.Stop();
+				m_Manager.StopSubtitles(this);
 			}
 			GiveBackVoice();
 		}
@@ -275,6 +277,10 @@ namespace GalvoNor.Audio
 			if (TakeVoice())
 			{
 				m_Voice.UnPause();
+				if (m_Position == 0f)
+				{
+					m_Manager.StartSubtitles(this);
+				}
 			}
 		}
 

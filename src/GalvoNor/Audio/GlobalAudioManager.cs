@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using Frantics;
+using Frantics.Subtitles;
+using LansaRex.BelmeLix;
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -13,7 +15,8 @@ namespace GalvoNor.Audio
 	/// ChangeMusicEvent / ChangeAmbientEvent through the same path, one of each at a time. Handles
 	/// sound through voices (AudioSources on children of this object) that are reused once a
 	/// sound has ended; no sound is made. Each voice sounds through its group of the mixer (the
-	/// music, the voice lines, the other sounds) at the volume that group's parameter sets.
+	/// music, the voice lines, the other sounds) at the volume that group's parameter sets. A line
+	/// that the text tables hold a line for (under its sound id) carries that subtitle while it plays.
 	/// </summary>
 	public class GlobalAudioManager : BaseGameObject
 	{
@@ -74,6 +77,7 @@ namespace GalvoNor.Audio
 		private AudioClipHandle m_MusicHandle;
 		private AudioList.Sounds m_MusicId = AudioList.Sounds.NONE;
 		private AudioClipHandle m_AmbientHandle;
+		private AudioClipHandle m_SubtitledHandle;
 
 		#endregion // Variables
 
@@ -293,6 +297,40 @@ namespace GalvoNor.Audio
 				return 1f;
 			}
 			return Mathf.Pow(10f, decibels / 20f);
+		}
+
+		/// <summary>
+		/// A line that starts from its beginning shows its subtitle, in the game's language, for as
+		/// long as it plays; a line with no text in the tables has none.
+		/// </summary>
+		internal void StartSubtitles(AudioClipHandle handle)
+		{
+			string line = NapLoc.Instance.GetText(handle.Config.SoundID);
+			if (line == null)
+			{
+				return;
+			}
+
+			m_SubtitledHandle = handle;
+			KNEvents.Instance.Raise(new OnSubtitledAudioStarted
+			{
+				FileName = handle.Config.SoundID,
+				Items = new[] { new SubtitleItem { Index = 0, StartTime = 0f, EndTime = handle.ClipDurationToEnd, Text = line } }
+			});
+		}
+
+		/// <summary>
+		/// The subtitled line stopped before its end takes its subtitle away.
+		/// </summary>
+		internal void StopSubtitles(AudioClipHandle handle)
+		{
+			if (handle != m_SubtitledHandle)
+			{
+				return;
+			}
+
+			m_SubtitledHandle = null;
+			KNEvents.Instance.Raise(new OnSubtitledAudioStopped());
 		}
 
 		internal void GiveBackVoice(AudioClipHandle handle, AudioSource voice)

@@ -1,5 +1,7 @@
-// Stand-in for the engine's Graphic and MaskableGraphic (UnityEngine.UI): keep colour, material and raycastTarget; "dirty" calls only notify the
-// registered callbacks, since nothing is rebuilt or drawn.
+// Stand-in for the engine's Graphic and MaskableGraphic (UnityEngine.UI): keep colour, material and raycastTarget; "dirty" calls notify the
+// registered callbacks, and a graphic whose vertices are dirty is handed, once per frame, to the engine's rebuild (Engine.GraphicsRebuilt);
+// nothing is drawn.
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -31,6 +33,18 @@ namespace UnityEngine.UI
             get { return RuntimeListeners<Graphic, DirtyCallbacks>.Of(this); }
         }
         private CanvasRenderer m_CanvasRenderer;
+
+        // The graphics to rebuild before the frame is drawn (the engine's canvas update registry).
+        private static readonly HashSet<Graphic> s_Dirty = new HashSet<Graphic>();
+
+        /// <summary>The graphics made dirty since the last call; the registry is left empty.</summary>
+        internal static Graphic[] TakeDirty()
+        {
+            Graphic[] dirty = new Graphic[s_Dirty.Count];
+            s_Dirty.CopyTo(dirty);
+            s_Dirty.Clear();
+            return dirty;
+        }
 
         public virtual Color color
         {
@@ -110,6 +124,7 @@ namespace UnityEngine.UI
 
         public virtual void SetVerticesDirty()
         {
+            s_Dirty.Add(this);
             UnityAction callback = Callbacks.Vertices;
             if (callback != null)
             {

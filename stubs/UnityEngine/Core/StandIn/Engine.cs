@@ -10,7 +10,8 @@
 // FixedUpdate as many times as the engine would for the elapsed time (Time.fixedDeltaTime each), each followed by the physics
 // step (Simulation.Step), the host's trigger and collision messages (AfterPhysicsStep) and the coroutines waiting for
 // WaitForFixedUpdate; pending Starts again; Update; animation events; coroutines (null, WaitForSeconds, WaitUntil/While,
-// AsyncOperation...) and Invoke timers; LateUpdate; WaitForEndOfFrame coroutines; then the Destroy queue.
+// AsyncOperation...) and Invoke timers; LateUpdate; the UI's rebuild (GraphicsRebuilt); WaitForEndOfFrame coroutines; then the
+// Destroy queue.
 //
 // Prefabs: a prefab asset is a GameObject in no scene that never runs (no Awake/Update); Instantiate gives live copies.
 // Make one with CreatePrefab(name, components...) and add children under its transform. An inactive template used
@@ -36,6 +37,12 @@ namespace UnityEngine.StandIn
 
         /// <summary>Called after each physics step: the host raises the engine's trigger and collision messages there.</summary>
         public static Action AfterPhysicsStep { get; set; }
+
+        /// <summary>
+        /// Called each frame after LateUpdate with the UI graphics made dirty in the frame, which the engine rebuilds before
+        /// it draws: the host's screen shows their texts there.
+        /// </summary>
+        public static Action<UI.Graphic[]> GraphicsRebuilt { get; set; }
 
         /// <summary>Registers the builder of a scene: an action that creates the scene's objects when the game loads it.</summary>
         public static void RegisterScene(string name, Action build)
@@ -95,6 +102,11 @@ namespace UnityEngine.StandIn
             Coroutines.Resume(Coroutines.WaitKind.NextFrame);
             Invokes.Run();
             World.RunMessage("LateUpdate");
+            UI.Graphic[] rebuilt = UI.Graphic.TakeDirty();
+            if (GraphicsRebuilt != null)
+            {
+                GraphicsRebuilt(rebuilt);
+            }
             Coroutines.Resume(Coroutines.WaitKind.EndOfFrame);
             World.ProcessDestroyQueue();
             World.CompactLists();
@@ -160,6 +172,8 @@ namespace UnityEngine.StandIn
             Time.s_FixedDeltaTime = DefaultFixedStep;
             QuitRequested = false;
             AfterPhysicsStep = null;
+            GraphicsRebuilt = null;
+            UI.Graphic.TakeDirty();
             if (Resetting != null)
             {
                 Resetting();
