@@ -9,7 +9,7 @@ namespace Game.Tests
         [Fact]
         public void FlapScoresTheLivesLeftEachRound()
         {
-            string log = HostRun.Run("server --players 4 --seconds 300 --pack Flap");
+            string log = HostRun.Run("server --players 4 --seconds 360 --pack Flap");
 
             // A round scores each player that finishes (or outlasts the countdown) its lives left
             // of three, one fewer for each of its deaths (those of the countdown's penalty aside);
