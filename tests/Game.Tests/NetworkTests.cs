@@ -82,7 +82,7 @@ namespace Game.Tests
             Assert.True(player.AI.IsInState(CustUIClientStates.FINISHED));
         }
 
-        private static PlayerDataMessage2 Join(int version)
+        internal static PlayerDataMessage2 Join(int version)
         {
             return new PlayerDataMessage2
             {
