@@ -133,10 +133,23 @@ namespace Host.Scenes
             var definitions = new System.Collections.Generic.List<MinigameLoadingDefinition>();
             foreach (MiniGame game in Frantics.Wrapper.EnabledGames.LoadDefaultRules().GamesToPlay)
             {
-                definitions.Add(new MinigameLoadingDefinition { Name = game.levelName });
+                definitions.Add(new MinigameLoadingDefinition { Name = game.levelName, LoadingAnimation = game.GameType == GameType.Minigame ? Instructions(game.levelName) : null });
             }
             definitions.Add(new MinigameLoadingDefinition { Name = "FinalCrowns" });
             return ScriptableObject.CreateInstance<MinigameLoadingDefinitions>().Set("m_Definitions", definitions);
+        }
+
+        /// <summary>A minigame's instructions, shown on the cover while it loads: how to win, with its voice line.</summary>
+        private static Frantics.UIServer.TutorialAnimationSetup Instructions(string levelName)
+        {
+            System.Enum.TryParse(levelName.ToUpperInvariant() + "_INS_HOWTOWIN", out AudioList.Sounds voice);
+            return new Frantics.UIServer.TutorialAnimationSetup
+            {
+                Identifier = levelName + "_HowToWin",
+                AnimationItemPrefab = Widgets.TutorialAnimationItem(),
+                SpriteChangeList = new System.Collections.Generic.List<Frantics.UIServer.TutorialAnimationSetup.SpriteChange>(),
+                StartVO = voice,
+            };
         }
 
         /// <summary>The avatars and colour sets that players are given (one per animal, in one order on both sides).</summary>

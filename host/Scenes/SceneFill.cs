@@ -76,6 +76,7 @@ namespace Host.Scenes
             { typeof(Frantics.UIServer.UIRoundScoreScreen), Widgets.RoundScoreScreen },
             { typeof(Frantics.UI.DistanceIndicator), Widgets.DistanceIndicator },
             { typeof(Frantics.UI.CountdownUI), Widgets.Countdown },
+            { typeof(Frantics.UIServer.UIStateOfGame), Widgets.StateOfGame },
         };
 
         /// <summary>Prefabs held as plain objects whose copies the code expects to hold a component: made by their own builder, by field name.</summary>

@@ -117,6 +117,16 @@ namespace Host.Scenes
             return SceneKit.Template<CountdownUI>().Set("b_PlayCountdownSound", true).Fill();
         }
 
+        /// <summary>The state of the game: a row of minigame icons, copied from the row's hidden element template.</summary>
+        public static Frantics.UIServer.UIStateOfGame StateOfGame()
+        {
+            var screen = SceneKit.Template<Frantics.UIServer.UIStateOfGame>();
+            var row = SceneKit.Ui<UnityEngine.UI.HorizontalLayoutGroup>("Row", screen.transform);
+            var element = SceneKit.Ui<Frantics.UIServer.UIStateOfGameElement>("Element", row.transform).Fill();
+            element.gameObject.SetActive(false);
+            return screen.Set("m_ElementTemplate", element).Fill();
+        }
+
         /// <summary>The distance gauge: its end icons are images, and so is the marker template (hidden) that each marker copies.</summary>
         public static DistanceIndicator DistanceIndicator()
         {
