@@ -5,7 +5,7 @@ using System.Globalization;
 namespace Host
 {
     /// <summary>
-    /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B] [--development] [--press KEY[@Level]]` or
+    /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B] [--final MODE] [--intermezzos MODE] [--development] [--press KEY[@Level]]` or
     /// `client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [ACTS]] [--selftest]`; either side may add `--realtime`,
     /// which paces the frames to the clock (each frame takes at least Engine.FrameStep of real time),
     /// so that a TV and a phone in two processes keep step, and `--port P`, the port the TV listens on
@@ -21,6 +21,10 @@ namespace Host
         public string Name = "Phone";
         public bool Realtime = false;
         public int Port = 7777;
+
+        /// <summary>The custom pack's final and intermezzo modes, pressed on its options screen; null: the game's defaults.</summary>
+        public Frantics.GameSelection.FinalGameMode? Final = null;
+        public Frantics.GameSelection.IntermezzosMode? Intermezzos = null;
 
         /// <summary>The phone runs its automated self-test (FlowConfig.AutomatedClientTest), with no TV.</summary>
         public bool SelfTest = false;
@@ -39,7 +43,7 @@ namespace Host
             var options = new HostOptions();
             if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
             {
-                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--development] [--press KEY[@Level],...] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]");
+                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--final Off|On|CrownAuction] [--intermezzos Off|On|Auto] [--development] [--press KEY[@Level],...] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]");
             }
             options.IsServer = args[0] == "server";
             for (int i = 1; i < args.Length; i++)
@@ -50,6 +54,8 @@ namespace Host
                     case "--players": options.Players = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
                     case "--seconds": options.Seconds = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
                     case "--pack": options.Pack.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
+                    case "--final": options.Final = Enum.Parse<Frantics.GameSelection.FinalGameMode>(value); i++; break;
+                    case "--intermezzos": options.Intermezzos = Enum.Parse<Frantics.GameSelection.IntermezzosMode>(value); i++; break;
                     case "--server": options.ServerAddress = value; i++; break;
                     case "--name": options.Name = value; i++; break;
                     case "--realtime": options.Realtime = true; break;

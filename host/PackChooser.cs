@@ -23,6 +23,7 @@ namespace Host
         private static bool s_Done;
 
         private List<string> m_Games;
+        private HostOptions m_Options;
         private SelScreenNavigator m_Navigator;
 
         /// <summary>Puts the chooser in the lobby being built when the command line asks for a pack.</summary>
@@ -35,7 +36,9 @@ namespace Host
             s_Done = true;
             var go = new GameObject("HostPackChooser");
             go.transform.SetParent(sceneRoot, false);
-            go.AddComponent<PackChooser>().m_Games = new List<string>(options.Pack);
+            PackChooser chooser = go.AddComponent<PackChooser>();
+            chooser.m_Games = new List<string>(options.Pack);
+            chooser.m_Options = options;
         }
 
         private void Start()
@@ -113,6 +116,15 @@ namespace Host
 
             var options = Screen<SelCustomOptionsController>();
             yield return Shown(options);
+            // Each press steps the switch to its next mode, as a player cycles it.
+            for (int i = 0; i < 3 && m_Options.Final != null && options.GameSelection.FinalMode != m_Options.Final; i++)
+            {
+                Press(options.transform.Find("FinalGameButton"), "final");
+            }
+            for (int i = 0; i < 3 && m_Options.Intermezzos != null && options.GameSelection.IntermezzoMode != m_Options.Intermezzos; i++)
+            {
+                Press(options.transform.Find("IntermezzoButton"), "intermezzos");
+            }
             Press(options.FindDefaultSelectable().GetComponent<Component>(), "play");
         }
 
