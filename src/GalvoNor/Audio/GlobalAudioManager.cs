@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using Frantics;
+using Frantics.Subtitles;
+using LansaRex.BelmeLix;
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -12,7 +14,9 @@ namespace GalvoNor.Audio
 	/// SetMixerParameter sets a mixer value. It also plays the music and ambience of
 	/// ChangeMusicEvent / ChangeAmbientEvent through the same path, one of each at a time. Handles
 	/// sound through voices (AudioSources on children of this object) that are reused once a
-	/// sound has ended; no sound is made.
+	/// sound has ended; no sound is made. Each voice sounds through its group of the mixer (the
+	/// music, the voice lines, the other sounds) at the volume that group's parameter sets. A line
+	/// that the text tables hold a line for (under its sound id) carries that subtitle while it plays.
 	/// </summary>
 	public class GlobalAudioManager : BaseGameObject
 	{
@@ -57,6 +61,11 @@ namespace GalvoNor.Audio
 
 		#region Variables
 
+		// The mixer's volume parameters (in decibels) of its music, voice and effects groups.
+		private const string MUSIC_VOLUME_PARAM = "Menu_Music";
+		private const string VO_VOLUME_PARAM = "Menu_VO";
+		private const string SFX_VOLUME_PARAM = "Menu_SFX";
+
 		[SerializeField] private AudioMixer m_AudioMixer = null;
 
 		private readonly Dictionary<string, AudioClip> m_Clips = new Dictionary<string, AudioClip>();
@@ -68,6 +77,7 @@ namespace GalvoNor.Audio
 		private AudioClipHandle m_MusicHandle;
 		private AudioList.Sounds m_MusicId = AudioList.Sounds.NONE;
 		private AudioClipHandle m_AmbientHandle;
+		private AudioClipHandle m_SubtitledHandle;
 
 		#endregion // Variables
 
@@ -269,6 +279,58 @@ namespace GalvoNor.Audio
 
 			m_SoundingHandles.Add(handle);
 			return voice;
+		}
+
+		/// <summary>
+		/// The linear volume of the mixer group a handle sounds through: the music, the voice lines
+		/// (an _INS_ or _FOX_ part in the sound id), or the other sounds; full without a mixer.
+		/// </summary>
+		internal float GroupVolume(AudioClipHandle handle)
+		{
+			string soundID = handle.Config.SoundID ?? string.Empty;
+			string param = handle == m_MusicHandle ? MUSIC_VOLUME_PARAM
+				: soundID.Contains("_INS_") || soundID.Contains("_FOX_") ? VO_VOLUME_PARAM : SFX_VOLUME_PARAM;
+
+			float decibels;
+			if (m_AudioMixer == null || !m_AudioMixer.GetFloat(param, out decibels))
+			{
+				return 1f;
+			}
+			return Mathf.Pow(10f, decibels / 20f);
+		}
+
+		/// <summary>
+		/// A line that starts from its beginning shows its subtitle, in the game's language, for as
+		/// long as it plays; a line with no text in the tables has none.
+		/// </summary>
+		internal void StartSubtitles(AudioClipHandle handle)
+		{
+			string line = NapLoc.Instance.GetText(handle.Config.SoundID);
+			if (line == null)
+			{
+				return;
+			}
+
+			m_SubtitledHandle = handle;
+			KNEvents.Instance.Raise(new OnSubtitledAudioStarted
+			{
+				FileName = handle.Config.SoundID,
+				Items = new[] { new SubtitleItem { Index = 0, StartTime = 0f, EndTime = handle.ClipDurationToEnd, Text = line } }
+			});
+		}
+
+		/// <summary>
+		/// The subtitled line stopped before its end takes its subtitle away.
+		/// </summary>
+		internal void StopSubtitles(AudioClipHandle handle)
+		{
+			if (handle != m_SubtitledHandle)
+			{
+				return;
+			}
+
+			m_SubtitledHandle = null;
+			KNEvents.Instance.Raise(new OnSubtitledAudioStopped());
 		}
 
 		internal void GiveBackVoice(AudioClipHandle handle, AudioSource voice)
