@@ -5,7 +5,7 @@ using System.Globalization;
 namespace Host
 {
     /// <summary>
-    /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B] [--development] [--press KEY[@Level]]` or
+    /// The command line of the start: `server [--players N] [--seconds S] [--pack A,B] [--development] [--press KEY[@Level]] [--pad ACT[@Level]] [--data DIR]` or
     /// `client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [ACTS]] [--selftest]`; either side may add `--realtime`,
     /// which paces the frames to the clock (each frame takes at least Engine.FrameStep of real time),
     /// so that a TV and a phone in two processes keep step, and `--port P`, the port the TV listens on
@@ -31,6 +31,12 @@ namespace Host
         /// <summary>The keys the host presses on the TV's keyboard (KeyPresser), each KEY or KEY@Level.</summary>
         public List<string> Press = new List<string>();
 
+        /// <summary>What the host's hand does in the TV's menus (MenuPresser), each ACT or ACT@Level.</summary>
+        public List<string> Pad = new List<string>();
+
+        /// <summary>The program's data folder (saved preferences), kept across runs; empty: a new one per run.</summary>
+        public string Data = string.Empty;
+
         /// <summary>What the phone's hand does (PhoneHand.Acts); empty: no hand, nothing on the phone is pressed.</summary>
         public List<string> Hand = new List<string>();
 
@@ -39,7 +45,7 @@ namespace Host
             var options = new HostOptions();
             if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
             {
-                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--development] [--press KEY[@Level],...] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]");
+                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--development] [--press KEY[@Level],...] [--pad ACT[@Level],...] [--data DIR] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]");
             }
             options.IsServer = args[0] == "server";
             for (int i = 1; i < args.Length; i++)
@@ -56,6 +62,8 @@ namespace Host
                     case "--selftest": options.SelfTest = true; break;
                     case "--development": options.Development = true; break;
                     case "--press": options.Press.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
+                    case "--pad": options.Pad.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
+                    case "--data": options.Data = value; i++; break;
                     case "--port": options.Port = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
                     case "--hand":
                         bool hasActs = value != null && !value.StartsWith("--", StringComparison.Ordinal);

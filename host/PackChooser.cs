@@ -149,7 +149,7 @@ namespace Host
         }
 
         /// <summary>Moves the selection to the item and submits it, as the pad's cross button does.</summary>
-        private static void Press(Component item, string what)
+        internal static void Press(Component item, string what)
         {
             Console.WriteLine("[Host] pressing " + what + " (" + item.name + ")");
             EventSystem.current.SetSelectedGameObject(item.gameObject);

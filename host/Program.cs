@@ -47,6 +47,12 @@ namespace Host
             {
                 NetworkTypeHandler.SetClient();
             }
+            if (options.Data.Length > 0)
+            {
+                Engine.PersistentDataPath = options.Data;
+            }
+            // The game's tween settings: tweens run on unscaled time (a pause holds the game, not its menus' fades).
+            DG.Tweening.DOTween.defaultTimeScaleIndependent = true;
             Console.WriteLine("[Host] " + (options.IsServer ? "TV (server)" : "phone (client)") + " starting");
 
             if (options.Development)

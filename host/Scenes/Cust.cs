@@ -22,9 +22,12 @@ namespace Host.Scenes
             ServerLevel.Ui<CustServerUI>(context, ui => ui
                 .Set("m_UIButtonsAvailablePrefab", buttons)
                 .Set("m_MinigamePickerPrefab", SelScreens.BuildNavigator(buttons))
-                .Set("m_UIHelpPrevab", SceneKit.Prefab<Frantics.UIServer.UIHelp>()));
+                .Set("m_UIHelpPrevab", Menus.Help())
+                .Set("m_UIFirstTimeEndPrefab", Menus.FirstTimeEnd()));
             ServerLevel.Part<CustCameraController>(context);
             PackChooser.AddTo(context.transform, options);
+            PadPresser.AddTo(context.transform, "the first-time end slides", () => context.CustServerUI.UIFirstTimeEnd.isActiveAndEnabled
+                && context.CustServerUI.UIFirstTimeEnd.GetComponent<CanvasGroup>().alpha == 1f);
             context.gameObject.SetActive(true);
         }
 

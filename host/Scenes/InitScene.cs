@@ -45,6 +45,7 @@ namespace Host.Scenes
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             SceneKit.Make<FlowManager>("FlowManager", core);
             KeyPresser.AddTo(core, options.Press);
+            Menus.Build(core, options);
 
             root.SetActive(true);
             BuildDebugTools();

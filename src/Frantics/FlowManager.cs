@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Frantics.Boosts;
 using Frantics.Core;
+using Frantics.UIServer;
 using Frantics.Walk;
 using Frantics.Wrapper;
 using GalvoNor;
@@ -231,6 +232,7 @@ namespace Frantics
 				player.InGame = true;
 			}
 			MyNetworkManager.Instance.SignInPlayersEnabled = false;
+			UIOptions.Instance.EnableRestart(true);
 
 			LoadLevel(GetNextLevel());
 		}
@@ -277,6 +279,7 @@ namespace Frantics
 
 			ResetSession();
 			MyNetworkManager.Instance.SignInPlayersEnabled = true;
+			UIOptions.Instance.EnableRestart(false);
 
 			if (automatic && previousSelection != null)
 			{

@@ -15,6 +15,9 @@ namespace DG.Tweening
         /// <summary>When set, a tween whose target object was destroyed is killed quietly instead of touching it.</summary>
         public static bool useSafeMode = true;
 
+        /// <summary>Tweens run on unscaled time (a pause or slow motion of Time.timeScale does not hold them), as the settings asset may say.</summary>
+        public static bool defaultTimeScaleIndependent = false;
+
         static readonly List<Tween> s_Tweens = new List<Tween>();
         static DOTweenComponent s_Runner;
 
@@ -27,6 +30,7 @@ namespace DG.Tweening
                 s_Runner = null;
                 timeScale = 1f;
                 useSafeMode = true;
+                defaultTimeScaleIndependent = false;
             };
         }
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using Frantics.Core;
+using Frantics.UIServer;
 using Frantics.PlayerComponents;
 using GalvoNor;
 using LansaRex;
@@ -173,6 +174,9 @@ namespace Frantics.Cust
                     yield return null;
                 }
             }
+
+            // The options open from the lobby on.
+            UIOptions.Instance.DisableOption = false;
 
             // No pack yet, so the picker can't be closed until one is chosen.
             Cust.CustServerUI.ShowMinigamePicker(true, false);

@@ -1,5 +1,5 @@
 // Stand-in for DOTween's runner component (DG.Tweening.Core.DOTweenComponent): lives on a hidden object kept across
-// scene loads and steps every running tween once per frame by the scaled frame time.
+// scene loads and steps every running tween once per frame by the frame time (unscaled when DOTween.defaultTimeScaleIndependent).
 using UnityEngine;
 
 namespace DG.Tweening.Core
@@ -8,7 +8,7 @@ namespace DG.Tweening.Core
     {
         void Update()
         {
-            DOTween.Step(Time.deltaTime);
+            DOTween.Step(DOTween.defaultTimeScaleIndependent ? Time.unscaledDeltaTime : Time.deltaTime);
         }
     }
 }

@@ -1,6 +1,8 @@
-// Stand-in for the engine's Slider (UnityEngine.UI): a value kept within min/max (rounded for whole numbers); a change invokes onValueChanged.
+// Stand-in for the engine's Slider (UnityEngine.UI): a value kept within min/max (rounded for whole numbers); a change invokes onValueChanged;
+// the pad's left and right move it by a tenth of its range (one for whole numbers), up and down navigate.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
@@ -54,6 +56,18 @@ namespace UnityEngine.UI
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
+        }
+
+        /// <summary>A left-to-right slider: left and right change its value by a step, other moves navigate.</summary>
+        public override void OnMove(AxisEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || (eventData.moveDir != MoveDirection.Left && eventData.moveDir != MoveDirection.Right))
+            {
+                base.OnMove(eventData);
+                return;
+            }
+            float step = wholeNumbers ? 1f : (maxValue - minValue) * 0.1f;
+            Set(value + (eventData.moveDir == MoveDirection.Right ? step : -step));
         }
 
         private float ClampValue(float input)

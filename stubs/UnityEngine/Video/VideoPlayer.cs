@@ -1,5 +1,5 @@
 // Stand-in for the engine's VideoPlayer (UnityEngine.Video): prepare/play/pause/stop as states; a playing clip's time advances with the
-// stand-in's time, and loopPointReached is raised when its length has elapsed (looping starts over, otherwise playback stops). No pictures
+// stand-in's unscaled time (its own clock, which a pause of the game's time does not hold), and loopPointReached is raised when its length has elapsed (looping starts over, otherwise playback stops). No pictures
 // or sound. Audio settings are kept as set.
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -214,7 +214,7 @@ namespace UnityEngine.Video
                 return;
             }
 
-            m_Time += Time.deltaTime * m_PlaybackSpeed;
+            m_Time += Time.unscaledDeltaTime * m_PlaybackSpeed;
 
             double clipLength = length;
             if (clipLength <= 0.0 || m_Time < clipLength)

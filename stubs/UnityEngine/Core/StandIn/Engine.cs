@@ -37,6 +37,13 @@ namespace UnityEngine.StandIn
         /// <summary>Called after each physics step: the host raises the engine's trigger and collision messages there.</summary>
         public static Action AfterPhysicsStep { get; set; }
 
+        /// <summary>The program's data folder (Application.persistentDataPath, where PlayerPrefs are saved): one per process unless set.</summary>
+        public static string PersistentDataPath
+        {
+            get { return Application.s_PersistentDataPath; }
+            set { Application.s_PersistentDataPath = value; }
+        }
+
         /// <summary>Registers the builder of a scene: an action that creates the scene's objects when the game loads it.</summary>
         public static void RegisterScene(string name, Action build)
         {
