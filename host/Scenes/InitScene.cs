@@ -216,6 +216,7 @@ namespace Host.Scenes
             TransitionBasicAnimation animation = SceneKit.Make<TransitionBasicAnimation>("TransitionAnimation", cover.transform);
             Animator animator = SceneKit.Make<Animator>("TransitionAnimator", animation.transform);
             animator.gameObject.SetActive(false);
+            animator.enabled = false;
             animation.Set("m_TransitionAnimator", animator).Set("m_CoverStateName", "Cover").Set("m_EndStateName", "Idle").Fill();
             cover.Set("m_TransitionAnimation", animation);
             UIServerInstructionView instructions = SceneKit.Ui<UIServerInstructionView>("Instructions", cover.transform)
