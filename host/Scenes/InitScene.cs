@@ -47,6 +47,7 @@ namespace Host.Scenes
             SceneKit.Make<FlowManager>("FlowManager", core);
             KeyPresser.AddTo(core, options.Press);
             TvScreen.Install();
+            Menus.Build(core, options);
 
             root.SetActive(true);
             BuildDebugTools();

@@ -43,6 +43,12 @@ namespace UnityEngine.StandIn
         /// it draws: the host's screen shows their texts there.
         /// </summary>
         public static Action<UI.Graphic[]> GraphicsRebuilt { get; set; }
+        /// <summary>The program's data folder (Application.persistentDataPath, where PlayerPrefs are saved): one per process unless set.</summary>
+        public static string PersistentDataPath
+        {
+            get { return Application.s_PersistentDataPath; }
+            set { Application.s_PersistentDataPath = value; }
+        }
 
         /// <summary>Registers the builder of a scene: an action that creates the scene's objects when the game loads it.</summary>
         public static void RegisterScene(string name, Action build)
