@@ -85,7 +85,7 @@ namespace Host
             {
                 yield return Submit(item);
             }
-            Console.WriteLine("[Host] the options show: " + Shown());
+            Console.WriteLine("[Host] now the options show: " + Shown());
             yield return Close();
         }
 
@@ -146,7 +146,7 @@ namespace Host
             }
         }
 
-        /// <summary>Presses the options button once the options may open (not while they are locked or a cover is up) and the screen has settled.</summary>
+        /// <summary>Presses the options button once the options may open (not while they are locked or a cover is up) and the screen has settled; says what they show.</summary>
         private IEnumerator OpenOptions()
         {
             Func<bool> canOpen = () => !m_Options.DisableOption && !TransitionCover.Instance.IsTransitionCoverShowing && m_Options.CanShowOrHide;
@@ -157,6 +157,7 @@ namespace Host
             Console.WriteLine("[Host] pressing options (open) at " + Time.time.ToString("0.00") + " s of game time");
             Engine.PressKey(PS4ControllerMap.BUTTON_OPTIONS);
             yield return new WaitForSecondsRealtime(PressGap);
+            Console.WriteLine("[Host] the options show: " + Shown());
         }
 
         /// <summary>Circle closes the options.</summary>

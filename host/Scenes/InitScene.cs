@@ -208,7 +208,7 @@ namespace Host.Scenes
 
         /// <summary>
         /// The page-turn cover shown between levels. Its animator stays on an inactive object: the
-        /// stand-in's animator plays no states, and the cover's waits end when its object is inactive.
+        /// stand-in's animator plays no states, and the cover's waits end when its object is inactive (opening) and it is off (closing).
         /// </summary>
         private static void BuildTransitionCover(Transform core)
         {
