@@ -37,6 +37,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHandsHeldActionButtonReachesItsRiderInBike()
+        {
+            using (HostProcess tv = HostProcess.Start("server --players 3 --pack Bike --seconds 90 --realtime --port 0"))
+            {
+                string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
+                using (HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 90 --realtime --hand --port " + port))
+                {
+                    string guid = tv.WaitFor(@"Player added: Phoney \(guid ([^,]+),").Groups[1].Value;
+                    tv.WaitFor("Bike Player Pressed Down! " + guid);
+                    tv.WaitFor("Bike Player Released Up!" + guid);
+                }
+            }
+        }
+
+        [Fact]
         public void TheSelfTestChecksTheDeviceInTheHandThenLoadsTheMinigames()
         {
             string log = HostRun.Run("client --selftest --hand --seconds 13");
