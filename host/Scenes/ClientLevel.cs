@@ -52,11 +52,11 @@ namespace Host.Scenes
         /// values of the settings asset. Its panels are drawn in this order, each over the ones
         /// before: the level's screens, the widgets, the ready panel, the look-at-TV and waiting
         /// overlays, how to play, the pause overlay, the settings button, the safe area (settings panel,
-        /// message bar, Wi-Fi notice) and the reconnect overlay.
+        /// message bar, Wi-Fi notice) and the reconnect overlay. A level whose code reads its own kind of settings gives that asset.
         /// </summary>
-        public static UIClientGeneric Ui(Component root, UIClientGameSpecific specificPrefab = null, Action<UIClientSettings> settings = null)
+        public static UIClientGeneric Ui(Component root, UIClientGameSpecific specificPrefab = null, Action<UIClientSettings> settings = null, UIClientSettings asset = null)
         {
-            UIClientSettings asset = ScriptableObject.CreateInstance<UIClientSettings>();
+            asset = asset ?? ScriptableObject.CreateInstance<UIClientSettings>();
             asset.name = root.gameObject.name + "_UIClientSettings";
             asset.SpecificUIPrefab = specificPrefab;
             asset.AdditionalHowToWinKeys = new string[0];

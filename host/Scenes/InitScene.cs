@@ -1,3 +1,4 @@
+using System.Linq;
 using Frantics;
 using Frantics.Avatars;
 using Frantics.Boosts;
@@ -192,14 +193,14 @@ namespace Host.Scenes
                 .Fill();
         }
 
-        /// <summary>The boost catalogue with the prefab of each boost a level hands out: the pointy hat's double score, Trappy's missile target.</summary>
+        /// <summary>The boost catalogue with the prefab of each boost a level hands out: the pointy hat's double score, Trappy's missile target, each game's final boost.</summary>
         private static void BuildBoosts(Transform core)
         {
             var prefabs = new[]
             {
                 new BoostPrefabList.BoostPrefab { id = BoostType.DoubleScore, prefab = SceneKit.Prefab<DoubleScoreBoostItem>().gameObject },
                 new BoostPrefabList.BoostPrefab { id = BoostType.HeatSeekingTarget, prefab = SceneKit.Prefab<HeatSeekingTargetBoostItem>().Set("m_IsSabotageItem", true).gameObject },
-            };
+            }.Concat(Final.BoostPrefabs()).ToArray();
             SceneKit.Make<BoostItemFactory>("BoostItemFactory", core)
                 .Set("m_BoostItemPrefabs", ScriptableObject.CreateInstance<BoostPrefabList>().Set("m_BoostPrefabs", prefabs))
                 .Fill();
