@@ -69,7 +69,7 @@ namespace Host.Scenes
             FinalSceneContext context = ServerLevel.Root<FinalSceneContext>("Final_server");
             context.Set("m_PlayerDiesBelowHeight", SceneKit.Point("PlayerDiesBelowHeight", context.transform, Vector3.down * 5f));
             ServerLevel.Part<FinalNetworking>(context);
-            ServerLevel.Ground(context.transform, ArenaSize, ArenaSize);
+            Floor(context.transform);
             Transform stands = SceneKit.Make("Stands", context.transform).transform;
             var standTargets = new Transform[FinalGameState.MAX_AMOUNT_VISIBLE_ITEMS];
             for (int i = 0; i < standTargets.Length; i++)
@@ -131,6 +131,24 @@ namespace Host.Scenes
             prefab.AddComponent<GenericCollisions>();
             ServerLevel.PlayerBody(player);
             return player.Fill().gameObject;
+        }
+
+        /// <summary>The arena's floor: square tiles of gameplay ground (their tops at height 0), each a ground part that an earthquake drops.</summary>
+        private static void Floor(Transform root)
+        {
+            Transform floor = SceneKit.Make<FinalDestructibleFloor>("Floor", root).transform;
+            const int tiles = 4;
+            float size = ArenaSize / tiles;
+            for (int x = 0; x < tiles; x++)
+            {
+                for (int z = 0; z < tiles; z++)
+                {
+                    BoxCollider tile = ServerLevel.Ground(floor, size, size);
+                    tile.transform.localPosition = new Vector3((x + 0.5f) * size - ArenaSize / 2f, 0f, (z + 0.5f) * size - ArenaSize / 2f);
+                    tile.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+                    tile.gameObject.AddComponent<FinalGroundPart>();
+                }
+            }
         }
 
         /// <summary>The arrow under a player that aims its throw: projectors, each with its material.</summary>

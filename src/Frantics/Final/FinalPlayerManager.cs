@@ -84,12 +84,13 @@ namespace Frantics.Final
       {
         // Players with zero or negative crowns are first lifted to the minimum grant, then
         // everyone gets the flat bonus; with a minimum of 1 and a bonus of 2, a player at 0 ends
-        // with 3.
+        // with 3. The coins to bid with in the auction are handed out here too, once.
         if (player.CrownsCount <= 0)
         {
           player.CrownsCount = FinalRules.Instance.CrownsGivenIfNoneHad;
         }
         player.CrownsCount += FinalRules.Instance.CrownsAddedToEachPlayer;
+        player.CoinsCount += FranticsSettings.FlowConfig.CoinsGivenBeforeAuctions;
       }
 
 			// Subscribed here rather than in Awake, so bids are only handled after initialisation.
@@ -127,8 +128,6 @@ namespace Frantics.Final
 
 			// One slot per player index; a null slot means that player has not bid yet.
 			playersBid = new Final_PlayerPlaceBidEvent[PlayerCount];
-
-			ForEach<FinalPlayer>(p => { p.PlayerData.CoinsCount += FranticsSettings.FlowConfig.CoinsGivenBeforeAuctions; });
 		}
 
 		protected override List<PlayerData> GetOrderedPlayerData(List<PlayerData> data)
@@ -347,6 +346,7 @@ namespace Frantics.Final
 		{
 			// A later bid from the same player overwrites the earlier one before the check.
 			playersBid[e.PlayerId] = e;
+			D.GameLog("FinalPlayerManager: " + GetPlayerFromIndex(e.PlayerId).PlayerData.PlayerName + " bids " + e.Amount + " on stand " + e.Stand);
 
 			CheckWinCondition();
 		}
