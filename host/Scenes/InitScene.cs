@@ -41,6 +41,7 @@ namespace Host.Scenes
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
             SceneKit.Ui<UIServerAnnouncement>("UIServerAnnouncement", core).Fill();
+            SceneKit.Ui<UISubtitles>("UISubtitles", core).Fill();
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             SceneKit.Make<FlowManager>("FlowManager", core);
@@ -97,6 +98,7 @@ namespace Host.Scenes
             BuildDistributor(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
+            BuildBoosts(core);
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             PhoneHand.AddTo(core, options);
@@ -192,16 +194,27 @@ namespace Host.Scenes
                 .Fill();
         }
 
-        /// <summary>The boost catalogue with the prefab of each boost a level hands out: the pointy hat's double score, Trappy's missile target.</summary>
+        /// <summary>
+        /// The boost catalogue with the prefab of each boost a level hands out or the auction sells (the pointy hat's
+        /// double score, Trappy's missile target, the tin foil hat, the coin magnet, the auction's crowns), their names and icons.
+        /// </summary>
         private static void BuildBoosts(Transform core)
         {
             var prefabs = new[]
             {
                 new BoostPrefabList.BoostPrefab { id = BoostType.DoubleScore, prefab = SceneKit.Prefab<DoubleScoreBoostItem>().gameObject },
                 new BoostPrefabList.BoostPrefab { id = BoostType.HeatSeekingTarget, prefab = SceneKit.Prefab<HeatSeekingTargetBoostItem>().Set("m_IsSabotageItem", true).gameObject },
+                new BoostPrefabList.BoostPrefab { id = BoostType.TinFoilHat, prefab = SceneKit.Prefab<TinFoilHatBoostItem>().Fill().gameObject },
+                new BoostPrefabList.BoostPrefab { id = BoostType.CoinMagnet, prefab = SceneKit.Prefab<CoinMagnetBoostItem>().Set("m_DurationOfEffect", 10f).Fill().gameObject },
+                new BoostPrefabList.BoostPrefab { id = BoostType.Crown, prefab = Engine.CreatePrefab("CrownItem") },
+                new BoostPrefabList.BoostPrefab { id = BoostType.DoubleCrown, prefab = Engine.CreatePrefab("DoubleCrownItem") },
             };
+            var infos = System.Array.ConvertAll(prefabs, p => new BoostInfoList.BoostInfo { BoostType = p.id, DisplayName = p.id.ToString() });
+            var icons = System.Array.ConvertAll(prefabs, p => new BoostInfoIconList.BoostIconInfo { BoostType = p.id, Sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), Vector2.one / 2f) });
             SceneKit.Make<BoostItemFactory>("BoostItemFactory", core)
                 .Set("m_BoostItemPrefabs", ScriptableObject.CreateInstance<BoostPrefabList>().Set("m_BoostPrefabs", prefabs))
+                .Set("m_BoostItemInfos", ScriptableObject.CreateInstance<BoostInfoList>().Set("m_BoostInfos", infos))
+                .Set("m_BoostItemIconInfos", ScriptableObject.CreateInstance<BoostInfoIconList>().Set("m_BoostIconInfos", icons))
                 .Fill();
         }
 
