@@ -544,6 +544,7 @@ namespace Frantics.Auction
 					// This is keyed by stand. Dictionary.Add throws if two winners report the same
 					// stand.
 					m_BoostsWinners.Add(m_AutionResultEvent.WinnersStand[serverPlayerIndex], i);
+					D.GameLog("DelayResult - player: " + i + " wins stand " + m_AutionResultEvent.WinnersStand[serverPlayerIndex] + " (" + m_BoostsInAuction[m_AutionResultEvent.WinnersStand[serverPlayerIndex]] + ") for " + m_AutionResultEvent.WinnersBid[serverPlayerIndex] + ", coins left: " + playerData.CoinsCount, null);
 
 					m_PlayerManager.UpdateClientState(playerData.Guid, AuctionUIClientStates.WIN);
 				}

@@ -59,6 +59,7 @@ namespace Frantics.Auction
 
         void OnPlayerPutBid(Auction_PlayerPlaceBidEvent e)
         {
+            D.GameLog("OnPlayerPutBid - player: " + e.PlayerId + ", amount: " + e.Amount + ", stand: " + e.Stand, null);
             // A later bid from the same player overwrites the earlier one.
             playersBid[e.PlayerId] = e;
             CheckWinCondition();
@@ -179,6 +180,7 @@ namespace Frantics.Auction
                 s.Boosts = boosts.Select(b => byte.Parse(b.ToString("D"))).ToArray();
                 // Money is read after the coins added in OnPlayersCreated, so it includes them.
                 s.MoneyForBidding = GetDataForPlayer(s.PlayerGuid).CoinsCount;
+                D.GameLog("BeginAuctions - player: " + GetPlayerFromGuid(s.PlayerGuid).PlayerID + ", coins: " + s.MoneyForBidding, null);
                 s.UIState = AuctionUIClientStates.AUCTION;
             
             });
