@@ -177,6 +177,9 @@ namespace Host.Scenes
                 GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
                 // The skeleton's head bone, which the game looks up by name: the crowns the player won sit there, the fox's eyes follow it.
                 SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform).transform.localPosition = Vector3.up * 1.5f;
+                // Its hand bones, which a level pins to what the hands hold (a rope, a bomb).
+                SceneKit.Point(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HAND_L), prefab.transform, new Vector3(-0.4f, 0.8f, 0f));
+                SceneKit.Point(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HAND_R), prefab.transform, new Vector3(0.4f, 0.8f, 0f));
                 prefabs[i] = prefab.AddComponent<PlayerAvatarView>()
                     .Set("m_CrownPrefab", Crown("Crown"))
                     .Set("m_PhysicsCrownPrefab", Crown("PhysicsCrown", typeof(FixedJoint)))

@@ -26,6 +26,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Hot"), Hot.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Rocket"), Rocket.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Trappy"), Trappy.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Prison"), Prison.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Pass"), Pass.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
             Engine.RegisterScene(EssentialSceneNames.SCENE_SPLASH, () => InitScene.BuildSplash(options));
@@ -46,6 +48,8 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Rocket"), Rocket.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Trappy"), Trappy.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Prison"), Prison.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Pass"), Pass.BuildClient);
         }
     }
 }

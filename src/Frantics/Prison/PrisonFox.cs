@@ -12,9 +12,6 @@ namespace Frantics.Prison
     {
         private Animator m_Animator;
 
-        public class TriggerAnticipation : KNBaseEvent { }
-        public class TriggerCut : KNBaseEvent { }
-
         protected override void Awake()
         {
             base.Awake();
@@ -23,16 +20,16 @@ namespace Frantics.Prison
 
             // Listeners are added in Awake and never removed here, so each instance keeps
             // receiving these events while it lives.
-            KNEvents.Instance.AddListener<TriggerAnticipation>(OnTriggerAnticipation);
-            KNEvents.Instance.AddListener<TriggerCut>(OnTriggerCut);
+            KNEvents.Instance.AddListener<PrisonGameState.TriggerAnticipation>(OnTriggerAnticipation);
+            KNEvents.Instance.AddListener<PrisonGameState.TriggerCut>(OnTriggerCut);
         }
 
-        void OnTriggerAnticipation(TriggerAnticipation e)
+        void OnTriggerAnticipation(PrisonGameState.TriggerAnticipation e)
         {
             m_Animator.SetTrigger("Anticipation");
         }
 
-        void OnTriggerCut(TriggerCut e)
+        void OnTriggerCut(PrisonGameState.TriggerCut e)
         {
             m_Animator.SetTrigger("Cut");
         }

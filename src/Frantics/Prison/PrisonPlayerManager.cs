@@ -171,12 +171,12 @@ namespace Frantics.Prison
             // buttons down.
             if (Input.GetKey(KeyCode.H))
             {
-                if (!PrisonPlayer.EPlayerState.HOLDING_ANVIL.Equals(GetPlayerFromGuid(m_LeftPlayerID).CurrentState))
+                if (GetPlayerFromGuid(m_LeftPlayerID).CurrentState != PrisonPlayer.EPlayerState.HOLDING_ANVIL)
                 {
                     GetPlayerFromGuid(m_LeftPlayerID).ChangeState(PrisonPlayer.EPlayerState.HOLDING_ANVIL);
                 }
 
-                if (!PrisonPlayer.EPlayerState.HOLDING_ANVIL.Equals(GetPlayerFromGuid(m_RightPlayerID).CurrentState))
+                if (GetPlayerFromGuid(m_RightPlayerID).CurrentState != PrisonPlayer.EPlayerState.HOLDING_ANVIL)
                 {
                     GetPlayerFromGuid(m_RightPlayerID).ChangeState(PrisonPlayer.EPlayerState.HOLDING_ANVIL);
                 }
@@ -196,7 +196,7 @@ namespace Frantics.Prison
             D.GameLog("Player "+playerGuid+" button down.", null);
             // Any player who sends a message changes state, even one outside the pair; only the
             // pair's button flags are updated.
-            if (!PrisonPlayer.EPlayerState.HOLDING_ANVIL.Equals(GetPlayerFromGuid(playerGuid).CurrentState))
+            if (GetPlayerFromGuid(playerGuid).CurrentState != PrisonPlayer.EPlayerState.HOLDING_ANVIL)
             {
                 GetPlayerFromGuid(playerGuid).ChangeState(PrisonPlayer.EPlayerState.HOLDING_ANVIL);
             }
@@ -219,7 +219,7 @@ namespace Frantics.Prison
             D.GameLog("Player " + playerGuid + " button up.", null);
             // Releasing moves the player to WANT_CROWNS only from the holding state, so a release
             // without a press has no effect on the animation.
-            if (PrisonPlayer.EPlayerState.HOLDING_ANVIL.Equals(GetPlayerFromGuid(playerGuid).CurrentState))
+            if (GetPlayerFromGuid(playerGuid).CurrentState == PrisonPlayer.EPlayerState.HOLDING_ANVIL)
             {
                 GetPlayerFromGuid(playerGuid).ChangeState(PrisonPlayer.EPlayerState.WANT_CROWNS);
             }
