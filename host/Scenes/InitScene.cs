@@ -37,6 +37,7 @@ namespace Host.Scenes
             BuildAvatars(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<ScoringManager>("ScoringManager", core);
+            SceneKit.Make<SecretMissionManager>("SecretMissionManager", core);
             BuildBoosts(core);
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);

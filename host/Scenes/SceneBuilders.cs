@@ -28,6 +28,7 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Trappy"), Trappy.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Prison"), Prison.BuildServer);
             Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Pass"), Pass.BuildServer);
+            Engine.RegisterScene(EssentialSceneNames.GetServerSceneName("Secret"), Secret.BuildServer);
 
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName(EssentialSceneNames.SCENE_INIT), () => InitScene.BuildClient(options));
             Engine.RegisterScene(EssentialSceneNames.SCENE_SPLASH, () => InitScene.BuildSplash(options));
@@ -50,6 +51,7 @@ namespace Host.Scenes
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Jog"), Jog.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Prison"), Prison.BuildClient);
             Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Pass"), Pass.BuildClient);
+            Engine.RegisterScene(EssentialSceneNames.GetClientSceneName("Secret"), Secret.BuildClient);
         }
     }
 }

@@ -805,6 +805,10 @@ namespace Frantics.Core
 
         private void OnResultGame(GameplayResultEvent e)
         {
+            // The result of an intermezzo on top (its sender's scene) is not the one of the level under it.
+            if (e.sender != null && e.sender.GetComponentInParent<ServerSceneContext>(true) != SceneContext)
+                return;
+
             m_PlayerWinnersIndex = e.PlayerWinnersIndex.ToList();
             ChangeState(EGenericGameStates.GAME_RESULT);
         }

@@ -1,0 +1,8 @@
+namespace Frantics.Secret
+{
+    /// <summary>
+    /// Message event raised when the fox has finished talking on the call.
+    /// </summary>
+    public class SecretFoxPhoneCallCompletedEvent : NetworkEvent<FoxPhoneCallCompletedMessage>
+    { }
+}

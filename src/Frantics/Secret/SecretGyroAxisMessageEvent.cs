@@ -1,0 +1,8 @@
+namespace Frantics.Secret
+{
+    /// <summary>
+    /// Message event carrying phone gyro axis data for this level.
+    /// </summary>
+    public class SecretGyroAxisMessageEvent : NetworkEvent<GyroAxisMessage>
+    { }
+}
