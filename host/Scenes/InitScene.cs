@@ -33,7 +33,7 @@ namespace Host.Scenes
             Transform core = root.transform;
 
             SceneKit.Make<TimeManager>("TimeManager", core);
-            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core);
+            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core).Fill();
             BuildAvatars(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<ScoringManager>("ScoringManager", core);
@@ -42,10 +42,13 @@ namespace Host.Scenes
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
             SceneKit.Ui<UIServerAnnouncement>("UIServerAnnouncement", core).Fill();
+            BuildSubtitles(core);
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             SceneKit.Make<FlowManager>("FlowManager", core);
             KeyPresser.AddTo(core, options.Press);
+            TvScreen.Install();
+            Menus.Build(core, options);
 
             root.SetActive(true);
             BuildDebugTools();
@@ -209,16 +212,25 @@ namespace Host.Scenes
                 .Fill();
         }
 
+        /// <summary>The subtitles of the voice lines: their line's text in the content the subtitles show and hide.</summary>
+        private static void BuildSubtitles(Transform core)
+        {
+            UISubtitles subtitles = SceneKit.Ui<UISubtitles>("UISubtitles", core);
+            GameObject content = SceneKit.Make("SubtitleContent", subtitles.transform);
+            subtitles.Set("m_SubtitleContent", content).Set("m_SubtitlesText", SceneKit.Ui<TMPro.TextMeshProUGUI>("Text", content.transform)).Fill();
+        }
+
         /// <summary>
-        /// The page-turn cover shown between levels. Its animator stays on an inactive object: the
-        /// stand-in's animator plays no states, and the cover's waits end when its object is inactive.
+        /// The page-turn cover shown between levels. Its animator's controller turns the page to the
+        /// cover state on "Transition" and back to the idle state on "EndTransition".
         /// </summary>
         private static void BuildTransitionCover(Transform core)
         {
             TransitionCover cover = SceneKit.Make<TransitionCover>("TransitionCover", core);
             TransitionBasicAnimation animation = SceneKit.Make<TransitionBasicAnimation>("TransitionAnimation", cover.transform);
             Animator animator = SceneKit.Make<Animator>("TransitionAnimator", animation.transform);
-            animator.gameObject.SetActive(false);
+            animator.gameObject.AddComponent<TriggerTransition>().Set("Trigger", "Transition").Set("State", "Cover");
+            animator.gameObject.AddComponent<TriggerTransition>().Set("Trigger", "EndTransition").Set("State", "Idle");
             animation.Set("m_TransitionAnimator", animator).Set("m_CoverStateName", "Cover").Set("m_EndStateName", "Idle").Fill();
             cover.Set("m_TransitionAnimation", animation);
             UIServerInstructionView instructions = SceneKit.Ui<UIServerInstructionView>("Instructions", cover.transform)
