@@ -10,7 +10,9 @@ namespace Game.Tests
         [Fact]
         public void EveryTurnGivesAPartAndTheFinishingOrderScores()
         {
-            string log = HostRun.Run("server --players 4 --seconds 390 --pack Rocket");
+            string run = HostRun.Run("server --players 4 --seconds 390 --pack Rocket");
+            // The first session's game; with AI players only, End plays the pack again.
+            string log = run.Substring(0, run.IndexOf("FlowManager: loading level End"));
 
             // Four turns a round over two rounds; the AI players let the action timeout choose.
             Assert.Equal(8, Regex.Matches(log, @"did not choose in time: the part goes to player \d").Count);
@@ -30,7 +32,7 @@ namespace Game.Tests
             string results = Regex.Match(log, @"ScoringManager: results (.*);").Groups[1].Value;
             Assert.Equal(points, Regex.Matches(results, @"(\d+) points").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)));
             Assert.Matches(@"FlowManager: level Rocket complete, winners: AI-\d", log);
-            Assert.DoesNotContain("[Exception]", log);
+            Assert.DoesNotContain("[Exception]", run);
         }
     }
 }
