@@ -56,7 +56,8 @@ namespace Host.Scenes
             rules.AvatarWidget_ScreenY = 0.5f;
             GameObject scoreText = UnityEngine.StandIn.Engine.CreatePrefab("TextScore");
             scoreText.AddComponent<TMPro.TextMeshProUGUI>();
-            return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Fill();
+            var pointyHat = SceneKit.Ui<UnityEngine.UI.Image>("PointyHat", screen.transform).GetComponent<RectTransform>();
+            return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Set("m_PointyHat", pointyHat).Fill();
         }
 
         /// <summary>
