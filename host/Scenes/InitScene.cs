@@ -1,3 +1,4 @@
+using System.Linq;
 using Frantics;
 using Frantics.Avatars;
 using Frantics.Boosts;
@@ -37,6 +38,7 @@ namespace Host.Scenes
             BuildAvatars(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<ScoringManager>("ScoringManager", core);
+            SceneKit.Make<SecretMissionManager>("SecretMissionManager", core);
             BuildBoosts(core);
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
@@ -47,6 +49,7 @@ namespace Host.Scenes
             SceneKit.Make<FlowManager>("FlowManager", core);
             KeyPresser.AddTo(core, options.Press);
             TvScreen.Install();
+            Menus.Build(core, options);
 
             root.SetActive(true);
             BuildDebugTools();
@@ -99,6 +102,7 @@ namespace Host.Scenes
             BuildDistributor(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
+            BuildBoosts(core);
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             PhoneHand.AddTo(core, options);
@@ -192,6 +196,9 @@ namespace Host.Scenes
                 GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
                 // The skeleton's head bone, which the game looks up by name: the crowns the player won sit there, the fox's eyes follow it.
                 SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform).transform.localPosition = Vector3.up * 1.5f;
+                // Its hand bones, which a level pins to what the hands hold (a rope, a bomb).
+                SceneKit.Point(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HAND_L), prefab.transform, new Vector3(-0.4f, 0.8f, 0f));
+                SceneKit.Point(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HAND_R), prefab.transform, new Vector3(0.4f, 0.8f, 0f));
                 prefabs[i] = prefab.AddComponent<PlayerAvatarView>()
                     .Set("m_CrownPrefab", Crown("Crown"))
                     .Set("m_PhysicsCrownPrefab", Crown("PhysicsCrown", typeof(FixedJoint)))
@@ -207,16 +214,27 @@ namespace Host.Scenes
                 .Fill();
         }
 
-        /// <summary>The boost catalogue with the prefab of each boost a level hands out: the pointy hat's double score, Trappy's missile target.</summary>
+        /// <summary>
+        /// The boost catalogue with the prefab of each boost a level hands out or the auction sells (the pointy hat's
+        /// double score, Trappy's missile target, the tin foil hat, the coin magnet, the auction's crowns), their names and icons.
+        /// </summary>
         private static void BuildBoosts(Transform core)
         {
             var prefabs = new[]
             {
                 new BoostPrefabList.BoostPrefab { id = BoostType.DoubleScore, prefab = SceneKit.Prefab<DoubleScoreBoostItem>().gameObject },
                 new BoostPrefabList.BoostPrefab { id = BoostType.HeatSeekingTarget, prefab = SceneKit.Prefab<HeatSeekingTargetBoostItem>().Set("m_IsSabotageItem", true).gameObject },
-            };
+                new BoostPrefabList.BoostPrefab { id = BoostType.TinFoilHat, prefab = SceneKit.Prefab<TinFoilHatBoostItem>().Fill().gameObject },
+                new BoostPrefabList.BoostPrefab { id = BoostType.CoinMagnet, prefab = SceneKit.Prefab<CoinMagnetBoostItem>().Set("m_DurationOfEffect", 10f).Fill().gameObject },
+                new BoostPrefabList.BoostPrefab { id = BoostType.Crown, prefab = Engine.CreatePrefab("CrownItem") },
+                new BoostPrefabList.BoostPrefab { id = BoostType.DoubleCrown, prefab = Engine.CreatePrefab("DoubleCrownItem") },
+            }.Concat(Final.BoostPrefabs()).ToArray();
+            var infos = System.Array.ConvertAll(prefabs, p => new BoostInfoList.BoostInfo { BoostType = p.id, DisplayName = p.id.ToString() });
+            var icons = System.Array.ConvertAll(prefabs, p => new BoostInfoIconList.BoostIconInfo { BoostType = p.id, Sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), Vector2.one / 2f) });
             SceneKit.Make<BoostItemFactory>("BoostItemFactory", core)
                 .Set("m_BoostItemPrefabs", ScriptableObject.CreateInstance<BoostPrefabList>().Set("m_BoostPrefabs", prefabs))
+                .Set("m_BoostItemInfos", ScriptableObject.CreateInstance<BoostInfoList>().Set("m_BoostInfos", infos))
+                .Set("m_BoostItemIconInfos", ScriptableObject.CreateInstance<BoostInfoIconList>().Set("m_BoostIconInfos", icons))
                 .Fill();
         }
 
