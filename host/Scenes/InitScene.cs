@@ -34,7 +34,7 @@ namespace Host.Scenes
             Transform core = root.transform;
 
             SceneKit.Make<TimeManager>("TimeManager", core);
-            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core).Fill();
+            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core);
             BuildAvatars(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<ScoringManager>("ScoringManager", core);

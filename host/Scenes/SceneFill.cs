@@ -88,12 +88,6 @@ namespace Host.Scenes
             { "m_DialogueViewPrefab", () => SceneKit.Prefab<Frantics.UI.WalkDialogue>("DialogueView") },
         };
 
-        /// <summary>Assets the project holds once, which the references of every scene share: the audio mixer.</summary>
-        private static readonly Dictionary<Type, Object> s_Shared = new Dictionary<Type, Object>
-        {
-            { typeof(UnityEngine.Audio.AudioMixer), new UnityEngine.Audio.AudioMixer { name = "AudioMixer" } },
-        };
-
         /// <summary>Kinds that a scene links by hand (one screen to another): never made up, left empty when a builder does not set them.</summary>
         private static readonly Type[] s_Linked = { typeof(Frantics.SelBaseScreenController) };
 
@@ -216,10 +210,6 @@ namespace Host.Scenes
             if (building.Contains(type) || type.IsAbstract || type.IsInterface || s_Linked.Any(t => t.IsAssignableFrom(type)))
             {
                 return null;
-            }
-            if (s_Shared.TryGetValue(type, out Object shared))
-            {
-                return shared;
             }
             if (type == typeof(GameObject) && s_NamedTemplates.TryGetValue(fieldName, out Func<Component> named))
             {

@@ -32,6 +32,8 @@ namespace Game.Tests
 
             Assert.Contains("FlowManager: level Chu complete", log);
             Assert.DoesNotContain("[Exception]", log);
+            // The first session's game (AI-only End plays the pack again).
+            log = log.Substring(0, log.IndexOf("FlowManager: level Chu complete"));
             var scores = Regex.Matches(log, @"Chu: (\w+) landed safely[^\n]*\n(?:(?!.*Chu: )[^\n]*\n)*?[^\n]*ScoringManager: (\w+) has (\d+) points in round (\d+),")
                 .Select(m => (Lander: m.Groups[1].Value, Scorer: m.Groups[2].Value, Points: int.Parse(m.Groups[3].Value), Round: m.Groups[4].Value)).ToList();
             Assert.Equal(new[] { "1", "2" }, scores.Select(s => s.Round).Distinct());

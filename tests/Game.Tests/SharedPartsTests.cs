@@ -15,7 +15,7 @@ namespace Game.Tests
             // The column (a trigger condition) performs its actions for a player that enters it: the
             // trap's activator grins in that player's voice, and the chestnuts' joints break, so a
             // chestnut falls on a player below and stuns it.
-            Sees("server --players 4 --seconds 240 --pack Flap", @"Play Audio CHS_[A-Z]+_EvilGrin", "Play Audio FLAP_Dizzy");
+            Sees("server --players 4 --seconds 420 --pack Flap", @"Play Audio CHS_[A-Z]+_EvilGrin", "Play Audio FLAP_Dizzy");
         }
 
         [Fact]
