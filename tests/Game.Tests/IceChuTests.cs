@@ -32,7 +32,9 @@ namespace Game.Tests
 
             Assert.Contains("FlowManager: level Chu complete", log);
             Assert.DoesNotContain("[Exception]", log);
-            var scores = Regex.Matches(log, @"Chu: (\w+) landed safely[^\n]*\n(?:(?!.*Chu: )[^\n]*\n)*?[^\n]*ScoringManager: (\w+) has (\d+) points in round (\d+),")
+            // The level's rounds (End plays the pack again after it).
+            string level = log.Split("FlowManager: level Chu complete")[0];
+            var scores = Regex.Matches(level, @"Chu: (\w+) landed safely[^\n]*\n(?:(?!.*Chu: )[^\n]*\n)*?[^\n]*ScoringManager: (\w+) has (\d+) points in round (\d+),")
                 .Select(m => (Lander: m.Groups[1].Value, Scorer: m.Groups[2].Value, Points: int.Parse(m.Groups[3].Value), Round: m.Groups[4].Value)).ToList();
             Assert.Equal(new[] { "1", "2" }, scores.Select(s => s.Round).Distinct());
             Assert.All(scores, s => Assert.Equal(s.Lander, s.Scorer));

@@ -11,10 +11,12 @@ namespace Game.Tests
         public void EveryTurnGivesAPartAndTheFinishingOrderScores()
         {
             string log = HostRun.Run("server --players 4 --seconds 390 --pack Rocket");
+            // The level's turns and races (End plays the pack again after it).
+            string level = log.Split("FlowManager: level Rocket complete")[0];
 
             // Four turns a round over two rounds; the AI players let the action timeout choose.
-            Assert.Equal(8, Regex.Matches(log, @"did not choose in time: the part goes to player \d").Count);
-            string[] races = Regex.Split(log, @"Race \d started").Skip(1).ToArray();
+            Assert.Equal(8, Regex.Matches(level, @"did not choose in time: the part goes to player \d").Count);
+            string[] races = Regex.Split(level, @"Race \d started").Skip(1).ToArray();
             Assert.Equal(2, races.Length);
             var points = new int[4];
             foreach (string race in races)
@@ -27,7 +29,7 @@ namespace Game.Tests
                     points[int.Parse(finish.Groups[1].Value)] += int.Parse(finish.Groups[3].Value);
                 }
             }
-            string results = Regex.Match(log, @"ScoringManager: results (.*);").Groups[1].Value;
+            string results = Regex.Match(level, @"ScoringManager: results (.*);").Groups[1].Value;
             Assert.Equal(points, Regex.Matches(results, @"(\d+) points").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)));
             Assert.Matches(@"FlowManager: level Rocket complete, winners: AI-\d", log);
             Assert.DoesNotContain("[Exception]", log);

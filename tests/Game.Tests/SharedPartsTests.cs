@@ -14,8 +14,8 @@ namespace Game.Tests
         {
             // The column (a trigger condition) performs its actions for a player that enters it: the
             // trap's activator grins in that player's voice, and the chestnuts' joints break, so a
-            // chestnut falls on a player below and stuns it.
-            Sees("server --players 4 --seconds 120 --pack Flap", @"Play Audio CHS_[A-Z]+_EvilGrin", "Play Audio FLAP_Dizzy");
+            // chestnut falls on a player below and stuns it (when one is below: the run goes on until one is).
+            Sees("server --players 4 --seconds 450 --pack Flap", @"Play Audio CHS_[A-Z]+_EvilGrin", "Play Audio FLAP_Dizzy");
         }
 
         [Fact]
@@ -42,7 +42,8 @@ namespace Game.Tests
             GameObject followed = tracking.TrackedObjects[0];
             Transform camera = Object.FindObjectOfType<FlapCameraController>().ModularCamera.transform;
             float start = followed.transform.position.x;
-            for (int frame = 0; frame < 300; frame++)
+            // The round's intro (its banner and countdown, some 7 s) comes before the flight.
+            for (int frame = 0; frame < 600; frame++)
             {
                 Engine.Step();
             }
