@@ -10,13 +10,13 @@ namespace Game.Tests
         [Fact]
         public void EveryTurnGivesAPartAndTheFinishingOrderScores()
         {
-            string run = HostRun.Run("server --players 4 --seconds 390 --pack Rocket");
-            // The first session's game; with AI players only, End plays the pack again.
-            string log = run.Substring(0, run.IndexOf("FlowManager: loading level End"));
+            string log = HostRun.Run("server --players 4 --seconds 390 --pack Rocket");
+            // The level's turns and races (End plays the pack again after it).
+            string level = log.Split("FlowManager: level Rocket complete")[0];
 
             // Four turns a round over two rounds; the AI players let the action timeout choose.
-            Assert.Equal(8, Regex.Matches(log, @"did not choose in time: the part goes to player \d").Count);
-            string[] races = Regex.Split(log, @"Race \d started").Skip(1).ToArray();
+            Assert.Equal(8, Regex.Matches(level, @"did not choose in time: the part goes to player \d").Count);
+            string[] races = Regex.Split(level, @"Race \d started").Skip(1).ToArray();
             Assert.Equal(2, races.Length);
             var points = new int[4];
             foreach (string race in races)
@@ -29,10 +29,10 @@ namespace Game.Tests
                     points[int.Parse(finish.Groups[1].Value)] += int.Parse(finish.Groups[3].Value);
                 }
             }
-            string results = Regex.Match(log, @"ScoringManager: results (.*);").Groups[1].Value;
+            string results = Regex.Match(level, @"ScoringManager: results (.*);").Groups[1].Value;
             Assert.Equal(points, Regex.Matches(results, @"(\d+) points").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)));
             Assert.Matches(@"FlowManager: level Rocket complete, winners: AI-\d", log);
-            Assert.DoesNotContain("[Exception]", run);
+            Assert.DoesNotContain("[Exception]", log);
         }
     }
 }
