@@ -274,12 +274,9 @@ namespace Frantics.Core
         }
 
         /// <summary>
-        /// The most players a session holds: one per avatar.
+        /// The most players a session holds: four, as its screens lay them out (the lobby's "X of 4", the result screens' places).
         /// </summary>
-        private int MaxPlayers
-        {
-            get { return AvatarDistributor.Instance != null ? AvatarDistributor.Instance.Avatars.Length : int.MaxValue; }
-        }
+        private const int MaxPlayers = 4;
 
         #endregion
 
@@ -436,7 +433,7 @@ namespace Frantics.Core
 
         private int FirstFreeAvatar(string guid)
         {
-            for (int id = 0; id < MaxPlayers; id++)
+            for (int id = 0; id < AvatarDistributor.Instance.Avatars.Length; id++)
             {
                 if (IsAvatarFree(id, guid))
                 {
@@ -570,7 +567,7 @@ namespace Frantics.Core
             {
                 if (m_Players.Count >= MaxPlayers)
                 {
-                    D.NetWarning("No seat left for more AI players: " + m_Players.Count + " players, " + MaxPlayers + " avatars");
+                    D.NetWarning("No seat left for more AI players: " + m_Players.Count + " of " + MaxPlayers + " players");
                     return;
                 }
 
