@@ -58,6 +58,8 @@ namespace Host
             { "Bike", new LevelHand { HoldSeconds = 2f } },
             // Rocket's boosters push while the action button is held.
             { "Rocket", new LevelHand { HoldSeconds = 1.5f } },
+            // Prison's pair holds the anvil's rope through the wait and the countdown (PrisonRules: 3 s, then 5 s and 10 s) to share the crowns.
+            { "Prison", new LevelHand { HoldSeconds = 20f } },
         };
 
         private static readonly LevelHand s_Default = new LevelHand();

@@ -37,8 +37,9 @@ namespace Frantics.UI
             }
                 
 
+            // The tip may be added while the dialogue is hidden (Secret fills it before showing it).
             GameObject newFoxTip = GameObject.Instantiate(m_FoxTipPrefab, m_MessagePanel.transform);
-            m_LastFoxTip = newFoxTip.GetComponentInChildren<WalkTextBubble>();
+            m_LastFoxTip = newFoxTip.GetComponentInChildren<WalkTextBubble>(true);
 
             // Null or empty falls back to the general tip text.
             if (!string.IsNullOrEmpty(tip))

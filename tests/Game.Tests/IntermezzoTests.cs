@@ -1,0 +1,84 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The intermezzos Pass, Prison and Secret and the secret mission (issue 25): one custom pack with intermezzos on,
+    /// where each of the three comes between two games, played from the start to the end of the pack.
+    /// </summary>
+    public class IntermezzoTests : IClassFixture<IntermezzoTests.PackRun>
+    {
+        public class PackRun
+        {
+            public readonly string Log = HostRun.Run("server --players 4 --seconds 780 --pack Jog,Bike,Flap,Heavy --intermezzos On --port 0", 1800000);
+        }
+
+        private readonly string m_Log;
+
+        public IntermezzoTests(PackRun run)
+        {
+            m_Log = run.Log;
+            Assert.DoesNotContain("[Exception]", m_Log);
+        }
+
+        /// <summary>What the level logged, from its loading to its end; the flow goes on (to the walk, or the end after the last game).</summary>
+        private string Level(string name)
+        {
+            Match level = Regex.Match(m_Log, @"FlowManager: loading level " + name + @"\b[\s\S]*?FlowManager: level " + name + @" complete[\s\S]*?FlowManager: loading level (Walk|End)");
+            Assert.True(level.Success, name + " did not play to its end:\n" + m_Log);
+            return level.Value;
+        }
+
+        [Fact]
+        public void PassTheTwoPlayersHoldingABombWhenItExplodesLoseTheOthersScore()
+        {
+            string pass = Level("Pass");
+            Assert.Equal(2, Regex.Matches(pass, @"Explode bomb - player: \d").Count);
+            Match results = Regex.Match(pass, @"ScoringManager: results (.*); 2 winner\(s\) get 1 crown");
+            Assert.Equal(2, Regex.Matches(results.Groups[1].Value, @"\w+ 1 points").Count);
+        }
+
+        [Fact]
+        public void PrisonCrownsFollowWhoOfThePairLetGo()
+        {
+            string prison = Level("Prison");
+            int letGo = Regex.Matches(prison, @"Player [\w-]+ button up\.").Count;
+            Match results = Regex.Match(prison, @"ScoringManager: results .*; (\d) winner\(s\) get (\d) crown");
+            // Both held: both share a crown; one let go: that one steals two; neither held: nobody gets any.
+            Assert.Equal(new[] { "2 1", "1 2", "" }[letGo], results.Success ? results.Groups[1].Value + " " + results.Groups[2].Value : "");
+        }
+
+        [Fact]
+        public void SecretTheFoxCallsAPlayerWhoPicksUpAndReadsTheMissionForTheNextGame()
+        {
+            string secret = Level("Secret");
+            string guid = Regex.Match(secret, @"SecretMissionManager: ([\w-]+) has the secret mission \w+ in \w+").Groups[1].Value;
+            Assert.Matches(@"Secret: " + guid + @" picked up the fox's call[\s\S]*Secret: " + guid + " read the secret mission", secret);
+            Assert.DoesNotContain("ScoringManager: results", secret);
+        }
+
+        [Fact]
+        public void TheMissionIsJudgedWhenItsGameEndsAndAnAccomplishedOneEarnsACrown()
+        {
+            Match mission = Regex.Match(m_Log, @"SecretMissionManager: ([\w-]+) has the secret mission (\w+) in (\w+)(?: about ([\w-]+))?");
+            string game = Level(mission.Groups[3].Value);
+            Match judged = Regex.Match(game, @"SecretMissionManager: " + mission.Groups[1].Value + "'s secret mission " + mission.Groups[2].Value + " in \\w+ (accomplished|failed)");
+            Assert.True(judged.Success, game);
+
+            string name = Regex.Match(m_Log, @"Player added: (\w+) \(guid " + mission.Groups[1].Value + ",").Groups[1].Value;
+            int at = m_Log.IndexOf(judged.Value);
+            int before = Crowns(m_Log.Substring(0, at).Split("ScoringManager: results").Last(), name);
+            int after = Crowns(m_Log.Substring(at).Split("ScoringManager: results")[1], name);
+            int won = Regex.IsMatch(m_Log, @"level " + mission.Groups[3].Value + " complete, winners: .*" + mission.Groups[1].Value) ? 1 : 0;
+            Assert.Equal(before + won + (judged.Groups[1].Value == "accomplished" ? 1 : 0), after);
+        }
+
+        /// <summary>The player's crowns in a results line.</summary>
+        private static int Crowns(string results, string name)
+        {
+            return int.Parse(Regex.Match(results, name + @" \d+ points, (\d+) crowns").Groups[1].Value);
+        }
+    }
+}
