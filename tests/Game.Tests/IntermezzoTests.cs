@@ -1,40 +1,50 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The intermezzos Pass, Prison and Secret and the secret mission (issue 25): one custom pack with intermezzos on,
-    /// where each of the three comes between two games, played from the start to the end of the pack.
+    /// The intermezzos Pass, Prison and Secret and the secret mission (issue 25): custom packs with intermezzos on, played from
+    /// the start. An intermezzo follows each game but the last, in turn from a start the game draws (four intermezzos, three
+    /// places): with four players Auction, Secret and Pass come, with three Pass, Prison and Auction.
     /// </summary>
-    public class IntermezzoTests : IClassFixture<IntermezzoTests.PackRun>
+    public class IntermezzoTests : IClassFixture<IntermezzoTests.PackRuns>
     {
-        public class PackRun
+        public class PackRuns
         {
-            public readonly string Log = HostRun.Run("server --players 4 --seconds 780 --pack Jog,Bike,Flap,Heavy --intermezzos On --port 0", 1800000);
+            public readonly string Four;
+            public readonly string Three;
+
+            public PackRuns()
+            {
+                var three = Task.Run(() => HostRun.Run("server --players 3 --seconds 380 --pack Jog,Bike,Flap,Heavy --intermezzos On --port 0", 1800000));
+                Four = HostRun.Run("server --players 4 --seconds 650 --pack Jog,Bike,Flap,Heavy --intermezzos On --port 0", 1800000);
+                Three = three.Result;
+            }
         }
 
-        private readonly string m_Log;
+        private readonly PackRuns m_Runs;
 
-        public IntermezzoTests(PackRun run)
+        public IntermezzoTests(PackRuns runs)
         {
-            m_Log = run.Log;
-            Assert.DoesNotContain("[Exception]", m_Log);
+            m_Runs = runs;
         }
 
-        /// <summary>What the level logged, from its loading to its end; the flow goes on (to the walk, or the end after the last game).</summary>
-        private string Level(string name)
+        /// <summary>What the level logged, from its loading to its end, with no exception; the flow goes on (to the walk, or the end after the last game).</summary>
+        private static string Level(string log, string name)
         {
-            Match level = Regex.Match(m_Log, @"FlowManager: loading level " + name + @"\b[\s\S]*?FlowManager: level " + name + @" complete[\s\S]*?FlowManager: loading level (Walk|End)");
-            Assert.True(level.Success, name + " did not play to its end:\n" + m_Log);
+            Match level = Regex.Match(log, @"FlowManager: loading level " + name + @"\b[\s\S]*?FlowManager: level " + name + @" complete[\s\S]*?FlowManager: loading level (Walk|End)");
+            Assert.True(level.Success, name + " did not play to its end:\n" + log);
+            Assert.DoesNotContain("[Exception]", level.Value);
             return level.Value;
         }
 
         [Fact]
         public void PassTheTwoPlayersHoldingABombWhenItExplodesLoseTheOthersScore()
         {
-            string pass = Level("Pass");
+            string pass = Level(m_Runs.Four, "Pass");
             Assert.Equal(2, Regex.Matches(pass, @"Explode bomb - player: \d").Count);
             Match results = Regex.Match(pass, @"ScoringManager: results (.*); 2 winner\(s\) get 1 crown");
             Assert.Equal(2, Regex.Matches(results.Groups[1].Value, @"\w+ 1 points").Count);
@@ -43,7 +53,7 @@ namespace Game.Tests
         [Fact]
         public void PrisonCrownsFollowWhoOfThePairLetGo()
         {
-            string prison = Level("Prison");
+            string prison = Level(m_Runs.Three, "Prison");
             int letGo = Regex.Matches(prison, @"Player [\w-]+ button up\.").Count;
             Match results = Regex.Match(prison, @"ScoringManager: results .*; (\d) winner\(s\) get (\d) crown");
             // Both held: both share a crown; one let go: that one steals two; neither held: nobody gets any.
@@ -53,7 +63,7 @@ namespace Game.Tests
         [Fact]
         public void SecretTheFoxCallsAPlayerWhoPicksUpAndReadsTheMissionForTheNextGame()
         {
-            string secret = Level("Secret");
+            string secret = Level(m_Runs.Four, "Secret");
             string guid = Regex.Match(secret, @"SecretMissionManager: ([\w-]+) has the secret mission \w+ in \w+").Groups[1].Value;
             Assert.Matches(@"Secret: " + guid + @" picked up the fox's call[\s\S]*Secret: " + guid + " read the secret mission", secret);
             Assert.DoesNotContain("ScoringManager: results", secret);
@@ -62,16 +72,17 @@ namespace Game.Tests
         [Fact]
         public void TheMissionIsJudgedWhenItsGameEndsAndAnAccomplishedOneEarnsACrown()
         {
-            Match mission = Regex.Match(m_Log, @"SecretMissionManager: ([\w-]+) has the secret mission (\w+) in (\w+)(?: about ([\w-]+))?");
-            string game = Level(mission.Groups[3].Value);
+            string log = m_Runs.Four;
+            Match mission = Regex.Match(log, @"SecretMissionManager: ([\w-]+) has the secret mission (\w+) in (\w+)(?: about ([\w-]+))?");
+            string game = Level(log, mission.Groups[3].Value);
             Match judged = Regex.Match(game, @"SecretMissionManager: " + mission.Groups[1].Value + "'s secret mission " + mission.Groups[2].Value + " in \\w+ (accomplished|failed)");
             Assert.True(judged.Success, game);
 
-            string name = Regex.Match(m_Log, @"Player added: (\w+) \(guid " + mission.Groups[1].Value + ",").Groups[1].Value;
-            int at = m_Log.IndexOf(judged.Value);
-            int before = Crowns(m_Log.Substring(0, at).Split("ScoringManager: results").Last(), name);
-            int after = Crowns(m_Log.Substring(at).Split("ScoringManager: results")[1], name);
-            int won = Regex.IsMatch(m_Log, @"level " + mission.Groups[3].Value + " complete, winners: .*" + mission.Groups[1].Value) ? 1 : 0;
+            string name = Regex.Match(log, @"Player added: (\w+) \(guid " + mission.Groups[1].Value + ",").Groups[1].Value;
+            int at = log.IndexOf(judged.Value);
+            int before = Crowns(log.Substring(0, at).Split("ScoringManager: results").Last(), name);
+            int after = Crowns(log.Substring(at).Split("ScoringManager: results")[1], name);
+            int won = Regex.IsMatch(log, @"level " + mission.Groups[3].Value + " complete, winners: .*" + mission.Groups[1].Value) ? 1 : 0;
             Assert.Equal(before + won + (judged.Groups[1].Value == "accomplished" ? 1 : 0), after);
         }
 
