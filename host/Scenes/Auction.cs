@@ -67,8 +67,7 @@ namespace Host.Scenes
                     .Set("m_CoinsText", SceneKit.Ui<TMPro.TextMeshProUGUI>("Coins", panel.transform))
                     .Set("m_BidText", SceneKit.Ui<TMPro.TextMeshProUGUI>("Bid", panel.transform))
                     .Set("m_IncreaseBidButton", ClientLevel.Button("IncreaseBid", panel.transform))
-                    .Set("m_DecreaseBidButton", ClientLevel.Button("DecreaseBid", panel.transform))
-                    .Set("m_PlaceBidButton", ClientLevel.Button("PlaceBid", panel.transform));
+                    .Set("m_DecreaseBidButton", ClientLevel.Button("DecreaseBid", panel.transform));
             }));
             context.gameObject.SetActive(true);
         }

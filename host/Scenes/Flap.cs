@@ -29,7 +29,9 @@ namespace Host.Scenes
             ServerLevel.Players<FlapPlayerManager, FlapPlayer, FlapAI>(context, false, null, Player, ai => ai
                 .Set("m_MinButtonPressInterval", 0.4f).Set("m_MaxButtonPressInterval", 1.2f)
                 .Set("m_BehindStressFactor", 0.05f).Set("m_AboveCenterStressFactor", 0.3f));
-            ServerLevel.ControlTutorials(ServerLevel.Ui(context), "GyroSide", "FlapJetpack");
+            Frantics.UIServer.UIServerGeneric ui = ServerLevel.Ui(context);
+            ServerLevel.ControlTutorials(ui, "GyroSide", "FlapJetpack");
+            ServerLevel.SabotageTutorial(ui);
             Camera(context);
             Walk.BuildFox(context.transform);
             SceneKit.Make<FlapTutorial>("FlapTutorial", context.transform).Set("m_PlaypenSpawnManager", Points("Playpen", context.transform, 4, new Vector3(0f, 4f, 0f))).Fill();

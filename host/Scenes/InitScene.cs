@@ -196,7 +196,7 @@ namespace Host.Scenes
 
         /// <summary>
         /// The boost catalogue with the prefab of each boost a level hands out or the auction sells (the pointy hat's
-        /// double score, Trappy's missile target, the tin foil hat, the coin magnet, the auction's crowns), their names and icons.
+        /// double score, Trappy's missile target, the sabotages frozen, moonshine and bottle rocket, the tin foil hat, the coin magnet, the auction's crowns), their names and icons.
         /// </summary>
         private static void BuildBoosts(Transform core)
         {
@@ -206,6 +206,9 @@ namespace Host.Scenes
                 new BoostPrefabList.BoostPrefab { id = BoostType.HeatSeekingTarget, prefab = SceneKit.Prefab<HeatSeekingTargetBoostItem>().Set("m_IsSabotageItem", true).gameObject },
                 new BoostPrefabList.BoostPrefab { id = BoostType.TinFoilHat, prefab = SceneKit.Prefab<TinFoilHatBoostItem>().Fill().gameObject },
                 new BoostPrefabList.BoostPrefab { id = BoostType.CoinMagnet, prefab = SceneKit.Prefab<CoinMagnetBoostItem>().Set("m_DurationOfEffect", 10f).Fill().gameObject },
+                new BoostPrefabList.BoostPrefab { id = BoostType.Frozen, prefab = Sabotage<FrozenBoostItem>(3f).Set("m_XZScaleCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f)).Fill().gameObject },
+                new BoostPrefabList.BoostPrefab { id = BoostType.Moonshine, prefab = Sabotage<MoonshineBoostItem>(5f).Fill().gameObject },
+                new BoostPrefabList.BoostPrefab { id = BoostType.BottleRocket, prefab = Sabotage<BottleRocketBoostItem>(3f).Fill().gameObject },
                 new BoostPrefabList.BoostPrefab { id = BoostType.Crown, prefab = Engine.CreatePrefab("CrownItem") },
                 new BoostPrefabList.BoostPrefab { id = BoostType.DoubleCrown, prefab = Engine.CreatePrefab("DoubleCrownItem") },
             };
@@ -216,6 +219,12 @@ namespace Host.Scenes
                 .Set("m_BoostItemInfos", ScriptableObject.CreateInstance<BoostInfoList>().Set("m_BoostInfos", infos))
                 .Set("m_BoostItemIconInfos", ScriptableObject.CreateInstance<BoostInfoIconList>().Set("m_BoostIconInfos", icons))
                 .Fill();
+        }
+
+        /// <summary>A sabotage's item, which wears off after its seconds.</summary>
+        private static T Sabotage<T>(float seconds) where T : BoostItem
+        {
+            return SceneKit.Prefab<T>().Set("m_IsSabotageItem", true).Set("m_DurationOfEffect", seconds);
         }
 
         /// <summary>

@@ -10,8 +10,8 @@ namespace Frantics.Auction
 {
     /// <summary>
     /// The phone's auction screen: one button per item on offer (from the client state's boosts), the
-    /// coins the player can bid, a bid amount raised and lowered by its buttons, and the button that
-    /// places the bid on the selected item (AuctionEvent_OnPlaceBidEvent).
+    /// coins the player can bid and a bid amount raised and lowered by its buttons; clicking an item
+    /// places the bid on it (AuctionEvent_OnPlaceBidEvent).
     /// </summary>
     public class AuctionClientUI : UIClientGameSpecific, IAuctionClientSceneContextInjector
     {
@@ -24,11 +24,9 @@ namespace Frantics.Auction
         [SerializeField] private TMP_Text m_BidText = null;
         [SerializeField] private Button m_IncreaseBidButton = null;
         [SerializeField] private Button m_DecreaseBidButton = null;
-        [SerializeField] private Button m_PlaceBidButton = null;
 
         private List<AuctionButton> m_ItemButtons = new List<AuctionButton>();
         private int m_Bid;
-        private int m_SelectedStand = -1;
 
         #endregion
 
@@ -46,7 +44,6 @@ namespace Frantics.Auction
 
             m_IncreaseBidButton.onClick.AddListener(() => ChangeBid(1));
             m_DecreaseBidButton.onClick.AddListener(() => ChangeBid(-1));
-            m_PlaceBidButton.onClick.AddListener(PlaceBid);
             m_AuctionPanel.SetActive(false);
 
             CreateState(AuctionUIClientStates.AUCTION, null, OnEnterAuctionState, OnExitAuctionState);
@@ -62,7 +59,6 @@ namespace Frantics.Auction
         private void OnEnterAuctionState(FSMState fromState)
         {
             m_Bid = 0;
-            m_SelectedStand = -1;
             m_BidText.SetNapText(m_Bid.ToString());
 
             // One button per item on offer, in stand order.
@@ -93,15 +89,16 @@ namespace Frantics.Auction
         }
 
         /// <summary>
-        /// Only the last item clicked stays selected.
+        /// The bid goes on the item clicked, which alone stays selected.
         /// </summary>
         private void OnItemClicked(AuctionButton clicked)
         {
-            m_SelectedStand = clicked.ItemIdx;
             foreach (AuctionButton button in m_ItemButtons)
             {
                 button.IsClicked = button == clicked;
             }
+
+            KNEvents.Instance.Raise(new AuctionEvent_OnPlaceBidEvent { bidValue = m_Bid, stand = clicked.ItemIdx });
         }
 
         /// <summary>
@@ -111,16 +108,6 @@ namespace Frantics.Auction
         {
             m_Bid = Mathf.Clamp(m_Bid + change, 0, AuctionState.MoneyForBidding);
             m_BidText.SetNapText(m_Bid.ToString());
-        }
-
-        private void PlaceBid()
-        {
-            if (m_SelectedStand == -1)
-            {
-                return;
-            }
-
-            KNEvents.Instance.Raise(new AuctionEvent_OnPlaceBidEvent { bidValue = m_Bid, stand = m_SelectedStand });
         }
     }
 }

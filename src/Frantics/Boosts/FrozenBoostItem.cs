@@ -61,7 +61,7 @@ namespace Frantics.Boosts
 		{
 			base.AttachedToPlayer(player, resetTimer);
 			// Melting particles are parented to the scalable part so they shrink with it.
-			m_MeltingParticles = m_MeltingParticlesEffect.PlayParticleSystem( Vector3.zero, Vector3.up, -1f, true, m_ScaleablePart );
+			m_MeltingParticles = ParticleHelper.PlayParticleSystem( m_MeltingParticlesEffect, Vector3.zero, Vector3.up, -1f, true, m_ScaleablePart );
 		}
 
 		public override void DetachedFromPlayer( bool destroySelf = false )
@@ -76,7 +76,7 @@ namespace Frantics.Boosts
 
 			// The position stays valid after Destroy, which only takes effect at the end of the
 			// frame.
-			m_MeltedParticlesEffect.PlayParticleSystem( cachedTransform.position, Vector3.up, 3f, false, null );
+			ParticleHelper.PlayParticleSystem( m_MeltedParticlesEffect, cachedTransform.position, Vector3.up, 3f, false, null );
 		}
 
 		protected override void Update()
