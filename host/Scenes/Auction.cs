@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Frantics.Auction;
 using Frantics.Boosts;
 using LansaRex.CameraSystem;
@@ -41,23 +42,30 @@ namespace Host.Scenes
 
         public static void BuildClient()
         {
-            Client(ClientLevel.Root<AuctionClientSceneContext>("Auction_client"));
+            Client(ClientLevel.Root<AuctionClientSceneContext>("Auction_client"), SceneKit.Template<AuctionButton>("ItemButton"));
         }
 
+        /// <summary>AuctionBC_client: its items are crowns on pillows, each button showing one of the crown images on a pillow of its stand's colour.</summary>
         public static void BuildClientBC()
         {
-            Client(ClientLevel.Root<AuctionBCClientSceneContext>("AuctionBC_client"));
+            AuctionBCButton item = SceneKit.Template<AuctionBCButton>("ItemButton");
+            var crowns = new List<UnityEngine.UI.Image>();
+            for (int i = 0; i < 3; i++)
+            {
+                crowns.Add(SceneKit.Ui<UnityEngine.UI.Image>("Crown" + i, item.transform));
+            }
+            item.Set("m_CrownImages", crowns).Set("m_PillowColors", new List<Color> { Color.red, Color.blue, Color.green, Color.yellow });
+            Client(ClientLevel.Root<AuctionBCClientSceneContext>("AuctionBC_client"), item);
         }
 
         /// <summary>The phone's auction: the items on offer as buttons, its coins, and the bid it places.</summary>
-        private static void Client(AuctionClientSceneContext context)
+        private static void Client(AuctionClientSceneContext context, AuctionButton item)
         {
             ClientLevel.Part<AuctionNetworking>(context);
             ClientLevel.Part<AuctionClientManager>(context);
             ClientLevel.Ui(context, ClientLevel.Specific<AuctionClientUI>(ui =>
             {
                 GameObject panel = ClientLevel.Hidden(SceneKit.Ui<RectTransform>("AuctionPanel", ui.transform).gameObject);
-                AuctionButton item = SceneKit.Template<AuctionButton>("ItemButton");
                 item.gameObject.AddComponent<UnityEngine.UI.Image>();
                 item.gameObject.AddComponent<UnityEngine.UI.Button>();
                 item.gameObject.AddComponent<Animator>();

@@ -56,6 +56,8 @@ namespace Host.Scenes
             rules.AvatarWidget_ScreenY = 0.5f;
             GameObject scoreText = UnityEngine.StandIn.Engine.CreatePrefab("TextScore");
             scoreText.AddComponent<TMPro.TextMeshProUGUI>();
+            // The pointy hat shown over a score that a double score doubled: an image the screen fades in.
+            screen.Set("m_PointyHat", SceneKit.Ui<UnityEngine.UI.Image>("PointyHat", screen.transform).rectTransform);
             return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Fill();
         }
 
