@@ -8,8 +8,8 @@ namespace Host.Scenes
 {
     /// <summary>
     /// Auction_server and AuctionBC_server: the auction room where the fox offers items on pedestals and
-    /// the players bid coins from their phones (a row of players with paddles, the pillar the winners are
-    /// catapulted onto); AuctionBC is the crown auction that slides in on top of the walk and takes the
+    /// the players bid coins from their phones (a row of players with paddles; the winners are catapulted onto
+    /// their items' pedestals); AuctionBC is the crown auction that slides in on top of the walk and takes the
     /// walk's avatars. Their phones (Auction_client, AuctionBC_client) show the items and the coins to bid.
     /// </summary>
     public static class Auction
