@@ -1,3 +1,4 @@
+using System.Linq;
 using Frantics;
 using Frantics.Avatars;
 using Frantics.Boosts;
@@ -33,19 +34,22 @@ namespace Host.Scenes
             Transform core = root.transform;
 
             SceneKit.Make<TimeManager>("TimeManager", core);
-            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core);
+            SceneKit.Make<GlobalAudioManager>("GlobalAudioManager", core).Fill();
             BuildAvatars(core);
             SceneKit.Make<MyNetworkManager>("MyNetworkManager", core).networkPort = options.Port;
             SceneKit.Make<ScoringManager>("ScoringManager", core);
+            SceneKit.Make<SecretMissionManager>("SecretMissionManager", core);
             BuildBoosts(core);
             SceneKit.Make<MinigameLoadingDefinitionsManager>("MinigameLoadingDefinitionsManager", core).Set("m_Definitions", LoadingDefinitions()).Fill();
             BuildTransitionCover(core);
             SceneKit.Ui<UIServerAnnouncement>("UIServerAnnouncement", core).Fill();
-            SceneKit.Ui<UISubtitles>("UISubtitles", core).Fill();
+            BuildSubtitles(core);
             SceneKit.Make<SceneLoader>("SceneLoader", core);
             SceneKit.Make<FranticsInitializer>("FranticsInitializer", core);
             SceneKit.Make<FlowManager>("FlowManager", core);
             KeyPresser.AddTo(core, options.Press);
+            TvScreen.Install();
+            Menus.Build(core, options);
 
             root.SetActive(true);
             BuildDebugTools();
@@ -179,6 +183,9 @@ namespace Host.Scenes
                 GameObject prefab = Engine.CreatePrefab(s_Animals[i].ToString());
                 // The skeleton's head bone, which the game looks up by name: the crowns the player won sit there, the fox's eyes follow it.
                 SceneKit.Make(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HEAD), prefab.transform).transform.localPosition = Vector3.up * 1.5f;
+                // Its hand bones, which a level pins to what the hands hold (a rope, a bomb).
+                SceneKit.Point(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HAND_L), prefab.transform, new Vector3(-0.4f, 0.8f, 0f));
+                SceneKit.Point(AvatarSkeletonInfo.GetBoneName(AvatarSkeletonInfo.SkeletonBones.HAND_R), prefab.transform, new Vector3(0.4f, 0.8f, 0f));
                 prefabs[i] = prefab.AddComponent<PlayerAvatarView>()
                     .Set("m_CrownPrefab", Crown("Crown"))
                     .Set("m_PhysicsCrownPrefab", Crown("PhysicsCrown", typeof(FixedJoint)))
@@ -211,7 +218,7 @@ namespace Host.Scenes
                 new BoostPrefabList.BoostPrefab { id = BoostType.BottleRocket, prefab = Sabotage<BottleRocketBoostItem>(3f).Fill().gameObject },
                 new BoostPrefabList.BoostPrefab { id = BoostType.Crown, prefab = Engine.CreatePrefab("CrownItem") },
                 new BoostPrefabList.BoostPrefab { id = BoostType.DoubleCrown, prefab = Engine.CreatePrefab("DoubleCrownItem") },
-            };
+            }.Concat(Final.BoostPrefabs()).ToArray();
             var infos = System.Array.ConvertAll(prefabs, p => new BoostInfoList.BoostInfo { BoostType = p.id, DisplayName = p.id.ToString() });
             var icons = System.Array.ConvertAll(prefabs, p => new BoostInfoIconList.BoostIconInfo { BoostType = p.id, Sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), Vector2.one / 2f) });
             SceneKit.Make<BoostItemFactory>("BoostItemFactory", core)
@@ -227,16 +234,25 @@ namespace Host.Scenes
             return SceneKit.Prefab<T>().Set("m_IsSabotageItem", true).Set("m_DurationOfEffect", seconds);
         }
 
+        /// <summary>The subtitles of the voice lines: their line's text in the content the subtitles show and hide.</summary>
+        private static void BuildSubtitles(Transform core)
+        {
+            UISubtitles subtitles = SceneKit.Ui<UISubtitles>("UISubtitles", core);
+            GameObject content = SceneKit.Make("SubtitleContent", subtitles.transform);
+            subtitles.Set("m_SubtitleContent", content).Set("m_SubtitlesText", SceneKit.Ui<TMPro.TextMeshProUGUI>("Text", content.transform)).Fill();
+        }
+
         /// <summary>
-        /// The page-turn cover shown between levels. Its animator stays on an inactive object: the
-        /// stand-in's animator plays no states, and the cover's waits end when its object is inactive.
+        /// The page-turn cover shown between levels. Its animator's controller turns the page to the
+        /// cover state on "Transition" and back to the idle state on "EndTransition".
         /// </summary>
         private static void BuildTransitionCover(Transform core)
         {
             TransitionCover cover = SceneKit.Make<TransitionCover>("TransitionCover", core);
             TransitionBasicAnimation animation = SceneKit.Make<TransitionBasicAnimation>("TransitionAnimation", cover.transform);
             Animator animator = SceneKit.Make<Animator>("TransitionAnimator", animation.transform);
-            animator.gameObject.SetActive(false);
+            animator.gameObject.AddComponent<TriggerTransition>().Set("Trigger", "Transition").Set("State", "Cover");
+            animator.gameObject.AddComponent<TriggerTransition>().Set("Trigger", "EndTransition").Set("State", "Idle");
             animation.Set("m_TransitionAnimator", animator).Set("m_CoverStateName", "Cover").Set("m_EndStateName", "Idle").Fill();
             cover.Set("m_TransitionAnimation", animation);
             UIServerInstructionView instructions = SceneKit.Ui<UIServerInstructionView>("Instructions", cover.transform)

@@ -56,9 +56,8 @@ namespace Host.Scenes
             rules.AvatarWidget_ScreenY = 0.5f;
             GameObject scoreText = UnityEngine.StandIn.Engine.CreatePrefab("TextScore");
             scoreText.AddComponent<TMPro.TextMeshProUGUI>();
-            // The pointy hat shown over a score that a double score doubled: an image the screen fades in.
-            screen.Set("m_PointyHat", SceneKit.Ui<UnityEngine.UI.Image>("PointyHat", screen.transform).rectTransform);
-            return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Fill();
+            var pointyHat = SceneKit.Ui<UnityEngine.UI.Image>("PointyHat", screen.transform).GetComponent<RectTransform>();
+            return screen.Set("m_LayoutGroup", layout).Set("m_Rules", rules).Set("m_TextScorePrefab", scoreText).Set("m_PointyHat", pointyHat).Fill();
         }
 
         /// <summary>
@@ -111,6 +110,12 @@ namespace Host.Scenes
             animator.runtimeAnimatorController = new RuntimeAnimatorController().Set("m_AnimationClips", new[] { show });
             item.gameObject.AddComponent<BoolTransition>().State = "Show";
             return item.Fill();
+        }
+
+        /// <summary>The 3-2-1-go countdown of the round intros, which sounds its seconds.</summary>
+        public static CountdownUI Countdown()
+        {
+            return SceneKit.Template<CountdownUI>().Set("b_PlayCountdownSound", true).Fill();
         }
 
         /// <summary>The distance gauge: its end icons are images, and so is the marker template (hidden) that each marker copies.</summary>
