@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Frantics;
+using Frantics.Avatars;
 using Frantics.Boosts;
 using Frantics.Final;
 using Frantics.Heavy;
@@ -39,7 +41,7 @@ namespace Host.Scenes
             { BoostType.Hot_TractorWheel_FinalGame, new Item(Fighter<FP_Hot_TractorWheel>, () => SceneKit.Prefab<FinalHotTractorWheelBoostItem>()) },
             { BoostType.Kings_BaseballBat_FinalGame, new Item(Fighter<FP_Kings_BaseballBat>, () => SceneKit.Prefab<FinalKingsBaseballBatBoostItem>()) },
             { BoostType.Lock_PlaceBomb_FinalGame, new Item(Fighter<FP_Lock_Bomb>, () => SceneKit.Prefab<FinalLockBombBoostItem>()) },
-            { BoostType.Rocket_Finger_FinalGame, new Item(Fighter<FP_Rocket_PointyFinger>, () => SceneKit.Prefab<FinalRocketPointyFingerBoostItem>()) },
+            { BoostType.Rocket_Finger_FinalGame, new Item(() => Fighter<FP_Rocket_PointyFinger>(RocketFinger), () => SceneKit.Prefab<FinalRocketPointyFingerBoostItem>()) },
             { BoostType.Trappy_Mine_FinalGame, new Item(Fighter<FP_Trappy_Mine>, () => SceneKit.Prefab<FinalTrappyMineBoostItem>()) },
         };
 
@@ -70,13 +72,25 @@ namespace Host.Scenes
             context.Set("m_PlayerDiesBelowHeight", SceneKit.Point("PlayerDiesBelowHeight", context.transform, Vector3.down * 5f));
             ServerLevel.Part<FinalNetworking>(context);
             Floor(context.transform);
+            foreach (float x in new[] { -5f, 5f })
+            {
+                // The trees standing on the arena, which the players bump into.
+                SceneKit.Box(SceneKit.Make("Tree", context.transform), new Vector3(x, 1.5f, -3f), new Vector3(0.6f, 3f, 0.6f), false).gameObject.AddComponent<FinalTree>();
+            }
             Transform stands = SceneKit.Make("Stands", context.transform).transform;
             var standTargets = new Transform[FinalGameState.MAX_AMOUNT_VISIBLE_ITEMS];
             for (int i = 0; i < standTargets.Length; i++)
             {
                 standTargets[i] = SceneKit.Point("Stand" + i, stands, new Vector3(-6f + 4f * i, 0f, 8f));
             }
+            // The coins handed out before the auction, thrown from the fox's hand in the introduction.
+            Transform fox = Walk.BuildFox(context.transform).transform;
+            FinalThrownCoin coin = SceneKit.Make<FinalThrownCoin>("ThrownCoin", context.transform)
+                .Set("m_SoftParent", SceneKit.Point("FoxHand", fox, new Vector3(0.5f, 2f, 0f))).Fill();
             ServerLevel.Part<FinalGameState>(context)
+                .Set("m_ThrownCoins", new[] { coin })
+                .Set("m_FailSafeCoinSpawnPoint", SceneKit.Point("CoinSpawnPoint", context.transform, Vector3.up))
+                .Set("m_FailSafeCoinGroundLevelCheck", -1f)
                 .Set("m_StandTargets", standTargets)
                 .Set("m_WinnerPlatform", SceneKit.Point("WinnerPlatform", context.transform, new Vector3(0f, 0f, 30f)))
                 .Set("m_PostCreditsController", PostCredits(context.transform));
@@ -111,7 +125,6 @@ namespace Host.Scenes
             FinalCameraController camera = SceneKit.Make<FinalCameraController>("FinalCameraController", context.transform);
             camera.Set("m_Camera", main.AddComponent<ModularCamera>().Fill())
                 .Set("m_TrackingModule", Jog.Module<RelativeTrackingCameraModule>("TrackingModule", camera.transform)).Fill();
-            Walk.BuildFox(context.transform);
             ServerLevel.Part<FinalPlaceableTracker>(context);
             ServerLevel.Part<FinalTutorial>(context);
             context.gameObject.SetActive(true);
@@ -119,6 +132,11 @@ namespace Host.Scenes
 
         /// <summary>A fighter prefab: the player's body on the slippery arena, moved by the tilt and jumping by its physics.</summary>
         private static GameObject Fighter<T>() where T : FinalPlayer
+        {
+            return Fighter<T>(null);
+        }
+
+        private static GameObject Fighter<T>(Action<T> setup) where T : FinalPlayer
         {
             GameObject prefab = UnityEngine.StandIn.Engine.CreatePrefab(typeof(T).Name);
             prefab.AddComponent<Rigidbody>();
@@ -130,7 +148,22 @@ namespace Host.Scenes
             prefab.AddComponent<GenericPhysicsController>();
             prefab.AddComponent<GenericCollisions>();
             ServerLevel.PlayerBody(player);
-            return player.Fill().gameObject;
+            player.Fill();
+            foreach (AvatarItemAttacher item in player.GetComponentsInChildren<AvatarItemAttacher>(true))
+            {
+                // The items a fighter wears (a belt, skates) are tinted in its player's colour.
+                item.gameObject.AddComponent<PlayerColoredRenderer>();
+            }
+            setup?.Invoke(player);
+            return player.gameObject;
+        }
+
+        /// <summary>The foam finger's punch animation, and the line from the finger to the electro pin that its boost item holds.</summary>
+        private static void RocketFinger(FP_Rocket_PointyFinger player)
+        {
+            Transform finger = player.Get<Component>("m_Finger").transform;
+            finger.gameObject.AddComponent<Animator>();
+            player.Get<LansaRex.LineRendererFromTransforms>("m_LineRenderer").Set("m_Points", new[] { finger, player.transform });
         }
 
         /// <summary>The arena's floor: square tiles of gameplay ground (their tops at height 0), each a ground part that an earthquake drops.</summary>

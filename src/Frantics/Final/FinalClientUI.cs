@@ -68,7 +68,7 @@ namespace Frantics.Final
 				m_StandButtons[i].gameObject.SetActive(i < boosts.Length);
 				if (i < boosts.Length)
 				{
-					m_StandButtons[i].GetComponentInChildren<TMP_Text>().text = ((BoostType)boosts[i]).ToString();
+					m_StandButtons[i].GetComponentInChildren<TMP_Text>(true).text = ((BoostType)boosts[i]).ToString();
 				}
 			}
 
