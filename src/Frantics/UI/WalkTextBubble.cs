@@ -50,9 +50,9 @@ namespace Frantics.UI
 
         public void SetText(string text = "")
         {
-            // Looks up the first TMP_Text in children on every call; the bubble needs one under it
-            // or this throws.
-            var textComponent = GetComponentInChildren<TMP_Text>();
+            // Looks up the first TMP_Text in children on every call, shown or not (Secret fills the
+            // bubble before its dialogue shows); the bubble needs one under it or this throws.
+            var textComponent = GetComponentInChildren<TMP_Text>(true);
             textComponent.SetNapText(text);
         }
     }
