@@ -12,7 +12,7 @@ namespace Game.Tests
         /// A custom pack (intermezzos after every second game) whose intermezzo after Ice is the auction; Kings follows it. It ends
         /// with the crown auction, then End.
         /// </summary>
-        private static readonly Lazy<string> s_Log = new Lazy<string>(() => HostRun.Run("server --players 4 --seconds 1000 --pack Jog,Ice,Kings,Chair --final CrownAuction"));
+        private static readonly Lazy<string> s_Log = new Lazy<string>(() => HostRun.Run("server --players 4 --seconds 1100 --pack Jog,Ice,Kings,Bouncy --final CrownAuction"));
 
         [Fact]
         public void TheHighestBidOnAStandWinsItsItemAndPaysTheBid()

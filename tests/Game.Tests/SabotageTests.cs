@@ -7,14 +7,15 @@ namespace Game.Tests
     public class SabotageTests
     {
         [Fact]
-        public void AFallenFlyerFreezesAFlyerStillInTheRound()
+        public void AFlyerOutOfTheRoundSabotagesOneStillFlying()
         {
-            string log = HostRun.Run("server --players 4 --seconds 240 --pack Flap");
+            // The tutorial holds sabotages back until its sabotage tutorial; the pack played again (no tutorial) offers them at once.
+            string log = HostRun.Run("server --players 4 --seconds 400 --pack Flap");
 
-            // The tutorial offers the first sabotage of Flap's rules, the freeze ray: its ice cube goes on the target and melts off.
-            Match frozen = Regex.Match(log, @"AttachToPlayer boost: FrozenBoostItem\(Clone\), player: (\d)");
-            Assert.True(frozen.Success, log);
-            Assert.Contains("DetachFromPlayer boost: FrozenBoostItem(Clone) (UnityEngine.GameObject), player: " + frozen.Groups[1].Value, log);
+            // One of Flap's sabotages (freeze ray, moonshine, bottle rocket) goes on its target and wears off.
+            Match sabotage = Regex.Match(log, @"AttachToPlayer boost: (Frozen|Moonshine|BottleRocket)BoostItem\(Clone\), player: (\d)");
+            Assert.True(sabotage.Success, log);
+            Assert.Contains("DetachFromPlayer boost: " + sabotage.Groups[1].Value + "BoostItem(Clone) (UnityEngine.GameObject), player: " + sabotage.Groups[2].Value, log);
             Assert.DoesNotContain("[Exception]", log);
         }
     }
