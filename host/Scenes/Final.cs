@@ -113,11 +113,17 @@ namespace Host.Scenes
                 .Set("m_JumpCooldown", new Vector2(2f, 5f))
                 .Set("m_AttackDistance", new Vector2(1f, 3f)));
             ServerLevel.Part<FinalServerSpecificAssets>(context)
-                .Set("m_BombTemplate", SceneKit.Prefab<FinalBomb>().Fill())
+                .Set("m_BombTemplate", Body(SceneKit.Template<FinalBomb>()).Fill())
                 .Set("DefaultStompPrefab", SceneKit.Prefab<HeavyStomp>().Fill())
                 .Set("DefaultJetStompPrefab", SceneKit.Prefab<HeavyStomp>().Fill())
                 .Set("LancePrefab", SceneKit.Prefab<PsychoLance>().Fill())
                 .Set("m_MineTemplate", SceneKit.Prefab<FinalMine>().Fill());
+            // The skates that Heavy's fighter wears, which the rules asset holds.
+            Resources.Load<FinalRules>("Rules/FinalRules").m_StandardSkates = new FP_Heavy_Skates.Skates
+            {
+                Left = SceneKit.Prefab<AvatarItemAttacher>("LeftSkate"),
+                Right = SceneKit.Prefab<AvatarItemAttacher>("RightSkate"),
+            };
             ServerLevel.Ui<FinalServerUI>(context);
             // The main camera with its post processing, whose profile the final's camera keeps to restore.
             GameObject main = context.GetComponentInChildren<Camera>(true).gameObject;
@@ -143,7 +149,8 @@ namespace Host.Scenes
             prefab.AddComponent<CapsuleCollider>();
             T player = prefab.AddComponent<T>()
                 .Set("m_AimingArrowPrefab", AimingArrow())
-                .Set("m_PaddlePrefab", SceneKit.Prefab<AuctionPaddleColor>().gameObject);
+                .Set("m_PaddlePrefab", SceneKit.Prefab<AuctionPaddleColor>().gameObject)
+                .Set("m_FrozenPrefab", SceneKit.Prefab<AvatarItemAttacher>("Frozen").gameObject);
             prefab.AddComponent<PlayerMovementController>();
             prefab.AddComponent<GenericPhysicsController>();
             prefab.AddComponent<GenericCollisions>();
@@ -164,6 +171,14 @@ namespace Host.Scenes
             Transform finger = player.Get<Component>("m_Finger").transform;
             finger.gameObject.AddComponent<Animator>();
             player.Get<LansaRex.LineRendererFromTransforms>("m_LineRenderer").Set("m_Points", new[] { finger, player.transform });
+        }
+
+        /// <summary>A thrown item's body: a ball of radius 0.5.</summary>
+        private static T Body<T>(T item) where T : Component
+        {
+            item.gameObject.AddComponent<Rigidbody>();
+            item.gameObject.AddComponent<SphereCollider>().radius = 0.5f;
+            return item;
         }
 
         /// <summary>The arena's floor: square tiles of gameplay ground (their tops at height 0), each a ground part that an earthquake drops.</summary>
