@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Frantics.Auction;
 using Frantics.Boosts;
 using LansaRex.CameraSystem;
@@ -7,8 +8,8 @@ namespace Host.Scenes
 {
     /// <summary>
     /// Auction_server and AuctionBC_server: the auction room where the fox offers items on pedestals and
-    /// the players bid coins from their phones (a row of players with paddles, the pillar the winners are
-    /// catapulted onto); AuctionBC is the crown auction that slides in on top of the walk and takes the
+    /// the players bid coins from their phones (a row of players with paddles; the winners are catapulted onto
+    /// their items' pedestals); AuctionBC is the crown auction that slides in on top of the walk and takes the
     /// walk's avatars. Their phones (Auction_client, AuctionBC_client) show the items and the coins to bid.
     /// </summary>
     public static class Auction
@@ -41,23 +42,30 @@ namespace Host.Scenes
 
         public static void BuildClient()
         {
-            Client(ClientLevel.Root<AuctionClientSceneContext>("Auction_client"));
+            Client(ClientLevel.Root<AuctionClientSceneContext>("Auction_client"), SceneKit.Template<AuctionButton>("ItemButton"));
         }
 
+        /// <summary>AuctionBC_client: its items are crowns on pillows, each button showing one of the crown images on a pillow of its stand's colour.</summary>
         public static void BuildClientBC()
         {
-            Client(ClientLevel.Root<AuctionBCClientSceneContext>("AuctionBC_client"));
+            AuctionBCButton item = SceneKit.Template<AuctionBCButton>("ItemButton");
+            var crowns = new List<UnityEngine.UI.Image>();
+            for (int i = 0; i < 3; i++)
+            {
+                crowns.Add(SceneKit.Ui<UnityEngine.UI.Image>("Crown" + i, item.transform));
+            }
+            item.Set("m_CrownImages", crowns).Set("m_PillowColors", new List<Color> { Color.red, Color.blue, Color.green, Color.yellow });
+            Client(ClientLevel.Root<AuctionBCClientSceneContext>("AuctionBC_client"), item);
         }
 
         /// <summary>The phone's auction: the items on offer as buttons, its coins, and the bid it places.</summary>
-        private static void Client(AuctionClientSceneContext context)
+        private static void Client(AuctionClientSceneContext context, AuctionButton item)
         {
             ClientLevel.Part<AuctionNetworking>(context);
             ClientLevel.Part<AuctionClientManager>(context);
             ClientLevel.Ui(context, ClientLevel.Specific<AuctionClientUI>(ui =>
             {
                 GameObject panel = ClientLevel.Hidden(SceneKit.Ui<RectTransform>("AuctionPanel", ui.transform).gameObject);
-                AuctionButton item = SceneKit.Template<AuctionButton>("ItemButton");
                 item.gameObject.AddComponent<UnityEngine.UI.Image>();
                 item.gameObject.AddComponent<UnityEngine.UI.Button>();
                 item.gameObject.AddComponent<Animator>();
@@ -67,8 +75,7 @@ namespace Host.Scenes
                     .Set("m_CoinsText", SceneKit.Ui<TMPro.TextMeshProUGUI>("Coins", panel.transform))
                     .Set("m_BidText", SceneKit.Ui<TMPro.TextMeshProUGUI>("Bid", panel.transform))
                     .Set("m_IncreaseBidButton", ClientLevel.Button("IncreaseBid", panel.transform))
-                    .Set("m_DecreaseBidButton", ClientLevel.Button("DecreaseBid", panel.transform))
-                    .Set("m_PlaceBidButton", ClientLevel.Button("PlaceBid", panel.transform));
+                    .Set("m_DecreaseBidButton", ClientLevel.Button("DecreaseBid", panel.transform));
             }));
             context.gameObject.SetActive(true);
         }
