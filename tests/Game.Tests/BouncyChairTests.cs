@@ -35,5 +35,14 @@ namespace Game.Tests
             Assert.Contains(points, p => p > 0);
             Assert.All(points, p => Assert.InRange(p, 0, 3));
         }
+
+        [Fact]
+        public void ChairEndsTheTurnOfAChairRestingOnAnotherInAPack()
+        {
+            // In this pack a sprung chair lands on another and is launched from there; its turn must end.
+            string log = HostRun.Run("server --players 4 --seconds 1100 --pack Jog,Ice,Kings,Chair", 240000);
+
+            Assert.Contains("FlowManager: level Chair complete", log);
+        }
     }
 }

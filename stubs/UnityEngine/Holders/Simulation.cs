@@ -32,6 +32,8 @@ namespace UnityEngine.StandIn
     {
         // Colliders this near count as touching, so a body resting on a floor stays in contact.
         private const float Skin = 0.01f;
+        // The engine's default number of solver iterations over the contacts of a step.
+        private const int SolverIterations = 6;
 
         private static readonly List<Collision> s_Collisions = new List<Collision>();
         private static readonly List<Collision2D> s_Collisions2D = new List<Collision2D>();
@@ -84,6 +86,14 @@ namespace UnityEngine.StandIn
             s_Collisions2D.Clear();
             Resolve(solids, 3);
             Resolve(solids2D, 2);
+            // Further passes over the 3D contacts, as the engine's solver iterates them, so that a body resting on
+            // another dynamic body comes to rest too; the contacts reported are those of the first pass.
+            int found = s_Collisions.Count;
+            for (int pass = 1; pass < SolverIterations; pass++)
+            {
+                Resolve(solids, 3);
+            }
+            s_Collisions.RemoveRange(found, s_Collisions.Count - found);
             foreach (Collision2D collision in s_Collisions2D)
             {
                 HingeJoint2D.Roll(collision, dt);
