@@ -34,6 +34,9 @@ namespace UnityEngine.StandIn
         private const float Skin = 0.01f;
         // The engine's default number of solver iterations over the contacts of a step.
         private const int SolverIterations = 6;
+        // The pass of the step's solve; the later ones solve the stacked (vertical) contacts only, and a kinematic body
+        // carries what stands on it in the first only.
+        private static int s_Pass;
 
         private static readonly List<Collision> s_Collisions = new List<Collision>();
         private static readonly List<Collision2D> s_Collisions2D = new List<Collision2D>();
@@ -86,13 +89,14 @@ namespace UnityEngine.StandIn
             s_Collisions2D.Clear();
             Resolve(solids, 3);
             Resolve(solids2D, 2);
-            // Further passes over the 3D contacts, as the engine's solver iterates them, so that a body resting on
+            // Further passes over the stacked 3D contacts, as the engine's solver iterates them, so that a body resting on
             // another dynamic body comes to rest too; the contacts reported are those of the first pass.
             int found = s_Collisions.Count;
-            for (int pass = 1; pass < SolverIterations; pass++)
+            for (s_Pass = 1; s_Pass < SolverIterations; s_Pass++)
             {
                 Resolve(solids, 3);
             }
+            s_Pass = 0;
             s_Collisions.RemoveRange(found, s_Collisions.Count - found);
             foreach (Collision2D collision in s_Collisions2D)
             {
@@ -150,7 +154,7 @@ namespace UnityEngine.StandIn
                     axis = k;
                 }
             }
-            if (axis < 0)
+            if (axis < 0 || (s_Pass > 0 && axis != 1))
             {
                 return;
             }
@@ -169,7 +173,7 @@ namespace UnityEngine.StandIn
                     Move(b, normal * (-depth * (1f - share)), solids);
                 }
             }
-            if (b.Body != null && !bothMove && axis == 1 && normal.y > 0f)
+            if (b.Body != null && !bothMove && axis == 1 && normal.y > 0f && s_Pass == 0)
             {
                 Move(a, new Vector3(b.Body.Moved.x, 0f, b.Body.Moved.z), solids);
             }
