@@ -12,7 +12,7 @@ namespace Game.Tests
     public class LocalisationTests
     {
         [Fact]
-        public void WonMessageIsSpanishWithTheWinnersNameAndFallsBackToEnglishForATie()
+        public void WonMessageIsSpanishWithTheWinnersNamesAlsoForATie()
         {
             TvBoot.Start();
             List<PlayerData> players = MyNetworkManager.Instance.GetPlayers(true);
@@ -22,7 +22,7 @@ namespace Game.Tests
             try
             {
                 Assert.Equal("¡" + names[0] + " es el ganador!", ScoringManager.Instance.GetWonMessage(players.Take(1).ToList()));
-                Assert.Equal(names[0] + ", " + names[1] + " and " + names[2] + " share the win!",
+                Assert.Equal("¡" + names[0] + ", " + names[1] + " y " + names[2] + " comparten la victoria!",
                     ScoringManager.Instance.GetWonMessage(players.Take(3).ToList()));
             }
             finally
