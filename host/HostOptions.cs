@@ -44,39 +44,50 @@ namespace Host
         /// <summary>What the phone's hand does (PhoneHand.Acts); empty: no hand, nothing on the phone is pressed.</summary>
         public List<string> Hand = new List<string>();
 
+        /// <summary>The usage line, printed with the reason of a mistake on the command line.</summary>
+        public const string Usage = "usage: host server [--players N] [--seconds S] [--pack A,B] [--final Off|On|CrownAuction] [--intermezzos Off|On|Auto] [--development] [--press KEY[@Level],...] [--pad ACT[@Level],...] [--data DIR] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]";
+
         public static HostOptions Parse(string[] args)
         {
             var options = new HostOptions();
             if (args.Length == 0 || (args[0] != "server" && args[0] != "client"))
             {
-                throw new ArgumentException("usage: host server [--players N] [--seconds S] [--pack A,B] [--final Off|On|CrownAuction] [--intermezzos Off|On|Auto] [--development] [--press KEY[@Level],...] [--pad ACT[@Level],...] [--data DIR] [--realtime] [--port P] | host client [--server ADDRESS] [--name NAME] [--seconds S] [--hand [play,settings,wifi,leave]] [--selftest] [--realtime] [--port P]");
+                throw new ArgumentException("server or client comes first");
             }
             options.IsServer = args[0] == "server";
             for (int i = 1; i < args.Length; i++)
             {
                 string value = i + 1 < args.Length ? args[i + 1] : null;
-                switch (args[i])
+                try
                 {
-                    case "--players": options.Players = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
-                    case "--seconds": options.Seconds = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
-                    case "--pack": options.Pack.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
-                    case "--final": options.Final = Enum.Parse<Frantics.GameSelection.FinalGameMode>(value); i++; break;
-                    case "--intermezzos": options.Intermezzos = Enum.Parse<Frantics.GameSelection.IntermezzosMode>(value); i++; break;
-                    case "--server": options.ServerAddress = value; i++; break;
-                    case "--name": options.Name = value; i++; break;
-                    case "--realtime": options.Realtime = true; break;
-                    case "--selftest": options.SelfTest = true; break;
-                    case "--development": options.Development = true; break;
-                    case "--press": options.Press.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
-                    case "--pad": options.Pad.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
-                    case "--data": options.Data = value; i++; break;
-                    case "--port": options.Port = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
-                    case "--hand":
-                        bool hasActs = value != null && !value.StartsWith("--", StringComparison.Ordinal);
-                        options.Hand.AddRange(hasActs ? value.Split(',', StringSplitOptions.RemoveEmptyEntries) : new[] { "play" });
-                        i += hasActs ? 1 : 0;
-                        break;
-                    default: throw new ArgumentException("unknown option " + args[i]);
+                    switch (args[i])
+                    {
+                        case "--players": options.Players = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
+                        case "--seconds": options.Seconds = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
+                        case "--pack": options.Pack.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
+                        case "--final": options.Final = Enum.Parse<Frantics.GameSelection.FinalGameMode>(value); i++; break;
+                        case "--intermezzos": options.Intermezzos = Enum.Parse<Frantics.GameSelection.IntermezzosMode>(value); i++; break;
+                        case "--server": options.ServerAddress = value; i++; break;
+                        case "--name": options.Name = value; i++; break;
+                        case "--realtime": options.Realtime = true; break;
+                        case "--selftest": options.SelfTest = true; break;
+                        case "--development": options.Development = true; break;
+                        case "--press": options.Press.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
+                        case "--pad": options.Pad.AddRange(value.Split(',', StringSplitOptions.RemoveEmptyEntries)); i++; break;
+                        case "--data": options.Data = value; i++; break;
+                        case "--port": options.Port = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
+                        case "--hand":
+                            bool hasActs = value != null && !value.StartsWith("--", StringComparison.Ordinal);
+                            options.Hand.AddRange(hasActs ? value.Split(',', StringSplitOptions.RemoveEmptyEntries) : new[] { "play" });
+                            i += hasActs ? 1 : 0;
+                            break;
+                        default: throw new ArgumentException("unknown option");
+                    }
+                }
+                catch (Exception e)
+                {
+                    // The option's reason: unknown, its value missing or not one it takes.
+                    throw new ArgumentException(args[i] + ": " + (e is NullReferenceException || e is ArgumentNullException ? "a value is missing" : e.Message));
                 }
             }
             return options;

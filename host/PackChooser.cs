@@ -98,7 +98,7 @@ namespace Host
             SelMenuButton accept = Item<SelMenuButton>(custom, "accept");
             if (!accept.gameObject.activeInHierarchy)
             {
-                Debug.LogError("[Host] the pack can't be accepted: the custom pack screen offers 'accept' from 4 games on, " + m_Games.Count + " given");
+                Program.Refuse("--pack: the pack can't be accepted: the custom pack screen offers 'accept' from 4 games on, " + m_Games.Count + " given");
                 yield break;
             }
             Press(accept, "accept");
@@ -155,7 +155,7 @@ namespace Host
             SelMinigameButton item = screen.GetComponentsInChildren<SelMinigameButton>().FirstOrDefault(b => b.Minigame.levelName == levelName);
             if (item == null)
             {
-                throw new InvalidOperationException("[Host] " + screen.name + " offers no minigame " + levelName);
+                Program.Refuse("--pack: " + screen.name + " offers no minigame " + levelName);
             }
             return item;
         }

@@ -13,7 +13,15 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            HostOptions options = HostOptions.Parse(args);
+            HostOptions options = null;
+            try
+            {
+                options = HostOptions.Parse(args);
+            }
+            catch (ArgumentException e)
+            {
+                Refuse(e.Message);
+            }
             Boot(options);
 
             int frames = 0;
@@ -34,6 +42,14 @@ namespace Host
             }
             Console.WriteLine("[Host] stopped after " + frames + " frames");
             return 0;
+        }
+
+        /// <summary>A user's mistake: prints its reason and the usage line, and ends the program with status 2.</summary>
+        public static void Refuse(string reason)
+        {
+            Console.Error.WriteLine("host: " + reason);
+            Console.Error.WriteLine(HostOptions.Usage);
+            Environment.Exit(2);
         }
 
         /// <summary>Sets the device type, registers the scene builders and asks for the init scene (built on the next frame).</summary>
