@@ -10,7 +10,7 @@ namespace Game.Tests
         [Fact]
         public void EveryPlayerHidesAMineAndTheBlastsAndTheFlagScore()
         {
-            string log = HostRun.Run("server --players 4 --seconds 200 --pack Trappy");
+            string log = HostRun.Run("server --players 4 --seconds 220 --pack Trappy --port 0");
 
             string placing = log.Substring(0, log.IndexOf("OnExitPlaceTrapsState - toState: ROUND"));
             Assert.Equal(4, Regex.Matches(placing, @"Place trap received from player (AI-\d)").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().Count());
@@ -36,6 +36,10 @@ namespace Game.Tests
             string results = Regex.Match(log, @"ScoringManager: results (.*);").Groups[1].Value;
             Assert.Equal(points, Regex.Matches(results, @"(\d+) points").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)));
             Assert.Matches(@"FlowManager: level Trappy complete", log);
+            // Issue 33: after the practice, each pass (two here) plays its rounds from 1 in order, each placing (P) its traps.
+            string rounds = string.Concat(Regex.Matches(log, @"intro to round (\d+)|(OnEnterPlaceTrapsState - fromState: INTRO_TO_ROUND)|level Trappy complete").Cast<Match>().Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? "P" : "|"));
+            Assert.Matches(@"^(1P(2P(3P)?)?\|){2}", rounds);
+            Assert.Contains("OnEnterIntroToRound - fromState: PRACTICE", log);
             Assert.DoesNotContain("[Exception]", log);
         }
     }

@@ -117,15 +117,17 @@ namespace Frantics.Trappy
         public override void OnRoundIntroFinished()
         {
             base.OnRoundIntroFinished();
-            // In the tutorial, round 1 skips trap placing and goes straight to ROUND.
-            if (SceneContext.Config.IsTutorial && CurrentRound == 1)
-            {
-                ChangeState(EGenericGameStates.ROUND);
-            }
-            else
-            {
-                ChangeState(EGenericGameStates.PRE_ROUND);
-            }
+            // The practice plays in its own state before round 1, so every round places its traps.
+            ChangeState(EGenericGameStates.PRE_ROUND);
+        }
+
+        /// <summary>
+        /// The tutorial's ResetRound at the practice's end goes on to the round intro itself, so
+        /// only the fox is set here.
+        /// </summary>
+        protected override void OnPracticeRoundFinishedEvent(PracticeRoundEndEvent e)
+        {
+            SceneContext.Fox.gameObject.SetActive(SceneContext.GameRules.FoxAfterTutorial);
         }
 
         protected override void OnRoundReset()

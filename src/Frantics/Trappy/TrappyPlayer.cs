@@ -320,11 +320,6 @@ namespace Frantics.Trappy
 		/// </summary>
 		private void OnPlaceTrapEnter(FSMState fromState)
 		{
-			// Entered again while placing (the round's intro asks twice): the phone keeps its minimap.
-			if (fromState != null && EPlayerState.PLACE_TRAP.Equals(fromState.name))
-			{
-				return;
-			}
 			TrappyFieldsManager fields = Trappy.FieldsManager;
 			TrappyClientState state = ClientState;
 			state.FieldsSizeX = (byte)TrappyFieldsManager.FieldsSize.x;
