@@ -6,6 +6,7 @@ using Frantics.PlayerComponents;
 using GalvoNor;
 using UnityEngine.Networking;
 using UnityEngine.Networking.NetworkSystem;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -80,6 +81,35 @@ namespace Game.Tests
             Assert.Equal(player.Guid, received.PlayerGuid);
             Assert.Same(state, received.Message);
             Assert.True(player.AI.IsInState(CustUIClientStates.FINISHED));
+        }
+
+        [Fact]
+        public void APhoneThatConnectsWhileTheLobbyLoadsGetsItsCrate()
+        {
+            TvBoot.Start(players: 3);
+            while (SceneLoader.Instance.ActiveGame == null)
+            {
+                Engine.Step();
+            }
+
+            // The lobby's scene is in, not yet started; the phone joins when the TV tells it the levels, as a phone does (issue 31).
+            var phone = new NetworkClient();
+            phone.RegisterHandler(MyNetworkManager.LEVELS_MSG, m => phone.Send(MyNetworkManager.PLAYER_DATA_MSG, Join(NetworkVersioning.V1)));
+            try
+            {
+                phone.Connect("127.0.0.1", NetworkServer.listenPort);
+                for (int frame = 0; frame < 10; frame++)
+                {
+                    Engine.Step();
+                }
+
+                var lobby = (CustSceneContext)SceneLoader.Instance.ActiveServerContext;
+                Assert.NotNull(lobby.CustPlayerManager.GetPlayerFromGuid("phone-1"));
+            }
+            finally
+            {
+                phone.Shutdown();
+            }
         }
 
         internal static PlayerDataMessage2 Join(int version)

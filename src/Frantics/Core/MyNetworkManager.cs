@@ -325,10 +325,10 @@ namespace Frantics.Core
 
             if (NetworkTypeHandler.IsServer)
             {
-                GreetNewConnections();
                 AssignMissingColors();
                 SendChangedPlayers();
                 SendLevelsIfChanged();
+                GreetNewConnections();
                 CheckIpAddress();
             }
         }
@@ -630,7 +630,7 @@ namespace Frantics.Core
         /// <summary>
         /// A phone connected: it waits under a temporary guid until its player data arrives. In the
         /// next frame (when the phone's side of the connection is set up) it learns which levels to
-        /// load first.
+        /// load first; while the TV loads a level, once that level has started, so that its player manager hears the join.
         /// </summary>
         public override void OnServerConnect(NetworkConnection conn)
         {
@@ -645,7 +645,8 @@ namespace Frantics.Core
 
         private void GreetNewConnections()
         {
-            if (m_NewConnections.Count == 0)
+            SceneLoader loader = SceneLoader.Instance;
+            if (m_NewConnections.Count == 0 || loader.IsLoading || loader.ActiveGame == null || !loader.ActiveGame.Started)
             {
                 return;
             }
