@@ -24,6 +24,9 @@ namespace Game.Tests
             var fell = Regex.Matches(fight, @"OnDeadEnter - fromState: FREE_MOVING, player: (\w+)").Select(m => m.Groups[1].Value).Distinct().ToList();
             Assert.NotEqual("", winner);
             Assert.Equal(3, fell.Count(name => name != winner));
+            // End names and celebrates the final's winner, whoever has the most crowns.
+            Assert.Contains("ScoringManager: end of the game: " + winner + " is the winner!", log.Substring(end));
+            Assert.Contains("Play Audio CHS_" + winner.ToUpper() + "_EndgameCelebration", log.Substring(end));
             Assert.DoesNotContain("[Exception]", log);
         }
     }

@@ -9,7 +9,7 @@ namespace Frantics.Core
 	/// <summary>
 	/// Keeps the score of the running level: turns OnPlayerGainedPointsEvent into the players'
 	/// points per round (PlayerData), names the round winners, gives crowns to the leaders of a
-	/// level and names the winners of the whole game by crowns.
+	/// level and names the winners of the whole game by crowns (after a fought final, its winner).
 	/// Player indexes are those of the level on top (ServerPlayer.PlayerID).
 	/// </summary>
 	public class ScoringManager : BaseGameObject
@@ -26,6 +26,11 @@ namespace Frantics.Core
 		{
 			get { return m_Instance; }
 		}
+
+		/// <summary>
+		/// The winner of the fought final, who wins the whole game; null until then.
+		/// </summary>
+		public string FinalWinnerGuid { get; set; }
 
 		/// <summary>
 		/// The player manager of the level on top, or null when no level with players is loaded.
@@ -51,6 +56,7 @@ namespace Frantics.Core
 
 			KNEvents.Instance.AddListener<OnPlayerGainedPointsEvent>(OnPlayerGainedPoints);
 			KNEvents.Instance.AddListener<SceneLoader.StartGameEvent>(OnStartGame);
+			KNEvents.Instance.AddListener<RestartFullGameEvent>(OnRestartFullGame);
 		}
 
 		protected override void OnDestroy()
@@ -59,6 +65,7 @@ namespace Frantics.Core
 
 			KNEvents.Instance.RemoveListener<OnPlayerGainedPointsEvent>(OnPlayerGainedPoints);
 			KNEvents.Instance.RemoveListener<SceneLoader.StartGameEvent>(OnStartGame);
+			KNEvents.Instance.RemoveListener<RestartFullGameEvent>(OnRestartFullGame);
 
 			if (m_Instance == this)
 			{
@@ -135,13 +142,18 @@ namespace Frantics.Core
 
 		/// <summary>
 		/// Guids of the players with the most crowns: the winners of the whole game. Everyone
-		/// ties when nobody has a crown.
+		/// ties when nobody has a crown. After a fought final, its winner alone.
 		/// </summary>
 		public IEnumerable<string> GetEndGameWinners(List<PlayerData> players)
 		{
 			if (players.Count == 0)
 			{
 				return new List<string>();
+			}
+
+			if (players.Any(p => p.Guid == FinalWinnerGuid))
+			{
+				return new List<string> { FinalWinnerGuid };
 			}
 
 			int mostCrowns = players.Max(p => p.CrownsCount);
@@ -193,6 +205,11 @@ namespace Frantics.Core
 			{
 				player.ResetLevelData();
 			}
+		}
+
+		private void OnRestartFullGame(RestartFullGameEvent e)
+		{
+			FinalWinnerGuid = null;
 		}
 
 		private void OnPlayerGainedPoints(OnPlayerGainedPointsEvent e)

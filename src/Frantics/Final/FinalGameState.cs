@@ -710,6 +710,7 @@ namespace Frantics.Final
 
 			FinalPlayer winner = GetWinner();
 			m_WinnerGuid = winner != null ? winner.Guid : null;
+			ScoringManager.Instance.FinalWinnerGuid = m_WinnerGuid;
 
 			m_PlayerManager.UpdateAllClientStatesUI(UIClientStates.LOOK_AT_TV);
 
