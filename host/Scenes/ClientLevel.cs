@@ -161,7 +161,8 @@ namespace Host.Scenes
         /// <summary>
         /// The choice of a player (to give to, to sabotage): a button per player (its avatar and
         /// name; its animator marks the chosen one), and in each layout the panel the buttons go in,
-        /// the pointer and the accept button that games without sabotages use.
+        /// the pointer and the accept button that games without sabotages use, hidden until the code
+        /// shows the one of the layout with an accept button.
         /// </summary>
         private static PlayerChoiceUI PlayerChoice()
         {
@@ -174,6 +175,7 @@ namespace Host.Scenes
             {
                 GameObject container = SceneKit.Ui<RectTransform>(layout.Substring(2), choice.transform).gameObject;
                 Button accept = Button("AcceptButton", container.transform, choice.ClickedAcceptButton);
+                Hidden(accept.gameObject);
                 typeof(PlayerChoiceUI).GetField(layout, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(choice)
                     .Set("Container", container).Set("AcceptButton", accept).Set("AcceptButtonText", accept.GetComponentInChildren<TMPro.TMP_Text>());
             }

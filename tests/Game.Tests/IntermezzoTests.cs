@@ -58,6 +58,8 @@ namespace Game.Tests
             Match results = Regex.Match(prison, @"ScoringManager: results .*; (\d) winner\(s\) get (\d) crown");
             // Both held: both share a crown; one let go: that one steals two; neither held: nobody gets any.
             Assert.Equal(new[] { "2 1", "1 2", "" }[letGo], results.Success ? results.Groups[1].Value + " " + results.Groups[2].Value : "");
+            // The TV's messages name both players of the pair (the betrayal: who let go and who held on).
+            Assert.DoesNotMatch(@"\[TV\] UIServerMessageWidget: .*\{\w+\}", prison);
         }
 
         [Fact]

@@ -52,6 +52,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OutOfTheRoundTheHandsChosenTargetIsSabotagedByTheTv()
+        {
+            using (HostProcess tv = HostProcess.Start("server --players 3 --pack Trappy --seconds 120 --realtime --port 0"))
+            {
+                string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
+                using (HostProcess phone = HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 120 --realtime --hand --port " + port))
+                {
+                    // The choice panel of a game with sabotages shows the players and no accept button; the TV takes the choice and puts the phone on the sabotage's timer (UI state 13).
+                    for (int tap = 0; tap < 5; tap++)
+                    {
+                        Assert.Equal("TargetButton", phone.WaitFor(@"\[Hand\] tap (AcceptButton|TargetButton)\S* \(Trappy\)").Groups[1].Value);
+                    }
+                    phone.WaitFor("UI State = 13");
+                }
+            }
+        }
+
+        [Fact]
         public void TheSelfTestChecksTheDeviceInTheHandThenLoadsTheMinigames()
         {
             string log = HostRun.Run("client --selftest --hand --seconds 13");

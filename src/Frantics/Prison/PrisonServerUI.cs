@@ -179,11 +179,11 @@ namespace Frantics.Prison
 					});
 					break;
 				}
-				// The betrayal message names the player who let go, read from the id stored when
-				// exactly one player held.
+				// The betrayal message names the player who let go and the one who held on, read
+				// from the ids stored when exactly one player held.
 				case PrisonPlayerManager.HoldResult.SINGLE_PLAYER_HOLD:
 				{
-					string message = PrisonRules.Instance.BetrayalText.NapLocalized( UIServerHelper.GetFormattedPlayerName(PrisonSceneContext.PlayerManager.GetDataForPlayer(m_SingleDropID), true));
+					string message = PrisonRules.Instance.BetrayalText.NapLocalized( UIServerHelper.GetFormattedPlayerName(PrisonSceneContext.PlayerManager.GetDataForPlayer(m_SingleDropID), true), UIServerHelper.GetFormattedPlayerName(PrisonSceneContext.PlayerManager.GetDataForPlayer(m_SingleHoldID), true));
 					GenericUI.MessageWidget.ShowHint(new Frantics.UI.HintSetup()
 					{
 						hintText = message,

@@ -182,9 +182,10 @@ namespace Frantics.UI
             // destroyed just below.
             m_ActiveUI.Pointer.SetParent(transform, false);
 
+            // The old buttons keep their handler: Destroy removes them at the frame's end, and a tap
+            // landing on one before that still chooses its player.
             foreach (TargetAvatarButton btn in m_CurrentButtons)
             {
-                btn.OnClicked -= OnTargetButtonClicked;
                 Destroy(btn.gameObject);
             }
             m_CurrentButtons.Clear();
