@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 
@@ -61,6 +63,16 @@ namespace Game.Tests
         public static HostProcess Start(string arguments)
         {
             return new HostProcess(arguments);
+        }
+
+        /// <summary>A port that nothing listens on now, for a phone started before its TV.</summary>
+        public static string FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port.ToString();
         }
 
         /// <summary>

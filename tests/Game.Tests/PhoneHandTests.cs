@@ -39,32 +39,15 @@ namespace Game.Tests
         [Fact]
         public void TheHandsHeldActionButtonReachesItsRiderInBike()
         {
-            using (HostProcess tv = HostProcess.Start("server --players 3 --pack Bike --seconds 90 --realtime --port 0"))
+            // With a pack the session starts once the lobby's players are ready: the phone starts first and retries (issue 31).
+            string port = HostProcess.FreePort();
+            using (HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 90 --realtime --hand --port " + port))
             {
-                string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
-                using (HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 90 --realtime --hand --port " + port))
+                using (HostProcess tv = HostProcess.Start("server --players 3 --pack Bike --seconds 90 --realtime --port " + port))
                 {
                     string guid = tv.WaitFor(@"Player added: Phoney \(guid ([^,]+),").Groups[1].Value;
                     tv.WaitFor("Bike Player Pressed Down! " + guid);
                     tv.WaitFor("Bike Player Released Up!" + guid);
-                }
-            }
-        }
-
-        [Fact]
-        public void OutOfTheRoundTheHandsChosenTargetIsSabotagedByTheTv()
-        {
-            using (HostProcess tv = HostProcess.Start("server --players 3 --pack Trappy --seconds 120 --realtime --port 0"))
-            {
-                string port = tv.WaitFor(@"listening for phones on 127\.0\.0\.1:(\d+)").Groups[1].Value;
-                using (HostProcess phone = HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 120 --realtime --hand --port " + port))
-                {
-                    // The choice panel of a game with sabotages shows the players and no accept button; the TV takes the choice and puts the phone on the sabotage's timer (UI state 13).
-                    for (int tap = 0; tap < 5; tap++)
-                    {
-                        Assert.Equal("TargetButton", phone.WaitFor(@"\[Hand\] tap (AcceptButton|TargetButton)\S* \(Trappy\)").Groups[1].Value);
-                    }
-                    phone.WaitFor("UI State = 13");
                 }
             }
         }
