@@ -125,10 +125,11 @@ namespace Animatic
             i_camera.targetTexture = null;
             RenderTexture.active = null;
 
-            // The render texture is destroyed, but screenShot is not.
+            // The render texture is destroyed here; screenShot is destroyed after encoding.
             Destroy(renderTexture);
 
             byte[] bytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
             string filename = ScreenShotName();
 
             System.IO.File.WriteAllBytes(filename, bytes);
