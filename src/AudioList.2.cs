@@ -23,7 +23,7 @@ public partial class AudioList
             // Auction group. The fox voice lines keep the full upper-case member name as their
             // clip name, while the music entry further down uses mixed case.
             case Sounds.AUCTION_FOX_DEFUSEKIT: name = "AUCTION_FOX_DEFUSEKIT"; break;
-            case Sounds.АUCTION_FOX_ELECTROHAT: name = "АUCTION_FOX_ELECTROHAT"; break;
+            case Sounds.AUCTION_FOX_ELECTROHAT: name = "AUCTION_FOX_ELECTROHAT"; break;
             case Sounds.AUCTION_FOX_GOALKEEPER: name = "AUCTION_FOX_GOALKEEPER"; break;
             case Sounds.AUCTION_FOX_HOVERCHAIR: name = "AUCTION_FOX_HOVERCHAIR"; break;
             case Sounds.AUCTION_FOX_INTRO: name = "AUCTION_FOX_INTRO"; break;
@@ -39,7 +39,7 @@ public partial class AudioList
             case Sounds.AUCTION_FOX_SUPERPARACHUTE: name = "AUCTION_FOX_SUPERPARACHUTE"; break;
             case Sounds.AUCTION_FOX_TURBOCYCLE: name = "AUCTION_FOX_TURBOCYCLE"; break;
             case Sounds.AUCTION_FOX_TWODOUNUTS: name = "AUCTION_FOX_TWODOUNUTS"; break;
-            case Sounds.АUCTION_FOX_COINMAGNET: name = "АUCTION_FOX_COINMAGNET"; break;
+            case Sounds.AUCTION_FOX_COINMAGNET: name = "AUCTION_FOX_COINMAGNET"; break;
             // Instruction lines (INS) for the auction. These also keep the upper-case member name
             // unchanged.
             case Sounds.AUCTION_INS_CROWN_HOWTOWIN: name = "AUCTION_INS_CROWN_HOWTOWIN"; break;

@@ -19,9 +19,9 @@ public partial class AudioList
 		/// to. An _INS_ part in the name marks an instruction line, and _FOX_ marks a line spoken
 		/// by the host.
 		/// </summary>
-		АUCTION_FOX_COINMAGNET = 439162895,
+		AUCTION_FOX_COINMAGNET = 439162895,
 		AUCTION_FOX_DEFUSEKIT = 83371874,
-		АUCTION_FOX_ELECTROHAT = 1755439617,
+		AUCTION_FOX_ELECTROHAT = 1755439617,
 		AUCTION_FOX_GOALKEEPER = 1192144358,
 		AUCTION_FOX_HOVERCHAIR = 307672621,
 		AUCTION_FOX_INTRO = 705760707,
