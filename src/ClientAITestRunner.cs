@@ -156,6 +156,7 @@ public class ClientAITestRunner : BaseGameObject
         // Allows time for the final analytics events to be sent before the app quits.
         yield return new WaitForSecondsRealtime(10.0f);
 
+        File.WriteAllText(Application.persistentDataPath + "/ClientTestResults.txt", m_Report);
         Application.Quit();
     }
 
