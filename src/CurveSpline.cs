@@ -220,7 +220,7 @@ public class CurveSpline : Curve
     }
 
     /// <summary>
-    /// Only wraps by one knot count, which is enough for the offsets -1 to +2 used here.
+    /// Wraps by one knot count below zero, which is enough for the -1 offset used here.
     /// </summary>
     private static int Clamp_idx(int segment, bool isClosed, int knotCount)
     {
@@ -239,7 +239,7 @@ public class CurveSpline : Curve
         {
             if (isClosed)
             {
-                segment -= knotCount;
+                segment %= knotCount;
             }
             else
             {
