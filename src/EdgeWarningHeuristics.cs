@@ -18,6 +18,7 @@ public class EdgeWarningHeuristics : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		buckets = new Vector4();
+		lastPosition = transform.position;
 	}
 	
 	// Update is called once per frame
