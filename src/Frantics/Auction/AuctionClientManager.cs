@@ -24,6 +24,13 @@ namespace Frantics.Auction
             KNEvents.Instance.AddListener<AuctionEvent_OnPlaceBidEvent>(PlayerPlacedBid);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<AuctionStateUpdateMessageEvent>(OnClientStateUpdated);
+            KNEvents.Instance.RemoveListener<AuctionEvent_OnPlaceBidEvent>(PlayerPlacedBid);
+        }
+
         private void OnClientStateUpdated(AuctionStateUpdateMessageEvent e)
         {
             // Reads the incoming state from the network reader carried by the event.
