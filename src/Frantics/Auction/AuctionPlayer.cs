@@ -69,6 +69,12 @@ namespace Frantics.Auction
 
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<BidMessageEvent>(OnPlayerPlaceBid);
+        }
+
         protected override void OnPlayerInitialized()
         {
             base.OnPlayerInitialized();
