@@ -31,6 +31,12 @@ namespace Frantics.Auction
             KNEvents.Instance.AddListener<Auction_PlayerPlaceBidEvent>(OnPlayerPutBid);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<Auction_PlayerPlaceBidEvent>(OnPlayerPutBid);
+        }
+
         protected override void OnPlayersInitialized()
         {
             base.OnPlayersInitialized();
