@@ -72,12 +72,11 @@ namespace Frantics.Avatars
             {
                 float closestDistance = float.MaxValue;
 
-                // The hit point is compared with untransformed mesh-space vertices, so the pick is
-                // right only when the collider sits at the origin unrotated and unscaled.
+                // Each corner is moved into world space before it is compared with the hit point.
                 for (int i = 0; i < 3; ++i)
                 {
                     int index = mesh.triangles[(hit.triangleIndex * 3) + i];
-                    Vector3 vertex = mesh.vertices[index];
+                    Vector3 vertex = go.transform.TransformPoint(mesh.vertices[index]);
                     float distance = (vertex - hit.point).sqrMagnitude;
                     if (distance < closestDistance)
                     {
