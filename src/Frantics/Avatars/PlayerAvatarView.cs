@@ -316,7 +316,7 @@ namespace Frantics.Avatars
 
                 // Ensure consistent scale
                 spawnedCrown.transform.SetWorldScale(lastCrown.lossyScale);
-                spawnedCrown.transform.localScale *= localScale;
+                spawnedCrown.transform.localScale = Vector3.one * localScale;
                 spawnedCrown.transform.localRotation = Quaternion.Euler(0, Random.value * 360, 0);
 
                 spawnedCrown.GetComponent<Joint>().connectedBody = lastCrown.GetComponent<Rigidbody>();
