@@ -105,6 +105,14 @@ namespace Frantics
 			base.OnDestroy();
 
 			MyNetworkManager.Instance.OnInitialPlayerDataReceived -= OnInitialPlayerDataReceived;
+
+			KNEvents.Instance.RemoveListener<PlayerChoiceEvent>( OnPlayerChoiceEvent );
+			KNEvents.Instance.RemoveListener<UIClientGeneric.ClientSabotageTimerComplete>( OnSabotageTimerComplete );
+			KNEvents.Instance.RemoveListener<OnCalibrationCompleteEvent>( OnCalibrationComplete );
+			KNEvents.Instance.RemoveListener<OnServerPauseChangedEvent>( OnServerPausedChanged );
+			KNEvents.Instance.RemoveListener<OnServerBackgroundStateChangedEvent>( OnServerBackgroundStateChanged );
+			KNEvents.Instance.RemoveListener<LeaveAfterDisconnect>( OnLeaveAfterDisconnect );
+			KNEvents.Instance.RemoveListener<GenericGyroEvents.GyroDataUpdated>( OnGyroUpdated );
 		}
 
 		protected virtual void Update()
