@@ -108,7 +108,7 @@ namespace Frantics.Bike
                 if (m_TriggerAtFirst)
                 {
                     // Trigger global tutorial event, which will be handled by BikeTutorial.cs.
-                    KNEvents.Instance.Raise(new Bike_ForceTutorial() { ForceRespawn = m_ForceRespawn });
+                    KNEvents.Instance.Raise(new Bike_ForceTutorial() { ForceRespawn = m_ForceRespawn, TrackPercentage = m_TrackPercentage });
                     // Only the first entry forces; later riders are ignored by the check above.
                     m_ForcedTutorial = true;
                 }
