@@ -24,7 +24,7 @@ namespace Frantics.Bike
 			{
 				if(this.SpawnPositions[i].SpawnPosition <= percentage)
 				{
-					if(currentClosest <= this.SpawnPositions[i].SpawnPosition)
+					if(currentClosest > percentage || currentClosest <= this.SpawnPositions[i].SpawnPosition)
 					{
 						currentClosest = this.SpawnPositions[i].SpawnPosition;
 					}
