@@ -55,11 +55,10 @@ namespace Frantics
 			
 			m_BlinkingCR = BlinkingCoroutine(parentObject, duration);
 			
-			StartCoroutine(m_BlinkingCR);
-
-			// Set after StartCoroutine, so it stays true even if the coroutine finishes on its
-			// first step.
+			// Set before StartCoroutine, so the coroutine can clear it when it finishes.
 			m_IsBlinking = true;
+
+			StartCoroutine(m_BlinkingCR);
 		}
 
 		public bool IsBlinking()
@@ -94,6 +93,10 @@ namespace Frantics
 			{
 				if(allRenderers[i] != null)
 				{
+					if (allRenderers[i].GetComponent<BlinkRimIgnore>() != null)
+					{
+						continue;
+					}
 					for(int j = 0; j < allRenderers[i].materials.Length; j++)
 					{
 						if (m_Player != null)
@@ -116,6 +119,8 @@ namespace Frantics
 			}
 			
 			RevertToOriginalMaterials();
+
+			m_IsBlinking = false;
 			
 		}
 		
