@@ -153,6 +153,7 @@ namespace Frantics.Boosts
                 {
                     m_IsSmashing = false;
                     b_TimerActive = false;
+                    EnableClubCollision(false);
                     int smashLayerIndex = m_ServerPlayer.AvatarView.Animator.GetLayerIndex("UpperBody");
                     m_ServerPlayer.AvatarView.SetLayerWeight(smashLayerIndex, 0f);
                 }
