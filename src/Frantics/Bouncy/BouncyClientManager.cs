@@ -26,6 +26,13 @@ namespace Frantics.Bouncy
             KNEvents.Instance.AddListener<BouncyStateUpdateMessageEvent>(OnClientStateUpdated);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonDownEvent);
+            KNEvents.Instance.RemoveListener<BouncyStateUpdateMessageEvent>(OnClientStateUpdated);
+        }
+
         private void OnButtonDownEvent(OnButtonPressedEvent e)
         {
             // Sent reliably so a press is not lost on the way to the server.
