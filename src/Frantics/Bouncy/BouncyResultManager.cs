@@ -24,6 +24,12 @@ namespace Frantics.Bouncy
             KNEvents.Instance.AddListener<GameplayStartEvent>(OnStartGameplay);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<GameplayStartEvent>(OnStartGameplay);
+        }
+
         private void OnStartGameplay(GameplayStartEvent e)
         {
             m_NumbersOfPlayers = e.NumberOfPlayers;
