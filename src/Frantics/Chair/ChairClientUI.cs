@@ -30,15 +30,15 @@ namespace Frantics.Chair
 
         int m_CurrentRound;
         /// <summary>
-        /// Values outside 1..3 fall back to the first level. Round 0 is caught by the first branch,
-        /// so the tutorial branch below is never reached with the current checks.
+        /// Values outside 1..3 fall back to the first level, except round 0 in the tutorial, which
+        /// uses the tutorial level data.
         /// </summary>
         public int CurrentRound 
         {
             set
             {
                 m_CurrentRound = value;
-                if(m_CurrentRound <= 0 || m_CurrentRound > 3)
+                if((m_CurrentRound <= 0 || m_CurrentRound > 3) && !(m_CurrentRound == 0 && m_ClientState.IsTutorial))
                 {
                     D.GameLog("CurrentRound not valid!: " + m_CurrentRound + ", using level 1 instead");
                     m_CurrentLevel = m_LevelData[0];
