@@ -25,6 +25,7 @@ namespace Frantics.Chair
 
         void FixedUpdate()
         {
+            m_AffectedBodies.RemoveAll(body => body == null || !body.gameObject.activeInHierarchy);
             foreach(Rigidbody rb in m_AffectedBodies)
             {
                 Vector3 position = rb.position + (transform.right * m_Speed * Time.fixedDeltaTime);
