@@ -20,9 +20,11 @@ namespace Frantics.Chair {
 
 		protected override void OnDestroy() {
 			base.OnDestroy();
-			// Raised on every destroy, whether the mine triggered or was cleared, so that
+			// Raised on destroy only if the mine was cleared without triggering, so that
 			// listeners remove the mine exactly once. Player is null because nobody set it off.
-			GalvoNor.KNEvents.Instance.Raise( new MineExploded { Mine = this, Player = null } );
+			if( !m_HasTriggered ) {
+				GalvoNor.KNEvents.Instance.Raise( new MineExploded { Mine = this, Player = null } );
+			}
 		}
 
 		private void OnTriggerEnter( Collider other ) {
