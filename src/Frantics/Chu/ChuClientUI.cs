@@ -71,6 +71,8 @@ namespace Frantics.Chu
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
+			KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonPressed);
+			KNEvents.Instance.RemoveListener<OnButtonReleasedEvent>(OnButtonReleased);
             GenericUI.ForceShowGyroIndicator = false;
         }
 
