@@ -120,7 +120,7 @@ namespace Frantics.Chu
                 // Reached once the number of distinct holders equals the player count.
                 if (m_AttachedHistory.Count == FlowManager.Instance.PlayerCount)
                 {
-                    var allHumanPlayers = Frantics.Core.MyNetworkManager.Instance.GetPlayers(true, true).Any(p => !p.IsControlledByAI);
+                    var allHumanPlayers = Frantics.Core.MyNetworkManager.Instance.GetPlayers(true, true).All(p => !p.IsControlledByAI);
                     if (allHumanPlayers)
                     {
                         TrophyManager.Instance.UnlockFranticsTrophy(TrophiesType.CHALLENGE_CHUTOOBOMB);
