@@ -331,7 +331,11 @@ namespace Frantics.Core
             // released, then it is hidden.
             yield return new WaitForSeconds(durationHold);
 
-            HideAnyTutorialAnimation();
+            if (m_IsPlayingAnyAnimation)
+            {
+                ForceHideTutorial();
+                m_IsPlayingAnyAnimation = false;
+            }
         }
 
         protected string m_ControlIdentifier = string.Empty;
@@ -517,8 +521,8 @@ namespace Frantics.Core
         #region SHOW HINT
         protected IEnumerator ShowHint(string hintText, float hintDuration, HintSetup.HintPosition hintPosition, AudioList.Sounds sound = AudioList.Sounds.NONE, string title = null)
         {
-            // Sound plays only when the value is NONE; the hint is told the same value.
-            bool playSound = sound == AudioList.Sounds.NONE;
+            // Sound plays only when a value other than NONE is given; the hint is told the same value.
+            bool playSound = sound != AudioList.Sounds.NONE;
 
             StartSlowMo((float)0.0000001);
             SetBlur(true);
