@@ -87,7 +87,7 @@ namespace Frantics.Core
             // Read before the NeutralGyroPitch setter runs, because that setter overwrites
             // NeutralRotation. For example, an x of 14.6 becomes 15, and y and z become 0.
             m_DefaultNeutralPitch = Mathf.RoundToInt(FranticsSettings.FlowConfig.NeutralRotation.x);
-            NeutralGyroPitch = Mathf.RoundToInt(FranticsSettings.FlowConfig.NeutralRotation.x);
+            NeutralGyroPitch = PlayerPrefs.GetInt(NeutralGyroPitchKey, m_DefaultNeutralPitch);
         }
         
     }
