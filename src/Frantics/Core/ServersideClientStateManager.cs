@@ -22,6 +22,11 @@ namespace Frantics.Core
             KNEvents.Instance.AddListener<OnPlayerDataUpdated>( OnPlayerDataUpdated);
         }
 
+        private void OnDestroy()
+        {
+            KNEvents.Instance.RemoveListener<OnPlayerDataUpdated>( OnPlayerDataUpdated);
+        }
+
         private void OnPlayerDataUpdated( OnPlayerDataUpdated e) {
 			// Players without a registered state are skipped, because UpdateClient itself does no
 			// presence check.
