@@ -224,7 +224,7 @@ namespace Frantics.Cust
             // World canvas and header appear only once at least one player has joined. With zero
             // players the logo is shown instead of the header.
             Cust.CustPlayerManager.EnableWorldCanvas(Cust.PlayerManager.PlayerCount > 0);
-            ShowGameInfo(Cust.CustServerUI.IsPickerVisible && Cust.PlayerManager.PlayerCount > 0,
+            ShowGameInfo(!Cust.CustServerUI.IsPickerVisible && Cust.PlayerManager.PlayerCount > 0,
                 Cust.PlayerManager.PlayerCount == 0);
         }
 
