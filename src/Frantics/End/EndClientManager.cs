@@ -33,6 +33,12 @@ namespace Frantics.End
             KNEvents.Instance.AddListener<EndStateUpdateMessageEvent>(OnClientStateUpdated);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<EndStateUpdateMessageEvent>(OnClientStateUpdated);
+        }
+
         private void OnClientStateUpdated(EndStateUpdateMessageEvent e)
         {
             UpdateState(e.NetworkReader);
