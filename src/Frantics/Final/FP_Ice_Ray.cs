@@ -102,7 +102,7 @@ namespace Frantics.Final
                 {
                     Rigidbody _rb = m_OverlapColliders[i].GetComponent<Rigidbody>();
 
-                    if(_rb != null && m_OverlapColliders[i].GetComponent<FinalPlayer>() != null)
+                    if(_rb != null && m_OverlapColliders[i].GetComponent<FinalPlayer>() != null && m_OverlapColliders[i].GetComponent<FinalPlayer>() != this)
                     {
                         // Direction to each target and forward are both flattened, so height
                         // differences do not change the angle test.
