@@ -482,6 +482,8 @@ namespace Frantics.Final
         {
             base.OnDestroy();
 
+            KNEvents.Instance.RemoveListener<FinalGameState.GameEndedEvent>(OnGameEnded);
+
             // Notify game we removed an item
             KNEvents.Instance.Raise(new Final_RemovePlacedItem(gameObject));
         }
