@@ -189,8 +189,8 @@ namespace Frantics.Final
             {
                 m_OriginalGlobalFogEnabled = globalFog.enabled;
             }
-            // This line needs a PostProcessingBehaviour on the main camera, or it throws.
-            m_OriginalPostProcessProfile = m_MainCamera.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile;
+            // This line reads the profile only when a PostProcessingBehaviour is on the main camera.
+            if (postProcessing != null) m_OriginalPostProcessProfile = m_MainCamera.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile;
         }
 
         private void RestoreOriginalCameraSettings()
@@ -207,7 +207,7 @@ namespace Frantics.Final
             {
                 globalFog.enabled = m_OriginalGlobalFogEnabled;
             }
-            m_MainCamera.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = m_OriginalPostProcessProfile;
+            if (postProcessing != null) m_MainCamera.GetComponent<UnityEngine.PostProcessing.PostProcessingBehaviour>().profile = m_OriginalPostProcessProfile;
         }
 
         public void UntrackAllObjects()
