@@ -236,6 +236,9 @@ namespace Frantics.Final
 
             base.OnDestroy();
 
+            KNEvents.Instance.RemoveListener<FinalGameState.GameEndedEvent>(OnGameEnded);
+            KNEvents.Instance.RemoveListener<BidMessageEvent>(OnPlayerPlaceBid);
+
             if (m_SkiddingParticles)
             {
                 Destroy(m_SkiddingParticles);
@@ -427,13 +430,14 @@ namespace Frantics.Final
         }
 
         /// <summary>
-        /// Each call starts a new coroutine and overwrites the stored handle, so an earlier stun
-        /// coroutine can still end a later stun early.
+        /// Each call stops any running stun coroutine before starting a new one, so a repeat stun
+        /// restarts the full duration.
         /// </summary>
         public void SetStunned()
         {
             m_IsStunned = true;
             m_PlayerMovementController.UseMaxSpeed = false;
+            m_StunnedCoroutine = this.StopCoroutineSafely(m_StunnedCoroutine);
             m_StunnedCoroutine = StartCoroutine(StunnedCR());
 
             AudioHelper.PlayAudio(AudioList.Sounds.FINAL_DIZZY);
