@@ -149,6 +149,7 @@ namespace Frantics.Flap
 			// first frame.
 			m_LastFramePosition = transform.position;
 			m_DistanceMovedHistory.Clear();
+			m_DistanceMovedLastSecond = 0f;
 
 			m_ForcedStress = -1;
 			
