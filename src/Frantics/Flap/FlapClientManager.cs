@@ -22,6 +22,14 @@ namespace Frantics.Flap
 			KNEvents.Instance.AddListener<OnButtonReleasedEvent>(OnButtonUpEvent);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			KNEvents.Instance.RemoveListener<FlapStateUpdateMessageEvent>(OnClientStateUpdated);
+			KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonDownEvent);
+			KNEvents.Instance.RemoveListener<OnButtonReleasedEvent>(OnButtonUpEvent);
+		}
+
 		protected override BaseClientState InstantiateClientState()
 		{
 			return new FlapClientState();
