@@ -211,7 +211,7 @@ namespace Frantics.Flap
 			{
 				//We already play the emote in the tutorial, so don't play in tutorial at first round to avoid
 				//playing it twice
-				SceneContext.Fox.FoxDramaController.PlayFoxClip("FoxGunFire", AudioList.Sounds.NONE, -1);
+				StartCoroutine(SceneContext.Fox.FoxDramaController.PlayFoxClip("FoxGunFire", AudioList.Sounds.NONE, -1));
 			}
 		}
 
