@@ -188,6 +188,12 @@ namespace Frantics.Flap
 		{
 			base.OnDestroy();
 
+			KNEvents.Instance.RemoveListener<FlapButtonDownMessageEvent>(OnPlayerButtonDownEvent);
+			KNEvents.Instance.RemoveListener<FlapButtonUpMessageEvent>(OnPlayerButtonUpEvent);
+			KNEvents.Instance.RemoveListener<FlapPlayerKilledEvent>(OnPlayerKilled);
+			KNEvents.Instance.RemoveListener<FlapRoundEvent>(OnFlapRoundEvent);
+			KNEvents.Instance.RemoveListener<FlapPlayerFinishedLevel>(OnFlapPlayerFinishedLevel);
+
 			// Zeroing the lives through the property also clears PlayerData's count when the
 			// player is destroyed.
 			LivesLeft = 0;
