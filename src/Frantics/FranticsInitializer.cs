@@ -24,7 +24,7 @@ namespace Frantics
 			{
 				if (m_Instance == null)
 				{
-					m_Instance = new FranticsInitializer();
+					m_Instance = new GameObject("FranticsInitializer").AddComponent<FranticsInitializer>();
 				}
 				return m_Instance;
 			}
