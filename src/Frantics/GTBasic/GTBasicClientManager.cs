@@ -18,6 +18,13 @@ namespace Frantics.GTBasic
             KNEvents.Instance.AddListener<GenericGyroEvents.GyroDataUpdated>(OnGyroUpdated);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<GTBasicStateUpdateMessageEvent>(OnClientStateUpdated);
+            KNEvents.Instance.RemoveListener<GenericGyroEvents.GyroDataUpdated>(OnGyroUpdated);
+        }
+
         void OnClientStateUpdated(GTBasicStateUpdateMessageEvent e)
         {
             // The same state instance is overwritten on every update, and the UI gets that shared
