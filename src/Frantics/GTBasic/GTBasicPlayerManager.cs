@@ -16,6 +16,12 @@ namespace Frantics.GTBasic
             KNEvents.Instance.AddListener<GTBasicGyroAxisMessageEvent>(OnGyroAxisMessage);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<GTBasicGyroAxisMessageEvent>(OnGyroAxisMessage);
+        }
+
         void OnGyroAxisMessage(GTBasicGyroAxisMessageEvent e)
         {
             // The player is looked up by the Guid that came with the message.
