@@ -26,9 +26,16 @@ namespace Frantics.Heavy
 
             HeavyClientSceneContextInjector.Inject(this, gameObject);
 
-            // Both listeners are added in Awake; no removal is shown here.
+            // Both listeners are added in Awake and removed in OnDestroy.
             KNEvents.Instance.AddListener<HeavyStateUpdateMessageEvent>(OnClientStateUpdated);
             KNEvents.Instance.AddListener<OnButtonPressedEvent>(OnButtonDownEvent);
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<HeavyStateUpdateMessageEvent>(OnClientStateUpdated);
+            KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonDownEvent);
         }
 
         private void OnClientStateUpdated(HeavyStateUpdateMessageEvent e)
