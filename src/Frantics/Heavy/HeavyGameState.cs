@@ -39,6 +39,12 @@ namespace Frantics.Heavy
             m_UsingNewPracticeFlow = true;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<Heavy_PlayerScoredAgainst>(OnPlayerScoredAgainst);
+        }
+
         protected override void OnStartLevel()
         {
             base.OnStartLevel();
