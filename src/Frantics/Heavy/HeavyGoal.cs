@@ -49,9 +49,9 @@ namespace Frantics.Heavy
                 if(player != null)
                 {
                     m_Player.AddToEnemyStat(player.PlayerData.Guid, 1);
-                    // The trophy check reads the scorer's own points this round, before any change
+                    // The trophy check reads the goal owner's points this round, before any change
                     // is made here.
-                    if (player.PlayerData.GetPersistantPointsForRound(HeavySceneContext.GameState.CurrentRound) <= 0 && !player.PlayerData.IsControlledByAI)
+                    if (player != m_Player && HeavyRules.Instance.RemovePointFromGoalOwner && m_Player.PlayerData.GetPersistantPointsForRound(HeavySceneContext.GameState.CurrentRound) == 1 && !player.PlayerData.IsControlledByAI)
                     {
                         TrophyManager.Instance.UnlockFranticsTrophy(TrophiesType.HEAVY_KILLOPPONENT);
                     }
