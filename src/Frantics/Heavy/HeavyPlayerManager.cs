@@ -127,6 +127,13 @@ namespace Frantics.Heavy
             UpdateMovementForID( e.PlayerGuid, e.Message );
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<HeavyGyroAxisMessageEvent>( OnGyroAxisMessage );
+            KNEvents.Instance.RemoveListener<HeavyButtonDownMessageEvent>( OnButtonDown );
+        }
+
         public void SetPlayersMoving()
         {
             ChangeAllPlayerState( HeavyPlayer.EPlayerState.FREE_MOVING );
