@@ -38,6 +38,12 @@ namespace Frantics.Heavy
             KNEvents.Instance.AddListener<Heavy_RoundResetEvent>( OnRoundReset );
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<Heavy_RoundResetEvent>( OnRoundReset );
+        }
+
         #endregion // Methods - Overrides
 
 
