@@ -183,6 +183,10 @@ namespace Frantics.Hot
             for (int i = 0; i < players.Count; ++i)
             {
                 HotPlayer p = (HotPlayer)players[i];
+                if (p.AvatarView == null)
+                {
+                    continue;
+                }
                 // calculate weight
                 float newWeight = 1.0f - Mathf.Clamp01((closestDistance - HotRules.Instance.RaceCameraMaxDistanceForFullWeight + Vector3.Distance(finishPos, p.AvatarView.transform.position)) / HotRules.Instance.RaceCameraRemovePlayerDistance);
                 this.m_RaceModule.UpdateTrackedObjectWeight(p.AvatarView.gameObject, newWeight);
