@@ -398,6 +398,7 @@ namespace Frantics.Hot
         private void Respawn()
         {
             this.m_IsRespawning = true;
+            this.m_FlippedTimer = 0.0f;
             // Fallback when no ground is found within 50 units below: lift the frame half a unit
             // in place and reset its rotation to identity.
             Vector3 zero = this.m_Frame.transform.position + 0.5f * Vector3.up;
@@ -802,6 +803,13 @@ namespace Frantics.Hot
             // does not outlive it.
             m_MotorSoundSource = AudioClipHandle.ReleaseHandle(m_MotorSoundSource);
             base.OnDisable();
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<HotButtonDownMessageEvent>(new KNEvents.KNEventDelegate<HotButtonDownMessageEvent>(this.OnPlayerButtonDownEvent));
+            KNEvents.Instance.RemoveListener<HotButtonUpMessageEvent>(new KNEvents.KNEventDelegate<HotButtonUpMessageEvent>(this.OnPlayerButtonEvent));
         }
     }
 }
