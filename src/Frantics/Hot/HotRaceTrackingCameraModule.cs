@@ -71,10 +71,10 @@ namespace Frantics.Hot
 				}
 				if (m_RecomputeOffset)
 				{
-					// The offset is saved and restored around the write, so the FOV-based x value
-					// is overwritten straight away and the stored offset stays the same.
+					// The x value of the offset is recomputed from the field of view and stored
+					// back, so later target positions use the new offset.
 					Vector3 target = this.m_TargetPosOffset;
-					this.m_TargetPosOffset.x = PreviewCamera.fieldOfView / 10;
+					target.x = PreviewCamera.fieldOfView / 10;
 					this.m_TargetPosOffset = target;
 				}
 			}
