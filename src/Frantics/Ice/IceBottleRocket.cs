@@ -140,8 +140,8 @@ namespace Frantics.Ice
                         }
                         if (m_ExplosionPrefab != null)
                         {
-                            m_Explosion = Instantiate(m_ExplosionPrefab, transform.position, Quaternion.identity);
-                            Destroy(m_Explosion, 2f);
+                            GameObject explosion = Instantiate(m_ExplosionPrefab, transform.position, Quaternion.identity);
+                            Destroy(explosion, 2f);
                         }
                         // OnDestroy detaches the player and frees the sounds, but the explosion
                         // only lives for its 2-second timer.
