@@ -57,6 +57,11 @@ namespace Frantics.Jog
             // A new intro starts a fresh run, so a leftover all-dead flag must not block the
             // camera restore after later deaths.
             m_AllPlayersDied = false;
+            if (m_POICamera != null)
+            {
+                Destroy(m_POICamera.gameObject);
+                m_POICamera = null;
+            }
             LoadModule(near ? m_IntroFoxNearModule : m_IntroFoxFarModule, JogRules.Instance.CameraFoxTransitionTime, JogRules.Instance.CameraFoxCurve);
         }
 
@@ -64,6 +69,11 @@ namespace Frantics.Jog
         {
             D.GameLog("SetStartCamera", null);
             m_AllPlayersDied = false;
+            if (m_POICamera != null)
+            {
+                Destroy(m_POICamera.gameObject);
+                m_POICamera = null;
+            }
             LoadModule(m_StartModule, 0f, null);
             this.JogSceneContext.CameraEffectsController.FocusOnTarget(m_FollowObject.transform, -1);
         }
