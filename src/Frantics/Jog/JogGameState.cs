@@ -77,7 +77,7 @@ namespace Frantics.Jog
             // its Update runs before this.
             this.JogSceneContext.LaneManager.InitializeLanes();
 
-            // These listeners are added here and never removed in the shown code.
+            // These listeners are added here and removed in OnDestroy.
             KNEvents.Instance.AddListener<JogFinishLine.FinishReached>(OnFinishReached);
             KNEvents.Instance.AddListener<JogPlayer.PlayerDied>(OnPlayerDied);
             KNEvents.Instance.AddListener<JogPlayerManager.AllPlayersDead>(OnAllPlayersDead);
@@ -127,6 +127,9 @@ namespace Frantics.Jog
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            KNEvents.Instance.RemoveListener<JogFinishLine.FinishReached>(OnFinishReached);
+            KNEvents.Instance.RemoveListener<JogPlayer.PlayerDied>(OnPlayerDied);
+            KNEvents.Instance.RemoveListener<JogPlayerManager.AllPlayersDead>(OnAllPlayersDead);
             // Slow motion is stopped here so it does not carry over once this scene object is
             // destroyed.
             TimeManager.Instance.StopSlowMo();
