@@ -18,7 +18,7 @@ namespace Frantics.Jog {
 		protected override void Start() {
 			base.Start();
 			//check if door is left open in editor
-			if (cachedTransform.localRotation.eulerAngles.x < -45f) {
+			if (Mathf.DeltaAngle(0f, cachedTransform.localRotation.eulerAngles.y) < -45f) {
 				m_Opened = true;
 				this.enabled = false;
 			}
