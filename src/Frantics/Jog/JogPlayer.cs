@@ -177,6 +177,9 @@ namespace Frantics.Jog
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            KNEvents.Instance.RemoveListener<HitAnObstacle>(OnHitAnObstacle);
+            KNEvents.Instance.RemoveListener<JogGameState.RoundEndedEvent>(OnRoundEnded);
+            KNEvents.Instance.RemoveListener<JogFinishLine.FinishReached>(OnFinishReached);
             if (m_SplatVisuals != null)
             {
                 Destroy(m_SplatVisuals);
