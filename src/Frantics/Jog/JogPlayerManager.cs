@@ -81,6 +81,16 @@ namespace Frantics.Jog
             KNEvents.Instance.AddListener<DragonDoorFailed>(OnDragonDoorFailed);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<JogPlayer.PlayerDied>(OnPlayerDied);
+            KNEvents.Instance.RemoveListener<JogPlayer.TrampolineTriggered>(OnTrampolineTriggered);
+            KNEvents.Instance.RemoveListener<JogGameState.ResetGameEvent>(OnResetGame);
+            KNEvents.Instance.RemoveListener<JogSwipeMessageMessageEvent>(OnSwipeMessage);
+            KNEvents.Instance.RemoveListener<DragonDoorFailed>(OnDragonDoorFailed);
+        }
+
         /// <summary>
         /// Only an empty list counts as all dead; AllPlayersDead is raised even if the round had
         /// already ended.
@@ -320,7 +330,7 @@ namespace Frantics.Jog
                 {
                     m_GridManager.MovePlayerVertical(player.PlayerID, +1);
                 }
-                else if ((m_AllowedDirections & GenericSwipeInput.SwipeDirections.Down) != 0)
+                else if ((m_AllowedDirections & GenericSwipeInput.SwipeDirections.Down) != 0 && swipe.y < 0)
                 {
                     // -10 takes the player further down than any stack is expected to reach, so
                     // the player drops straight to the lowest free row.
