@@ -81,7 +81,7 @@ namespace Frantics.Jog
         /// <summary>
         /// Multiplies the running speed during a slowdown: 1 at the start, falling to 0 at the end.
         /// </summary>
-        public AnimationCurve StopSpeedCurve = AnimationCurve.EaseInOut(1, 1, 0, 0);
+        public AnimationCurve StopSpeedCurve = AnimationCurve.EaseInOut(0, 1, 1, 0);
 
         [Header("SlowMo")]
         [Range(0, 1)]
