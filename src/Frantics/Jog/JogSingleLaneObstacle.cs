@@ -118,8 +118,8 @@ namespace Frantics.Jog
                     ParticleHelper.PlayParticleSystem(m_ParticleEffect, Vector3.zero, Vector3.up, m_EffectDuration, false, parentTransform, false);
                 }
 
-                // Gravity is only enabled while the player still has lives left.
-                if (m_EnableGravityOnDeath && player.GetLives() > 0)
+                // Gravity is enabled on any contact, or only once the player has no lives left.
+                if (m_EnableGravityOnTrigger || (m_EnableGravityOnDeath && player.GetLives() <= 0))
                 {
                     EnableGravity(true);
                 }
