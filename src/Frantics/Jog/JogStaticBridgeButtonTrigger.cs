@@ -27,6 +27,8 @@ namespace Frantics.Jog
 
         private bool m_Deactivated;
 
+        private int m_PlayerCount;
+
         public bool Triggered
         {
             get
@@ -61,6 +63,7 @@ namespace Frantics.Jog
             if (player != null)
             {
                 GameLog.Invoke("Button " + gameObject.name + " was entered.", null);
+                m_PlayerCount++;
                 m_Triggered = true;
                 // m_ButtonAnimator must be set; unlike the renderer it is not null-checked.
                 m_ButtonAnimator.SetTrigger("On");
@@ -79,9 +82,13 @@ namespace Frantics.Jog
             if (player != null)
             {
                 GameLog.Invoke("Button " + gameObject.name + " was exited.", null);
+                m_PlayerCount--;
+                if (m_PlayerCount > 0)
+                {
+                    return;
+                }
                 m_ButtonAnimator.SetTrigger("Off");
-                // Any single player leaving clears the button, even if another player is still
-                // standing on it.
+                // The button clears only once the last player standing on it has left.
                 m_Triggered = false;
                 SetVisualColor(m_NormalColor);
             }
