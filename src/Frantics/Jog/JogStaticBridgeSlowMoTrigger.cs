@@ -10,6 +10,8 @@ namespace Frantics.Jog
     {
         private bool m_Triggered;
 
+        private int m_PlayerCount;
+
         private bool m_Deactivated;
 
         public bool Triggered
@@ -29,12 +31,13 @@ namespace Frantics.Jog
             var player = other.gameObject.GetComponent<JogPlayer>();
             if (player != null)
             {
-                // The voice line plays only on the first step onto the pad.
+                // The voice line plays when a player steps onto the pad while it is not held.
                 if (!m_Triggered)
                 {
                     AudioHelper.PlayAvatarAudio(AudioList.Sounds.CHS_DUMMY_COLLABORATE, player.AvatarInfo.AvatarID, false);
                 }
 
+                m_PlayerCount++;
                 m_Triggered = true;
                 transform.GetComponentInParent<JogStaticBridgeSlowMo>().IncrementTriggerCount();
             }
@@ -49,9 +52,9 @@ namespace Frantics.Jog
             var player = other.gameObject.GetComponent<JogPlayer>();
             if (player != null)
             {
-                // Exit also sets the flag to true, so once stepped on the pad stays counted as
-                // held.
-                m_Triggered = true;
+                // Exit clears the flag once the last player has left the pad.
+                m_PlayerCount--;
+                m_Triggered = m_PlayerCount > 0;
                 transform.GetComponentInParent<JogStaticBridgeSlowMo>().DecrementTriggerCount();
             }
         }
