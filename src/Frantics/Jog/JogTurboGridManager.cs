@@ -494,7 +494,7 @@ namespace Frantics.Jog
             // Stops at the first blocked step, so a request for 3 can move 0 to 3 lanes.
             for (int deltaSteps = 0; deltaSteps < Mathf.Abs(horizontalOffset); deltaSteps++)
             {
-                bool success = MovePlayerHorizontalByOne(playerId, horizontalOffset);
+                bool success = MovePlayerHorizontalByOne(playerId, horizontalOffset > 0 ? 1 : -1);
                 if(!success) {
                     break;
                 }
