@@ -38,6 +38,11 @@ namespace Frantics.Kings
             // The drapery covering the win meter is shown only in tutorial config.
             m_Drapery.SetActive(KingsSceneContext.Config.IsTutorial);
         }
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<KingsHillTrigger.PlayerEnterToHill>(OnPlayerEnterToPlatform);
+        }
         private void OnPlayerEnterToPlatform(KingsHillTrigger.PlayerEnterToHill e)
         {
             m_Animator.SetTrigger("PlayerEnter");
