@@ -243,6 +243,7 @@ namespace Frantics.Kings
         {
             AvatarView.SetAnimalSectionVisible(PlayerAvatarView.AnimalSection.Sack, true);
             AvatarView.SetAnimalSectionVisible(PlayerAvatarView.AnimalSection.HeadBag, true);
+            AvatarView.SetAnimalSectionVisible(PlayerAvatarView.AnimalSection.FaceMask, true);
             CapsuleCollider collider = GetComponent<CapsuleCollider>();
             collider.height = 1;
             collider.center = new Vector3(0, 0.5f, 0);
