@@ -176,6 +176,7 @@ namespace Frantics.Kings {
 					m_IsSmashing = false;
 					b_TimerActive = false;
 					m_AvatarView.SetLayerWeight(1, 0.0f);
+					EnableClubCollision(false);
 				} else if (m_Timer >= m_SmashHitTime) {
 					EnableClubCollision(false);
 				}
