@@ -204,9 +204,9 @@ namespace Frantics
 				return;
 			}
 
-			// Indexes count interleaved samples, so for multichannel clips index / frequency runs
-			// past real time (twice as fast for stereo).
-			float sampleRate = clip.frequency;
+			// Indexes count interleaved samples, so the rate is frequency times channels to turn
+			// an index into seconds.
+			float sampleRate = (float)clip.frequency * clip.channels;
 			float sampleSum = 0;
 			float sampleTotal = 0;
 			float curSample = 0;
