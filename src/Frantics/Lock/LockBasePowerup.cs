@@ -90,6 +90,12 @@ namespace Frantics.Lock
             Destroy(cachedGameObject);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<Lock_RoundReset>(OnRoundReset);
+        }
+
         /// <summary>
         /// Overrides must call the base so that the pickup leaves IDLE and gets destroyed.
         /// </summary>
