@@ -56,6 +56,14 @@ namespace Frantics.Lock
             KNEvents.Instance.AddListener<Lock_RoundReset>(OnRoundReset);
 
         }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<Lock_BombActivated>(OnBombActivated);
+            KNEvents.Instance.RemoveListener<Lock_BombExploded>(OnBombExploded);
+            KNEvents.Instance.RemoveListener<Lock_RoundReset>(OnRoundReset);
+        }
         #endregion // Unity
 
         private void OnBombActivated(Lock_BombActivated e)
