@@ -5,8 +5,8 @@ namespace Frantics.MiteMex
 {
     /// <summary>
     /// Pushes this body opposite to the parent's movement each frame, so it lags behind when the
-    /// parent moves. On the first frame the last position is the origin, which can give a large
-    /// force.
+    /// parent moves. On the first frame the last position is the parent's current position, so no
+    /// force is given.
     /// </summary>
     public class BoneHierarchyPhysics : BaseGameObject
     {
@@ -14,6 +14,7 @@ namespace Frantics.MiteMex
         [SerializeField]
         float m_ForceMultiplier = 100;
         Vector3 m_ParentPosLastFrame = Vector3.zero;
+        bool m_HasParentPosLastFrame = false;
 
         protected override void Awake()
         {
@@ -23,6 +24,11 @@ namespace Frantics.MiteMex
 
         private void Update()
         {
+            if (!m_HasParentPosLastFrame)
+            {
+                m_ParentPosLastFrame = m_Parent.position;
+                m_HasParentPosLastFrame = true;
+            }
             // E.g. the parent moves +0.1 on x and the multiplier is 100: the force is -10 on x.
             cachedRigidbody.AddForce((m_ParentPosLastFrame - m_Parent.position) * m_ForceMultiplier);
             m_ParentPosLastFrame = m_Parent.position;
