@@ -214,13 +214,17 @@ namespace Frantics.MiteMex
             if (DashCooldownActive == true)
             {
                 m_DashCooldownTimer += Time.fixedDeltaTime;
-                // The duration timer only moves while the dash cooldown is running, and a new dash
-                // resets both timers together.
-                m_DashDurationTimer += Time.fixedDeltaTime;
                 if (m_DashCooldownTimer >= m_DashCooldownTime)
                 {
                     DashCooldownActive = false;
                 }
+            }
+
+            // The duration timer moves while a dash is active, and a new dash
+            // resets both timers together.
+            if (DashDurationActive == true)
+            {
+                m_DashDurationTimer += Time.fixedDeltaTime;
             }
 
             // This check runs every step once the timer has passed the duration; the
