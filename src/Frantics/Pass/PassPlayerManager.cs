@@ -144,10 +144,12 @@ namespace Frantics.Pass
                         break;
                     }
                 }
+                // With fewer than two remaining players there is nobody to pass the bomb to.
+                if (RemainingPlayers.Count < 2)
+                    return;
                 PassPlayer nextPlayer = null;
 
-                // Turning the direction at the ends keeps currentIndex inside the list; with a
-                // single remaining player index 0 sets +1 and the lookup goes out of range.
+                // Turning the direction at the ends keeps currentIndex inside the list.
                 if (currentIndex == 0)
                 {
                     // start of list
