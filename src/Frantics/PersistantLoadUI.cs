@@ -76,6 +76,7 @@ namespace Frantics
             StopAllCoroutines();
             m_Canvas.enabled = true;
             m_CurrentLoadType = loadType;
+            m_WaitingForFadeOut = false;
 
             if (m_SplashScreens != null)
             {
@@ -143,8 +144,7 @@ namespace Frantics
                 yield return new WaitForSeconds(.5f);
             }
 
-            // Marks that the sequence is over; WaitUntilAllPresented keeps waiting until FadeOut
-            // clears this flag.
+            // Marks that the sequence is over; WaitUntilAllPresented stops waiting once this is set.
             m_WaitingForFadeOut = true;
 
         }
@@ -160,12 +160,12 @@ namespace Frantics
         }
 
         /// <summary>
-        /// Lets the last splash screen finish, then waits until FadeOut clears m_WaitingForFadeOut.
+        /// Lets the last splash screen finish, then waits until the splash sequence is over.
         /// </summary>
         public IEnumerator WaitUntilAllPresented()
         {
             m_CanFinishLastScreen = true;
-            while (m_WaitingForFadeOut)
+            while (m_CurrentLoadType == LoadType.SPLASH_SCREEN && !m_WaitingForFadeOut)
             {
                 yield return null;
             }
