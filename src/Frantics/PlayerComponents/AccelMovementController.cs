@@ -62,7 +62,7 @@ namespace Frantics.PlayerComponents
 
             if (b_Active)
             {
-
+                b_Callibrated = false;
             }
             else
             {
@@ -103,7 +103,7 @@ namespace Frantics.PlayerComponents
         private Quaternion calibrationQuaternion;
 
         /// <summary>
-        /// Runs once per component, because nothing shown resets b_Callibrated.
+        /// Runs once per activation, because SetActive(true) resets b_Callibrated.
         /// </summary>
         private void CalibrateAccelerometer()
         {
@@ -150,7 +150,7 @@ namespace Frantics.PlayerComponents
             if (!b_UseMagnitude)
             {
                 Vector3 movement = new Vector3(m_CurrentMovement.AccelerationX, m_CurrentMovement.AccelerationY, m_CurrentMovement.AccelerationZ);
-                Vector3.Normalize(movement);
+                movement.Normalize();
                 forwardAmount = movement.z;
                 sideAmount = movement.x;
             }
