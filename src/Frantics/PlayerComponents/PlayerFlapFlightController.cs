@@ -60,6 +60,11 @@ namespace Frantics.PlayerComponents
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            if (b_Active)
+            {
+                b_Active = false;
+                KNEvents.Instance.RemoveListener<FlapGyroAxisMessageEvent>(OnUpdateMovement);
+            }
             if (m_GameRules)
             {
                 m_GameRules.OnChanged -= OnGameRulesChanged;
