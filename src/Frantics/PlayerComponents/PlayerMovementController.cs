@@ -460,9 +460,9 @@ namespace Frantics.PlayerComponents
                 // Scale by input magnitude, if 'b_ScaleVelocityToInputMagnitude' is true.
                 if (b_ScaleVelocityToInputMagnitude)
                 {
-                    // Keeps the direction but takes its length from the curve at the raw
+                    // Keeps the input and multiplies it by the curve at the raw
                     // magnitude; zero input stays zero.
-                    input = input.normalized * m_InputScaleCurve.Evaluate(originalControllerAmount);
+                    input = input * m_InputScaleCurve.Evaluate(originalControllerAmount);
                 }
 
                 // Normalize, if called for. Two cases: last input was pressed fully up or right,
@@ -632,7 +632,7 @@ namespace Frantics.PlayerComponents
             else
             {
                 // Else just set the velocity directly to the calculated input.
-                cachedRigidbody.velocity = b_InvertControls ? -calculatedDirectionSetToInput : calculatedDirectionSetToInput;
+                cachedRigidbody.velocity = b_InvertControls ? new Vector3(-calculatedDirectionSetToInput.x, calculatedDirectionSetToInput.y, -calculatedDirectionSetToInput.z) : calculatedDirectionSetToInput;
             }
         }
 
