@@ -166,6 +166,16 @@ namespace Frantics.PlayerComponents
                 MyNetworkManager.Instance.OnPlayerAdded -= AddOrRestorePlayer;
                 MyNetworkManager.Instance.OnPlayerDisconnected -= RemovePlayer;
             }
+
+            if (KNEvents.Instance != null)
+            {
+                KNEvents.Instance.RemoveListener<SabotagePlayerChoiceMessageEvent>(OnSabotagePicked);
+                KNEvents.Instance.RemoveListener<SabotageCooldownCompleteEvent>(OnSabotageCooldownComplete);
+                KNEvents.Instance.RemoveListener<GyroCalibrationCompleteEvent>(OnGyroCalibrationComplete);
+                KNEvents.Instance.RemoveListener<RequestGyroCalibrationEvent>(OnRequestGyroCalibration);
+                KNEvents.Instance.RemoveListener<OnPlayerDeadEvent>(OnPlayerDied);
+                KNEvents.Instance.RemoveListener<GameplayEndIntroToGameEvent>(OnGameIntroEnd);
+            }
         }
 
         protected virtual void OnPlayerDied(OnPlayerDeadEvent e)
@@ -617,7 +627,11 @@ namespace Frantics.PlayerComponents
             ServerPlayer player = CreatePlayer(playerData);
             player.PlayerData = playerData;
 
-            int newPlayerIndex = m_Players.Count;
+            int newPlayerIndex = 0;
+            while (m_OrderedPlayers.Any(pl => pl.PlayerID == newPlayerIndex))
+            {
+                newPlayerIndex++;
+            }
             m_Players[playerData.Guid] = player;
             m_OrderedPlayers.Add(player);
 
