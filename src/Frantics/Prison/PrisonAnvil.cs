@@ -36,6 +36,7 @@ namespace Frantics.Prison
         private int m_AnimatorParamId_Fall;
 
         bool m_BothPlayersHold;
+        bool m_RequestedLeft, m_RequestedRight;
         /// <summary>
         /// Side animator value: 0.5 centred, 1 lifted on the left only, 0 lifted on the right only.
         /// </summary>
@@ -134,6 +135,8 @@ namespace Frantics.Prison
 
         public void SetLiftStates(bool liftedOnLeft, bool liftedOnRight)
         {
+            m_RequestedLeft = liftedOnLeft;
+            m_RequestedRight = liftedOnRight;
             StartCoroutine(SetAnvilAnimatorDelayed(liftedOnLeft, liftedOnRight));
         }
 
@@ -142,6 +145,8 @@ namespace Frantics.Prison
             // Going fully down is applied at once; any lift is delayed by
             // m_AnimatorSideShiftDelay.
             if (liftedOnLeft || liftedOnRight) yield return new WaitForSeconds(m_AnimatorSideShiftDelay);
+            // A newer request replaced this one while it waited.
+            if (liftedOnLeft != m_RequestedLeft || liftedOnRight != m_RequestedRight) yield break;
 
             m_AnvilAnimator.SetBool(m_AnimatorParamId_IsDown, !liftedOnLeft && !liftedOnRight);
 
