@@ -25,6 +25,14 @@ namespace Frantics.Prison
             GalvoNor.KNEvents.Instance.AddListener<OnButtonReleasedEvent>(OnButtonUpEvent);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            GalvoNor.KNEvents.Instance.RemoveListener<PrisonStateUpdateMessageEvent>(OnClientStateUpdated);
+            GalvoNor.KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonDownEvent);
+            GalvoNor.KNEvents.Instance.RemoveListener<OnButtonReleasedEvent>(OnButtonUpEvent);
+        }
+
         private void OnClientStateUpdated(PrisonStateUpdateMessageEvent e)
         {
             // The state is read straight from the message's network reader.
