@@ -60,7 +60,8 @@ namespace Frantics.Prison
             // and JumpWithCrowns depend on.
             this.Inject(gameObject);
 
-            m_SplatEffect.gameObject.SetActive(false);
+            if (m_SplatEffect != null)
+                m_SplatEffect.gameObject.SetActive(false);
 
 			// Only five states are created; m_MoveToPositionState is never assigned here.
 			m_IdleState = CreateState(EPlayerState.IDLE, null, OnIdleEnter);
