@@ -30,6 +30,13 @@ namespace Frantics.Psycho
          KNEvents.Instance.AddListener<OnButtonPressedEvent>(OnButtonDownEvent);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			KNEvents.Instance.RemoveListener<PsychoStateUpdateMessageEvent>(OnClientStateUpdated);
+			KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonDownEvent);
+		}
+
 		/// <summary>
 		/// The whole client state is rebuilt from the message reader on every update.
 		/// </summary>
