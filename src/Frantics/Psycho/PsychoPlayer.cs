@@ -488,7 +488,7 @@ namespace Frantics.Psycho
                     }
                 }
 
-                for (int i = 0; i < donutsToRemove && i < transferLimit; i++)
+                while (donutsToRemove > 0 && transferLimit > 0 && m_CollectedDonuts.Count > 0)
                 {
                     if (m_CollectedDonuts.Count > 0)
                     {
