@@ -145,10 +145,10 @@ namespace Frantics.Rocket
             if (m_PartSignRoutine != null)
             {
                 m_ChainAudioSource = AudioClipHandle.ReleaseHandle(m_ChainAudioSource);
-                // A stopped coroutine never reaches the end of AnimateMovePartSign, so
-                // m_PartSignRoutine keeps pointing at it and its callback and "Stop" trigger never
-                // run.
+                // A stopped coroutine never reaches the end of AnimateMovePartSign, so its
+                // callback and "Stop" trigger never run; m_PartSignRoutine is cleared here instead.
                 StopCoroutine(m_PartSignRoutine);
+                m_PartSignRoutine = null;
             }
         }
 
@@ -335,8 +335,10 @@ namespace Frantics.Rocket
 
                 var signSpeed = RocketRules.Instance.AssembleSignStartSpeed;
                 // Ends only once the position equals goalPos exactly, which MoveTowards reaches as
-                // soon as the remaining distance is within one step.
-                while (newPos != goalPos)
+                // soon as the remaining distance is within one step. It always waits one step, so a
+                // sign already at goalPos does not finish inside StartCoroutine, before its caller
+                // stores m_PartSignRoutine.
+                do
                 {
                     // Speed is added once per fixed step and capped at AssembleSignMaxSpeed, e.g.
                     // start 0.1, accel 1, dt 0.02 gives 0.12 on the first step.
@@ -346,7 +348,7 @@ namespace Frantics.Rocket
                     m_PartSignBody.MovePosition(newPos);
 
                     yield return new WaitForFixedUpdate();
-                }
+                } while (newPos != goalPos);
 
                 m_PartSignBody.MovePosition(goalPos);
 
