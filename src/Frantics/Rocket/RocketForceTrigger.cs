@@ -90,7 +90,7 @@ namespace Frantics.Rocket
 		[ContextMenu("Stop Fan")]
 		public void StopFan()
 		{
-			// Only reverses the timer: the fan ramps down to zero but stays activated. ForceStop
+			// Only reverses the timer: the fan ramps down to zero and then switches off. ForceStop
 			// turns it off at once.
 			m_IncrementDecrementMultiplier = -1;
 		}
@@ -112,6 +112,11 @@ namespace Frantics.Rocket
 				// Clamped to [0, m_ActivationTime]. For example, with an activation time of 5 and
 				// 2.5 seconds of ramp, alpha is 0.5 and emission is 1.
 				m_Timer = Mathf.Clamp (m_Timer + Time.deltaTime * m_IncrementDecrementMultiplier, 0.0f, m_ActivationTime);
+				if(m_IncrementDecrementMultiplier < 0 && m_Timer <= 0.0f)
+				{
+					ForceStop();
+					return;
+				}
 				m_Alpha = m_Timer / m_ActivationTime;
 				for(int i = 0; i < m_WindMaterials.Length; i++)
 				{
