@@ -220,8 +220,8 @@ namespace Frantics.Rocket
 			Stack<RocketSpecial> specials = new Stack<RocketSpecial>(Rocket.PartManager.GetAllSpecials());
 
 			/// FRAMES, BOOSTERS, SPECIALS
-			// loop until one stack is empty
-			while (frames.Count > 0 && boosters.Count > 0 && specials.Count > 0)
+			// loop until one stack cannot fill a whole pass
+			while (frames.Count > 0 && boosters.Count > 0 && specials.Count > 1)
 			{
 				// list of part types in order to create
 				List<RocketPartPosition> partTypes = new List<RocketPartPosition>(new[]
@@ -252,8 +252,8 @@ namespace Frantics.Rocket
 						}
 						case RocketPartPosition.SPECIAL: // Pop Special
 						{
-							// A pass starts with at least one special; when only one is left, the
-							// second SPECIAL pop throws on the empty stack.
+							// A pass starts with at least two specials, so both SPECIAL pops
+							// find one on the stack.
 							RocketSpecial special = specials.Pop();
 							m_GiftPartsBag.Add(new RocketPartGift { Part = special, Position = position });
 							break;
