@@ -35,16 +35,16 @@ public class SecretClientState : BaseClientState
     public override bool IsEqual(SyncState s)
     {
         SecretClientState target = (SecretClientState)s;
-        // Null on either side skips the string checks, so a null and a set name count as equal.
+        // Null on both sides counts as equal; a null and a set name do not.
         bool equal = this.MissionType == target.MissionType
             && this.PlayImportantClientVOOnServer == target.PlayImportantClientVOOnServer;
-        if(equal && NextGameName != null && target.NextGameName != null)
+        if(equal)
         {
-            equal &= NextGameName.Equals(target.NextGameName);
+            equal &= string.Equals(NextGameName, target.NextGameName);
         }
-        if(equal && TargetPlayerGuid != null && target.TargetPlayerGuid != null)
+        if(equal)
         {
-            equal &= TargetPlayerGuid.Equals(target.TargetPlayerGuid);
+            equal &= string.Equals(TargetPlayerGuid, target.TargetPlayerGuid);
         }
         return equal && base.IsEqual(s);
     }
