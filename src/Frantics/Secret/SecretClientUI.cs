@@ -96,6 +96,9 @@ namespace Frantics.Secret
         {
             base.OnDestroy();
 
+            KNEvents.Instance.RemoveListener<OnServerPauseChangedEvent>(OnServerPausedChanged);
+            KNEvents.Instance.RemoveListener<BaseClientManager.ClientDisconnected>(OnDisconnected);
+
             StopRinging();
         }
 
