@@ -190,7 +190,7 @@ namespace Frantics
 				candidateSelectables.Add(m_PlayButton);
 
 			// The last entry is handled before the first, so with exactly one visible button it
-			// reads index -1 and throws.
+			// links to itself.
 			for (int i = 0; i < candidateSelectables.Count; ++i)
 			{
 				Button b = candidateSelectables[i];
@@ -206,7 +206,7 @@ namespace Frantics
 				n.mode = Navigation.Mode.Explicit;
 				if (i == candidateSelectables.Count - 1)
 				{
-					n.selectOnUp = candidateSelectables[i - 1];
+					n.selectOnUp = candidateSelectables[(i + candidateSelectables.Count - 1) % candidateSelectables.Count];
 					n.selectOnDown = candidateSelectables[0];
 				}
 				else
