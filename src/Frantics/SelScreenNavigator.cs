@@ -167,13 +167,13 @@ namespace Frantics {
                     break;
             }
 
-            from.DOKill();
+            from.GetComponent<RectTransform>().DOKill();
             from.GetComponent<RectTransform>().DOAnchorPos(fromNewPos, m_TransitionTime);
             // The old screen loses selection and input at once, while its slide is still running.
             EventSystem.current.SetSelectedGameObject(null);
             from.IsActive = false;
 
-            to.DOKill();
+            to.GetComponent<RectTransform>().DOKill();
             to.GetComponent<RectTransform>().anchoredPosition = toStartPos;
             to.IsVisible = true;
             to.IsActive = true;
