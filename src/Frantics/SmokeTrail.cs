@@ -158,7 +158,7 @@ namespace Frantics
             
             startTime = Time.time;
             deathTime = Time.time + m_Duration;
-            startWidthMultiplier = line.widthMultiplier;
+            line.widthMultiplier = startWidthMultiplier;
         }
 
         /// <summary>
