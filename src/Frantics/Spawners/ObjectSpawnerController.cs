@@ -129,6 +129,11 @@ namespace Frantics.Spawners
 			/// returned to the pool until the next limit check.
 			/// </summary>
 			private List<GameObject> m_ActiveObjects = new List<GameObject>();
+			/// <summary>
+			/// The pool's rent count of each entry when this spawner rented it; a different count
+			/// means it went back to the pool and was rented again, by this spawner or another.
+			/// </summary>
+			private Dictionary<GameObject, int> m_ActiveRentCounts = new Dictionary<GameObject, int>();
 
 			private int m_TotalObjectsSpawned;
 
@@ -321,6 +326,8 @@ namespace Frantics.Spawners
 				m_TimeSinceLastSpawn = 0;
 				m_NextSpawnTime = 0;
 
+				GetActiveObjectsCount();
+
 				foreach(var obj in m_ActiveObjects)
 				{
 					if(obj != null)
@@ -341,6 +348,7 @@ namespace Frantics.Spawners
 				}
 
 				m_ActiveObjects.Clear();
+				m_ActiveRentCounts.Clear();
 			}
 
 			public void EndOfGameReached()
@@ -455,7 +463,10 @@ namespace Frantics.Spawners
 							spawnedObject.transform.localScale = m_ObjectsScale;
 						}
 
+						m_ActiveObjects.Remove(spawnedObject);
 						m_ActiveObjects.Add(spawnedObject);
+						PoolGeneratedObject rented = spawnedObject.GetComponent<PoolGeneratedObject>();
+						if (rented != null) m_ActiveRentCounts[spawnedObject] = rented.RentCount;
 
 						m_TotalObjectsSpawned++;
 
@@ -479,7 +490,9 @@ namespace Frantics.Spawners
 					else
 					{
 						PoolGeneratedObject poolObject = m_ActiveObjects[i].GetComponent<PoolGeneratedObject>();
-						if(poolObject != null && poolObject.HasObjectBeenReturnedToPool())
+						int rentCount;
+						if(poolObject != null && (poolObject.HasObjectBeenReturnedToPool()
+							|| (m_ActiveRentCounts.TryGetValue(m_ActiveObjects[i], out rentCount) && rentCount != poolObject.RentCount)))
 						{
 							m_ActiveObjects.RemoveAt(i);
 						}
