@@ -43,7 +43,7 @@ namespace Frantics.Subtitles
 				return;
 			}
 
-			if (m_Index >= m_Items.Length)
+			if (m_Index >= m_Items.Length && m_VisibleSubtitles.Count == 0)
 			{
 				return;
 			}
@@ -73,7 +73,7 @@ namespace Frantics.Subtitles
 
 			// Items are taken in array order, so they must be sorted by StartTime. At most one is
 			// shown per frame.
-			if (m_Items[m_Index].StartTime < m_CurrentTime)
+			if (m_Index < m_Items.Length && m_Items[m_Index].StartTime < m_CurrentTime)
 			{
 				ShowSubtitle(m_Index);
 			}
