@@ -57,16 +57,22 @@ namespace Frantics.Sumo
 
         public bool IsSomePlayerStacked()
         {
-            return m_StackChains.Count > 0;
+            foreach (List<int> chain in m_StackChains.Values)
+            {
+                if (chain.Count > 0)
+                    return true;
+            }
+            return false;
         }
 
         public int GetFirstStackedPlayer()
         {
-            // Returns the bottom id of some chain, even one whose list is empty. Returns 0 when
-            // there are no chains.
+            // Returns the bottom id of some chain whose list is not empty. Returns 0 when
+            // there are no such chains.
             foreach (KeyValuePair<int, List<int>> stack in m_StackChains)
             {
-                return stack.Key;
+                if (stack.Value.Count > 0)
+                    return stack.Key;
             }
             return 0;
         }
