@@ -71,6 +71,8 @@ namespace Frantics
             bool result = PlayerIndex == s.PlayerIndex;
             if (result && OrderedPlayersGuids != null && s.OrderedPlayersGuids != null)
                 result &= OrderedPlayersGuids.SequenceEqual(s.OrderedPlayersGuids);
+            else if (result)
+                result = OrderedPlayersGuids == s.OrderedPlayersGuids;
             return result;
         }
 
@@ -309,7 +311,7 @@ namespace Frantics
         }
 
         /// <summary>
-        /// Compares every synchronized property via reflection; as with IsEqual, a null array
+        /// Compares every synchronized property via reflection; unlike IsEqual, a null array
         /// matches anything.
         /// </summary>
         public bool IsSynchronizablePartEqualTo(SyncState state)
