@@ -46,6 +46,7 @@ namespace Frantics.TheFox
         private FoxAdditiveController m_FoxAdditiveController;
 
         private Coroutine m_DramaRoutine;
+        private FoxClip m_CurrentClip;
         public bool IsPlayingDrama { get { return this.m_DramaRoutine != null; } }
 
         #region Serialized classes
@@ -158,9 +159,9 @@ namespace Frantics.TheFox
         {
             if (this.m_FoxTail != null)
             {
-                // Both calls always enable the tail regardless of the argument.
-                this.m_FoxTail.GetComponent<Renderer>().enabled = true;
-                this.m_FoxTail.SetActive(true);
+                // Both calls follow the argument.
+                this.m_FoxTail.GetComponent<Renderer>().enabled = enable;
+                this.m_FoxTail.SetActive(enable);
             }
         }
 
@@ -223,6 +224,11 @@ namespace Frantics.TheFox
 
             clip.Played = true;
 
+            if (this.m_DramaRoutine != null && this.m_CurrentClip != null)
+            {
+                this.SetSpeakingState(false);
+                this.SetAdditiveStates((FoxState)(this.AdditiveStates - (this.AdditiveStates & this.m_CurrentClip.AdditiveStates)));
+            }
             // Stops every coroutine on this component, including a running clip and its item
             // routine, so only the new clip runs.
             this.StopAllCoroutines();
@@ -294,6 +300,11 @@ namespace Frantics.TheFox
             {
                 // Only the previous drama routine is stopped; its item coroutine keeps running.
                 StopCoroutine(this.m_DramaRoutine);
+                if (this.m_CurrentClip != null)
+                {
+                    this.SetSpeakingState(false);
+                    this.SetAdditiveStates((FoxState)(this.AdditiveStates - (this.AdditiveStates & this.m_CurrentClip.AdditiveStates)));
+                }
             }
 
             this.m_DramaRoutine = StartCoroutine(this.PlayFoxClip(clip, avatarId));
@@ -303,6 +314,7 @@ namespace Frantics.TheFox
 
         public IEnumerator PlayFoxClip(FoxClip clip, int avatarId = -1)
         {
+            this.m_CurrentClip = clip;
             // Releases any voice still held from an earlier clip before this one starts.
             this.m_CurrentSpeakHandle = AudioClipHandle.ReleaseHandle(this.m_CurrentSpeakHandle);
 
@@ -322,7 +334,7 @@ namespace Frantics.TheFox
             // the end.
             this.SetAdditiveStates(this.AdditiveStates | clip.AdditiveStates);
 
-            // The tail is always enabled, as SetFoxTailEnabled ignores its argument.
+            // The tail is hidden while sitting unless the clip asks to show it.
             this.SetFoxTailEnabled(!clip.ShowTailWhileSitting && clip.AdditiveStates == FoxState.Sitting && this.m_FoxStartAnimation != "GENERAL_sitIdleOnSwing" ? false : true );
             
 
@@ -343,7 +355,7 @@ namespace Frantics.TheFox
                 this.m_CurrentSpeakHandle = AudioHelper.PlayAudio(clip.SoundId);
             }
 
-            // Without a handle the Talking state set above is never cleared by this clip.
+            // Without a handle the Talking state set above is cleared right away.
             if (this.m_CurrentSpeakHandle != null)
             {
                 this.LipSync(this.m_CurrentSpeakHandle.UnsafeAudioSource);
@@ -356,6 +368,10 @@ namespace Frantics.TheFox
                 {
                     this.m_FoxAnimator.SetTrigger(clip.AnimationAfterTalk);
                 }
+            }
+            else
+            {
+                this.SetSpeakingState(false);
             }
 
             // Removes only this clip's flags; subtracting the intersection equals clearing those
