@@ -20,10 +20,22 @@ namespace Frantics.TheFox
         [SerializeField]
         private float m_SplashAngle = 25;
 
+        private static FoxGlass s_Instance;
+
         #region Unity Methods
 
         private void Start()
         {
+            if (s_Instance != null && s_Instance != this)
+            {
+                // Destroy waits for the end of the frame; FixedUpdate must not run on this copy,
+                // whose particles were never set.
+                this.enabled = false;
+                Destroy(this.gameObject);
+                return;
+            }
+            s_Instance = this;
+
             // Keeps the glass, and the splash parented under its liquid, alive across scene loads.
             DontDestroyOnLoad(this.gameObject);
 
