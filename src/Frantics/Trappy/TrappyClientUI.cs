@@ -153,7 +153,7 @@ namespace Frantics.Trappy
                     
                         // Skips neighbours with negative coordinates or coordinates beyond
                         // FieldsSize.
-                        if (Mathf.Clamp(tempPos.x, 0, m_FieldsSize.x)!= tempPos.x || Mathf.Clamp(tempPos.y, 0, m_FieldsSize.y)!= tempPos.y)
+                        if (Mathf.Clamp(tempPos.x, 0, m_FieldsSize.x - 1)!= tempPos.x || Mathf.Clamp(tempPos.y, 0, m_FieldsSize.y - 1)!= tempPos.y)
                         {
                             continue;
                         }
