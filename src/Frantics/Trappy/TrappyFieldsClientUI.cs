@@ -67,6 +67,8 @@ namespace Frantics.Trappy
             m_DisabledImage.gameObject.SetActive(false);
             
             // The buttons are created on every enable.
+            if (m_MinimapConfirmButton) Destroy(m_MinimapConfirmButton.gameObject);
+            if (m_MinimapConfirmButtonDisabled) Destroy(m_MinimapConfirmButtonDisabled.gameObject);
             m_MinimapConfirmButton = Instantiate(m_MinimapConfirmButtonPrefab, transform);
 
             var m_Text = m_MinimapConfirmButton.GetComponentInChildren<TMP_Text>();
@@ -92,7 +94,7 @@ namespace Frantics.Trappy
                 marker.SetPlayer(PlayerData.LocalData);
             }
 
-            m_FieldItemObjects.ForEach(i => Destroy(i));
+            m_FieldItemObjects.ForEach(i => Destroy(i.gameObject));
             m_FieldItemObjects.Clear();
             // Marks every non-placeable field from column 2 on. Spike fields get the spring icon,
             // and all others get the disabled icon.
@@ -145,7 +147,7 @@ namespace Frantics.Trappy
             // Example: a tap at canvas (181, 838) minus offset (35, 425) gives (146, 413), which
             // is cell (1, 3), then field (3, 3).
             posX += offsetXField;
-            if (Mathf.Clamp(posX, 0, TrappyClientSceneContext.TrappyClientUI.FieldsSize.x - 1) != posX ||
+            if (Mathf.Clamp(posX, offsetXField, TrappyClientSceneContext.TrappyClientUI.FieldsSize.x - 1) != posX ||
                 Mathf.Clamp(posY, 0, TrappyClientSceneContext.TrappyClientUI.FieldsSize.y - 1) != posY)
             {
                 return;
