@@ -398,6 +398,10 @@ namespace Frantics.Trappy
             // by one row.
             Vector2Int position = new Vector2Int(Mathf.RoundToInt(initialPosition.x), Mathf.RoundToInt(initialPosition.z - 1));
             RegisterItem(position, fieldType);
+            if (IsInField(position))
+            {
+                Fields[position.x][position.y].GameObject = transform.gameObject;
+            }
         }
 
         public void RegisterItem(Vector2Int position, FieldType fieldType)
@@ -406,8 +410,8 @@ namespace Frantics.Trappy
             {
                 FieldStruct field = Fields[position.x][position.y];
                 field.FieldType = fieldType;
-                // Stores this manager's own GameObject, not the registered item's.
-                field.GameObject = transform.gameObject;
+                // No item object is known here; the Transform overload supplies it.
+                field.GameObject = null;
             }
         }
 
