@@ -462,6 +462,10 @@ namespace Frantics.Trappy
             yield return new WaitForSeconds(1.5f);
 
             yield return new WaitForSeconds(0.1f);
+            if (CurrentState != EGenericGameStates.PRE_ROUND)
+            {
+                yield break;
+            }
             SceneContext.ServerUI.RoundScoreScreen.AvatarWidgets.ForEach(a =>
             {
                 a.Mode = DisplayMode.ScoreNumberSide;
