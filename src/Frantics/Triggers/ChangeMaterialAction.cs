@@ -20,7 +20,7 @@ namespace Frantics.Triggers
 
             // Recorded once in Awake. Revert writes this material back into slot
             // materialIdOnTarget.
-            originalMaterial = targetObject.GetComponent<Renderer>().sharedMaterial;
+            originalMaterial = targetObject.GetComponent<Renderer>().sharedMaterials[materialIdOnTarget];
         }
 
         protected override void PerformAction(Collider other) 
