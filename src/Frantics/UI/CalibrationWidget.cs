@@ -110,6 +110,7 @@ namespace Frantics.UI
             {
                 m_CorrectAudio.Stop();
                 AudioClipHandle.ReleaseHandle(m_CorrectAudio);
+                m_CorrectAudio = null;
             }
 
             Vibration.Cancel();
@@ -147,6 +148,7 @@ namespace Frantics.UI
             {
                 m_CorrectAudio.Stop();
                 AudioClipHandle.ReleaseHandle(m_CorrectAudio);
+                m_CorrectAudio = null;
             }
         }
 
