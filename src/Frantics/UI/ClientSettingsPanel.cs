@@ -203,9 +203,9 @@ namespace Frantics.UI
                 m_CurrentOpenPanel.anchoredPosition = CenterPos;
             }
 
-            // Also true when both are null, for example when the help panel is unassigned before
-            // any sub-page has opened. The GetComponent call would then run on a null panel.
-            if (m_CurrentOpenPanel == m_FirstTimeUsePanel)
+            // Skipped when no sub-page is open, for example when the help panel is unassigned before
+            // any sub-page has opened.
+            if (m_CurrentOpenPanel != null && m_CurrentOpenPanel == m_FirstTimeUsePanel)
             {
                 UIClientFirstTimeUse firstTimeUse = m_FirstTimeUsePanel.GetComponent<UIClientFirstTimeUse>();
 
