@@ -296,6 +296,8 @@ namespace Frantics.UI
                 m_OnFinishedCountdown += onFinishedCountdown;
 
             b_CameraShake = shake;
+            m_TimeMultiplier = 1f;
+            CachedAnimator.speed = 1f;
 
             GetComponent<RectTransform>().localScale = Vector3.one;
             m_ClockStyleCountdown.GetComponent<RectTransform>().localScale = Vector3.one * m_ScaleFactor;
@@ -403,7 +405,7 @@ namespace Frantics.UI
                 {
                     // This re-enters the normal countdown with the remaining whole seconds, which
                     // restarts the timer for that shorter span.
-                    ShowCountdownWithSeconds(m_SecondsBack, m_Style);
+                    ShowCountdownWithSeconds(m_SecondsBack, m_Style, "", b_CameraShake, m_OnFinishedCountdown);
                 }
                 else
                 {
