@@ -31,6 +31,7 @@ namespace Frantics.UI
             // These must be unregistered in OnDestroy with the same delegates.
             m_Graphic.RegisterDirtyLayoutCallback(OnDirtyLayout);
             m_Graphic.RegisterDirtyMaterialCallback(OnDirtyMaterial);
+            m_CurrentColor = m_Graphic.color;
         }
 
         void OnDestroy()
