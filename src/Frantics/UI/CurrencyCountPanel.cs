@@ -15,15 +15,21 @@ namespace Frantics.UI
         [SerializeField]
         private string m_AnimationTriggerOnCurrencyGained;
         private int m_CurrentCurrencyAmount;
+        private Coroutine m_AnimateCurrencyCoroutine;
 
         [SerializeField]
         private AudioList.Sounds m_SoundOnCurrencyGained = AudioList.Sounds.GEN_CLIENT_COINCOLLECTED;
         
         public void SetCurrencyCount(int currencyCount, int currencyGained)
         {
+            if (m_AnimateCurrencyCoroutine != null)
+            {
+                StopCoroutine(m_AnimateCurrencyCoroutine);
+                m_AnimateCurrencyCoroutine = null;
+            }
             if (currencyGained > 0 && cachedGameObject.activeInHierarchy)
             {
-                StartCoroutine(AnimateCurrencyGained(currencyGained));
+                m_AnimateCurrencyCoroutine = StartCoroutine(AnimateCurrencyGained(currencyGained));
             }
             else
             {
