@@ -176,13 +176,16 @@ public class DistanceIndicator : BaseGameObject
 				break;
 		}
 
-		// Only y is interpolated and x is kept from the current indicator. So for the bottom
-		// meter, the left and right icons contribute only their y values.
+		// For the right meter only y is interpolated and x is kept from the current indicator.
+		// For the bottom meter only x is interpolated and y is kept from the current indicator.
 		Vector2 pos = m_CurrentIndicator.anchoredPosition;
 
 		// For example, with the low icon at y=-100, the high icon at y=100 and a value of 0.25, y
 		// becomes -50. Values outside 0 to 1 are clamped.
-		pos.y = lowTransform.anchoredPosition.y + (highTransform.anchoredPosition.y - lowTransform.anchoredPosition.y) * Mathf.Clamp01(normalisedVal);
+		if(m_CurrentStyle == IndicatorStyle.BOTTOM_START_LEFT)
+			pos.x = lowTransform.anchoredPosition.x + (highTransform.anchoredPosition.x - lowTransform.anchoredPosition.x) * Mathf.Clamp01(normalisedVal);
+		else
+			pos.y = lowTransform.anchoredPosition.y + (highTransform.anchoredPosition.y - lowTransform.anchoredPosition.y) * Mathf.Clamp01(normalisedVal);
 
 		return pos;
 	}
