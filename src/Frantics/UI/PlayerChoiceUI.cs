@@ -86,6 +86,7 @@ namespace Frantics.UI
             {
                 btn.OnClicked -= OnTargetButtonClicked;
             }
+            KNEvents.Instance.RemoveListener<OnServerPauseChangedEvent>(OnServerPausedChanged);
         }
 
         protected virtual void OnServerPausedChanged(OnServerPauseChangedEvent e)
@@ -148,8 +149,8 @@ namespace Frantics.UI
                 return;
 
             // IndexOf gives -1 when nothing is selected or the selected player is no longer alive.
-            // The index is also used on m_CurrentButtons, which holds in-game players, so both
-            // lists have to keep the same order for the pointer to land on the right button.
+            // The pointer's button is looked up in m_CurrentButtons, which holds in-game players,
+            // by matching the selected player.
             int activeIndex = m_AlivePlayersData.IndexOf(m_SelectedPlayer);
             bool atleastOneButtonClicked = activeIndex >= 0;
 
@@ -160,7 +161,7 @@ namespace Frantics.UI
             {
                 m_Tooltip.SetActive(false);
                 selectedPlayerGuid = m_SelectedPlayer.Guid;
-                m_ActiveUI.Pointer.SetParent(m_CurrentButtons[activeIndex].transform, false);
+                m_ActiveUI.Pointer.SetParent(m_CurrentButtons.Find(b => b.PlayerData == m_SelectedPlayer).transform, false);
             }
             foreach (TargetAvatarButton btn in m_CurrentButtons)
             {
