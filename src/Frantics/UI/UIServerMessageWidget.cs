@@ -285,15 +285,15 @@ namespace Frantics.UI
                 return;
             }
             
+            // Clears the previous hint's blur before the new setup can turn it back on.
+            HideBlurIfItWasEnabled();
+
             m_HintSetup = hintSetup;
             
             if (m_HintSetup == null)
             {
                 return;
             }
-
-            // Clears the previous hint's blur before the new setup can turn it back on.
-            HideBlurIfItWasEnabled();
             
             var pos = m_RectTransform.anchoredPosition;
 
@@ -310,6 +310,8 @@ namespace Frantics.UI
             // Hints without a title sit OffsetWithoutTitle lower down the Y axis, 40 by default,
             // added to YVisible.
             float endPosition = GetCurrentAnim().YVisible + (m_HintSetup.HasTitle ? 0f : OffsetWithoutTitle);
+            // Stops any running slide so an earlier hide can't move or fade out this hint.
+            m_RectTransform.DOKill();
             // When animated is false the duration is 0, and the banner snaps into place.
             m_RectTransform.DOAnchorPosY(endPosition, m_HintSetup.animated ? AnimationDuration : 0f).SetEase(Ease.InOutBack)
                 .OnComplete(() =>
