@@ -71,6 +71,12 @@ namespace Frantics
 			KNEvents.Instance.AddListener<UIOptions.VisibilityChanged>(OnOptionsVisibilityChanged);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			KNEvents.Instance.RemoveListener<UIOptions.VisibilityChanged>(OnOptionsVisibilityChanged);
+		}
+
 		/// <summary>
 		/// Adds or clears only the given flags and leaves the others as they were; several flags
 		/// may be passed at once.
