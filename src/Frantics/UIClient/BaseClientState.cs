@@ -96,6 +96,7 @@ namespace Frantics.UIClient
             PointEarnedInRound = state.PointEarnedInRound;
             CoinsCount = state.CoinsCount;
             CrownsCount = state.CrownsCount;
+            IsTutorial = state.IsTutorial;
             AvatarSelectionValid = state.AvatarSelectionValid;
             SwipeEnabledDirections = state.SwipeEnabledDirections;
             IngamePlayerGUIDs = state.IngamePlayerGUIDs;
@@ -126,6 +127,7 @@ namespace Frantics.UIClient
                 PointEarnedInRound == state.PointEarnedInRound &&
                 CoinsCount == state.CoinsCount &&
                 CrownsCount == state.CrownsCount &&
+                IsTutorial == state.IsTutorial &&
                 AvatarSelectionValid == state.AvatarSelectionValid &&
                 SwipeEnabledDirections == state.SwipeEnabledDirections &&
                 SabotagesDisabled == state.SabotagesDisabled &&
