@@ -1126,8 +1126,8 @@ namespace Frantics.UIClient
 
 				var boostInfo = BoostItemFactory.Instance.GetBoostInfo(CurrentSabotageType);
 				var boostSprite = BoostItemFactory.Instance.GetBoostSprite(CurrentSabotageType);
-				// These name and description values are localized here. The PLAYER_CHOICE entry
-				// below passes the raw keys.
+				// These name and description values are localized here, as in the PLAYER_CHOICE
+				// entry below.
 				m_PlayerChoice.SetDescriptionData(boostSprite, boostInfo.DisplayName.NapLocalized(), boostInfo.Description.NapLocalized(), boostInfo.Price);
 
 				// These calls use m_SpecificClientUI without a null check, so games with sabotages
@@ -1170,7 +1170,7 @@ namespace Frantics.UIClient
 				NextSabotageItem();
 				var boostInfo = BoostItemFactory.Instance.GetBoostInfo(CurrentSabotageType);
 				var boostSprite = BoostItemFactory.Instance.GetBoostSprite(CurrentSabotageType);
-				m_PlayerChoice.SetDescriptionData(boostSprite, boostInfo.DisplayName, boostInfo.Description, boostInfo.Price);
+				m_PlayerChoice.SetDescriptionData(boostSprite, boostInfo.DisplayName.NapLocalized(), boostInfo.Description.NapLocalized(), boostInfo.Price);
 			}
 
 			if (m_SpecificClientUI.GetPlayerChoiceDescriptionObject() != null)
