@@ -175,9 +175,9 @@ namespace Frantics.UIServer
 						UICreditsObject uiCreditsObject = line.GetComponent<UICreditsObject>();
 
 						// Columns are type, data, data2, width, height, separated by tabs;
-						// indexing data[1] and data[2] here requires at least three columns.
-						string lineName = data[0]+data[1];
-						if (!string.IsNullOrEmpty(data[2]))
+						// missing trailing columns are treated as empty.
+						string lineName = data.Length >= 2 ? data[0]+data[1] : data[0];
+						if (data.Length >= 3 && !string.IsNullOrEmpty(data[2]))
 						{
 							lineName = string.IsNullOrEmpty(data[1]) ? data[2] : data[1] +": "+data[2];
 						}
@@ -191,7 +191,7 @@ namespace Frantics.UIServer
 						position -= lineTransform.sizeDelta.y;
 						if (uiCreditsObject)
 						{
-							uiCreditsObject.data = data[1];
+							uiCreditsObject.data = data.Length >= 2 ? data[1] : String.Empty;
 							if (data.Length >= 3 && string.IsNullOrEmpty(data[2]) == false)
 							{
 								uiCreditsObject.data2 = data[2];
