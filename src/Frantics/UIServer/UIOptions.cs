@@ -358,7 +358,7 @@ namespace Frantics.UIServer
             }
             else if (m_ScrollRect.inertia)
             {
-                m_CurrentScrollSpeed = Vector2.down * Mathf.MoveTowards(m_CurrentScrollSpeed.y, 0, Time.deltaTime * m_ScrollRect.decelerationRate);
+                m_CurrentScrollSpeed = Vector2.up * Mathf.MoveTowards(m_CurrentScrollSpeed.y, 0, Time.unscaledDeltaTime * m_ScrollRect.decelerationRate);
             }
             else
             {
