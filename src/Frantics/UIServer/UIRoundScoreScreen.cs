@@ -55,6 +55,7 @@ namespace Frantics.UIServer
 		protected override void OnDisable()
 		{
 			base.OnDisable();
+			KNEvents.Instance.RemoveListener<OnPlayerGainedPointsEvent>(OnPlayerGainedPointsEvent);
 			// If the object is disabled partway through hiding, the announcer is hidden so it does
 			// not stay on screen.
 			if(m_IsHiding)
