@@ -195,7 +195,7 @@ namespace Frantics.UIServer
 
             if (immediately)
             {
-                m_Window.anchoredPosition = new Vector2(0f, m_HideYOffset);
+                m_Window.anchoredPosition = new Vector2(0f, m_ShowYOffset);
             }
             else
             {
