@@ -36,8 +36,11 @@ namespace Frantics.UIServer
             // never overlap.
             StopAudio();
 
-            newAnim.gameObject.SetActive(true);
-            newAnim.ShowAnimation(setup, messsageWidget, whenPlayedOnce, allowPause, audioEnabled);
+            if (newAnim != null)
+            {
+                newAnim.gameObject.SetActive(true);
+                newAnim.ShowAnimation(setup, messsageWidget, whenPlayedOnce, allowPause, audioEnabled);
+            }
             m_CurrentAnimItem = newAnim;
 
             if (audioEnabled)
