@@ -69,6 +69,7 @@ namespace Frantics.UIServer
             m_WhenPlayedOnce = whenPlayedOnce;
             m_CanContinue = false;
             m_Paused = false;
+            Anim.speed = 1;
             m_PendingAudioTrigger = null;
             m_NextDelayedVO = this.StopCoroutineSafely(m_NextDelayedVO);
             m_AllowPause = allowPause;
