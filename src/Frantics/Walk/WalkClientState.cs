@@ -50,31 +50,31 @@ namespace Frantics.Walk
         {
             WalkClientState state = (WalkClientState)s;
 
-            // A null string or array on either side is skipped rather than compared, so null
-            // versus "abc" counts as equal.
+            // A null string or array only matches null on the other side, so null versus "abc"
+            // counts as different.
             bool equal = SelectedGameId == state.SelectedGameId;
 
             if (equal)
             {
-                if (OtherPlayerGuid != null && state.OtherPlayerGuid != null)
+                if (OtherPlayerGuid != null || state.OtherPlayerGuid != null)
                 {
-                    equal &= OtherPlayerGuid.Equals(state.OtherPlayerGuid);
+                    equal &= OtherPlayerGuid != null && OtherPlayerGuid.Equals(state.OtherPlayerGuid);
                 }
             }
 
             if (equal)
             {
-                if (TacticalGameKey != null && state.TacticalGameKey != null)
+                if (TacticalGameKey != null || state.TacticalGameKey != null)
                 {
-                    equal &= TacticalGameKey.Equals(state.TacticalGameKey);
+                    equal &= TacticalGameKey != null && TacticalGameKey.Equals(state.TacticalGameKey);
                 }
             }
 
             if (equal)
             {
-                if (EnabledGamesIds != null && state.EnabledGamesIds != null)
+                if (EnabledGamesIds != null || state.EnabledGamesIds != null)
                 {
-                    equal &= EnabledGamesIds.SequenceEqual(state.EnabledGamesIds);
+                    equal &= EnabledGamesIds != null && state.EnabledGamesIds != null && EnabledGamesIds.SequenceEqual(state.EnabledGamesIds);
                 }
             }
 
