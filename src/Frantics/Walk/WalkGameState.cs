@@ -80,6 +80,11 @@ namespace Frantics.Walk
         {
             base.OnDestroy();
 
+            KNEvents.Instance.RemoveListener<WalkGameSelectedEvent>(OnGameSelected);
+            KNEvents.Instance.RemoveListener<WalkPlayerReadyEvent>(OnPlayerReady);
+            m_PlayerManager.OnPlayerAdded -= OnPlayerAdded;
+            m_PlayerManager.OnPlayerRemoved -= OnPlayerRemoved;
+
             // The handle exists only after the host has talked at least once.
             if (m_FoxTalkAudio != null)
             {
@@ -106,6 +111,7 @@ namespace Frantics.Walk
         {
             m_ReadyPlayers.Clear();
             m_SelectedGameConfig = null;
+            m_AwaitingReady = false;
 
             string animId = FlowManager.Instance.HowToWinAnimationId;
 
@@ -336,6 +342,7 @@ namespace Frantics.Walk
             {
                 // A joining player without full data drops the flow back to the intro, cancelling
                 // a pending ready wait.
+                m_AwaitingReady = false;
                 ChangeState(EGenericGameStates.INTRO_TO_GAME);
             }
 
@@ -354,10 +361,10 @@ namespace Frantics.Walk
                 m_ReadyPlayers.Remove(p.Guid);
             }
 
-            // A leaving player can complete the ready count. This check runs on every removal,
-            // including with zero ready players, and each pass starts another delayed load.
-            if (m_ReadyPlayers.Count >= m_PlayerManager.IngamePlayerDatasCount)
+            // A leaving player can complete the ready count while waiting for confirmations.
+            if (m_AwaitingReady && m_ReadyPlayers.Count >= m_PlayerManager.IngamePlayerDatasCount)
             {
+                m_AwaitingReady = false;
                 StartCoroutine(SendDelayedLoad());
             }
         }
@@ -373,14 +380,16 @@ namespace Frantics.Walk
                 playerManager.SetAllClientStates();
             }
 
-            // Compares against in-game player data rather than connected players. Every ready
-            // message at or above the count starts another SendDelayedLoad coroutine.
-            if (m_ReadyPlayers.Count >= m_PlayerManager.IngamePlayerDatasCount)
+            // Compares against in-game player data rather than connected players. Only the first
+            // ready message reaching the count starts the SendDelayedLoad coroutine.
+            if (m_AwaitingReady && m_ReadyPlayers.Count >= m_PlayerManager.IngamePlayerDatasCount)
             {
+                m_AwaitingReady = false;
                 StartCoroutine(SendDelayedLoad());
             }
         }
 
+        private bool m_AwaitingReady = false;
         private float m_NextFoxTalkTimeStamp = 0.0f;
         private AudioClipHandle m_FoxTalkAudio = null;
 
@@ -418,6 +427,7 @@ namespace Frantics.Walk
         /// </summary>
         private void OnEnterWaitForReadyState(FSMState fromState)
         {
+            m_AwaitingReady = true;
             // send the config to all
             foreach (WalkPlayer player in SceneContext.PlayerManager.Players)
             {
