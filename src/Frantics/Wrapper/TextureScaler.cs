@@ -27,6 +27,8 @@ namespace Frantics.Wrapper
 			// The readback is sized in pixels, matching the width×height render target.
 			result.Resize(width, height);
 			result.ReadPixels(texR, 0, 0, true);
+			result.Apply(true);
+			_release_active();
 			return result;
 		}
 
@@ -46,6 +48,7 @@ namespace Frantics.Wrapper
 			tex.Resize(width, height);
 			tex.ReadPixels(texR, 0, 0, true);
 			tex.Apply(true);
+			_release_active();
 		}
 
 		#region Internal
@@ -72,6 +75,20 @@ namespace Frantics.Wrapper
 			//Then clear & draw the texture to fill the entire RTT.
 			GL.Clear(true, true, new Color(0, 0, 0, 0));
 			Graphics.DrawTexture(new Rect(0, 0, 1, 1), src);
+		}
+
+		/// <summary>
+		/// Unbinds and frees the render target left active by _gpu_scale.
+		/// </summary>
+		static void _release_active()
+		{
+			RenderTexture rtt = RenderTexture.active;
+			RenderTexture.active = null;
+			if (rtt != null)
+			{
+				rtt.Release();
+				Object.DestroyImmediate(rtt);
+			}
 		}
 		#endregion
 	}
