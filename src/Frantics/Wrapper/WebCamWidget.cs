@@ -197,7 +197,7 @@ namespace Frantics.Wrapper
                 }
                 else
                 {
-                    transform.localScale = new Vector3(1, tex.width / (float) tex.height, 1);
+                    transform.localScale = new Vector3(1, tex.height / (float) tex.width, 1);
                 }
                 m_HasScaledRawImage = true;
             }
