@@ -42,14 +42,14 @@ public class KingsExtraForceOnCollision : GalvoNor.BaseGameObject
                 {
                     player.ChangeState(KingsPlayer.EPlayerState.AIRBORNE);
                 }
-                // The first contact with each player only records it and sets AIRBORNE, with no
-                // impulse. A later contact with the same player in the same collision gets the
-                // push, as do contacts with non-player bodies.
-                if (!players.Contains(player))
+                // The first contact with each player records it and gets the push. Later contacts
+                // with the same player in the same collision are skipped, while contacts with
+                // non-player bodies are all pushed.
+                if (players.Contains(player))
                 {
-                    players.Add(player);
                     continue;
                 }
+                players.Add(player);
             }
 
             Rigidbody rigidBody = other.GetComponent<Rigidbody>();
