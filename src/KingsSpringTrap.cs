@@ -87,8 +87,9 @@ public class KingsSpringTrap : BaseGameObject, IKingsSceneContextInjector {
 
 		switch (m_ActivatePattern) {
 			case ActivatePattern.InvokeRepeating:
-				// Fires every m_ActivateRepeatingTime seconds after a first delay; ActivateTrap
-				// reads m_PlayerActivateTrap, so a firing with no player in range throws.
+				// Fires every m_ActivateRepeatingTime seconds after a first delay; the trigger
+				// collider records the player in range, and a firing with no player is skipped.
+				GetComponent<BoxCollider>().enabled = true;
 				InvokeRepeating("ActivateTrap", m_FirstActivateTime, m_ActivateRepeatingTime);
 				break;
 			case ActivatePattern.OnTriggerEnter:
@@ -147,7 +148,7 @@ public class KingsSpringTrap : BaseGameObject, IKingsSceneContextInjector {
 	/// </summary>
 	[ContextMenu("ActivateTrap")]
 	private void ActivateTrap() {
-		if (!enabled) {
+		if (!enabled || m_PlayerActivateTrap == null) {
 			return;
 		}
 
@@ -188,7 +189,7 @@ public class KingsSpringTrap : BaseGameObject, IKingsSceneContextInjector {
 	}
 
 	private void Update() {
-		if (m_PlayerActivateTrap == null) {
+		if (m_PlayerActivateTrap == null || m_ActivatePattern != ActivatePattern.OnTriggerEnter) {
 			return;
 		}
 
