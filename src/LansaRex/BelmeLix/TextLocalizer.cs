@@ -62,6 +62,12 @@ namespace LansaRex.BelmeLix
 			GalvoNor.KNEvents.Instance.AddListener<LanguageChangedEvent>( OnLanguageChanged );
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			GalvoNor.KNEvents.Instance.RemoveListener<LanguageChangedEvent>( OnLanguageChanged );
+		}
+
 		private void OnLanguageChanged( LanguageChangedEvent e )
 		{
 			UpdateText();
