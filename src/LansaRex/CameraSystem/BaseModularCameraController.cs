@@ -56,6 +56,14 @@ namespace LansaRex.CameraSystem
             KNEvents.Instance.AddListener<ShakeCamera>( OnCameraShake );
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<TrackObjectEvent>( OnTrackObject );
+            KNEvents.Instance.RemoveListener<UntrackObjectEvent>( OnUntrackObject );
+            KNEvents.Instance.RemoveListener<ShakeCamera>( OnCameraShake );
+        }
+
 
 		// public API for tracking logic
 		//
