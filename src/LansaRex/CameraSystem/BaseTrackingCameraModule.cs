@@ -240,7 +240,7 @@ namespace LansaRex.CameraSystem
                 m_TrackedObjects.Add(gameObject);
                 // Weights are clamped to 0..1; adding an object already tracked keeps its old
                 // weight.
-                m_TrackingWeights.Add(gameObject, Mathf.Clamp01(weight));
+                m_TrackingWeights[gameObject] = Mathf.Clamp01(weight);
             }
         }
 
@@ -282,6 +282,11 @@ namespace LansaRex.CameraSystem
         {
             m_TrackedObjects.Clear();
             m_TrackingWeights.Clear();
+            foreach (var untrackObject in m_UntrackObjects)
+            {
+                Destroy(untrackObject.tempTrackedObject);
+            }
+            m_UntrackObjects.Clear();
         }
 
         #endregion
