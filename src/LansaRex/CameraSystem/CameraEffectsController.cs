@@ -123,9 +123,11 @@ namespace LansaRex.CameraSystem
             if (m_PostBehaviour && m_OriginalProfile)
             {
                 // Discards all runtime changes by taking a fresh copy; m_OriginalDofSettings and
-                // the blur flag are not reset here.
+                // the blur flag are reset to match it.
                 m_Profile = Instantiate(m_OriginalProfile); // Create a copy of the profile
                 m_PostBehaviour.profile = m_Profile; // Apply new profile
+                m_CustomFakeBlurEnabled = false;
+                m_OriginalDofSettings = m_Profile.depthOfField.settings;
             }
         }
 
