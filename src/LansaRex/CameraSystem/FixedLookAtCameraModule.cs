@@ -170,18 +170,19 @@ namespace LansaRex.CameraSystem
             if (m_TrackedObjects.Count <= 0) { return; }
 
             m_TrackedObjectsAvgWorldPos = Vector3.zero;
+            int validCount = 0;
             for (int i = 0; i < m_TrackedObjects.Count; i++)
             {
                 if (m_TrackedObjects[i] != null)
                 {
                     m_TrackedObjectsAvgWorldPos += m_TrackedObjects[i].transform.position;
+                    validCount++;
                 }
             }
 
-            // The division uses the full count, including null entries, so destroyed objects pull
-            // the average toward the world origin. With two objects, one null and one at (4,0,0),
-            // the average is (2,0,0).
-            m_TrackedObjectsAvgWorldPos /= m_TrackedObjects.Count;
+            // The division uses only the non-null entries. With two objects, one null and one at
+            // (4,0,0), the average is (4,0,0).
+            m_TrackedObjectsAvgWorldPos /= Mathf.Max(validCount, 1);
 
             m_TrackedObjectsAvgRelDir = (m_TrackedObjectsAvgWorldPos + m_LookAtOffset) -
                                          transform.position;
