@@ -602,7 +602,7 @@ namespace LansaRex.CameraSystem
                 if (m_FollowCenter)
                 {
                     // Bounds start at the first entry; if that entry is null they start at the
-                    // origin, which pulls the midpoint toward zero. Later null entries are not
+                    // origin, which pulls the midpoint toward zero. Later null entries are
                     // skipped in the loop below.
                     if (m_TrackedObjects.Count > 0 && m_TrackedObjects[0] != null)
                     {
@@ -612,6 +612,11 @@ namespace LansaRex.CameraSystem
 
                     for (int i = 1; i < m_TrackedObjects.Count; ++i)
                     {
+                        if (m_TrackedObjects[i] == null)
+                        {
+                            continue;
+                        }
+
                         if (m_TrackedObjects[i].transform.position.x > maxs.x)
                         {
                             maxs.x = m_TrackedObjects[i].transform.position.x;
@@ -646,6 +651,7 @@ namespace LansaRex.CameraSystem
                 }
                 else
                 {
+                    int validCount = 0;
                     for (int i = 0; i < m_TrackedObjects.Count; ++i)
                     {
                         if (m_TrackedObjects[i] == null)
@@ -654,12 +660,16 @@ namespace LansaRex.CameraSystem
                         }
 
                         m_TrackedObjectsAvgWorldPos += m_TrackedObjects[i].transform.position;
+                        ++validCount;
                     }
 
-                    // Divides by the full count, null entries included, so a destroyed object
-                    // still in the list drags the average toward the origin. Example: objects at
-                    // (4,0,0), (6,0,0) and one null give (3.33,0,0) instead of (5,0,0).
-                    m_TrackedObjectsAvgWorldPos /= m_TrackedObjects.Count;
+                    // Divides by the count of non-null entries, so a destroyed object still in
+                    // the list does not affect the average. Example: objects at (4,0,0), (6,0,0)
+                    // and one null give (5,0,0).
+                    if (validCount > 0)
+                    {
+                        m_TrackedObjectsAvgWorldPos /= validCount;
+                    }
                 }
 
                 m_TrackedObjectsAvgRelDir = (m_TrackedObjectsAvgWorldPos + m_LookAtOffset) - transform.position;
