@@ -128,6 +128,7 @@ namespace LansaRex.CameraSystem
                 m_CurrentModule.SetLoaded(false, null);
 
                 m_CurrentModule = module;
+                m_CurrentModule.SetLoaded(true, this);
                 SetValuesFromModule(m_CurrentModule);
             }
 
