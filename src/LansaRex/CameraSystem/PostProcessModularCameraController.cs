@@ -47,7 +47,10 @@ namespace LansaRex.CameraSystem
         {
             var dofSettings = NextOrCurrentModule.GetComponent<DOFSetting>();
             // No rate is passed, so focus snaps.
-            m_CameraEffectsController.FocusOnTarget(dofSettings.OverrideFocusTarget);
+            if (dofSettings != null)
+            {
+                m_CameraEffectsController.FocusOnTarget(dofSettings.OverrideFocusTarget);
+            }
         }
     }
 }
