@@ -333,20 +333,20 @@ namespace LansaRex.CameraSystem
                 m_TrackedObjectsAvgWorldPos = Vector3.zero;
 
                 Vector3 _max = Vector3.zero;
-                // In center mode, a null first entry leaves the bounds seeded at the world origin,
-                // so the origin is counted in the box.
+                // In center mode, with no live entry the bounds stay at the world origin.
                 Vector3 _min = Vector3.zero;
 
                 if (m_FollowCenter == true)
                 {
-                    if (m_TrackedObjects.Count > 0 && m_TrackedObjects[0] != null)
+                    int _First = m_TrackedObjects.FindIndex(o => o != null);
+                    if (_First >= 0)
                     {
-                        _max = new Vector3(m_TrackedObjects[0].transform.position.x, m_TrackedObjects[0].transform.position.y, m_TrackedObjects[0].transform.position.z);
-                        _min = new Vector3(m_TrackedObjects[0].transform.position.x, m_TrackedObjects[0].transform.position.y, m_TrackedObjects[0].transform.position.z);
+                        _max = new Vector3(m_TrackedObjects[_First].transform.position.x, m_TrackedObjects[_First].transform.position.y, m_TrackedObjects[_First].transform.position.z);
+                        _min = new Vector3(m_TrackedObjects[_First].transform.position.x, m_TrackedObjects[_First].transform.position.y, m_TrackedObjects[_First].transform.position.z);
                     }
 
-                    // Starts at 1 because index 0 seeded the bounds.
-                    for (int i = 1; i < m_TrackedObjects.Count; i++)
+                    // Starts after the first live entry, which seeded the bounds.
+                    for (int i = _First + 1; i < m_TrackedObjects.Count; i++)
                     {
                         if (m_TrackedObjects[i] == null)
                             continue;
@@ -372,17 +372,19 @@ namespace LansaRex.CameraSystem
                 }
                 else
                 {
+                    int _LiveCount = 0;
                     for (int i = 0; i < m_TrackedObjects.Count; i++)
                     {
                         if (m_TrackedObjects[i] != null)
                         {
                             m_TrackedObjectsAvgWorldPos += m_TrackedObjects[i].transform.position;
+                            _LiveCount++;
                         }
                     }
 
-                    // Divides by the full count, nulls included. Null entries therefore pull the
-                    // average toward the world origin.
-                    m_TrackedObjectsAvgWorldPos = m_TrackedObjectsAvgWorldPos / m_TrackedObjects.Count;
+                    // Divides by the count of live entries only, so null entries are ignored.
+                    if (_LiveCount > 0)
+                        m_TrackedObjectsAvgWorldPos = m_TrackedObjectsAvgWorldPos / _LiveCount;
                 }
 
                 m_TrackedObjectsAvgRelDir = (m_TrackedObjectsAvgWorldPos + m_LookAtOffset - transform.position);
