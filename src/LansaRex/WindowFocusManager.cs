@@ -80,7 +80,7 @@ namespace LansaRex
 			// them.
 			while (m_Windows.Count > 0)
 			{
-				if (CurrentWindowRoot == null || !CurrentWindowRoot.IsVisible)
+				if (CurrentWindowRoot == null || (MonoBehaviour)CurrentWindowRoot == null || !CurrentWindowRoot.IsVisible)
 				{
 					CoreLog.Invoke("Skipping root " + CurrentWindowRoot, null);
 					m_Windows.Pop();
