@@ -89,6 +89,10 @@ public static class PictureHelper
 			croppedImge.Apply(false);
 		}
 
+		RenderTexture.active = null;
+		rt.Release();
+		UnityEngine.Object.Destroy(rt);
+
 		AdjustDarkImage(croppedImge);
 
 		return croppedImge;
