@@ -521,9 +521,9 @@ public class PlayerAvatarWidget : BaseGameObject
         else
         {
             m_AnimalImage.gameObject.SetActive(showAnimalImage);
-            // In this direct path, the alpha is 0 when the in-ring image should be shown and 1
+            // In this direct path, the alpha is 1 when the in-ring image should be shown and 0
             // otherwise; the disconnected panels below use the same mapping.
-            m_AnimalInRingPanel.alpha = showInRingAnimalImage ? 0f : 1f;
+            m_AnimalInRingPanel.alpha = showInRingAnimalImage ? 1f : 0f;
         }
 
         // Mode == Crowns
@@ -551,8 +551,8 @@ public class PlayerAvatarWidget : BaseGameObject
             }
             else
             {
-                m_CrownsDisconnectedPanel.alpha = showCrownDisconnected ? 0f : 1f;
-                m_ScoreDisconnectedPanel.alpha = showScoreDisconnected ? 0f : 1f;
+                m_CrownsDisconnectedPanel.alpha = showCrownDisconnected ? 1f : 0f;
+                m_ScoreDisconnectedPanel.alpha = showScoreDisconnected ? 1f : 0f;
             }
         }
 
@@ -807,7 +807,8 @@ public class PlayerAvatarWidget : BaseGameObject
                 m_HeartAnimators[i].transform.localScale = (i < m_NumberOfLives) ? new Vector3(m_HeartScale, m_HeartScale, m_HeartScale) : new Vector3(0, 0, 0);
             }
 
-            m_DeadSplatImg.gameObject.SetActive(m_NumberOfLives <= 0 && showSplatIfDead);
+            if (m_DeadSplatImg)
+                m_DeadSplatImg.gameObject.SetActive(m_NumberOfLives <= 0 && showSplatIfDead);
         }
     }
 
