@@ -28,9 +28,9 @@ public class RotateLocalAxis : ExtendedMonoBehaviour
 
         if (b_RandomStartRotation == true)
         {
-            // This sets world rotation, replacing any existing one with a random angle about the
+            // This sets local rotation, replacing any existing one with a random angle about the
             // axis.
-            transform.rotation = Quaternion.Euler(m_LocalAxis * UnityEngine.Random.Range(0.0f, 360.0f));
+            transform.localRotation = Quaternion.Euler(m_LocalAxis * UnityEngine.Random.Range(0.0f, 360.0f));
         }
     }
 
