@@ -43,7 +43,7 @@ public class SpawnRandomPosInsideBox : SpawnManager
             }
         }
 
-        if (m_OverrideForward)
+        if (!m_OverrideForward)
             t.forward = transform.forward;
         else
             t.forward = m_NewForward == Vector3.zero ? Vector3.forward : m_NewForward;
