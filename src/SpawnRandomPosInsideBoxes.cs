@@ -78,7 +78,7 @@ public class SpawnRandomPosInsideBoxes : SpawnManager {
 
         t.position = newPos;
 
-        if (m_OverrideForward)
+        if (!m_OverrideForward)
             t.forward = transform.forward;
         else
             t.forward = m_NewForward == Vector3.zero ? Vector3.forward : m_NewForward;
