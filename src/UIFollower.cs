@@ -71,8 +71,8 @@ public partial class UIFollower : BaseGameObject
             viewportPos = Camera.main.WorldToViewportPoint(GameObjectToFollow.position);
         }
 
-        int screenWidth = Screen.currentResolution.width;
-        int screenHeight = Screen.currentResolution.height;
+        int screenWidth = Screen.width;
+        int screenHeight = Screen.height;
 
         Vector2 screenPos = new Vector2(viewportPos.x * screenWidth - screenWidth * 0.5f,
             viewportPos.y * screenHeight - screenHeight * 0.5f);
