@@ -24,6 +24,14 @@ namespace Frantics.Chu
 			KNEvents.Instance.AddListener<OnButtonReleasedEvent>(OnButtonUpEvent);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			KNEvents.Instance.RemoveListener<ChuStateUpdateMessageEvent>(OnClientStateUpdated);
+			KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonDownEvent);
+			KNEvents.Instance.RemoveListener<OnButtonReleasedEvent>(OnButtonUpEvent);
+		}
+
 		protected override void Update()
 		{
 			base.Update();

@@ -65,6 +65,13 @@ namespace Frantics.Cust
             KNEvents.Instance.AddListener<OnButtonReleasedEvent>(OnButtonReleased);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonPressed);
+            KNEvents.Instance.RemoveListener<OnButtonReleasedEvent>(OnButtonReleased);
+        }
+
         protected override void Update()
         {
             base.Update();

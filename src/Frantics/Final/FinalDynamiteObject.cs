@@ -43,6 +43,8 @@ namespace Frantics.Final
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            KNEvents.Instance.RemoveListener<FinalGameState.GameEndedEvent>(OnGameEnd);
+            KNEvents.Instance.RemoveListener<FinalAboutToResetPlayers>(OnAboutToResetPlayers);
 
             // Unhooks the collision listener so a destroyed bomb gets no more pass callbacks.
             if (m_Player != null)

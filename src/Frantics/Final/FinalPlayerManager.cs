@@ -76,6 +76,16 @@ namespace Frantics.Final
 			this.Inject(gameObject);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			KNEvents.Instance.RemoveListener<FinalGyroAxisMessageEvent>(OnGyroAxisMessage);
+			KNEvents.Instance.RemoveListener<FinalPlayerDied>(OnPlayerDied);
+			KNEvents.Instance.RemoveListener<FinalGameState.ResetGameEvent>(OnResetGame);
+			KNEvents.Instance.RemoveListener<FinalButtonDownMessageEvent>(OnButtonDown);
+			KNEvents.Instance.RemoveListener<Final_PlayerPlaceBidEvent>(OnPlayerPutBid);
+		}
+
 		public override void Initialise()
 		{
 			base.Initialise();

@@ -81,6 +81,14 @@ namespace Frantics.Flap
 			this.Inject(gameObject);
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			KNEvents.Instance.RemoveListener<FlapPlayerKilledEvent>(OnPlayerKilled);
+			KNEvents.Instance.RemoveListener<FlapRoundEvent>(OnFlapRoundEvent);
+			KNEvents.Instance.RemoveListener<FlapPlayerFinishedLevel>(OnFlapPlayerFinishedLevel);
+		}
+
 		protected override void OnPlayersInitialized()
 		{
 			base.OnPlayersInitialized();

@@ -32,6 +32,13 @@ namespace Frantics.Heavy
             KNEvents.Instance.AddListener<Heavy_PlayersInitialized>( OnPlayersInitialized );
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<Heavy_RoundResetEvent>( OnRoundReset );
+            KNEvents.Instance.RemoveListener<Heavy_PlayersInitialized>( OnPlayersInitialized );
+        }
+
         protected override void Start()
         {
             base.Start();

@@ -82,6 +82,14 @@ namespace Frantics.Hot
             KNEvents.Instance.AddListener<PlayerChoiceEvent>(OnPlayerChoiceEvent);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<OnButtonPressedEvent>(OnButtonPressed);
+            KNEvents.Instance.RemoveListener<OnButtonReleasedEvent>(OnButtonReleased);
+            KNEvents.Instance.RemoveListener<PlayerChoiceEvent>(OnPlayerChoiceEvent);
+        }
+
         private void OnPlayerChoiceEvent(PlayerChoiceEvent e)
         {
             if (this.m_AttentionRoutine != null)

@@ -48,6 +48,13 @@ namespace Frantics.Jog
             KNEvents.Instance.AddListener<JogPlayerManager.AllPlayersDead>(OnAllPlayersDead);
             KNEvents.Instance.AddListener<JogPlayer.PlayerDied>(OnPlayerDied);
         }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<JogPlayerManager.AllPlayersDead>(OnAllPlayersDead);
+            KNEvents.Instance.RemoveListener<JogPlayer.PlayerDied>(OnPlayerDied);
+        }
         #endregion
 
         #region Public methods

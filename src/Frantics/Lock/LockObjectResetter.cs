@@ -31,6 +31,12 @@ namespace Frantics.Lock
 			CreateCopies();
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			KNEvents.Instance.RemoveListener<Lock_RoundReset>(OnRoundReset);
+		}
+
 		private void CreateCopies()
 		{
 			

@@ -41,6 +41,12 @@ namespace Frantics.Lock
             }
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            KNEvents.Instance.RemoveListener<Lock_RoundReset>(OnRoundReset);
+        }
+
         private void Update()
         {
             m_TimeToNextSpawn -= Time.deltaTime;
