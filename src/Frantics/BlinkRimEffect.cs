@@ -194,7 +194,8 @@ namespace Frantics
 					{
 						continue;
 					}
-					var materials = new Material[allRenderers[i].materials.Length];
+					var oldMaterials = allRenderers[i].materials;
+					var materials = new Material[oldMaterials.Length];
 					
 					for(int j = 0; j < materials.Length; j++)
 					{
@@ -217,6 +218,11 @@ namespace Frantics
 					
 					//Set all the materials
 					allRenderers[i].materials = materials;
+					
+					for(int j = 0; j < oldMaterials.Length; j++)
+					{
+						Destroy(oldMaterials[j]);
+					}
 				}
 			}
 			
