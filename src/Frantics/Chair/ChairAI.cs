@@ -36,9 +36,8 @@ namespace Frantics.Chair
         {
             set
             {
-                // Values outside 1..3 fall back to level 1. The tutorial branch needs value 0,
-                // which the first check already catches, so it is never reached.
-                if (value <= 0 || value > 3)
+                // Values outside 1..3 fall back to level 1, except round 0 in the tutorial.
+                if ((value <= 0 || value > 3) && !(ChairSceneContext.Config.IsTutorial && value == 0))
                 {
                     Debug.LogError("CurrentRound not valid!: " + value + ", using level 1 instead");
                     m_CurrentLevel = m_LevelData[0];
