@@ -80,7 +80,7 @@ namespace Frantics.Final
                     if (rb != null)
                     {
                         FinalPlayer player = rb.GetComponent<FinalPlayer>();
-                        if (player != null && !player.IsInvulnerable)
+                        if (player != null && player != this && !player.IsInvulnerable)
                         {
                             
                             //calculate the angle between the shooting direction and the direction to the collided player - if the angle is small enough, apply force
