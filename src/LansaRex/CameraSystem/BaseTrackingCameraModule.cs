@@ -539,19 +539,25 @@ namespace LansaRex.CameraSystem
 
                 if (m_FollowCenter)
                 {
-                    // Box mode reads every entry after the first without null checks and ignores
+                    // Box mode starts at the first live entry, skips null entries and ignores
                     // weights.
-                    if (m_TrackedObjects.Count > 0 && m_TrackedObjects[0] != null)
+                    int first = m_TrackedObjects.FindIndex(o => o != null);
+                    if (first >= 0)
                     {
-                        maxPos = new Vector3(m_TrackedObjects[0].transform.position.x, m_TrackedObjects[0].transform.position.y,
-                            m_TrackedObjects[0].transform.position.z);
-                        minPos = new Vector3(m_TrackedObjects[0].transform.position.x, m_TrackedObjects[0].transform.position.y,
-                            m_TrackedObjects[0].transform.position.z);
+                        maxPos = new Vector3(m_TrackedObjects[first].transform.position.x, m_TrackedObjects[first].transform.position.y,
+                            m_TrackedObjects[first].transform.position.z);
+                        minPos = new Vector3(m_TrackedObjects[first].transform.position.x, m_TrackedObjects[first].transform.position.y,
+                            m_TrackedObjects[first].transform.position.z);
                     }
 
                     // create box that encapsulate all tracked objects 
-                    for (int i = 1; i < m_TrackedObjects.Count; i++)
+                    for (int i = first + 1; i < m_TrackedObjects.Count; i++)
                     {
+                        if (m_TrackedObjects[i] == null)
+                        {
+                            continue;
+                        }
+
                         // max
                         if (m_TrackedObjects[i].transform.position.x > maxPos.x)
                         {

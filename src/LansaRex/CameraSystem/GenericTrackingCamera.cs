@@ -601,16 +601,16 @@ namespace LansaRex.CameraSystem
 
                 if (m_FollowCenter)
                 {
-                    // Bounds start at the first entry; if that entry is null they start at the
-                    // origin, which pulls the midpoint toward zero. Later null entries are
-                    // skipped in the loop below.
-                    if (m_TrackedObjects.Count > 0 && m_TrackedObjects[0] != null)
+                    // Bounds start at the first live entry; null entries are skipped in the loop
+                    // below.
+                    int first = m_TrackedObjects.FindIndex(o => o != null);
+                    if (first >= 0)
                     {
-                        maxs = new Vector3(m_TrackedObjects[0].transform.position.x, m_TrackedObjects[0].transform.position.y, m_TrackedObjects[0].transform.position.z);
-                        mins = new Vector3(m_TrackedObjects[0].transform.position.x, m_TrackedObjects[0].transform.position.y, m_TrackedObjects[0].transform.position.z);
+                        maxs = new Vector3(m_TrackedObjects[first].transform.position.x, m_TrackedObjects[first].transform.position.y, m_TrackedObjects[first].transform.position.z);
+                        mins = new Vector3(m_TrackedObjects[first].transform.position.x, m_TrackedObjects[first].transform.position.y, m_TrackedObjects[first].transform.position.z);
                     }
 
-                    for (int i = 1; i < m_TrackedObjects.Count; ++i)
+                    for (int i = first + 1; i < m_TrackedObjects.Count; ++i)
                     {
                         if (m_TrackedObjects[i] == null)
                         {
