@@ -115,7 +115,7 @@ namespace Frantics.Trappy
         {
             foreach (var image in m_FieldItemObjects)
             {
-                Destroy(image);
+                Destroy(image.gameObject);
             }
             m_FieldItemObjects.Clear();
         }

@@ -134,7 +134,7 @@ namespace Frantics.UI
             // layout switches; with init true it starts hidden.
             if (m_ItemsCoinsCostPanel != null)
             {
-                Destroy(m_ItemsCoinsCostPanel);
+                Destroy(m_ItemsCoinsCostPanel.gameObject);
                 m_ItemsCoinsCostPanel = null;
             }
             m_ItemsCoinsCostPanel = Instantiate(m_ItemsCoinsCostPanelPrefab, m_ActiveUI.CoinsCostParent, false);
