@@ -34,8 +34,8 @@ namespace Frantics.Bike
 
 			//Register unreliable message
 			NetworkSender.Instance.RegisterMessage<GyroAxisMessage, BikeGyroAxisMessageEvent>(LevelId, false);
-			// Button-down is sent unreliably while button-up is reliable, so the client's reliable
-			// send of presses uses a channel that differs from this registration.
+			// Presses are not delivered while the game is paused; releases always are, so no button
+			// stays held.
 			NetworkSender.Instance.RegisterMessage<ButtonDownMessage, BikeButtonDownMessageEvent>(LevelId, false);
 
 			NetworkSender.Instance.RegisterMessage<ButtonUpMessage, BikeButtonUpMessageEvent>(LevelId, true);

@@ -33,8 +33,8 @@ namespace Frantics.Chair
         }
 
         /// <summary>
-        /// CurrentRound is not written to or read from the network here, so it only changes through
-        /// CopyState.
+        /// CurrentRound goes over the network with the other public properties (SyncState's
+        /// serialization), so nothing is added here.
         /// </summary>
         public override void Deserialize(NetworkReader reader)
         {

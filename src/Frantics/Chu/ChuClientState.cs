@@ -46,8 +46,8 @@ namespace Frantics.Chu
 		}
 
 		/// <summary>
-		/// Only base fields go through the reader and writer, so PullDuration and ShowBombIcon move
-		/// only through CopyState.
+		/// PullDuration and ShowBombIcon go over the network with the other public properties
+		/// (SyncState's serialization).
 		/// </summary>
 		public override void Deserialize(NetworkReader reader)
 		{

@@ -36,8 +36,8 @@ namespace Frantics.Cust
             return same && base.IsEqual(s);
         }
         /// <summary>
-        /// Only the base fields are read or written, so ShakingDisabled and ShowAcceptButton are
-        /// not carried by this serialization.
+        /// The base's serialization carries every public property, ShakingDisabled and
+        /// ShowAcceptButton among them.
         /// </summary>
         public override void Deserialize(NetworkReader reader)
         {
