@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The auction between games and the boosts it sells (issue 24).</summary>
+    /// <summary>The auction between games and the boosts it sells.</summary>
     public class AuctionTests
     {
         /// <summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Bouncy and Chair played from the start by AI players to their results (issue 18).</summary>
+    /// <summary>Bouncy and Chair played from the start by AI players to their results.</summary>
     public class BouncyChairTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The session's end (issue 15).</summary>
+    /// <summary>The session's end.</summary>
     public class EndTests
     {
         [Fact]

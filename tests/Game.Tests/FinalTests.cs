@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The final level (issue 23).</summary>
+    /// <summary>The final level.</summary>
     public class FinalTests
     {
         [Fact]

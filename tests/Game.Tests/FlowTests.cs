@@ -10,7 +10,7 @@ using static Frantics.GameSelection;
 
 namespace Game.Tests
 {
-    /// <summary>The session's level list and the scoring (issue 6).</summary>
+    /// <summary>The session's level list and the scoring.</summary>
     public class FlowTests
     {
         [Fact]

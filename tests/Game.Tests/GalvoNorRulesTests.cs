@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The base framework's rules (issue 3), through the running lobby's game classes.</summary>
+    /// <summary>The base framework's rules, through the running lobby's game classes.</summary>
     public class GalvoNorRulesTests
     {
         [Fact]

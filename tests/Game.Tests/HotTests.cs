@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Hot (issue 20): the assembly turns and the races, from the start to the level's result.</summary>
+    /// <summary>Hot: the assembly turns and the races, from the start to the level's result.</summary>
     public class HotTests
     {
         [Fact]

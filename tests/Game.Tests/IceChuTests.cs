@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The minigames Ice and Chu played from the start to their results (issue 19).</summary>
+    /// <summary>The minigames Ice and Chu played from the start to their results.</summary>
     public class IceChuTests
     {
         [Fact]

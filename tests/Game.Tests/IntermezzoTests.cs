@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The intermezzos Pass, Prison and Secret and the secret mission (issue 25): custom packs with intermezzos on, played from
+    /// The intermezzos Pass, Prison and Secret and the secret mission: custom packs with intermezzos on, played from
     /// the start. An intermezzo follows each game but the last, in turn from a start the game draws (four intermezzos, three
     /// places): with four players Auction, Secret and Pass come, with three Pass, Prison and Auction.
     /// </summary>

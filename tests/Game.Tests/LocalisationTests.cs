@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Text tables, fallback and relocalising (issue 10). Each test puts back the language it found.</summary>
+    /// <summary>Text tables, fallback and relocalising. Each test puts back the language it found.</summary>
     public class LocalisationTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The TV's menus (issue 26, part A), opened by the host's hand on the pad.</summary>
+    /// <summary>The TV's menus, opened by the host's hand on the pad.</summary>
     public class MenuTests
     {
         [Fact]

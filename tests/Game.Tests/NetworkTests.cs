@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Players joining the TV and the AI's messages (issue 7).</summary>
+    /// <summary>Players joining the TV and the AI's messages.</summary>
     public class NetworkTests
     {
         [Fact]
@@ -92,7 +92,7 @@ namespace Game.Tests
                 Engine.Step();
             }
 
-            // The lobby's scene is in, not yet started; the phone joins when the TV tells it the levels, as a phone does (issue 31).
+            // The lobby's scene is in, not yet started; the phone joins when the TV tells it the levels, as a phone does.
             var phone = new NetworkClient();
             phone.RegisterHandler(MyNetworkManager.LEVELS_MSG, m => phone.Send(MyNetworkManager.PLAYER_DATA_MSG, Join(NetworkVersioning.V1)));
             try

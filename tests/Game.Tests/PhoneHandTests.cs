@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The phone's hand (issue 14): a TV and a phone with the hand, two programs started as a player starts them.</summary>
+    /// <summary>The phone's hand: a TV and a phone with the hand, two programs started as a player starts them.</summary>
     public class PhoneHandTests
     {
         [Fact]
@@ -39,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void TheHandsHeldActionButtonReachesItsRiderInBike()
         {
-            // With a pack the session starts once the lobby's players are ready: the phone starts first and retries (issue 31).
+            // With a pack the session starts once the lobby's players are ready: the phone starts first and retries.
             string port = HostProcess.FreePort();
             using (HostProcess.Start("client --server 127.0.0.1 --name Phoney --seconds 90 --realtime --hand --port " + port))
             {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Rocket (issue 22): the gifting turns and the races up the shaft, from the start to the level's result.</summary>
+    /// <summary>Rocket: the gifting turns and the races up the shaft, from the start to the level's result.</summary>
     public class RocketTests
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Sabotages (issue 24): a player out of the round sabotages a player still in it.</summary>
+    /// <summary>Sabotages: a player out of the round sabotages a player still in it.</summary>
     public class SabotageTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Trappy (issue 22): the mines hidden before the round, the blasts and the survivors, to the level's result.</summary>
+    /// <summary>Trappy: the mines hidden before the round, the blasts and the survivors, to the level's result.</summary>
     public class TrappyTests
     {
         [Fact]
@@ -36,7 +36,7 @@ namespace Game.Tests
             string results = Regex.Match(log, @"ScoringManager: results (.*);").Groups[1].Value;
             Assert.Equal(points, Regex.Matches(results, @"(\d+) points").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)));
             Assert.Matches(@"FlowManager: level Trappy complete", log);
-            // Issue 33: after the practice, each pass (two here) plays its rounds from 1 in order, each placing (P) its traps.
+            // After the practice, each pass (two here) plays its rounds from 1 in order, each placing (P) its traps.
             string rounds = string.Concat(Regex.Matches(log, @"intro to round (\d+)|(OnEnterPlaceTrapsState - fromState: INTRO_TO_ROUND)|level Trappy complete").Cast<Match>().Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? "P" : "|"));
             Assert.Matches(@"^(1P(2P(3P)?)?\|){2}", rounds);
             Assert.Contains("OnEnterIntroToRound - fromState: PRACTICE", log);
