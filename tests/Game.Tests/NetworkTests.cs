@@ -1,8 +1,11 @@
+using System.Linq;
 using Frantics;
 using Frantics.Core;
 using Frantics.Cust;
 using Frantics.Networking;
 using Frantics.PlayerComponents;
+using Frantics.Secret;
+using Frantics.Walk;
 using GalvoNor;
 using UnityEngine.Networking;
 using UnityEngine.Networking.NetworkSystem;
@@ -14,6 +17,26 @@ namespace Game.Tests
     /// <summary>Players joining the TV and the AI's messages.</summary>
     public class NetworkTests
     {
+        [Fact]
+        public void AStateWhosePartGoesFromNothingToAValueIsSentAgain()
+        {
+            // The TV sends a player's state to the phone only when it differs from the one it sent last.
+            var walk = new WalkClientState();
+            walk.SetClean();
+            walk.OrderedPlayersGuids = new[] { "AI-1", "AI-2" };
+            Assert.True(walk.isDirty(), "the players' order");
+            walk.SetClean();
+            walk.OtherPlayerGuid = "AI-2";
+            Assert.True(walk.isDirty(), "the tactical game's other player");
+            walk.SetClean();
+            walk.IsTutorial = true;
+            Assert.True(walk.isDirty(), "the tutorial");
+            var secret = new SecretClientState();
+            secret.SetClean();
+            secret.TargetPlayerGuid = "AI-1";
+            Assert.True(secret.isDirty(), "the secret mission's target");
+        }
+
         [Fact]
         public void APhonesPlayerDataCreatesItsPlayerOnTheTv()
         {
@@ -112,11 +135,52 @@ namespace Game.Tests
             }
         }
 
-        internal static PlayerDataMessage2 Join(int version)
+        [Fact]
+        public void APhoneThatJoinsAfterAnotherLeftTakesAPlayerIdNoOneHolds()
+        {
+            CustSceneContext lobby = TvBoot.StartLobby(players: 2);
+            var phones = new[] { new NetworkClient(), new NetworkClient(), new NetworkClient() };
+            try
+            {
+                for (int i = 0; i < phones.Length; i++)
+                {
+                    phones[i].Connect("127.0.0.1", NetworkServer.listenPort);
+                    phones[i].Send(MyNetworkManager.PLAYER_DATA_MSG, Join(NetworkVersioning.V1, "phone-" + i));
+                    Steps(10);
+                    if (i == 1)
+                    {
+                        // The first phone leaves the lobby, which takes its player out.
+                        phones[0].Disconnect();
+                        Steps(10);
+                    }
+                }
+
+                var ids = lobby.CustPlayerManager.Players.Select(p => p.PlayerID).ToList();
+                Assert.Equal(4, ids.Count);
+                Assert.Equal(ids.Count, ids.Distinct().Count());
+            }
+            finally
+            {
+                foreach (NetworkClient phone in phones)
+                {
+                    phone.Shutdown();
+                }
+            }
+        }
+
+        private static void Steps(int frames)
+        {
+            for (int frame = 0; frame < frames; frame++)
+            {
+                Engine.Step();
+            }
+        }
+
+        internal static PlayerDataMessage2 Join(int version, string guid = "phone-1")
         {
             return new PlayerDataMessage2
             {
-                PlayerGuid = "phone-1", Name = "Ana", AvatarId = 5, ColorId = PlayerData.NO_COLOR_ID, ServerBuildNumber = version,
+                PlayerGuid = guid, Name = "Ana", AvatarId = 5, ColorId = PlayerData.NO_COLOR_ID, ServerBuildNumber = version,
                 SKU = string.Empty, UniqueSessionId = string.Empty, GameId = string.Empty
             };
         }
