@@ -165,12 +165,12 @@ namespace Frantics.Hot
 
             KNEvents.Instance.AddListener<HotButtonDownMessageEvent>(new KNEvents.KNEventDelegate<HotButtonDownMessageEvent>(this.OnPlayerButtonDownEvent));
             KNEvents.Instance.AddListener<HotButtonUpMessageEvent>(new KNEvents.KNEventDelegate<HotButtonUpMessageEvent>(this.OnPlayerButtonEvent));
-            PlayerColoredGraphic componentInChildren1 = this.m_SelectedCircle.GetComponentInChildren<PlayerColoredGraphic>();
-            if ((bool) (UnityEngine.Object) componentInChildren1)
-                componentInChildren1.SetPlayer(this.PlayerData);
-            ParticleSystemRenderer componentInChildren2 = this.m_SelectedCircle.GetComponentInChildren<ParticleSystemRenderer>();
-            if ((bool) (UnityEngine.Object) componentInChildren2)
-                MaterialPropertyChanger.Instance.SetColor(componentInChildren2, "_Tint", this.PlayerData.AvatarColor);
+            PlayerColoredGraphic selectedCircleGraphic = this.m_SelectedCircle.GetComponentInChildren<PlayerColoredGraphic>();
+            if ((bool) (UnityEngine.Object) selectedCircleGraphic)
+                selectedCircleGraphic.SetPlayer(this.PlayerData);
+            ParticleSystemRenderer selectedCircleParticles = this.m_SelectedCircle.GetComponentInChildren<ParticleSystemRenderer>();
+            if ((bool) (UnityEngine.Object) selectedCircleParticles)
+                MaterialPropertyChanger.Instance.SetColor(selectedCircleParticles, "_Tint", this.PlayerData.AvatarColor);
             this.ShowHighlight(false);
 
             // The trail is parented to the avatar at a fixed offset and stays hidden until the
@@ -184,23 +184,23 @@ namespace Frantics.Hot
             // disable spring for all players at first
             m_Spring.SetActive(false);
 
-            PlayerColoredRenderer componentInChildren3 = this.m_VehicleTrail.GetComponentInChildren<PlayerColoredRenderer>();
-            if ((bool) (UnityEngine.Object) componentInChildren3)
-                componentInChildren3.SetPlayer(this.PlayerData);
-            LineRenderer componentInChildren4 = this.m_VehicleTrail.GetComponentInChildren<LineRenderer>();
-            if ((bool) (UnityEngine.Object) componentInChildren4)
+            PlayerColoredRenderer trailColoredRenderer = this.m_VehicleTrail.GetComponentInChildren<PlayerColoredRenderer>();
+            if ((bool) (UnityEngine.Object) trailColoredRenderer)
+                trailColoredRenderer.SetPlayer(this.PlayerData);
+            LineRenderer trailLine = this.m_VehicleTrail.GetComponentInChildren<LineRenderer>();
+            if ((bool) (UnityEngine.Object) trailLine)
             {
-                componentInChildren4.startColor = this.PlayerData.AvatarColor;
+                trailLine.startColor = this.PlayerData.AvatarColor;
                 // The trail end keeps its own alpha and takes only the player's colour, so the
                 // fade set on the prefab is kept.
-                componentInChildren4.endColor = new Color(this.PlayerData.AvatarColor.r, this.PlayerData.AvatarColor.g, this.PlayerData.AvatarColor.b, componentInChildren4.endColor.a);
+                trailLine.endColor = new Color(this.PlayerData.AvatarColor.r, this.PlayerData.AvatarColor.g, this.PlayerData.AvatarColor.b, trailLine.endColor.a);
             }
-            TrailRenderer componentInChildren5 = this.m_VehicleTrail.GetComponentInChildren<TrailRenderer>();
-            if ((bool) (UnityEngine.Object) componentInChildren5)
+            TrailRenderer trailRenderer = this.m_VehicleTrail.GetComponentInChildren<TrailRenderer>();
+            if ((bool) (UnityEngine.Object) trailRenderer)
             {
-                componentInChildren5.startColor = this.PlayerData.AvatarColor;
-                componentInChildren5.endColor = new Color(this.PlayerData.AvatarColor.r, this.PlayerData.AvatarColor.g, this.PlayerData.AvatarColor.b, componentInChildren5.endColor.a);
-                MaterialPropertyChanger.Instance.SetColor(componentInChildren5, "_Color", this.PlayerData.AvatarColor);
+                trailRenderer.startColor = this.PlayerData.AvatarColor;
+                trailRenderer.endColor = new Color(this.PlayerData.AvatarColor.r, this.PlayerData.AvatarColor.g, this.PlayerData.AvatarColor.b, trailRenderer.endColor.a);
+                MaterialPropertyChanger.Instance.SetColor(trailRenderer, "_Color", this.PlayerData.AvatarColor);
             }
         }
 
