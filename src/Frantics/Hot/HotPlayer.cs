@@ -361,8 +361,8 @@ namespace Frantics.Hot
                 D.GameLog(this.Frame.Body.velocity.magnitude.ToString());
                 // Counts as stuck when fewer than two wheels touch the ground while the body is
                 // slower than the respawn velocity limit.
-                bool flag = wheelsOnGroundCount < 2 && (double) this.Frame.Body.velocity.magnitude < (double) HotRules.Instance.MaxVelocityForRespawn;
-                bool flag2 = false;
+                bool isStuck = wheelsOnGroundCount < 2 && (double) this.Frame.Body.velocity.magnitude < (double) HotRules.Instance.MaxVelocityForRespawn;
+                bool isUnderGround = false;
                 List<HotVehicleWheel> hotVehicleWheelList = new List<HotVehicleWheel>();
                 hotVehicleWheelList.Add(this.Frame.DriveWheel);
                 hotVehicleWheelList.Add(this.Frame.SupportWheel);
@@ -372,11 +372,11 @@ namespace Frantics.Hot
                     // An upward ray from a wheel that hits ground means the wheel is under the
                     // track surface, either clipped through it or flipped below it.
                     if ((UnityEngine.Object) Physics2D.Raycast((Vector2) component.transform.position, (Vector2) Vector3.up, 10f, LayerMask.GetMask("GameplayGround")).collider != (UnityEngine.Object) null)
-                        flag2 = true;
+                        isUnderGround = true;
                 }
                 // Either condition has to hold without a break for longer than
                 // FlippedDurationForRespawn; a single good fixed step resets the timer to zero.
-                if (flag || flag2)
+                if (isStuck || isUnderGround)
                 {
                     // Accumulated per fixed step, so the timer measures physics time rather than
                     // frame time.
@@ -401,31 +401,31 @@ namespace Frantics.Hot
             this.m_FlippedTimer = 0.0f;
             // Fallback when no ground is found within 50 units below: lift the frame half a unit
             // in place and reset its rotation to identity.
-            Vector3 zero = this.m_Frame.transform.position + 0.5f * Vector3.up;
-            Quaternion identity = Quaternion.identity;
+            Vector3 respawnPosition = this.m_Frame.transform.position + 0.5f * Vector3.up;
+            Quaternion respawnRotation = Quaternion.identity;
             RaycastHit2D raycastHit2D = Physics2D.Raycast((Vector2) this.m_Frame.transform.position, (Vector2) Vector3.down, 50f, LayerMask.GetMask("GameplayGround"));
             if ((UnityEngine.Object) raycastHit2D.collider != (UnityEngine.Object) null)
             {
                 // Respawn two units above the hit point so the wheels do not start inside the
                 // ground collider.
-                zero = (Vector3) (raycastHit2D.point + 2f * Vector2.up);
+                respawnPosition = (Vector3) (raycastHit2D.point + 2f * Vector2.up);
                 // Atan2 of the ground normal gives its angle in degrees; subtracting 90 turns that
                 // into the tilt of the surface, so a flat normal of (0, 1) gives 90 - 90 = 0 and
                 // the frame respawns level with the slope it lands on.
-                float num = Mathf.Atan2(raycastHit2D.normal.y, raycastHit2D.normal.x) * 57.29578f - 90f;
-                identity = Quaternion.Euler(0.0f, 0.0f, num);
+                float groundTilt = Mathf.Atan2(raycastHit2D.normal.y, raycastHit2D.normal.x) * Mathf.Rad2Deg - 90f;
+                respawnRotation = Quaternion.Euler(0.0f, 0.0f, groundTilt);
             }
             HotTrackManager.TrackInfo currentTrackInfo = ((HotGameState) this.HotSceneContext.GameState).CurrentTrackInfo;
             Transform nextSpawnPoint = currentTrackInfo.Spawn.GetNextSpawnPoint();
             // Never respawn behind the next spawn point on the track; only x is clamped, so the
             // height still comes from the ground raycast above.
-            if ((double) zero.x < (double) nextSpawnPoint.transform.position.x)
-                zero.x = nextSpawnPoint.transform.position.x;
+            if ((double) respawnPosition.x < (double) nextSpawnPoint.transform.position.x)
+                respawnPosition.x = nextSpawnPoint.transform.position.x;
             // Physics is switched off before the teleport so the rigidbodies do not fight the
             // direct transform writes; TeleportDelay switches it back on after the freeze.
             this.EnablePhysics(false);
-            this.m_Frame.transform.position = new Vector3(zero.x, zero.y, this.m_Frame.transform.position.z);
-            this.m_Frame.transform.rotation = identity;
+            this.m_Frame.transform.position = new Vector3(respawnPosition.x, respawnPosition.y, this.m_Frame.transform.position.z);
+            this.m_Frame.transform.rotation = respawnRotation;
             this.SetBlinkRoot(this.m_Frame.gameObject);
             this.StartBlinking(HotRules.Instance.PlayerRespawnFreezeDuration);
             AudioHelper.PlayAudio(AudioList.Sounds.GEN_RESPAWN);
