@@ -543,7 +543,7 @@ namespace Frantics.Hot
                 this.m_Frame = (HotVehicleFrame) null;
             }
             HotVehicleEngine toAttach_engine = (HotVehicleEngine) null;
-            HotVehicleWheel hotVehicleWheel1 = (HotVehicleWheel) null;
+            HotVehicleWheel newDriveWheel = (HotVehicleWheel) null;
             HotVehicleWheel newSupportWheel = (HotVehicleWheel) null;
             HotVehicleBoostItem toAttach_boostItem = (HotVehicleBoostItem) null;
             foreach (IHotVehiclePart partPrefab in this.PartPrefabs)
@@ -565,9 +565,9 @@ namespace Frantics.Hot
                 }
                 else if (partPrefab.GetType() == typeof (HotVehicleWheel))
                 {
-                    if ((UnityEngine.Object) hotVehicleWheel1 == (UnityEngine.Object) null)
+                    if ((UnityEngine.Object) newDriveWheel == (UnityEngine.Object) null)
                     {
-                        hotVehicleWheel1 = UnityEngine.Object.Instantiate<HotVehicleWheel>((HotVehicleWheel) partPrefab, this.transform);
+                        newDriveWheel = UnityEngine.Object.Instantiate<HotVehicleWheel>((HotVehicleWheel) partPrefab, this.transform);
                     }
                     else
                     {
@@ -582,11 +582,11 @@ namespace Frantics.Hot
             }
             // Wheel ground-hit handlers are moved from the old wheels to the new ones, so each
             // wheel is subscribed once.
-            if ((bool) (UnityEngine.Object) hotVehicleWheel1)
+            if ((bool) (UnityEngine.Object) newDriveWheel)
             {
                 if ((bool) (UnityEngine.Object) this.m_DriveWheel)
                     this.m_DriveWheel.HitGroundEvent -= new Action<UnityEngine.Collision2D>(this.OnVehicleHitGround);
-                this.m_DriveWheel = hotVehicleWheel1;
+                this.m_DriveWheel = newDriveWheel;
                 this.m_DriveWheel.HitGroundEvent += new Action<UnityEngine.Collision2D>(this.OnVehicleHitGround);
             }
             if ((bool) (UnityEngine.Object) newSupportWheel)
@@ -599,14 +599,14 @@ namespace Frantics.Hot
             // Assumes PartPrefabs contains a frame; without one m_Frame is null here after the
             // clear above.
             this.m_Frame.Player = (ServerPlayer) this;
-            this.m_Frame.AttachParts(toAttach_engine, hotVehicleWheel1, newSupportWheel, toAttach_boostItem, attachAvatar ? this.AvatarView : (PlayerAvatarView) null);
+            this.m_Frame.AttachParts(toAttach_engine, newDriveWheel, newSupportWheel, toAttach_boostItem, attachAvatar ? this.AvatarView : (PlayerAvatarView) null);
             if (!attachAvatar)
             {
                 this.AvatarView.transform.localPosition = this.m_AvatarAssembleOffset;
                 this.AvatarView.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
             }
-            foreach (PlayerColoredRenderer componentsInChild in this.m_Frame.GetComponentsInChildren<PlayerColoredRenderer>())
-                componentsInChild.SetPlayer(this.PlayerData);
+            foreach (PlayerColoredRenderer coloredRenderer in this.m_Frame.GetComponentsInChildren<PlayerColoredRenderer>())
+                coloredRenderer.SetPlayer(this.PlayerData);
             // The previous looping motor sound is released before a new one is started for the new
             // engine, so rebuilds do not stack looping sounds.
             m_MotorSoundSource = AudioClipHandle.ReleaseHandle(this.m_MotorSoundSource);
@@ -675,20 +675,20 @@ namespace Frantics.Hot
         /// </summary>
         public void EnablePhysics(bool enable)
         {
-            foreach (Rigidbody2D componentsInChild in this.GetComponentsInChildren<Rigidbody2D>())
+            foreach (Rigidbody2D body in this.GetComponentsInChildren<Rigidbody2D>())
             {
-                componentsInChild.angularVelocity = 0.0f;
-                componentsInChild.velocity = (Vector2) Vector3.zero;
-                componentsInChild.isKinematic = !enable;
+                body.angularVelocity = 0.0f;
+                body.velocity = (Vector2) Vector3.zero;
+                body.isKinematic = !enable;
             }
         }
 
         public void ResetVelocity()
         {
-            foreach (Rigidbody2D componentsInChild in this.GetComponentsInChildren<Rigidbody2D>())
+            foreach (Rigidbody2D body in this.GetComponentsInChildren<Rigidbody2D>())
             {
-                componentsInChild.angularVelocity = 0.0f;
-                componentsInChild.velocity = (Vector2)Vector3.zero;
+                body.angularVelocity = 0.0f;
+                body.velocity = (Vector2)Vector3.zero;
             }
         }
         
@@ -769,10 +769,10 @@ namespace Frantics.Hot
             this.m_Frame = UnityEngine.Object.Instantiate<HotVehicleFrame>(this.m_DBGFramePrefab, this.transform);
             this.m_Frame.transform.position = this.transform.position;
             HotVehicleEngine hotVehicleEngine = UnityEngine.Object.Instantiate<HotVehicleEngine>(this.m_DBGEnginePrefab, this.transform);
-            HotVehicleWheel hotVehicleWheel1 = UnityEngine.Object.Instantiate<HotVehicleWheel>(this.m_DBGDriveWheelPrefab, this.transform);
-            HotVehicleWheel hotVehicleWheel2 = UnityEngine.Object.Instantiate<HotVehicleWheel>(this.m_DBGSupportWheelPrefab, this.transform);
+            HotVehicleWheel driveWheel = UnityEngine.Object.Instantiate<HotVehicleWheel>(this.m_DBGDriveWheelPrefab, this.transform);
+            HotVehicleWheel supportWheel = UnityEngine.Object.Instantiate<HotVehicleWheel>(this.m_DBGSupportWheelPrefab, this.transform);
             PlayerAvatarView playerAvatarView = UnityEngine.Object.Instantiate<PlayerAvatarView>(this.m_DBGAvatarPrefab, this.transform);
-            this.m_Frame.AttachParts(hotVehicleEngine, hotVehicleWheel1, hotVehicleWheel2, null, playerAvatarView);
+            this.m_Frame.AttachParts(hotVehicleEngine, driveWheel, supportWheel, null, playerAvatarView);
             this.m_CameraTrackedObject.TrackMe();
         }
 
