@@ -164,7 +164,7 @@ namespace Frantics.Hot
             m_Spring.SetActive(false);
 
             KNEvents.Instance.AddListener<HotButtonDownMessageEvent>(new KNEvents.KNEventDelegate<HotButtonDownMessageEvent>(this.OnPlayerButtonDownEvent));
-            KNEvents.Instance.AddListener<HotButtonUpMessageEvent>(new KNEvents.KNEventDelegate<HotButtonUpMessageEvent>(this.OnPlayerButtonEvent));
+            KNEvents.Instance.AddListener<HotButtonUpMessageEvent>(new KNEvents.KNEventDelegate<HotButtonUpMessageEvent>(this.OnPlayerButtonUpEvent));
             PlayerColoredGraphic selectedCircleGraphic = this.m_SelectedCircle.GetComponentInChildren<PlayerColoredGraphic>();
             if ((bool) (UnityEngine.Object) selectedCircleGraphic)
                 selectedCircleGraphic.SetPlayer(this.PlayerData);
@@ -480,7 +480,7 @@ namespace Frantics.Hot
             
         }
 
-        private void OnPlayerButtonEvent(HotButtonUpMessageEvent e)
+        private void OnPlayerButtonUpEvent(HotButtonUpMessageEvent e)
         {
             if (this.HotSceneContext.PlayerManager.GetPlayerIndex(e.PlayerGuid) != PlayerID)
                 return;
@@ -809,7 +809,7 @@ namespace Frantics.Hot
         {
             base.OnDestroy();
             KNEvents.Instance.RemoveListener<HotButtonDownMessageEvent>(new KNEvents.KNEventDelegate<HotButtonDownMessageEvent>(this.OnPlayerButtonDownEvent));
-            KNEvents.Instance.RemoveListener<HotButtonUpMessageEvent>(new KNEvents.KNEventDelegate<HotButtonUpMessageEvent>(this.OnPlayerButtonEvent));
+            KNEvents.Instance.RemoveListener<HotButtonUpMessageEvent>(new KNEvents.KNEventDelegate<HotButtonUpMessageEvent>(this.OnPlayerButtonUpEvent));
         }
     }
 }
