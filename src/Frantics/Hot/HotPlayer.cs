@@ -91,7 +91,7 @@ namespace Frantics.Hot
 
         public HotClientState ClientState => (HotClientState) this.BaseClientState;
 
-        public override BaseClientState CreateSyncState() => (BaseClientState) new HotClientState();
+        public override BaseClientState CreateSyncState() => new HotClientState();
 
         public HotSceneContext HotSceneContext { get; set; }
 
@@ -110,7 +110,7 @@ namespace Frantics.Hot
             get
             {
                 HotVehicleEngine partPrefab = (HotVehicleEngine) this.PartPrefabs[1];
-                if (!(bool) (UnityEngine.Object) partPrefab)
+                if (!partPrefab)
                     return false;
                 return false;
             }
@@ -121,7 +121,7 @@ namespace Frantics.Hot
             get
             {
                 HotVehicleEngine partPrefab = (HotVehicleEngine) this.PartPrefabs[1];
-                if (!(bool) (UnityEngine.Object) partPrefab)
+                if (!partPrefab)
                     return -1f;
                 return partPrefab.ProgressBarDuration;
             }
@@ -133,13 +133,13 @@ namespace Frantics.Hot
         {
             base.Awake();
             this.Inject(this.gameObject);
-            this.CreateState((Enum) HotPlayer.EPlayerState.IDLE, (FSMState.OnUpdateState) null, new FSMState.OnEnterState(this.OnIdleEnter), (FSMState.OnExitState) null);
-            this.CreateState((Enum) HotPlayer.EPlayerState.ASSEMBLE, (FSMState.OnUpdateState) null, new FSMState.OnEnterState(this.OnAssembleEnter), (FSMState.OnExitState) null);
+            this.CreateState(HotPlayer.EPlayerState.IDLE, null, new FSMState.OnEnterState(this.OnIdleEnter), null);
+            this.CreateState(HotPlayer.EPlayerState.ASSEMBLE, null, new FSMState.OnEnterState(this.OnAssembleEnter), null);
             // Engines update in the start line state too, so holding the button there already
             // drives the engine.
-            this.CreateState((Enum) HotPlayer.EPlayerState.START_LINE, (FSMState.OnUpdateState) null, new FSMState.OnEnterState(this.OnStartLineEnter), new FSMState.OnExitState(this.OnStartLineExit)).onFixedUpdateState += new FSMState.OnFixedUpdateState(this.OnStartLineFixedUpdate);
-            this.CreateState((Enum) HotPlayer.EPlayerState.RACE, new FSMState.OnUpdateState(this.OnRaceUpdate), new FSMState.OnEnterState(this.OnRaceEnter), new FSMState.OnExitState(this.OnRaceExit)).onFixedUpdateState += new FSMState.OnFixedUpdateState(this.OnRaceFixedUpdate);
-            this.CreateState((Enum) HotPlayer.EPlayerState.RACE_FINISH, (FSMState.OnUpdateState) null, new FSMState.OnEnterState(this.OnRaceFinishEnter), (FSMState.OnExitState) null);
+            this.CreateState(HotPlayer.EPlayerState.START_LINE, null, new FSMState.OnEnterState(this.OnStartLineEnter), new FSMState.OnExitState(this.OnStartLineExit)).onFixedUpdateState += new FSMState.OnFixedUpdateState(this.OnStartLineFixedUpdate);
+            this.CreateState(HotPlayer.EPlayerState.RACE, new FSMState.OnUpdateState(this.OnRaceUpdate), new FSMState.OnEnterState(this.OnRaceEnter), new FSMState.OnExitState(this.OnRaceExit)).onFixedUpdateState += new FSMState.OnFixedUpdateState(this.OnRaceFixedUpdate);
+            this.CreateState(HotPlayer.EPlayerState.RACE_FINISH, null, new FSMState.OnEnterState(this.OnRaceFinishEnter), null);
         }
 
         protected override void Start()
@@ -148,7 +148,7 @@ namespace Frantics.Hot
             if (!this.DBG_ApplyDBGParts)
                 return;
             this.DBGInitializeVehicle();
-            this.ChangeState((Enum) HotPlayer.EPlayerState.RACE);
+            this.ChangeState(HotPlayer.EPlayerState.RACE);
         }
 
         protected override void Update()
@@ -166,10 +166,10 @@ namespace Frantics.Hot
             KNEvents.Instance.AddListener<HotButtonDownMessageEvent>(new KNEvents.KNEventDelegate<HotButtonDownMessageEvent>(this.OnPlayerButtonDownEvent));
             KNEvents.Instance.AddListener<HotButtonUpMessageEvent>(new KNEvents.KNEventDelegate<HotButtonUpMessageEvent>(this.OnPlayerButtonUpEvent));
             PlayerColoredGraphic selectedCircleGraphic = this.m_SelectedCircle.GetComponentInChildren<PlayerColoredGraphic>();
-            if ((bool) (UnityEngine.Object) selectedCircleGraphic)
+            if (selectedCircleGraphic)
                 selectedCircleGraphic.SetPlayer(this.PlayerData);
             ParticleSystemRenderer selectedCircleParticles = this.m_SelectedCircle.GetComponentInChildren<ParticleSystemRenderer>();
-            if ((bool) (UnityEngine.Object) selectedCircleParticles)
+            if (selectedCircleParticles)
                 MaterialPropertyChanger.Instance.SetColor(selectedCircleParticles, "_Tint", this.PlayerData.AvatarColor);
             this.ShowHighlight(false);
 
@@ -185,10 +185,10 @@ namespace Frantics.Hot
             m_Spring.SetActive(false);
 
             PlayerColoredRenderer trailColoredRenderer = this.m_VehicleTrail.GetComponentInChildren<PlayerColoredRenderer>();
-            if ((bool) (UnityEngine.Object) trailColoredRenderer)
+            if (trailColoredRenderer)
                 trailColoredRenderer.SetPlayer(this.PlayerData);
             LineRenderer trailLine = this.m_VehicleTrail.GetComponentInChildren<LineRenderer>();
-            if ((bool) (UnityEngine.Object) trailLine)
+            if (trailLine)
             {
                 trailLine.startColor = this.PlayerData.AvatarColor;
                 // The trail end keeps its own alpha and takes only the player's colour, so the
@@ -196,7 +196,7 @@ namespace Frantics.Hot
                 trailLine.endColor = new Color(this.PlayerData.AvatarColor.r, this.PlayerData.AvatarColor.g, this.PlayerData.AvatarColor.b, trailLine.endColor.a);
             }
             TrailRenderer trailRenderer = this.m_VehicleTrail.GetComponentInChildren<TrailRenderer>();
-            if ((bool) (UnityEngine.Object) trailRenderer)
+            if (trailRenderer)
             {
                 trailRenderer.startColor = this.PlayerData.AvatarColor;
                 trailRenderer.endColor = new Color(this.PlayerData.AvatarColor.r, this.PlayerData.AvatarColor.g, this.PlayerData.AvatarColor.b, trailRenderer.endColor.a);
@@ -280,7 +280,7 @@ namespace Frantics.Hot
             
             if (ClientState != null)
             {
-                HotClientState clientState = (HotClientState)ClientState;
+                HotClientState clientState = ClientState;
                 // The maximum byte value marks the race position as not yet known.
                 clientState.CurrentRacePosition = byte.MaxValue;
                 clientState.UseProgressButton = UseProgressButton;
@@ -308,7 +308,7 @@ namespace Frantics.Hot
             
             if (ClientState != null)
             {
-                HotClientState clientState = (HotClientState)ClientState;
+                HotClientState clientState = ClientState;
                 clientState.CurrentRacePosition = byte.MaxValue;
                 clientState.UseProgressButton = UseProgressButton;
                 clientState.ProgressButtonDuration = ProgressButtonDuration;
@@ -329,20 +329,20 @@ namespace Frantics.Hot
         
         private void OnStartLineFixedUpdate()
         {
-            if (this.m_Frame != (UnityEngine.Object) null)
+            if (this.m_Frame != null)
                 this.m_Frame.UpdateEngine(this.m_IsSpeederDown || this.DBG_SpeederDown);
         }
 
         private void OnRaceUpdate()
         {
             // The trail is hidden while the player blinks after a respawn.
-            if ((UnityEngine.Object) this.m_VehicleTrail != (UnityEngine.Object) null)
+            if (this.m_VehicleTrail != null)
                 this.m_VehicleTrail.SetActive(!this.IsBlinking());
         }
 
         private void OnRaceFixedUpdate()
         {
-            if (!(this.m_Frame != (UnityEngine.Object) null))
+            if (!(this.m_Frame != null))
                 return;
             this.Frame.UpdateEngine(this.m_IsSpeederDown || this.DBG_SpeederDown);
             int wheelsOnGroundCount = this.Frame.WheelsOnGroundCount;
@@ -361,7 +361,7 @@ namespace Frantics.Hot
                 D.GameLog(this.Frame.Body.velocity.magnitude.ToString());
                 // Counts as stuck when fewer than two wheels touch the ground while the body is
                 // slower than the respawn velocity limit.
-                bool isStuck = wheelsOnGroundCount < 2 && (double) this.Frame.Body.velocity.magnitude < (double) HotRules.Instance.MaxVelocityForRespawn;
+                bool isStuck = wheelsOnGroundCount < 2 && this.Frame.Body.velocity.magnitude < HotRules.Instance.MaxVelocityForRespawn;
                 bool isUnderGround = false;
                 List<HotVehicleWheel> hotVehicleWheelList = new List<HotVehicleWheel>();
                 hotVehicleWheelList.Add(this.Frame.DriveWheel);
@@ -371,7 +371,7 @@ namespace Frantics.Hot
                 {
                     // An upward ray from a wheel that hits ground means the wheel is under the
                     // track surface, either clipped through it or flipped below it.
-                    if ((UnityEngine.Object) Physics2D.Raycast((Vector2) component.transform.position, (Vector2) Vector3.up, 10f, LayerMask.GetMask("GameplayGround")).collider != (UnityEngine.Object) null)
+                    if (Physics2D.Raycast((Vector2) component.transform.position, (Vector2) Vector3.up, 10f, LayerMask.GetMask("GameplayGround")).collider != null)
                         isUnderGround = true;
                 }
                 // Either condition has to hold without a break for longer than
@@ -381,9 +381,9 @@ namespace Frantics.Hot
                     // Accumulated per fixed step, so the timer measures physics time rather than
                     // frame time.
                     this.m_FlippedTimer += Time.fixedDeltaTime;
-                    if ((double) this.m_FlippedTimer > (double) HotRules.Instance.FlippedDurationForRespawn)
+                    if (this.m_FlippedTimer > HotRules.Instance.FlippedDurationForRespawn)
                     {
-                        D.GameLog("Player " + (object) this.PlayerID + " flipped over, or clipped through ground. Respawning..");
+                        D.GameLog("Player " + this.PlayerID + " flipped over, or clipped through ground. Respawning..");
                         this.Respawn();
                     }
                 }
@@ -404,7 +404,7 @@ namespace Frantics.Hot
             Vector3 respawnPosition = this.m_Frame.transform.position + 0.5f * Vector3.up;
             Quaternion respawnRotation = Quaternion.identity;
             RaycastHit2D raycastHit2D = Physics2D.Raycast((Vector2) this.m_Frame.transform.position, (Vector2) Vector3.down, 50f, LayerMask.GetMask("GameplayGround"));
-            if ((UnityEngine.Object) raycastHit2D.collider != (UnityEngine.Object) null)
+            if (raycastHit2D.collider != null)
             {
                 // Respawn two units above the hit point so the wheels do not start inside the
                 // ground collider.
@@ -419,7 +419,7 @@ namespace Frantics.Hot
             Transform nextSpawnPoint = currentTrackInfo.Spawn.GetNextSpawnPoint();
             // Never respawn behind the next spawn point on the track; only x is clamped, so the
             // height still comes from the ground raycast above.
-            if ((double) respawnPosition.x < (double) nextSpawnPoint.transform.position.x)
+            if (respawnPosition.x < nextSpawnPoint.transform.position.x)
                 respawnPosition.x = nextSpawnPoint.transform.position.x;
             // Physics is switched off before the teleport so the rigidbodies do not fight the
             // direct transform writes; TeleportDelay switches it back on after the freeze.
@@ -535,24 +535,24 @@ namespace Frantics.Hot
                 return;
             // The avatar and coin collider are moved back off the old frame before it is cleared,
             // so they survive the frame's parts being removed.
-            if ((UnityEngine.Object) this.m_Frame != (UnityEngine.Object) null)
+            if (this.m_Frame != null)
             {
                 this.AvatarView.transform.SetParent(this.m_VisualParent);
                 this.m_CoinCollider.transform.SetParent(this.transform);
                 this.m_Frame.ClearParts();
-                this.m_Frame = (HotVehicleFrame) null;
+                this.m_Frame = null;
             }
-            HotVehicleEngine toAttach_engine = (HotVehicleEngine) null;
-            HotVehicleWheel newDriveWheel = (HotVehicleWheel) null;
-            HotVehicleWheel newSupportWheel = (HotVehicleWheel) null;
-            HotVehicleBoostItem toAttach_boostItem = (HotVehicleBoostItem) null;
+            HotVehicleEngine toAttach_engine = null;
+            HotVehicleWheel newDriveWheel = null;
+            HotVehicleWheel newSupportWheel = null;
+            HotVehicleBoostItem toAttach_boostItem = null;
             foreach (IHotVehiclePart partPrefab in this.PartPrefabs)
             {
                 if (partPrefab.GetType() == typeof (HotVehicleFrame))
                 {
                     // Unsubscribes from the previous frame's event before replacing it, so a frame
                     // listed twice does not leave a stale handler.
-                    if ((UnityEngine.Object) this.m_Frame != (UnityEngine.Object) null)
+                    if (this.m_Frame != null)
                         this.m_Frame.HitGroundEvent -= new Action<UnityEngine.Collision2D>(this.OnVehicleHitGround);
                     this.m_Frame = UnityEngine.Object.Instantiate<HotVehicleFrame>((HotVehicleFrame) partPrefab, this.transform);
                     this.m_Frame.transform.position = this.transform.position;
@@ -565,7 +565,7 @@ namespace Frantics.Hot
                 }
                 else if (partPrefab.GetType() == typeof (HotVehicleWheel))
                 {
-                    if ((UnityEngine.Object) newDriveWheel == (UnityEngine.Object) null)
+                    if (newDriveWheel == null)
                     {
                         newDriveWheel = UnityEngine.Object.Instantiate<HotVehicleWheel>((HotVehicleWheel) partPrefab, this.transform);
                     }
@@ -574,7 +574,7 @@ namespace Frantics.Hot
                         newSupportWheel = UnityEngine.Object.Instantiate<HotVehicleWheel>((HotVehicleWheel) partPrefab, this.transform);
                     }
                 }
-                else if (partPrefab is HotVehicleBoostItem && (UnityEngine.Object) toAttach_boostItem == (UnityEngine.Object) null)
+                else if (partPrefab is HotVehicleBoostItem && toAttach_boostItem == null)
                 {
                     toAttach_boostItem = UnityEngine.Object.Instantiate<HotVehicleBoostItem>((HotVehicleBoostItem)partPrefab, this.transform);
                     toAttach_boostItem.Initialize(this, this.HotSceneContext);
@@ -582,23 +582,23 @@ namespace Frantics.Hot
             }
             // Wheel ground-hit handlers are moved from the old wheels to the new ones, so each
             // wheel is subscribed once.
-            if ((bool) (UnityEngine.Object) newDriveWheel)
+            if (newDriveWheel)
             {
-                if ((bool) (UnityEngine.Object) this.m_DriveWheel)
+                if (this.m_DriveWheel)
                     this.m_DriveWheel.HitGroundEvent -= new Action<UnityEngine.Collision2D>(this.OnVehicleHitGround);
                 this.m_DriveWheel = newDriveWheel;
                 this.m_DriveWheel.HitGroundEvent += new Action<UnityEngine.Collision2D>(this.OnVehicleHitGround);
             }
-            if ((bool) (UnityEngine.Object) newSupportWheel)
+            if (newSupportWheel)
             {
-                if ((bool) (UnityEngine.Object) this.m_SupportWheel)
+                if (this.m_SupportWheel)
                     this.m_SupportWheel.HitGroundEvent -= new Action<UnityEngine.Collision2D>(this.OnVehicleHitGround);
                 this.m_SupportWheel = newSupportWheel;
                 this.m_SupportWheel.HitGroundEvent += new Action<UnityEngine.Collision2D>(this.OnVehicleHitGround);
             }
             // Assumes PartPrefabs contains a frame; without one m_Frame is null here after the
             // clear above.
-            this.m_Frame.Player = (ServerPlayer) this;
+            this.m_Frame.Player = this;
             this.m_Frame.AttachParts(toAttach_engine, newDriveWheel, newSupportWheel, toAttach_boostItem, attachAvatar ? this.AvatarView : (PlayerAvatarView) null);
             if (!attachAvatar)
             {
