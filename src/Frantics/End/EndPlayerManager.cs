@@ -38,14 +38,14 @@ namespace Frantics.End
                 else
                 {
                     // LOSE
-                    float ofachu = 0f;
+                    float loseOffset = 0f;
                     // After three losers the offsets run out and later losers get offset 0.
                     if (loseOffsets.Count > 0)
                     {
-                        ofachu = loseOffsets[0];
+                        loseOffset = loseOffsets[0];
                         loseOffsets.RemoveAt(0);
                     }
-                    player.AvatarView.TriggerAnimation("Lose Idle", true, "Lose Machine Random", ofachu);
+                    player.AvatarView.TriggerAnimation("Lose Idle", true, "Lose Machine Random", loseOffset);
                     SceneContext.GenericServersideClientStateManager.UpdateClientState(player.Guid, UIClientStates.LOSE_GAME);
                 }
             }
