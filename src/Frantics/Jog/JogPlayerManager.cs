@@ -430,7 +430,7 @@ namespace Frantics.Jog
                         var player = (JogPlayer) playerCache[i];
                         var pos = posCache[i];
 
-                        var pituation = situations[i];
+                        var situation = situations[i];
                         var lane = JogSceneContext.LaneManager.GetLaneByIndex(pos.x);
                         var lpos = lane.PlayerTransform.position;
                         var gpos = player.cachedTransform.position;
@@ -444,18 +444,18 @@ namespace Frantics.Jog
 
                         // Player 0 is counted here only if it is stacked itself, so the count
                         // reaches 4 only when the whole stack of four is in player 0's lane.
-                        if(player.IsAlive && pituation.IsStacked && reference == pos.x) {
+                        if(player.IsAlive && situation.IsStacked && reference == pos.x) {
                             countP++;
                         }
 
 
-                        player.SetAnim(pituation.IsStacked, pituation.IsStackedBottom, !pituation.OnGround, pituation.BottomPlayerId);
+                        player.SetAnim(situation.IsStacked, situation.IsStackedBottom, !situation.OnGround, situation.BottomPlayerId);
 
-                        if (pituation.IsPushing)
+                        if (situation.IsPushing)
                         {
-                            player.PlayPushing(pituation.MovedHorizontalOffset, true);
+                            player.PlayPushing(situation.MovedHorizontalOffset, true);
                         }
-                        if (pituation.IsPushed)
+                        if (situation.IsPushed)
                         {
                             for (int j = 0; j < playerCache.Count; j++)
                             {
@@ -467,7 +467,7 @@ namespace Frantics.Jog
                                         // The pusher is credited only when it sits exactly one
                                         // push offset away, in the same row. For example, at x=3
                                         // and pushed by +1, the pusher is at x=2.
-                                        if (pituation.MovedHorizontalOffset == pos.x - enemypos.x && pos.y == enemypos.y)
+                                        if (situation.MovedHorizontalOffset == pos.x - enemypos.x && pos.y == enemypos.y)
                                         {
                                             var enemy = playerCache[j];
                                             player.AddToEnemyStat(enemy.PlayerData.Guid,1);
@@ -476,13 +476,13 @@ namespace Frantics.Jog
                                 }
                             }
                             shake = true;
-                            player.PlayPushed(pituation.MovedHorizontalOffset);
+                            player.PlayPushed(situation.MovedHorizontalOffset);
                         }
 
-                        if (pituation.PushFailOffset != 0)
+                        if (situation.PushFailOffset != 0)
                         {
                             shake = true;
-                            player.PlayPushing(pituation.PushFailOffset, false);
+                            player.PlayPushing(situation.PushFailOffset, false);
                         }
                     }
                 }
