@@ -148,10 +148,10 @@ namespace Frantics.Wrapper
         /// <returns></returns>
         public List<string> GetAllProperMinigames()
         {
-            var tamp = m_gamesToPlay.Length;
+            var gameCount = m_gamesToPlay.Length;
             var res = new List<string>();
 
-            for (var i = 0; i < tamp; i++)
+            for (var i = 0; i < gameCount; i++)
             {
                 // Keeps only enabled entries of type Minigame.
                 if (!m_gamesToPlay[i].disabled && m_gamesToPlay[i].GameType == GameType.Minigame)
