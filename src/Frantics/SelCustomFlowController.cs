@@ -151,8 +151,8 @@ public class SelCustomFlowController : SelBaseScreenController
 
     private void DeleteSelectedGame()
     {        
-        var removedGaded = m_Selected;
-        var siblingIndex  = removedGaded.transform.GetSiblingIndex();
+        var removedGameObject = m_Selected;
+        var siblingIndex  = removedGameObject.transform.GetSiblingIndex();
         // The game index comes from the sibling position, so the game buttons must stay in the
         // same order as the games list.
         bool wasLast = siblingIndex == m_CustomSelection.Games.Count -1;
@@ -163,7 +163,7 @@ public class SelCustomFlowController : SelBaseScreenController
         // The button after the removed one gets the focus; the add/accept button always follows
         // the last game, so the index is valid.
         var next = items[siblingIndex + 1];
-        DestroyImmediate(removedGaded); 
+        DestroyImmediate(removedGameObject); 
         
         RefreshLastButton(forceSelect:wasLast);
         if (wasLast == false) {
