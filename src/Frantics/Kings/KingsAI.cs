@@ -63,9 +63,9 @@ namespace Frantics.Kings
             {
                 if(cannon.gameObject.transform.position.y < 1.0f)
                 {
-                    var sttp = gameObject.AddComponent<AISteerToTarget>();
-                    sttp.Target = cannon.transform;
-                    targetList.Add(sttp);
+                    var steerToCannon = gameObject.AddComponent<AISteerToTarget>();
+                    steerToCannon.Target = cannon.transform;
+                    targetList.Add(steerToCannon);
                 }
             }
             // OnMoveUpdate indexes element 0, so the scene needs at least one low cannon.
