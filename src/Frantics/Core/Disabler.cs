@@ -57,19 +57,19 @@ namespace Frantics.Core
 
                 if (disableRigidBody)
                 {
-                    Rigidbody myRigidOdy = GetComponent<Rigidbody>();
-                    if (myRigidOdy != null)
+                    Rigidbody myRigidbody = GetComponent<Rigidbody>();
+                    if (myRigidbody != null)
                     {
-                        myRigidOdy.isKinematic = true;
+                        myRigidbody.isKinematic = true;
                     }
                 }
 
                 if (deleteRigidBody)
                 {
-                    Rigidbody myRigidOdy = GetComponent<Rigidbody>();
-                    if (myRigidOdy != null)
+                    Rigidbody myRigidbody = GetComponent<Rigidbody>();
+                    if (myRigidbody != null)
                     {
-                        Destroy(myRigidOdy);
+                        Destroy(myRigidbody);
                     }
                 }
 
@@ -112,8 +112,8 @@ namespace Frantics.Core
 
             if (disableRigidBody)
             {
-                Rigidbody myRigidOdy = GetComponent<Rigidbody>();
-                if (myRigidOdy != null) myRigidOdy.isKinematic = false;
+                Rigidbody myRigidbody = GetComponent<Rigidbody>();
+                if (myRigidbody != null) myRigidbody.isKinematic = false;
             }
 
             // The rigidbody removed by Disable is not recreated; only an error is logged.
