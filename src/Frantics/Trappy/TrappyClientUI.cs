@@ -82,11 +82,11 @@ namespace Frantics.Trappy
         IEnumerator OnEnterPlaceTrapsState(FSMState fromState)
         {
             global::Vibration.Vibrate(250);
-            var clientSate = (m_ClientState as TrappyClientState);
+            var clientState = (m_ClientState as TrappyClientState);
 
             // The size must be set before GenerateItems, which uses it for bounds and marker
             // placement.
-            m_FieldsSize = new Vector2Int(clientSate.FieldsSizeX, clientSate.FieldsSizeY);
+            m_FieldsSize = new Vector2Int(clientState.FieldsSizeX, clientState.FieldsSizeY);
             
             ClearFields();
 
@@ -97,15 +97,15 @@ namespace Frantics.Trappy
             
             // The order matters. Any field already in BlockedFields is skipped, so balloons and
             // their neighbours claim fields first. Players are added last.
-            GenerateItems(clientSate.BallonPosition, ref m_Balloon,true);
-            GenerateItems(clientSate.ObstaclesPosition, ref m_Obstacles, false);
+            GenerateItems(clientState.BallonPosition, ref m_Balloon,true);
+            GenerateItems(clientState.ObstaclesPosition, ref m_Obstacles, false);
             
-            GenerateItems(clientSate.SpikesPosition, ref m_Spikes, false);
-            GenerateItems(clientSate.PlayersPosition, ref m_Players,true, true);
+            GenerateItems(clientState.SpikesPosition, ref m_Spikes, false);
+            GenerateItems(clientState.PlayersPosition, ref m_Players,true, true);
             
             m_FieldsUI.gameObject.SetActive(true);
 
-            D.GameLog("clientSate.SpikesPosition: " + string.Join(", ", clientSate.SpikesPosition.Select(x => x.ToString()).ToArray()));
+            D.GameLog("clientState.SpikesPosition: " + string.Join(", ", clientState.SpikesPosition.Select(x => x.ToString()).ToArray()));
             D.GameLog("m_Spikes: " + string.Join(", ", m_Spikes.Select(x => x.x + ", " + x.y).ToArray()));
             
             yield return null;
