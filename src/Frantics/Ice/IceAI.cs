@@ -98,11 +98,11 @@ namespace Frantics.Ice
             }
             else
             {
-                List<ServerPlayer> list = IceSceneContext.PlayerManager.Players.ToList();
-                List<ServerPlayer> list2 = (from p in list
-                                            where p.Guid != Player.Guid && p.IsAlive
-                                            select p).ToList();
-                if (list2.Count == 0)
+                List<ServerPlayer> players = IceSceneContext.PlayerManager.Players.ToList();
+                List<ServerPlayer> livingOpponents = (from p in players
+                                                      where p.Guid != Player.Guid && p.IsAlive
+                                                      select p).ToList();
+                if (livingOpponents.Count == 0)
                 {
                     // With no living opponent the AI steers relative to the world origin, and the
                     // choice is retried every frame.
@@ -110,14 +110,14 @@ namespace Frantics.Ice
                 }
                 else
                 {
-                    m_MaxScore = (from p in list2
+                    m_MaxScore = (from p in livingOpponents
                                   select p.PlayerData.PointsCount).Max();
-                    List<ServerPlayer> list3 = (from p in list2
-                                                where p.PlayerData.PointsCount == m_MaxScore
-                                                select p).ToList();
+                    List<ServerPlayer> topScorers = (from p in livingOpponents
+                                                     where p.PlayerData.PointsCount == m_MaxScore
+                                                     select p).ToList();
                     // Ties at the top score are broken at random. Random.Range with ints excludes
                     // the upper bound, so the index stays in range.
-                    m_Target = list3[UnityEngine.Random.Range(0, list3.Count)];
+                    m_Target = topScorers[UnityEngine.Random.Range(0, topScorers.Count)];
                 }
             }
         }
