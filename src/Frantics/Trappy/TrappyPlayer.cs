@@ -183,13 +183,13 @@ namespace Frantics.Trappy
 
 			if (fields.PlayerWithFlag == this)
 			{
-				Vector2Int flag = m_FieldPosition;
-				for (int i = 0; i < TrappyRules.Instance.PushTileNumber && CanEnter(flag + direction); i++)
+				Vector2Int flagDropPosition = m_FieldPosition;
+				for (int i = 0; i < TrappyRules.Instance.PushTileNumber && CanEnter(flagDropPosition + direction); i++)
 				{
-					flag = flag + direction;
+					flagDropPosition = flagDropPosition + direction;
 				}
-				D.GameLog("Player " + PlayerID + " was pushed and dropped the flag at " + flag);
-				fields.DropFlag(this, flag);
+				D.GameLog("Player " + PlayerID + " was pushed and dropped the flag at " + flagDropPosition);
+				fields.DropFlag(this, flagDropPosition);
 			}
 
 			Vector2Int target = m_FieldPosition + direction;
