@@ -47,7 +47,7 @@ public class SpawnInCircle : SpawnManager
 	{
 		// The angle is measured from +Z toward +X in the XZ plane. It keeps growing without
 		// wrapping, which is harmless because sine and cosine are periodic.
-		Vector3 vector3 = new Vector3(Mathf.Sin(m_CurAngle), 0, Mathf.Cos(m_CurAngle));
+		Vector3 direction = new Vector3(Mathf.Sin(m_CurAngle), 0, Mathf.Cos(m_CurAngle));
 		m_CurAngle += m_AngleDelta;
 		
 		// Only the Transform's values are wanted. The temporary object is destroyed at the end of
@@ -59,7 +59,7 @@ public class SpawnInCircle : SpawnManager
 
 		// The actual distance from the centre is m_SpawnRadius times m_SpawnPositionRadius. With
 		// the defaults 10 and 0.5 that is 5.
-		spawnPosition.position = vector3 * m_SpawnRadius * m_SpawnPositionRadius + (b_UseSpawnerPosition ? transform.position : Vector3.zero);
+		spawnPosition.position = direction * m_SpawnRadius * m_SpawnPositionRadius + (b_UseSpawnerPosition ? transform.position : Vector3.zero);
 		// Faces the centre, or away from it when b_FaceOutwards is set.
 		spawnPosition.rotation = Quaternion.LookRotation((-spawnPosition.position + (b_UseSpawnerPosition ? transform.position : Vector3.zero)) * (b_FaceOutwards ? -1 : 1));
 
@@ -75,13 +75,13 @@ public class SpawnInCircle : SpawnManager
 			// The index is used without the offset, so these points ignore m_Offset.
 			float target = m_AngleDelta * index;
 
-			Vector3 vector3 = new Vector3(Mathf.Sin(target), 0, Mathf.Cos(target));
+			Vector3 direction = new Vector3(Mathf.Sin(target), 0, Mathf.Cos(target));
 			
 			var preferredSpawnPoint = new GameObject();
 
 			Transform spawnPosition = preferredSpawnPoint.transform;
 
-			spawnPosition.position = vector3 * m_SpawnRadius * m_SpawnPositionRadius + (b_UseSpawnerPosition ? transform.position : Vector3.zero);
+			spawnPosition.position = direction * m_SpawnRadius * m_SpawnPositionRadius + (b_UseSpawnerPosition ? transform.position : Vector3.zero);
 			spawnPosition.rotation = Quaternion.LookRotation((-spawnPosition.position + (b_UseSpawnerPosition ? transform.position : Vector3.zero)) * (b_FaceOutwards ? -1 : 1));
 
 			Destroy(preferredSpawnPoint);
@@ -164,8 +164,8 @@ public class SpawnInCircle : SpawnManager
 
         for (int i = 0; i < numPositionsToShow; i++)
         {
-            Vector3 vector3 = new Vector3(Mathf.Sin(curAngle), 0, Mathf.Cos(curAngle));
-            Vector3 traverseableFloorPosition = (vector3 * m_SpawnRadius * m_SpawnPositionRadius + (b_UseSpawnerPosition ? transform.position : Vector3.zero));           
+            Vector3 direction = new Vector3(Mathf.Sin(curAngle), 0, Mathf.Cos(curAngle));
+            Vector3 traverseableFloorPosition = (direction * m_SpawnRadius * m_SpawnPositionRadius + (b_UseSpawnerPosition ? transform.position : Vector3.zero));           
 
 
             curAngle += angleDelta;
