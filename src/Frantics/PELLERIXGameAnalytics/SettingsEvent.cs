@@ -8,7 +8,7 @@ namespace Frantics.PELLERIXGameAnalytics
 	/// </summary>
 	public class SettingsEvent : KNBaseEvent
 	{
-		public int SFVVol;
+		public int SFXVol;
 		public int MusicVol;
 		public int TutorialMode;
 		public bool SubtitlesEnabled;

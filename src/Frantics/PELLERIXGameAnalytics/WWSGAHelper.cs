@@ -186,7 +186,7 @@ namespace Frantics.PELLERIXGameAnalytics
 		public static void SendSettings ()
 		{
 			KNEvents.Instance.Raise (new SettingsEvent() {
-				SFVVol = (int) (ServerPrefs.Instance.SFXVolume * 100f),
+				SFXVol = (int) (ServerPrefs.Instance.SFXVolume * 100f),
 				MusicVol = (int) (ServerPrefs.Instance.MusicVolume * 100f),
 				TutorialMode = ServerPrefs.Instance.TutorialMode,
 				SubtitlesEnabled = ServerPrefs.Instance.SubtitlesEnabled,

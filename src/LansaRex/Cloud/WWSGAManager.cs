@@ -146,7 +146,7 @@ namespace LansaRex.Cloud
 			});
 			Listen<SettingsEvent>("settings", e => new Dictionary<string, object>
 			{
-				{ "sfx_volume", e.SFVVol },
+				{ "sfx_volume", e.SFXVol },
 				{ "music_volume", e.MusicVol },
 				{ "tutorial_mode", e.TutorialMode },
 				{ "subtitles_enabled", e.SubtitlesEnabled },
