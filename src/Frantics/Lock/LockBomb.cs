@@ -176,7 +176,7 @@ namespace Frantics.Lock
 			m_CurrentExplosionRange = m_LockBombConfiguration.BombExplosionRange;
 
 			// Each bomb gets its own material copy, so owner colours don't bleed between bombs.
-			m_RangeMaterialInstance          = new Material(((LockServerSpecificAssets)(object)LockSceneContext.ServerSpecificAssets).RangeMaterial);
+			m_RangeMaterialInstance          = new Material(((LockServerSpecificAssets)LockSceneContext.ServerSpecificAssets).RangeMaterial);
 			// The array length must equal AmountMegaSphereCasts, because Update writes that many
 			// triangles.
 			m_RangeIndicatorTriangles        = new RangeIndicatorTriangle[m_LockBombConfiguration.AmountMegaSphereCasts];
@@ -297,7 +297,7 @@ namespace Frantics.Lock
 
 			// If this was held by a player, kill the player
 			if (fromState == LockBomb.EBombState.HELD && m_Owner != null)
-				((LockPlayer)(object)m_Owner).HitByBombExplosion(m_LockBombConfiguration.BombKillsPlayers);
+				((LockPlayer)m_Owner).HitByBombExplosion(m_LockBombConfiguration.BombKillsPlayers);
 			
 			// Find all colliders in range of the explosion
 			Collider[] hitColliders = Physics.OverlapSphere(explosionPosition, m_CurrentExplosionRange + 1);
@@ -328,11 +328,11 @@ namespace Frantics.Lock
 						// The final hit test uses the triangles last built in Update, so only
 						// objects inside the drawn, wall-clipped area are affected. The overlap
 						// sphere is just a coarse first pass.
-						if (IsObjectInsideRangeIndicator(player.cachedTransform.position, ((ILockPlayerBombable)(object)player).GetColliderRadius(), fromState == LockBomb.EBombState.HELD))
+						if (IsObjectInsideRangeIndicator(player.cachedTransform.position, ((ILockPlayerBombable)player).GetColliderRadius(), fromState == LockBomb.EBombState.HELD))
 						{
 							if (m_Owner != null)
 								player.AddToEnemyStat(m_Owner.PlayerData.Guid, 1);
-							((ILockPlayerBombable)(object)player).HitByBombExplosion(m_LockBombConfiguration.BombKillsPlayers);
+							((ILockPlayerBombable)player).HitByBombExplosion(m_LockBombConfiguration.BombKillsPlayers);
 						}
 						processedPlayers.Add(player);
 					}
@@ -654,7 +654,7 @@ namespace Frantics.Lock
 				LockBomb bomb = collision.gameObject.GetComponent<LockBomb>();
 				if (bomb != null)
 				{
-					((LockPlayer)(object)m_Owner).PickupBomb(bomb);
+					((LockPlayer)m_Owner).PickupBomb(bomb);
 				}
 
 				// Pickup coins (to not block them)
@@ -715,7 +715,7 @@ namespace Frantics.Lock
 				if (m_Owner != null)
 				{
 					// The exact collider list is kept so the same pairs can be re-enabled later.
-					m_IgnoredColliders = ((LockPlayer)(object)m_Owner).cachedColliders;
+					m_IgnoredColliders = ((LockPlayer)m_Owner).cachedColliders;
 					for (int i=0; i<m_IgnoredColliders.Length; i++)
 					{
 						if (m_IgnoredColliders[i] != null)
@@ -975,7 +975,7 @@ namespace Frantics.Lock
 		protected bool IsInRangeOfOtherBombs()
 		{
 			// The list is copied so removing this bomb leaves the manager's list intact.
-			List<LockBomb> bombs = new List<LockBomb>(((LockPlayerManager)(object)LockSceneContext.PlayerManager).GetActiveBombs());
+			List<LockBomb> bombs = new List<LockBomb>(((LockPlayerManager)LockSceneContext.PlayerManager).GetActiveBombs());
 			if (bombs.Contains(this))
 			{
 				bombs.Remove(this);
