@@ -107,9 +107,9 @@ namespace Frantics
             int dataLength = 4 * 4; //4 bytes per float
             byte[] retVal = new byte[dataLength];
 
-            Array.Copy(BitConverter.GetBytes((float)accelerationX), 0, retVal, 0, 4);
-            Array.Copy(BitConverter.GetBytes((float)accelerationY), 0, retVal, 4, 4);
-            Array.Copy(BitConverter.GetBytes((float)accelerationZ), 0, retVal, 8, 4);
+            Array.Copy(BitConverter.GetBytes(accelerationX), 0, retVal, 0, 4);
+            Array.Copy(BitConverter.GetBytes(accelerationY), 0, retVal, 4, 4);
+            Array.Copy(BitConverter.GetBytes(accelerationZ), 0, retVal, 8, 4);
 
             return retVal;
         }
