@@ -236,7 +236,7 @@ namespace Frantics.Hot
                 this.m_ProgressButton.gameObject.SetActive(true);
             }
             // Vibrates on every entry to this state, whether or not the progress button is used.
-            Vibration.Vibrate((long)HotRules.Instance.RaceStartVibrationLength, true);
+            Vibration.Vibrate(HotRules.Instance.RaceStartVibrationLength, true);
         }
 
         private void OnExitActionButtonState(FSMState toState)

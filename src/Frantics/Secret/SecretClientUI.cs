@@ -168,7 +168,7 @@ namespace Frantics.Secret
             {
                 if (Time.time > vibrationTimer)
                 {
-                    Vibration.Vibrate((long)SecretRules.Instance.CallVibrationDuration, false);
+                    Vibration.Vibrate(SecretRules.Instance.CallVibrationDuration, false);
                     vibrationTimer = Time.time + SecretRules.Instance.CallVibrationInterval;
                 }
 
@@ -336,7 +336,7 @@ namespace Frantics.Secret
             m_MissionCallPanel.gameObject.SetActive(true);
 
             AudioHelper.PlayAudio(AudioList.Sounds.GEN_INCOMING_MESSAGE);
-            Vibration.Vibrate((long)SecretRules.Instance.MessageVibrationDuration, true);
+            Vibration.Vibrate(SecretRules.Instance.MessageVibrationDuration, true);
 
             int misstionType = ((SecretClientState)m_ClientState).MissionType;
             // Picks the first mission whose type matches the client state's MissionType.
