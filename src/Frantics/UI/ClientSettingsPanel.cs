@@ -409,13 +409,13 @@ namespace Frantics.UI
 
         public void ClickedTermsOfUse()
         {
-            D.CoreLog.Invoke("Opening terms of use..", (UnityEngine.Object)null);
+            D.CoreLog.Invoke("Opening terms of use..", null);
             Application.OpenURL("https://www.publisher.example/en-us/legal/terms-of-use/op/");
         }
 
         public void ClickedPrivacyPolicy()
         {
-            D.CoreLog.Invoke("Opening privacy policy..", (UnityEngine.Object)null);
+            D.CoreLog.Invoke("Opening privacy policy..", null);
             Application.OpenURL("https://www.publisher.example/en-us/legal/terms-of-use/op-privacy-policy/");
         }
 
