@@ -36,7 +36,7 @@ namespace Frantics.Bouncy
 
             // Invoke looks the method up by name, so renaming OnTimeLimitFinished breaks the timer
             // without a compile error.
-            Invoke("OnTimeLimitFinished", (float)m_TimeLimit);
+            Invoke("OnTimeLimitFinished", m_TimeLimit);
         }
 
         private void OnTimeLimitFinished()
