@@ -134,7 +134,7 @@ namespace Frantics
 			bool focusAddPack = false;
 			// Packs with CustomId -1 are predefined and cannot be deleted; the square hint is
 			// faded for them.
-			if (gs.CustomId != -1)
+			if (gs.CustomId != GameSelection.NO_ID)
 			{
 				ServerPrefs.Instance.DeleteGameSelection(gs);
 				ServerPrefs.Instance.Save();

@@ -171,7 +171,7 @@ namespace Frantics
         {
 			// A CustomId of -1 marks an unsaved selection; it gets one more than the largest id,
 			// e.g. ids 1 and 4 give 5, and the first one gets 1.
-			if (s.CustomId == -1)
+			if (s.CustomId == GameSelection.NO_ID)
             {
                 s.CustomId = (CustomGameSelections.Count > 0 ? CustomGameSelections.Max(sel => sel.CustomId) : 0) + 1;
                 s.Title = s.CustomId.ToString();
@@ -193,7 +193,7 @@ namespace Frantics
 		public void DeleteGameSelection(GameSelection s)
 		{
 			// A selection that was never saved has no stored copy to remove.
-			if (s.CustomId == -1)
+			if (s.CustomId == GameSelection.NO_ID)
 			{
 				D.CoreWarning("No custom id defined, nothing to delete");
 				return;
