@@ -68,7 +68,7 @@ namespace Frantics.Avatars
 
             var data = Frantics.Core.MyNetworkManager.Instance.GetPlayerData(playerGuid);
 
-            if (data.AvatarId == -1)
+            if (data.AvatarId == Frantics.Core.PlayerData.NO_AVATAR_ID)
             {
                 D.CoreLog("No avatar ID set for " + playerGuid);
                 return null;
