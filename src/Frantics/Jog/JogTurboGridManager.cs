@@ -442,7 +442,7 @@ namespace Frantics.Jog
             if (pushEnabled)
             {
                 int currentPosition = 0;
-                int newPlayerId = -1;
+                int newPlayerId = EMPTY_CELL;
                 // Finds the lowest occupant in the target lane beside this stack; an empty target
                 // lane leaves newPlayerId at -1.
                 while (GetObjectInPosition(position, 0, currentPosition) != EMPTY_CELL && newPlayerId == EMPTY_CELL)
