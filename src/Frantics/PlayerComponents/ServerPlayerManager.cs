@@ -167,15 +167,12 @@ namespace Frantics.PlayerComponents
                 MyNetworkManager.Instance.OnPlayerDisconnected -= RemovePlayer;
             }
 
-            if (KNEvents.Instance != null)
-            {
-                KNEvents.Instance.RemoveListener<SabotagePlayerChoiceMessageEvent>(OnSabotagePicked);
-                KNEvents.Instance.RemoveListener<SabotageCooldownCompleteEvent>(OnSabotageCooldownComplete);
-                KNEvents.Instance.RemoveListener<GyroCalibrationCompleteEvent>(OnGyroCalibrationComplete);
-                KNEvents.Instance.RemoveListener<RequestGyroCalibrationEvent>(OnRequestGyroCalibration);
-                KNEvents.Instance.RemoveListener<OnPlayerDeadEvent>(OnPlayerDied);
-                KNEvents.Instance.RemoveListener<GameplayEndIntroToGameEvent>(OnGameIntroEnd);
-            }
+            KNEvents.Instance.RemoveListener<SabotagePlayerChoiceMessageEvent>(OnSabotagePicked);
+            KNEvents.Instance.RemoveListener<SabotageCooldownCompleteEvent>(OnSabotageCooldownComplete);
+            KNEvents.Instance.RemoveListener<GyroCalibrationCompleteEvent>(OnGyroCalibrationComplete);
+            KNEvents.Instance.RemoveListener<RequestGyroCalibrationEvent>(OnRequestGyroCalibration);
+            KNEvents.Instance.RemoveListener<OnPlayerDeadEvent>(OnPlayerDied);
+            KNEvents.Instance.RemoveListener<GameplayEndIntroToGameEvent>(OnGameIntroEnd);
         }
 
         protected virtual void OnPlayerDied(OnPlayerDeadEvent e)
