@@ -6,6 +6,7 @@ using Frantics;
 using Frantics.Cust;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 
 namespace Host
 {
@@ -21,6 +22,12 @@ namespace Host
         private const float ScreenTimeout = 30f;
 
         private static bool s_Done;
+
+        /// <summary>A program run ends when the engine resets (the tests boot several in one process).</summary>
+        static PackChooser()
+        {
+            Engine.Resetting += () => s_Done = false;
+        }
 
         private List<string> m_Games;
         private HostOptions m_Options;

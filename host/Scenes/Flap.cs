@@ -55,7 +55,7 @@ namespace Host.Scenes
         {
             player.gameObject.tag = "Player";
             GameObject checker = SceneKit.Make<FlapGroundChecker>("GroundChecker", player.transform).gameObject;
-            checker.transform.localPosition = new Vector3(0f, -0.1f, 0f);
+            checker.transform.localPosition = new Vector3(0f, -0.5f, 0f);
             SceneKit.Box(checker, checker.transform.position, new Vector3(0.6f, 0.3f, 0.6f), true);
             player.Set("m_GroundChecker", checker.GetComponent<FlapGroundChecker>());
         }

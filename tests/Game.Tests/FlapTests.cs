@@ -1,5 +1,8 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using Frantics.Flap;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
@@ -36,6 +39,31 @@ namespace Game.Tests
             Assert.Contains("FlowManager: level Flap complete", log);
             Assert.Contains("FlowManager: loading level End", log);
             Assert.DoesNotContain("[Exception]", log);
+        }
+
+        [Fact]
+        public void ALandedFlyerThatLosesTheGroundStaysLandedForItsGraceTime()
+        {
+            // A landed player turns to flying only when its ground checker has reported no contact for
+            // more than 0.2 s (the AI's first burst lifts it off the start).
+            TvBoot.Start(4, "Flap");
+            FlapPlayer lifted = null;
+            float liftedAt = 0f;
+            for (int frame = 0; frame < 6000; frame++)
+            {
+                Engine.Step();
+                if (lifted != null && lifted.IsInState(FlapPlayer.EPlayerState.FLYING))
+                {
+                    Assert.True(Time.time - liftedAt >= 0.15f, "flying " + (Time.time - liftedAt) + " s after losing the ground");
+                    return;
+                }
+                if (lifted == null || !lifted.Grounded || lifted.GetComponentInChildren<FlapGroundChecker>(true).IsGrounded)
+                {
+                    lifted = Object.FindObjectsOfType<FlapPlayer>().FirstOrDefault(p => p.Grounded && !p.GetComponentInChildren<FlapGroundChecker>(true).IsGrounded);
+                    liftedAt = Time.time;
+                }
+            }
+            Assert.True(false, "no landed player was seen off the ground");
         }
     }
 }

@@ -95,9 +95,9 @@ namespace Frantics.Flap
         m_GroundObjects.Add( go );
       }
 
-      if( lastStateWasGrounded && !IsGrounded )
+      if( !lastStateWasGrounded && IsGrounded )
       {
-        m_LastGroundedTimeStamp = Time.time;
+        m_LastNotGroundedTimeStamp = Time.time;
       }
     }
 
@@ -115,9 +115,9 @@ namespace Frantics.Flap
         m_GroundObjects.Remove( go );
       }
 
-      if( !lastStateWasGrounded && IsGrounded )
+      if( lastStateWasGrounded && !IsGrounded )
       {
-        m_LastNotGroundedTimeStamp = Time.time;
+        m_LastGroundedTimeStamp = Time.time;
       }
     }
   }
