@@ -21,7 +21,7 @@ namespace LansaRex.CameraSystem
 
         public void UpdateFocus()
         {
-            UpdateFocus();
+            GetComponentInParent<PostProcessModularCameraController>().UpdateFocus();
         }
     }
 }
