@@ -1,3 +1,4 @@
+using System.Linq;
 using Frantics.Core;
 using LansaRex.CameraSystem;
 using UnityEngine;
@@ -72,15 +73,17 @@ namespace Frantics.Final
         }
 
         /// <summary>
-        /// Returns the length of the current animator clip. Right after SetTrigger, that may still
-        /// be the clip that was playing before the transition.
+        /// Returns the length of the clip the trigger starts, or 0 if no clip resolved.
         /// </summary>
         public float SwitchToAnimatedCamera(string triggerName)
         {
             m_CameraAnimator.SetTrigger(triggerName);
+            // An epsilon update makes the animator take the trigger now, so the clip info read next
+            // belongs to the new state and not to the previous one.
+            m_CameraAnimator.Update(float.Epsilon);
             LoadModule(m_WalkInCamera);
-            AnimatorClipInfo[] clipInfo = m_CameraAnimator.GetCurrentAnimatorClipInfo(0);
-            return clipInfo[0].clip.length;
+            AnimatorClipInfo clipInfo = m_CameraAnimator.GetCurrentAnimatorClipInfo(0).FirstOrDefault();
+            return clipInfo.clip != null ? clipInfo.clip.length : 0;
         }
 
         public void SwitchToIntroCrownCamera()
