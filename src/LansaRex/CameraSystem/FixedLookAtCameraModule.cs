@@ -187,14 +187,18 @@ namespace LansaRex.CameraSystem
             m_TrackedObjectsAvgRelDir = (m_TrackedObjectsAvgWorldPos + m_LookAtOffset) -
                                          transform.position;
 
-            // Only rays up to 100 units are cast. If nothing is hit, m_LookAtPos keeps its
-            // previous value.
+            // Only rays up to 100 units are cast. If nothing is hit, m_LookAtPos is the point 100
+            // units ahead.
             if (Physics.Raycast(transform.position,
                                 transform.forward, 
                                 out var hitInfo,
                                 100.0f))
             {
                 m_LookAtPos = hitInfo.point;
+            }
+            else
+            {
+                m_LookAtPos = transform.position + transform.forward * 100.0f;
             }
 
             // Finds the tracked object furthest from the average and furthest from the look-at

@@ -675,11 +675,15 @@ namespace LansaRex.CameraSystem
                 m_TrackedObjectsAvgRelDir = (m_TrackedObjectsAvgWorldPos + m_LookAtOffset) - transform.position;
 
                 RaycastHit hit;
-                // The look position only changes when the forward ray hits something within 100
-                // units; on a miss it keeps the last hit point.
+                // The look position is the first hit along forward within 100 units, or the point
+                // 100 units ahead.
                 if (Physics.Raycast(transform.position, transform.forward, out hit, 100f))
                 {
                     m_LookAtPos = hit.point;
+                }
+                else
+                {
+                    m_LookAtPos = transform.position + transform.forward * 100f;
                 }
 
                 float furthestDistFromAvgPos = 0f;

@@ -390,11 +390,15 @@ namespace LansaRex.CameraSystem
                 m_TrackedObjectsAvgRelDir = (m_TrackedObjectsAvgWorldPos + m_LookAtOffset - transform.position);
 
                 RaycastHit _HitInfo;
-                // Look-at point is whatever the forward ray hits within 100 units. On a miss the
-                // previous hit point is kept, and it stays at zero if nothing has been hit yet.
+                // Look-at point is whatever the forward ray hits within 100 units, or the point 100
+                // units ahead.
                 if (Physics.Raycast(transform.position, transform.forward, out _HitInfo, 100.0f))
                 {
                     m_LookAtPos = _HitInfo.point;
+                }
+                else
+                {
+                    m_LookAtPos = transform.position + transform.forward * 100.0f;
                 }
 
                 // Squared distances are compared to skip square roots. Only the winner is
