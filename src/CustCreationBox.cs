@@ -63,7 +63,7 @@ public class CustCreationBox : MonoBehaviour
 
 	public bool DoorExploded => b_DoorExploded;
 
-	private bool b_IsTallBox;
+	[SerializeField] private bool b_IsTallBox;
 
 	public bool IsTallBox => b_IsTallBox;
 
