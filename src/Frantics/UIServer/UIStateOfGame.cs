@@ -48,8 +48,8 @@ namespace Frantics.UIServer
             var games = FlowManager.Instance.GameSelection.Games;
             if (FlowManager.Instance.GameSelection.FinalMode != GameSelection.FinalGameMode.Off)
             {
-                // This adds to the selection's own list, so each call with a final mode set
-                // appends the final scene once more.
+                // Games is a copy of the selection's list, so the final added here shows as the last
+                // icon and the selection itself is left unchanged.
                 games.Add(EssentialSceneNames.SCENE_FINAL);
             }
 
