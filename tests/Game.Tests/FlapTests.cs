@@ -63,7 +63,7 @@ namespace Game.Tests
                     liftedAt = Time.time;
                 }
             }
-            Assert.True(false, "no landed player was seen off the ground");
+            Assert.Fail("no landed player was seen off the ground");
         }
     }
 }
